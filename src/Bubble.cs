@@ -1,0 +1,8 @@
+using FloatTextExtension;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Bubble : MonoBehaviour
+{
+    public virtual void SetRotation(float _angleDegrees) { }
+}

@@ -1,0 +1,114 @@
+using System;
+using Mimenia.SDK;
+using Prime31;
+using UnityEngine;
+
+public class CityBillboard : MonoBehaviour
+{
+	[SerializeField]
+	private TextMesh text;
+
+	public static CityBillboard Instance;
+
+	public static Action<string> OnNameLoad;
+
+	public static Action<string> OnNameChanged;
+
+	public float DefaultCharacterSize = 0.12f;
+
+	public float MaxCharacterSize = 0.25f;
+
+	private static string _cityName = string.Empty;
+
+	public string CityName
+	{
+		get
+		{
+			return (_cityName.Length <= 0) ? Language.Get("city_name", new string[0]) : _cityName;
+		}
+	}
+
+	public static bool IsDefaultName
+	{
+		get
+		{
+			return _cityName.Length == 0;
+		}
+	}
+
+	public void SetCityName(string name)
+	{
+		string text = name.Replace(" ", string.Empty);
+		if (text.Length < 1)
+		{
+			return;
+		}
+		_cityName = name;
+		OnNameChanged.Execute(_cityName);
+		SetNameForBillboard(CityName);
+	}
+
+	private static string SplitString(string[] split, int max)
+	{
+		string text = string.Empty;
+		int num = 0;
+		foreach (string text2 in split)
+		{
+			if (num + text2.Length <= max)
+			{
+				text = text + text2 + " ";
+				num += text2.Length + 1;
+			}
+			else
+			{
+				num = text2.Length + 1;
+				text = text + "\r\n" + text2 + " ";
+			}
+		}
+		return text;
+	}
+
+	private void SetNameForBillboard(string input)
+	{
+		if (input.Length > 7 && input.Contains(" "))
+		{
+			this.text.characterSize = this.DefaultCharacterSize;
+			string[] array = input.Split(new char[]
+			{
+				' '
+			});
+			this.text.text = ((array.Length != 2) ? CityBillboard.SplitString(array, 8) : input.Replace(" ", "\r\n"));
+		}
+		else
+		{
+			float? num = new float?(0.9f / (float)input.Length);
+			this.text.characterSize = ((num.Value >= this.MaxCharacterSize) ? this.MaxCharacterSize : 0.9f / (float)input.Length);
+			this.text.text = input;
+		}
+		OnNameLoad.Execute(this.CityName);
+	}
+
+	private JsonObject Serialize(Player arg1)
+	{
+		return new JsonObject
+		{
+			{
+				"cityname",
+				_cityName
+			}
+		};
+	}
+
+	private void Deserialize(Player arg1, JsonObject _jsonObject)
+	{
+		_cityName = JSONHelper.Get<string>(_jsonObject, "cityname", string.Empty);
+	}
+
+	private void Awake()
+	{
+		PlayerData.SerializationSubscribe("cityname", new PlayerData.SerializatorDelegate<JsonObject>(this.Serialize), new PlayerData.DeserializatorDelegate<JsonObject>(this.Deserialize));
+		this.Deserialize(Player.Active, PlayerData.Get<JsonObject>("cityname", false, Player.Active));
+		this.SetNameForBillboard(CityName);
+		CityBillboard.Instance = this;
+	}
+}

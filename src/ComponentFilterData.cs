@@ -1,0 +1,5 @@
+using Mimenia.SDK.Entities;
+
+public class ComponentFilterData : ComponentDataBase<ComponentFilter, ComponentFilterSettings>
+{
+}

@@ -1,0 +1,3 @@
+public class EntityDefault : Mimenia.SDK.Entities.EntityBase
+{
+}

@@ -1,0 +1,6 @@
+using System;
+
+public class FilterClassLocalData : FilterLocalData
+{
+  public TypeSerialized Type;
+}

@@ -1,0 +1,4 @@
+public class FilterLocalData : FilterData
+{
+  public FilterGlobalData Globals;
+}

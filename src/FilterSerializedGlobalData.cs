@@ -1,0 +1,4 @@
+public class FilterSerializedGlobalData : FilterGlobalData
+{
+  public string FieldName = string.Empty;
+}

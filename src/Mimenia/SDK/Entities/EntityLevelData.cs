@@ -1,0 +1,10 @@
+using System;
+
+namespace Mimenia.SDK.Entities
+{
+    [Serializable]
+    public class EntityLevelData
+    {
+        public EntityBase entityLevelPrefab;
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+
+[Flags]
+public enum PlatformTypes
+{
+    Android = 1 << 0,
+    iOS = 1 << 1,
+};
+
+public class Plugin : MonoBehaviour
+{
+    [SerializeField]
+    [BitMask(typeof(PlatformTypes))]
+    private PlatformTypes platforms;
+
+    void Awake()
+    {
+        var platformIndex = (int)platforms;
+
+#if UNITY_ANDROID
+        bool platformFit = (platformIndex & (1 << 0)) > 0;
+#elif UNITY_IOS
+        bool platformFit = (platformIndex & (1 << 1)) > 0;
+#else
+        bool platformFit = false;
+#endif
+
+        if (!platformFit)
+            Destroy(gameObject);
+    }
+}

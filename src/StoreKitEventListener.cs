@@ -1,0 +1,5 @@
+using Prime31;
+using UnityEngine;
+
+public class StoreKitEventListener : MonoBehaviour {
+}

@@ -1,0 +1,94 @@
+/*
+ * Walks the units of the current targets along the BezierPath, trying entity targets before UI
+ * ones. It completes when every moved unit has raised OnStop, or immediately when WaitForComplete
+ * is off, and sends no reactor events.
+ */
+using System.Collections.Generic;
+using UnityEngine;
+using Mimenia.SDK.Tutorial;
+
+
+public class TutorialActionMovePath : TutorialAction
+{
+	public const string Name = "Visual/MoveUnitPath";
+
+	public BezierPath Path;
+
+	[Tooltip("Перемещать лишь первую найденную цель")]
+	public bool FirstTargetOnly = true;
+
+	[Tooltip("Ждать ли пока Юнит дойдет до точки.")]
+	public bool WaitForComplete = true;
+
+	private List<Unit> waitList = new List<Unit>();
+
+	protected override void Begin()
+	{
+		// Without a path the step logs an error and completes instead of stalling.
+		if (Path == null)
+		{
+			Debug.LogError("Path not specified!");
+			Complete();
+			return;
+		}
+
+		waitList.Clear();
+
+		foreach (var target in Owner.Targets)
+		{
+			if (Move(target.ViewGameObject))
+			{
+				if (FirstTargetOnly)
+				{
+					if (!WaitForComplete) Complete();
+					return;
+				}
+			}
+		}
+
+		foreach (var target in Owner.UITargets)
+		{
+			if (Move(target))
+			{
+				if (FirstTargetOnly)
+				{
+					if (!WaitForComplete) Complete();
+					return;
+				}
+			}
+		}
+		
+		if (!WaitForComplete)
+		{
+			Complete();
+		}
+	}
+
+	private bool Move(GameObject _object)
+	{
+		Unit caller = _object.GetComponentInChildren<Unit>();
+		if (caller == null)
+		{
+			return false;
+		}
+		caller.OnStop += StopChecker;
+		waitList.Add(caller);
+
+		caller.Move(Path);
+
+		return true;
+	}
+
+	private void StopChecker(Unit _caller)
+	{
+		_caller.OnStop -= StopChecker;
+		// Each unit unsubscribes itself on stop, so a repeated OnStop cannot remove it or complete
+		// the step twice.
+		waitList.Remove(_caller);
+
+		if (waitList.Count == 0)
+		{
+			Complete();
+		}
+	}
+}

@@ -1,0 +1,10 @@
+/*
+ * Marker attribute for Vector fields, picked up by an inspector drawer.
+ */
+using System;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Field)]
+public class VectorPositionerAttribute : PropertyAttribute
+{
+}
