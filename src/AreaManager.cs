@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
-using MKDev;
 using Prime31;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using FloatTextExtension;
 using UnityEngine;
 using UnityEngine.UI;
 

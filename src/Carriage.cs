@@ -68,7 +68,7 @@ public class Carriage : MonoBehaviour
 	{
 		Stop(false);
 		if(task == null) return;
-		if (task.State == OtherQuestState.Complete)
+		if (task.State == OtherQuestState.done)
 		{
 			Close();
 			return;
@@ -135,7 +135,7 @@ public class Carriage : MonoBehaviour
 
 	private void LoadItemClick()
 	{
-		DropContainer.Instance.Use(_myTask.Item.id, -(int) _myTask.Item.Count);
+		DropContainer.Instance.Use(_myTask.Item.id, -(int) _myTask.Item.Count, gameObject);
 		_myTask.Quest.SetTaskDone(_myTask);
 		Player.Current.Quests.CheckCarriegesTasks();
 		Close();

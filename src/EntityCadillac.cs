@@ -17,7 +17,7 @@ public class EntityCadillac : Mimenia.SDK.Entities.EntityBase
     protected override Mimenia.SDK.Entities.EntityState OnStateChanged(Mimenia.SDK.Entities.EntityState _newState)
     {
         var type = map.ObjectType;
-        map.ObjectType = (_newState == Mimenia.SDK.Entities.EntityState.MOVE) ? MapObject.Type.Unit : MapObject.Type.Decoration;
+        map.ObjectType = (_newState == Mimenia.SDK.Entities.EntityState.MOVE) ? MapObject.Type.FreeWalker : MapObject.Type.Normal;
 
         if (type != map.ObjectType && ViewObject != null)
             map.mapObject.ApplyToMap();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mimenia.SDK.Filter;
 
 public class EntityDecoration : Mimenia.SDK.Entities.EntityBase
 {

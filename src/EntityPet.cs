@@ -4,7 +4,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using UnityEngine;
 
-[RequireComponent(typeof(ComponentJobQueueData))]
+[RequireComponent(typeof(ComponentJobQueue))]
 public class EntityPet : EntityRepairable
 {
 	protected override void Init()
@@ -82,7 +82,7 @@ public class EntityPet : EntityRepairable
 				else
 				{
 					WindowBase.Open<UITamePets>().Init(comp.Image, comp.Name,
-						RepairInfo.Components, () => TryRepair(true));
+						RepairInfo.Components, () => TryRepair(true), null);
 				}
 
 				return true;

@@ -8,6 +8,7 @@
  */
 using UnityEngine;
 using UnityEngine.UI;
+using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 
 public class FriendsIcon : GUIItem {

@@ -13,7 +13,7 @@ using Object = UnityEngine.Object;
 
 public class Game : MonoBehaviour
 {
-	public const PlatformTypes platform = PlatformTypes.ANDROID;
+	public const PlatformTypes platform = PlatformTypes.Android;
 
 	void Awake()
 	{

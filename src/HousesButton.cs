@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK;
-using Mimenia.SDK.Tags;
 using System.Collections;
 
 public class HousesButton : MonoBehaviour, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler

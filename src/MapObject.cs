@@ -1,12 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Asgard.P15;
-using DG.Tweening;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Entities.Components;
-using Mimenia.SDK.Entities.Events;
-using Mimenia.SDK.Extensions;
 using Mimenia.SDK.Tools;
 using Pathfinding;
 using UnityEngine;

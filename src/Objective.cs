@@ -4,7 +4,6 @@ using UnityEngine;
 #region
 
 using Mimenia.SDK;
-using Mimenia.SDK.Modularity.Inspector;
 using Mimenia.SDK.Serialization;
 using Prime31;
 

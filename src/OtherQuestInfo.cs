@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Mimenia.SDK;
-using Mimenia.SDK.Events;
 using Mimenia.SDK.Items;
 
 using Prime31;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
+using Items = Mimenia.SDK.Items;
 
 public class ParticlesTest : MonoBehaviour
 {  

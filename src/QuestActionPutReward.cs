@@ -36,7 +36,7 @@ public class QuestActionPutReward : Mimenia.SDK.Tutorial.TutorialAction
 		if (gotExp)
 			UIItemCountSlider.OnAnimationEnd += CheckAnim;
 
-		if (CollectMode != QuestActions.AutoCollectMode.NotAuto)
+		if (CollectMode != QuestActions.AutoCollectMode.Manual)
 		{
 			if (TryComplete())
 				return;

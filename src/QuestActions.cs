@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.ModuleIncubator;
 using Mimenia.SDK.Serialization.Editor;
 using Mimenia.SDK.Tutorial;
 using JetBrains.Annotations;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Mimenia.SDK;
-using Mimenia.SDK.ModuleIncubator;
 using Mimenia.SDK.Serialization.Editor;
 using Mimenia.SDK.Tutorial;
 using Prime31;
@@ -28,6 +27,11 @@ public class QuestActionsOrder : MonoBehaviour,ISerializable<JsonObject>
         {
             return active;
         }
+    }
+
+    public bool IsAllActsDone
+    {
+        get { return Acts.TrueForAll(_act => _act.IsComplete()); }
     }
 
     public void Begin()

@@ -34,6 +34,8 @@ public class QuestData : DatabaseEntry
     [Tooltip("Использовать ли отложенный запуск для квеста.")]
     public bool UsePending = true;
 
+    public int Type;
+
     [SerializeField]
     private GameObject holder;
     [SerializeField]
@@ -57,6 +59,16 @@ public class QuestData : DatabaseEntry
     public QuestActions GetStage(int _position)
     {
         return Stages.Get(_position, null);
+    }
+
+    public string GetTitle(QuestActionsOrder _order)
+    {
+        return Title;
+    }
+
+    public string GetDescription(QuestActionsOrder _order)
+    {
+        return Description;
     }
 
     public override List<ScriptableObject> ComponentList()

@@ -45,7 +45,7 @@ public class QuestLogicGetRandomDrop : QuestLogic
 		if(c >= (int)ItemToGet.Count || UnityEngine.Random.value > DropChance)
 			return;
 
-		Mimenia.SDK.Player.Current.Items.AddItem(ItemToGet.id);
+		Mimenia.SDK.Player.Current.Items.AddItem(ItemToGet.id, 1, null);
 
 		// Counts the added item locally instead of reading the inventory again.
 		if((++c) >= (int)ItemToGet.Count)

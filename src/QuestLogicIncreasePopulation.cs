@@ -7,6 +7,7 @@
 using System;
 using UnityEngine;
 using Prime31;
+using Mimenia.SDK;
 using Mimenia.SDK.Items;
 
 [System.Serializable]

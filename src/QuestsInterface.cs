@@ -79,8 +79,8 @@ public class QuestsInterface : WindowBase{
         foreach (var item in act1.GetObjectives())
         {
             var items = ((MonoBehaviour)questItem.getElement(i++, true)).GetComponent<CheckListItemPrefab>();
-            var amount = Mathf.Min(item.Progress.quantityDone, item.Progress.quantity);
-            items.Init(amount, item.Progress.quantity, item.Item.Item.Icon, Extensions.InstanceItem(item.Item.Item, item.Item.Count));
+            var amount = Mathf.Min(item.Progress, item.MaxProgress);
+            items.Init(amount, item.MaxProgress, item.Icon, null);
 
             if (_isSkip && questActionsOrder.IsAllActsDone)
             {
@@ -90,7 +90,7 @@ public class QuestsInterface : WindowBase{
 
         }
         rewardsItem.Clear(0);
-        SetRewardItems(questActionsOrder.Acts[questActionsOrder.Acts.Count - 1].Rewards);
+        SetRewardItems(questActionsOrder.Acts[questActionsOrder.Acts.Count - 1].GetReward());
 
         takeRewardButton.onClick.RemoveAllListeners();
         if (isQuestConditional)

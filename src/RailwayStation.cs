@@ -92,7 +92,7 @@ public class RailwayStation : MonoBehaviour
 		int n = 0;
 		foreach (var task in tasks)
 		{
-			if (task.State == OtherQuestState.Complete && n < carriageCount)
+			if (task.State == OtherQuestState.done && n < carriageCount)
 			{
 				doneCarriages[n].enabled = true;
 			}

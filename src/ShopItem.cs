@@ -221,6 +221,14 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
         coinBGImage.enabled = true;
         newBuildingImage.enabled = Player.Current.IsNewBuilding(ent.id);
     }
+    void ShowInfo(Action _back)
+    {
+        SetDiscriptionInfoList();
+        bgImage.sprite = infoFrame;
+        infoButton.onClick.RemoveAllListeners();
+        infoButton.onClick.AddListener(() => _back());
+        infoButton.GetComponent<SpriteToggle>().Active = false;
+    }
     void CanNotBuy(EntityData ent)
     {
         CanNotBuy(ent, ent.Buyable());
@@ -364,7 +372,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
             return;
         }
         entity = ent;
-        EntityBuilder.OnGlobalConfirm += this.EntityBuilder_OnGlobalBuilt;
+        EntityBuilder.OnGlobalConfirm += EntityBuilder_OnGlobalBuilt;
 
         takeMoney = true;
         image.sprite = entity.icon;
@@ -431,7 +439,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
 
         var ent = list[0];
         entity = ent;
-        EntityBuilder.OnGlobalConfirm += this.EntityBuilder_OnGlobalBuilt;
+        EntityBuilder.OnGlobalConfirm += EntityBuilder_OnGlobalBuilt;
 
 
         takeMoney = false;

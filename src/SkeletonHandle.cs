@@ -1,6 +1,5 @@
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
-using Spine.Unity;
 using UnityEngine;
 
 public class SkeletonHandle : MonoBehaviour, IEntityView 

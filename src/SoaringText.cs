@@ -22,7 +22,7 @@ public class SoaringText : MonoBehaviour
     public delegate void HideMessage();
     public event HideMessage hideMessage;
 
-    public void Init(int level, float duration)
+    public void Init(int level, float duration = 1f)
     {
         if (!text.gameObject.activeSelf)
         {

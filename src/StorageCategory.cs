@@ -4,10 +4,9 @@
  * into EntityDatabase and ItemDatabase.
  */
 using System;
-using DataBase;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Player;
+using static Mimenia.SDK.Player;
 using UnityEngine;
 
 [Serializable]

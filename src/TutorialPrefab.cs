@@ -4,7 +4,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using UnityEngine;
 using Mimenia.SDK;
-using Mimenia.SDK.Auxiliary;
 using Mimenia.SDK.Tutorial;
 using UnityEngine.SceneManagement;
 

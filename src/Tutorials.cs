@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using Prime31;
 using UnityEngine;
 using Mimenia.SDK;
-using Mimenia.SDK.Auxiliary;
 
 /// <summary>
 /// Обучение пользователя

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using System.Collections;
 using Mimenia.SDK;
 using Mimenia.SDK.Tools;
-using Mimenia.SDK.Data;
 using Mimenia.SDK.Items;
 using System.Collections.Generic;
 using System;

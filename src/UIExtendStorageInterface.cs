@@ -5,7 +5,7 @@
  */
 using System.Collections;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Player;
+using static Mimenia.SDK.Player;
 using UnityEngine;
 using UnityEngine.UI;
 

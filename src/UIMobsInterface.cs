@@ -311,27 +311,21 @@ public class UIMobsInterface : WindowBase
         foreach (var task in tasks)
         {
             DragItemPrefab ti = taskItems.Attach().GetComponent<DragItemPrefab>();
-            switch (task.type)
+            switch (task.Kind)
             {
                 case QuestTask.QuestType.Produce:
                     break;
                 case QuestTask.QuestType.Procure:
-                    ti.Init(task.Item, _entityCustomer.EntityData.prefab);
+                    ti.Init((Item)task, _entityCustomer.EntityData.prefab);
                     break;
                 case QuestTask.QuestType.CompleteXP:
-                    ti.Init(task.itemID, task.count.ToString());
+                    ti.Init(task.itemID, task.itemCount.ToString());
                     break;
                 case QuestTask.QuestType.CompleteCoins:
-                    ti.Init(task.itemID, task.count.ToString());
+                    ti.Init(task.itemID, task.itemCount.ToString());
                     break;
                 case QuestTask.QuestType.CompleteUniversal:
-                    ti.Init(task.itemID, task.count.ToString());
-                    break;
-                case QuestTask.QuestType.CompleteRoom:
-                    ti.Init(task.itemID, task.Room.Data.name);
-                    break;
-                case QuestTask.QuestType.CompleteArea:
-                    ti.Init(task.itemID, task.Area.Data.name);
+                    ti.Init(task.itemID, task.itemCount.ToString());
                     break;
             }
         }

@@ -19,7 +19,7 @@ public class UINeedQuestItem : UINeedBuyItem
 
         foreach (var task in tasks) {
 			(itemsList.getElement(k ++) as LoadItemPrefab).Init(task, () => SetItems(questInfo));
-            items.Add(task.State == OtherQuestTaskState.None ? new Item(task.Item.id, 0) : task.Item);
+            items.Add(task.State == OtherQuestState.done ? new Item(task.Item.id, 0) : task.Item);
 		}
 
 		CheckButtonActive(items);

@@ -2,7 +2,6 @@ using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Fences;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Player_Info.Offices;
 
 using UnityEngine.UI;
 

@@ -124,7 +124,7 @@ public class UIShopInTouristZoneInterface : WindowBase
 
         foreach (var task in tasks)
         {
-            var item = taskItems.getElement().GetComponentInChildren<DragItemPrefab>().Init(task.item, (needs) => { this.needs = needs; Debug.Log(needs.Count); });
+            var item = taskItems.getElement().GetComponentInChildren<DragItemPrefab>().Init((Item)task, (needs) => { this.needs = needs; Debug.Log(needs.Count); });
         }
 
         yield return null;

@@ -99,7 +99,7 @@ public class UIStorage : WindowBase
 
 	public IEnumerator ShowCurrent()
     {
-      items.RefreshList();
+      items.RefreshList(0);
 	  allItems.Clear();
 	  FillTabs(currentCatNo);
       yield return null;

@@ -11,7 +11,7 @@ public class UITamePets : UINeedQuestItem
 	[SerializeField]
 	private Text petName;
 
-	public void Init(Sprite _petAvatar, string _petName, List<Item> _items, Payment.EventHandler onPayAccepted, Payment.EventHandler onPayDeclined)
+	public void Init(Sprite _petAvatar, string _petName, List<Item> _items, Payment.EventHandler onPayAccepted, Payment.EventHandler onPayDeclined = null)
 	{
 		petImage.sprite = _petAvatar;
 		petName.text = Language.Get(_petName);

@@ -18,7 +18,9 @@ public class UITutorialInterface : WindowBase
         TopLeft,
         TopRight,
         BottomLeft,
-        BottomRight
+        BottomRight,
+        BottomCenter,
+        Center
     }
 
     [SerializeField]

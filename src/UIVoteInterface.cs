@@ -3,7 +3,6 @@
  * the given callback, open the app link and close the window. OnClose removes both buttons'
  * listeners, so a later Show does not stack extra handlers.
  */
-using System.Runtime.Remoting.Contexts;
 
 using Mimenia.SDK.GUI;
 using UnityEngine;

@@ -129,7 +129,7 @@ namespace Mimenia.SDK.Entities
         }
     }
 
-    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method, Inherited = false)]
     class ComponentUpdate : Attribute
     {
         public UpdateEvent events;
@@ -140,7 +140,7 @@ namespace Mimenia.SDK.Entities
         }
     }
 
-    [AttributeUsage(AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Field)]
     class SettingCategoryGlobal : Attribute
     {
     }

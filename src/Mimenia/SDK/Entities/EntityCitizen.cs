@@ -8,6 +8,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tools;
+using JetBrains.Annotations;
 
 [RequireComponent(typeof (ComponentMapObject), typeof (ComponentFilter))]
 public class EntityCitizen : EntityBase, TutorialActionMoveReactor

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mimenia.SDK.Filter;
 
 namespace Mimenia.SDK.Entities
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Mimenia.SDK.Extensions;
 
 namespace Mimenia.SDK.Entities
 {

@@ -101,7 +101,7 @@ namespace Mimenia.SDK.Entities
                 {
                     jobs.AddJob(_recipe);
                     OnStart.Execute(this);
-                }, null, null, name: "Job " );
+                }, null, null, tag: "Job " );
 
 
                 return;
@@ -196,7 +196,7 @@ namespace Mimenia.SDK.Entities
 
             if (!result) return false;
 
-            if (!jobs.ClaimDropAll(bonus: GetBonusKoef()))
+            if (!jobs.ClaimDropAll(_dropCountKoefs: GetBonusKoef()))
             {
                 return false;
             }

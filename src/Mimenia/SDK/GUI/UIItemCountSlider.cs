@@ -10,7 +10,6 @@ using Mimenia.SDK.Items;
 using UnityEngine;
 using UnityEngine.UI;
 using Mimenia.SDK;
-using Mimenia.SDK.Extensions;
 using Mimenia.SDK.GUI;
 using Object = UnityEngine.Object;
 

@@ -7,8 +7,6 @@ using UnityEngine;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using UnityEngine.UI;
-using Mimenia.SDK.Garage;
-using Mimenia.SDK.Staff;
 
 namespace Mimenia.SDK.GUI
 {

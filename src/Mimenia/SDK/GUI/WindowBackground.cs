@@ -6,7 +6,6 @@
  * the image only when the fade ends.
  */
 using System.Collections.Generic;
-using Mimenia.SDK.Extensions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

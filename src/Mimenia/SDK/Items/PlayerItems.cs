@@ -283,7 +283,7 @@ namespace Mimenia.SDK.Items
 			return pCount;
 		}
 
-		public bool AddItem(int pId, int pCount, GameObject obj, ProcessMethod pMethod = ProcessMethod.Reject,
+		public bool AddItem(int pId, int pCount = 1, GameObject obj = null, ProcessMethod pMethod = ProcessMethod.Reject,
 		                    DisplayType _type = DisplayType.Normal)
 		{
 			var out_item = GetItemForced(pId);
@@ -361,6 +361,8 @@ namespace Mimenia.SDK.Items
 			return true;
 		}
 
+		public bool AddItems(IList<Item> items) { return AddItems(items, null); }
+
 		public bool RemoveItem(int pId, int rate, GameObject obj, string pStatisticTag)
 		{
 			var out_item = GetItem(pId);
@@ -385,6 +387,8 @@ namespace Mimenia.SDK.Items
 			}
 			return false;
 		}
+
+		public bool RemoveItem(int pId, int rate) { return RemoveItem(pId, rate, null, null); }
 
 		public bool RemoveItem(ItemData _item, int rate, GameObject obj, string pStatisticTag)
 		{

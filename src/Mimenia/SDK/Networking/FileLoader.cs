@@ -149,7 +149,7 @@ public class FileLoader : ISerializable<string>
 		loaded?.Invoke(obj: true);
 	}
 
-	public void Actualize(bool pActual)
+	public void Actualize(bool pActual = false)
 	{
 		foreach (LoadedFile file in files)
 		{

@@ -8,7 +8,6 @@ using Tapjoy = TapjoyUnity.Tapjoy;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.BannerRouter;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.Plugins.Google;
 using Mimenia.SDK.Tools;
 using Mimenia.SDK.Tutorial;
 

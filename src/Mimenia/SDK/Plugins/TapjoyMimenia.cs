@@ -9,7 +9,6 @@ using Mimenia.SDK.BannerRouter;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.GUI.Window;
-using Mimenia.SDK.Plugins.Google;
 using Mimenia.SDK.Tools;
 using Mimenia.SDK.Tutorial;
 

@@ -418,7 +418,7 @@ namespace Mimenia.SDK.Quests
             IsRepaired = _data.Get("rep", false);
 
             if (_data.TryGetValue("time", out tmp)) {
-				currentTimer = (long)tmp;
+				currentTimer = Convert.ToInt64(tmp);
 
 				if (currentTimer > 0 && currentTimer <= Clocks.time) {
 					currentTimer = -(currentTimer + taskRegenTime);

@@ -11,7 +11,15 @@ namespace Mimenia.SDK.Quests
   [Serializable]
   public class QuestTask
   {
+    public enum QuestType { Produce, Procure, CompleteXP, CompleteCoins, CompleteUniversal }
+
     public QuestTaskType type;
+
+    public QuestType Kind
+    {
+      get { return type == QuestTaskType.Items_Get ? QuestType.Procure : QuestType.CompleteUniversal; }
+    }
+
     [TypeSwitch(typeof(ItemDatabase))]
     public int itemID;
     public int itemCount = 1;

@@ -1,0 +1,106 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+// The console host: does Unity's part and no more. It starts the game (GameStart), runs frames on a virtual
+// clock and reads one command a line from standard input until end of input or `quit`.
+public static class Program
+{
+	private const float FrameTime = 0.05f;
+
+	public static int Main(string[] args)
+	{
+		Console.OutputEncoding = Encoding.UTF8;
+		EngineHost.SetDataPath(Environment.GetEnvironmentVariable("GAME_SAVE_PATH") ?? Path.Combine(Directory.GetCurrentDirectory(), "save"));
+		GameStart.Start(GameStart.FindDataFolder());
+		Run(1f);
+
+		string line;
+		while ((line = Console.ReadLine()) != null)
+		{
+			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				continue;
+			if (words[0] == "quit")
+				break;
+			try
+			{
+				Execute(words);
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("error: " + e.Message);
+			}
+			Run(FrameTime);
+		}
+		EngineHost.Quit();
+		return 0;
+	}
+
+	private static void Execute(string[] words)
+	{
+		switch (words[0])
+		{
+			case "wait":
+				Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+				break;
+			case "click":
+				EventSystemStandIn.Click(Find(words[1]));
+				break;
+			case "tap":
+				GameCamera.instance.Tap(Find(words[1]));
+				break;
+			case "drag":
+				GameCamera.instance.Drag(Find(words[1]), new Vector3(float.Parse(words[2], CultureInfo.InvariantCulture), 0f, float.Parse(words[3], CultureInfo.InvariantCulture)));
+				break;
+			case "key":
+				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+				break;
+			case "screen":
+				if (words.Length > 1)
+					Print(Find(words[1]), 0);
+				else
+					foreach (GameObject root in EngineHost.Roots)
+						Print(root, 0);
+				break;
+			default:
+				Console.WriteLine("unknown command: " + words[0]);
+				break;
+		}
+	}
+
+	private static GameObject Find(string path)
+	{
+		GameObject target = EngineHost.Find(path);
+		if (target == null)
+			throw new ArgumentException("no object " + path);
+		return target;
+	}
+
+	private static void Run(float seconds)
+	{
+		for (float passed = 0f; passed < seconds - 0.0001f; passed += FrameTime)
+			EngineHost.Step(FrameTime);
+	}
+
+	// The host's display: the active objects under an object, with their texts.
+	private static void Print(GameObject target, int depth)
+	{
+		if (!target.activeInHierarchy)
+			return;
+		string text = null;
+		UnityEngine.UI.Text label = target.GetComponent<UnityEngine.UI.Text>();
+		if (label != null)
+			text = label.text;
+		TextMesh mesh = target.GetComponent<TextMesh>();
+		if (mesh != null)
+			text = mesh.text;
+		Console.WriteLine(new string(' ', depth * 2) + target.name + (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", "\\n") + "\""));
+		for (int i = 0; i < target.transform.childCount; i++)
+			Print(target.transform.GetChild(i).gameObject, depth + 1);
+	}
+}

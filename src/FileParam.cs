@@ -1,0 +1,11 @@
+public enum FileParam : byte
+{
+	PERCENT,
+	WIDTH,
+	HEIGHT,
+	DESCR,
+	FILETYPE,
+	CHECK,
+	LINK,
+	URL
+}

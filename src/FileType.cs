@@ -1,0 +1,6 @@
+public enum FileType
+{
+	NONE,
+	PICTURE,
+	SETTINGS
+}

@@ -1,0 +1,6 @@
+public interface ISerializable<T>
+{
+	T Serialize();
+
+	void Deserialize(T _data);
+}

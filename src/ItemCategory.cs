@@ -1,0 +1,7 @@
+public enum ItemCategory : byte
+{
+	None,
+	Currency,
+	Resource,
+	Tool
+}

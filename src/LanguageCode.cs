@@ -1,0 +1,13 @@
+public enum LanguageCode
+{
+	EN,
+	RU,
+	DE,
+	KO,
+	FR,
+	JA,
+	PT,
+	ZH,
+	IT,
+	ES
+}

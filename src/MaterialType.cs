@@ -1,0 +1,6 @@
+public enum MaterialType
+{
+	Sprite,
+	Grayscale,
+	Additive
+}

@@ -1,0 +1,7 @@
+namespace Mimenia.SDK.Config
+{
+	public enum AppNames
+	{
+		Default
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Mimenia.SDK.GUI
+{
+	public interface IDropTarget
+	{
+		GameObject GetTarget();
+
+		Animator GetAnimator();
+
+		string GetAnimatorDropTriggerName();
+	}
+}

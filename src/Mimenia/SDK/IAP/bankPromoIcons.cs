@@ -1,0 +1,11 @@
+namespace Mimenia.SDK.IAP
+{
+	public enum bankPromoIcons
+	{
+		NONE,
+		NEW,
+		HOT,
+		HIT,
+		BEST
+	}
+}

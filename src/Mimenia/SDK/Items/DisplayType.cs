@@ -1,0 +1,8 @@
+namespace Mimenia.SDK.Items
+{
+	public enum DisplayType
+	{
+		Normal,
+		Popup
+	}
+}

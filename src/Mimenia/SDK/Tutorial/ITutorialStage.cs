@@ -1,0 +1,9 @@
+namespace Mimenia.SDK.Tutorial
+{
+	/// <summary>
+	/// A step of a tutorial or quest, as listed by its controller.
+	/// </summary>
+	public interface ITutorialStage
+	{
+	}
+}

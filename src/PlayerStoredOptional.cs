@@ -1,0 +1,6 @@
+/// <summary>
+/// Saved player component that is not created for every player automatically.
+/// </summary>
+public abstract class PlayerStoredOptional : PlayerStored
+{
+}

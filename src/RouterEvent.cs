@@ -1,0 +1,11 @@
+public enum RouterEvent : byte
+{
+	NONE,
+	FIRST,
+	CLICK,
+	LOGIN,
+	SHOWB,
+	LevelUp,
+	SEX,
+	BDATE
+}

@@ -1,0 +1,7 @@
+public enum ServerModeName : byte
+{
+	LOAD,
+	SAVE,
+	DROP,
+	SOC_LOAD
+}

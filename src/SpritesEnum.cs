@@ -1,0 +1,6 @@
+public enum SpritesEnum
+{
+	People,
+	Timer,
+	MaxPeople
+}

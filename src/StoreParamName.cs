@@ -1,0 +1,7 @@
+public enum StoreParamName
+{
+	LEVEL,
+	USERID,
+	USER_ID,
+	KeyNotServer
+}

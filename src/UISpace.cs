@@ -1,0 +1,5 @@
+public enum UISpace
+{
+	WorldSpace,
+	CanvasSpace
+}

@@ -1,0 +1,15 @@
+// Stand-in for the DotNetZip copy bundled in A* Pathfinding (Pathfinding.Ionic.Zip, Pathfinding.Ionic.Zlib):
+// its types are those of the DotNetZip package, under the names the game imports.
+global using ZipEntry = global::Ionic.Zip.ZipEntry;
+global using ZipInputStream = global::Ionic.Zip.ZipInputStream;
+global using ZipOutputStream = global::Ionic.Zip.ZipOutputStream;
+global using Zip64Option = global::Ionic.Zip.Zip64Option;
+global using CompressionLevel = global::Ionic.Zlib.CompressionLevel;
+
+namespace Pathfinding.Ionic.Zip
+{
+}
+
+namespace Pathfinding.Ionic.Zlib
+{
+}

@@ -1,0 +1,7 @@
+// Stand-in of the Unity engine: UnityEngine.EventSystems.BaseEventData.
+namespace UnityEngine.EventSystems
+{
+	public class BaseEventData
+	{
+	}
+}

@@ -1,0 +1,88 @@
+// Stand-in of the Unity engine: UnityEngine.Animator (keeps the state and parameters it is given, animates nothing).
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class RuntimeAnimatorController : Object
+	{
+	}
+
+	public class Animator : Behaviour
+	{
+		private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+		public static int StringToHash(string name)
+		{
+			int hash = 0;
+			foreach (char c in name)
+				hash = hash * 31 + c;
+			return hash;
+		}
+
+		// The controller's states are not known here, so every state is taken to exist.
+		public bool HasState(int layerIndex, int stateID)
+		{
+			return true;
+		}
+
+		public void Play(string stateName)
+		{
+		}
+
+		public void CrossFade(string stateName, float normalizedTransitionDuration)
+		{
+			Play(stateName);
+		}
+
+		public void CrossFade(int stateHashName, float normalizedTransitionDuration)
+		{
+		}
+
+		public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration)
+		{
+			Play(stateName);
+		}
+
+		public void SetTrigger(string name)
+		{
+			parameters[name] = true;
+		}
+
+		public void ResetTrigger(string name)
+		{
+			parameters[name] = false;
+		}
+
+		public void SetBool(string name, bool value)
+		{
+			parameters[name] = value;
+		}
+
+		public void SetFloat(string name, float value)
+		{
+			parameters[name] = value;
+		}
+
+		public void SetInteger(string name, int value)
+		{
+			parameters[name] = value;
+		}
+
+		public bool GetBool(string name)
+		{
+			return parameters.TryGetValue(name, out object value) && value is bool b && b;
+		}
+
+		public float GetFloat(string name)
+		{
+			return parameters.TryGetValue(name, out object value) && value is float f ? f : 0f;
+		}
+
+		public int GetInteger(string name)
+		{
+			return parameters.TryGetValue(name, out object value) && value is int i ? i : 0;
+		}
+	}
+}
