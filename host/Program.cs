@@ -55,7 +55,7 @@ public static class Program
 				GameCamera.instance.Tap(Find(words[1]));
 				break;
 			case "drag":
-				GameCamera.instance.Drag(Find(words[1]), new Vector3(float.Parse(words[2], CultureInfo.InvariantCulture), 0f, float.Parse(words[3], CultureInfo.InvariantCulture)));
+				Drag(Find(words[1]), new Vector3(float.Parse(words[2], CultureInfo.InvariantCulture), 0f, float.Parse(words[3], CultureInfo.InvariantCulture)));
 				break;
 			case "key":
 				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
@@ -71,6 +71,34 @@ public static class Program
 				Console.WriteLine("unknown command: " + words[0]);
 				break;
 		}
+	}
+
+	// A drag to the world point: a UI object gets begin-drag, drag and end-drag as Unity's EventSystem sends them, a
+	// world object goes to the game's camera. The pointer ends over the point's screen position, where the UI
+	// that takes pointer-enter is told it is under the pointer before the finger lets go.
+	public static void Drag(GameObject target, Vector3 point)
+	{
+		Vector3 screen = GameCamera.instance.camera.WorldToScreenPoint(point);
+		EngineHost.SetMouse(screen, true);
+		if (target.GetComponentInParent<Canvas>() != null)
+			EventSystemStandIn.Drag(target, screen);
+		else
+			GameCamera.instance.Press(target, point);
+		foreach (GameObject root in EngineHost.Roots)
+			foreach (IPointerEnterHandler handler in root.GetComponentsInChildren<IPointerEnterHandler>())
+				if (IsUnder(((Component)handler).transform as RectTransform, screen))
+					EventSystemStandIn.Hover(((Component)handler).gameObject, true);
+		EngineHost.SetMouse(screen, false);
+		GameCamera.instance.Release(point);
+	}
+
+	private static bool IsUnder(RectTransform rect, Vector2 screen)
+	{
+		if (rect == null)
+			return false;
+		Canvas canvas = rect.GetComponentInParent<Canvas>();
+		Vector2 point = screen - RectTransformUtility.WorldToScreenPoint(canvas != null ? canvas.worldCamera : null, rect.position) - rect.rect.min;
+		return point.x >= 0f && point.y >= 0f && point.x <= rect.rect.width && point.y <= rect.rect.height;
 	}
 
 	private static GameObject Find(string path)

@@ -303,8 +303,8 @@ public class CBQuestManager : PlayerStored
 	{
 		if (_rewards == null)
 			return;
-		Player.Items.AddItems(_rewards, null, ProcessMethod.NoCheck, DisplayType.Normal);
 		TrainBonus.Remove(_rewards);
+		Player.Items.AddItems(_rewards, null, ProcessMethod.NoCheck, DisplayType.Normal);
 	}
 
 	/// <summary>

@@ -100,11 +100,6 @@ public static class Extensions
 		Invoke(_event, _arg1, _arg2);
 	}
 
-	public static void Execute<T1, T2, T3>(this Action<T1, T2, T3> _event, T1 _arg1, T2 _arg2, T3 _arg3)
-	{
-		Invoke(_event, _arg1, _arg2, _arg3);
-	}
-
 	public static bool Execute<T1>(this Func<T1, bool> _event, T1 _arg1, FuncMode _mode, bool _default)
 	{
 		return InvokeFunc(_event, _mode, _default, _arg1);
@@ -282,11 +277,6 @@ public static class Extensions
 	public static List<TValue> ToList<TKey, TValue>(this Dictionary<TKey, TValue>.ValueCollection _values)
 	{
 		return new List<TValue>(_values);
-	}
-
-	public static List<TKey> ToList<TKey, TValue>(this Dictionary<TKey, TValue>.KeyCollection _keys)
-	{
-		return new List<TKey>(_keys);
 	}
 
 	public static TValue GetOrDefault<TKey, TValue>(this IDictionary<TKey, TValue> _dict, TKey _key, TValue _default = default(TValue))

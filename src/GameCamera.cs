@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK.Entities;
+using Pathfinding;
 using UnityEngine;
 
 /// <summary>
@@ -94,6 +95,7 @@ public class GameCamera : MonoBehaviour
 	private Transform follow;
 	private GameObject pointerObject;
 	private MapObject dragged;
+	private bool touching;
 
 	public float zoom
 	{
@@ -199,11 +201,14 @@ public class GameCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The object under the current touch.
+	/// The object under the current touch: while the finger is down, the map object on the node under it.
 	/// </summary>
 	public GameObject GetScreenPointObject()
 	{
-		return pointerObject;
+		if (!Input.GetMouseButton(0) || AstarPath.active == null)
+			return pointerObject;
+		GraphNode node = AstarPath.active.astarData.gridGraph.GetNearest(ScreenPointToNavCoord());
+		return node != null && node.mapObject != null ? node.mapObject.gameObject : null;
 	}
 
 	public T FindNearest<T>(IList<T> _entities) where T : EntityBase
@@ -261,10 +266,35 @@ public class GameCamera : MonoBehaviour
 	/// </summary>
 	public void Drag(GameObject _target, Vector3 _worldPoint)
 	{
+		Press(_target, _worldPoint);
+		Release(_worldPoint);
+	}
+
+	/// <summary>
+	/// Console host: the first part of Drag, the finger staying down at the point.
+	/// </summary>
+	public void Press(GameObject _target, Vector3 _worldPoint)
+	{
 		pointerObject = _target;
-		if (!DragBegin(Hit(_target)))
-			return;
-		DragMove(_worldPoint);
+		touching = true;
+		if (DragBegin(Hit(_target)))
+			DragMove(_worldPoint);
+	}
+
+	/// <summary>
+	/// Console host: the finger lets go at the point. An object that a drag out of the UI put on the map (from the
+	/// shop) follows the finger to the point first.
+	/// </summary>
+	public void Release(Vector3 _worldPoint)
+	{
+		Map map = Map.instance;
+		if (!touching && map != null && map.CurrenltyDragged != null)
+		{
+			dragged = map.CurrenltyDragged;
+			OnDragStart.Execute(Map.GetRoot(dragged));
+			DragMove(_worldPoint);
+		}
+		touching = false;
 		DragEnd();
 	}
 

@@ -12,7 +12,7 @@ public static class GamePricing
 	private const float coinCounter = 1.03f;
 	private const float coinBonus = 12000f;
 
-	public static int SpeedUpPrice(EntityJob job)
+	public static int SpeedUpPrice(this EntityJob job)
 	{
 		return job != null ? SpeedUpPrice(QuestType.Building, job.endingTime) : 0;
 	}

@@ -9,7 +9,7 @@ public class RemoteLogger : MonoBehaviour
 {
 	public static RemoteLogger instance;
 
-	private string url = "https://script.google.com/macros/s/YOUR_SCRIPT_ID/exec";
+	private string url = ServerConfig.uServer + "log";
 
 	private string UrlEncode(string instring)
 	{

@@ -5,7 +5,7 @@ using System;
 /// </summary>
 public static class ServerConfig
 {
-	public static readonly string uServer = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8085/";
+	public static string uServer => Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8085/";
 	public const string uProfile = "profile";
 	public const float REPEAT_TIMEOUT = 5f;
 	public const float LOADING_TIMEOUT = 30f;

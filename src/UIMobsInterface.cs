@@ -336,6 +336,7 @@ public class UIMobsInterface : WindowBase
     private void Init(EntityCitizen entity)
     {
         _entityCustomer = entity;
+        _needs = entity.Quest.tasks.ConvertAll(task => (Item)task);
 
         StopAllCoroutines();
         StartCoroutine(InitTask(_entityCustomer.Quest.tasks));

@@ -8,6 +8,12 @@ global using CompressionLevel = global::Ionic.Zlib.CompressionLevel;
 
 namespace Pathfinding.Ionic.Zip
 {
+	// DotNetZip names entries in the IBM437 code page, which .NET only has once the code pages are registered.
+	internal static class CodePages
+	{
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void Register() => System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+	}
 }
 
 namespace Pathfinding.Ionic.Zlib

@@ -1,5 +1,5 @@
-// Stand-in for the Tapjoy Unity SDK 11.x: connecting succeeds, the offerwall has nothing to offer and the
-// virtual currency balance is always zero.
+// Stand-in for the Tapjoy Unity SDK 11.x: connecting succeeds, the offerwall has nothing to offer, the
+// virtual currency balance is always zero and tracked purchases and events are logged.
 using System;
 using UnityEngine;
 
@@ -45,11 +45,14 @@ namespace TapjoyUnity
 
 		public static void TrackPurchase(string productId, string currencyCode, double productPrice, string campaignId)
 		{
+			Debug.Log("Tapjoy purchase: " + productId + " " + productPrice + " " + currencyCode);
 		}
 
 		public static void TrackEvent(string category, string name, string parameter1, string parameter2,
 			string value1name, long value1, string value2name = null, long value2 = 0, string value3name = null, long value3 = 0)
 		{
+			Debug.Log("Tapjoy event: " + category + " " + name + " " + parameter1 + " " + parameter2 + " " + value1name + "=" + value1
+				+ (value2name != null ? " " + value2name + "=" + value2 : string.Empty));
 		}
 	}
 }

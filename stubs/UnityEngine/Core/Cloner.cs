@@ -157,6 +157,12 @@ namespace UnityEngine
 				object value = f.GetValue(target);
 				if (value == null)
 					f.SetValue(target, Empty(f.FieldType, depth + 1));
+				else if (value is Array array && NeedsEmptyValue(f.FieldType.GetElementType()))
+				{
+					for (int i = 0; i < array.Length; i++)
+						if (array.GetValue(i) == null)
+							array.SetValue(Empty(f.FieldType.GetElementType(), depth + 1), i);
+				}
 				else if (!(value is IList))
 					FillEmpty(value, depth + 1);
 			}

@@ -206,7 +206,7 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
-					if (required != null && GetComponent(required) == null)
+					if (required != null && typeof(Component).IsAssignableFrom(required) && GetComponent(required) == null)
 						AddComponent(required);
 			Component component = AddComponentRaw(componentType);
 			if (component is MonoBehaviour behaviour && activeInHierarchy)

@@ -1,5 +1,6 @@
 // Stand-in of the Unity engine: UnityEngine.WWW, a real HTTP request made in the background.
-// A coroutine that yields it resumes once the response (or the failure) is in.
+// A coroutine that yields it resumes once the response (or the failure) is in; as the host's clock is virtual,
+// the frame that checks waits for it (at most Timeout real seconds), so a request takes no game time.
 using System;
 using System.Net.Http;
 using System.Text;
@@ -10,6 +11,9 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction
 	{
 		private static readonly HttpClient client = new HttpClient();
+		private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(10);
+
+		private Task request;
 
 		private volatile bool done;
 		private byte[] m_Bytes = new byte[0];
@@ -32,7 +36,11 @@ namespace UnityEngine
 
 		public override bool keepWaiting
 		{
-			get { return !done; }
+			get
+			{
+				request.Wait(Timeout);
+				return !done;
+			}
 		}
 
 		// Null while the request runs and after a success; an HTTP failure reads like "404 Not Found".
@@ -64,7 +72,7 @@ namespace UnityEngine
 		// A form is posted (url-encoded, or multipart when it holds binary data); no form is a GET.
 		private void Send(string url, WWWForm form)
 		{
-			Task.Run(async () =>
+			request = Task.Run(async () =>
 			{
 				try
 				{

@@ -44,11 +44,6 @@ namespace Mimenia.SDK.Entities
 			return endingTime <= Clocks.time;
 		}
 
-		public int SpeedUpPrice()
-		{
-			return GamePricing.SpeedUpPrice(this);
-		}
-
 		public JsonObject Serialize()
 		{
 			return new JsonObject

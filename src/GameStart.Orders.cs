@@ -1,0 +1,27 @@
+using System;
+using System.Reflection;
+
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Prime31;
+
+using UnityEngine;
+using UnityEngine.UI;
+
+// The orders as the scene held them (data/scene.json, by class): the settings of the player's quests, and the
+// rows of the delivery window, one per order slot, each button calling its row.
+public static partial class GameStart
+{
+	private static void CreateOrders(Player player)
+	{
+		Fill(player.Quests, scene.Get<JsonObject>("CBQuestManager"));
+
+		var rows = Value<GUIList>(GUIManager.Instance.GetWindow<UICarQuests>(), "CarQuestItems");
+		for (int i = 0; i < player.Quests.MaxCarQuestCount; i++)
+		{
+			var row = (CarQuestItem)rows.getElement(i, false);
+			row.name = "quest" + i;
+			row.GetComponent<Button>().onClick.AddListener(row.OnClick);
+		}
+	}
+}

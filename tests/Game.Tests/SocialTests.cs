@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+using Facebook.Unity;
+using Mimenia.SDK;
+using Mimenia.SDK.BannerRouter;
+using Mimenia.SDK.Networking;
+using Prime31;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+using Xunit;
+
+// The jobs that talk to outside services, through their stand-ins; the profile server stand-in runs in-process.
+public class SocialTests : IDisposable
+{
+	private static readonly string ServerFolder = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N"));
+	private static readonly HttpListener Server = StartServer();
+
+	private readonly List<string> log = new List<string>();
+
+	public SocialTests()
+	{
+		Application.logMessageReceived += Collect;
+	}
+
+	public void Dispose()
+	{
+		Application.logMessageReceived -= Collect;
+	}
+
+	private void Collect(string message, string stackTrace, LogType type)
+	{
+		log.Add(message);
+	}
+
+	private static HttpListener StartServer()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+		probe.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+		return GameServer.Start(url, ServerFolder);
+	}
+
+	// Starts the game as a device whose sign-in stand-in knows the user, a friend of Ann (2001).
+	private static void StartAs(string id, bool fresh = true)
+	{
+		GC.KeepAlive(Server);
+		FB.LogOut();
+		SocialManager.player = null;
+		SocialManager.friends.Clear();
+		string settings = Path.Combine(ServerFolder, id + ".json");
+		File.WriteAllText(settings, "{\"id\": \"" + id + "\", \"name\": \"User " + id + "\", \"friends\": [{\"id\": \"2001\", \"name\": \"Ann\", \"installed\": true}]}");
+		Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", settings);
+		Game.Start(fresh);
+	}
+
+	private static void Click(string path)
+	{
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
+		Game.Run(0.5f);
+	}
+
+	private static void SignIn()
+	{
+		Click("GUI/UIMainInterface/friendsButton");
+		Click("GUI/UIFriendsInterface/facebookButtonHolder/facebookButton");
+		Click("GUI/UIFriendsInterface/closeButton");
+	}
+
+	private static int Count(int item)
+	{
+		return Player.Current.Items.ItemCount(item);
+	}
+
+	[Fact]
+	public void SignInListsFriendsAndInvites()
+	{
+		StartAs("1001");
+		SignIn();
+		Click("GUI/UIMainInterface/friendsButton");
+		Assert.False(EngineHost.Find("GUI/UIFriendsInterface/facebookButtonHolder").activeSelf);
+		Assert.Equal("Ann", EngineHost.Find("GUI/UIFriendsInterface/friendsList/prefab(Clone)/name").GetComponent<UnityEngine.UI.Text>().text);
+		Click("GUI/UIFriendsInterface/addButton");
+		Assert.Contains("FB.AppRequest: Please Help!", log);
+	}
+
+	[Fact]
+	public void SaveIsBackedUpToServerAtStart()
+	{
+		StartAs("1002");
+		SignIn();
+		Assert.False(File.Exists(Path.Combine(ServerFolder, "1002.zip")));
+		StartAs("1002", false);
+		Game.Run(1f);
+		Assert.True(File.Exists(Path.Combine(ServerFolder, "1002.zip")));
+	}
+
+	[Fact]
+	public void VisitFriendCollectGiftAndReturnHome()
+	{
+		StartAs("2001");
+		SignIn();
+		StartAs("2001", false);
+		Game.Run(1f);
+		StartAs("1001");
+		SignIn();
+		Click("GUI/UIMainInterface/friendsButton");
+		Click("GUI/UIFriendsInterface/friendsList/prefab(Clone)/inviteButton");
+		Game.Run(3f);
+		Assert.False(Player.Active.IsCurrent());
+		Assert.Equal("2001", Player.Active.UserId);
+
+		int coins = Count(ItemDatabase.instance.basicCurrencyId);
+		GameCamera.instance.Tap(EngineHost.Find("FriendGift(Clone)"));
+		Game.Run(3f);
+		Assert.True(Count(ItemDatabase.instance.basicCurrencyId) > coins);
+		Assert.Contains("FB.FeedShare to 2001: friendRewardName", log);
+
+		Click("GUI/UIMainInterface/shopButton");
+		Game.Run(2f);
+		Assert.True(Player.Active.IsCurrent());
+	}
+
+	[Fact]
+	public void UnpaidGemPurchaseCreditsNothing()
+	{
+		StartAs("1003");
+		int gems = Count(Player.Current.Items.Gems.id);
+		Click("GUI/UIMainInterface/addCrystalButton");
+		Click("GUI/UIBank/bundleList/prefab(Clone)");
+		Assert.Contains("GoogleIAB: purchase of gems_100.com.mimenia.cartooncity failed, billing unavailable", log);
+		Assert.Equal(gems, Count(Player.Current.Items.Gems.id));
+	}
+
+	[Fact]
+	public void PaidOrderIsCreditedOnce()
+	{
+		StartAs("1004");
+		int gems = Count(Player.Current.Items.Gems.id);
+		var purchase = new GooglePurchase { orderId = "order-1", productId = "gems_100.com.mimenia.cartooncity" };
+		var succeeded = (MulticastDelegate)typeof(GoogleIABManager).GetField("purchaseSucceededEvent", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		succeeded.DynamicInvoke(purchase);
+		succeeded.DynamicInvoke(purchase);
+		Assert.Equal(gems + 100, Count(Player.Current.Items.Gems.id));
+		Assert.Contains("Tapjoy purchase: gems_100.com.mimenia.cartooncity 0.99 USD", log);
+	}
+
+	[Fact]
+	public void OfferwallHasNothingToOffer()
+	{
+		StartAs("1005");
+		int gems = Count(Player.Current.Items.Gems.id);
+		Click("GUI/UIMainInterface/freeCrystallButton");
+		Assert.Contains("Tapjoy: no offers available", log);
+		Assert.Equal(gems, Count(Player.Current.Items.Gems.id));
+	}
+
+	[Fact]
+	public void BannersAreLoadedFromTheServer()
+	{
+		StartAs("1006");
+		Game.Run(15f);
+		LoadedFile banner = Assert.Single(BannerRouter.banners);
+		Assert.Equal("More city games", banner.GetValue(FileParam.DESCR));
+		Assert.Equal(8, banner.asTexture.width);
+	}
+
+	[Fact]
+	public void SavingSchedulesPushReminders()
+	{
+		StartAs("1007");
+		LocalNotification.Notifications.Clear();
+		Player.Current.Save(true);
+		Assert.Contains(LocalNotification.Notifications, n => n.message == "NOTIF_DAY13");
+	}
+
+	[Fact]
+	public void ErrorsArePostedToTheServerLog()
+	{
+		StartAs("1008");
+		Debug.LogError("remote log check");
+		Game.Run(1f);
+		Assert.Contains("Error: remote log check", File.ReadAllText(Path.Combine(ServerFolder, "remote-log.txt")));
+	}
+}

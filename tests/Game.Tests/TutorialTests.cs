@@ -1,0 +1,210 @@
+using System;
+using System.Collections;
+
+using Mimenia.SDK;
+using Mimenia.SDK.Tutorial;
+
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+using Xunit;
+
+public class TutorialTests
+{
+	private const string Farm = "Players/Player/Entities/WheatFarm";
+
+	private static Tutorial Welcome
+	{
+		get { return EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>(); }
+	}
+
+	private static string Dialog()
+	{
+		return UITutorialInterface.IsOpen() ? EngineHost.Find("GUI/UITutorialInterface/text").GetComponent<Text>().text : null;
+	}
+
+	private static void Next()
+	{
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find("GUI/UITutorialInterface/nextButton")));
+		Game.Run(0.5f);
+	}
+
+	private static void Tap(string path)
+	{
+		GameCamera.instance.Tap(EngineHost.Find(path));
+		Game.Run(0.5f);
+	}
+
+	private static bool Saves()
+	{
+		var saved = false;
+		Action<Player> onSaved = player => saved = true;
+		Player.OnSaved += onSaved;
+		Player.Current.Save();
+		Player.OnSaved -= onSaved;
+		return saved;
+	}
+
+	private static int Count(string item)
+	{
+		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
+	}
+
+	[Fact]
+	public void WelcomeTutorialWalksToItsEndOnceAndBlocksSavingWhileItGives()
+	{
+		Game.Start();
+		Assert.True(Welcome.IsPlaying());
+		Assert.Equal("Welcome, mayor! This little town is yours now.", Dialog());
+		Assert.True(Saves());
+		Tap(Farm);
+		Assert.Equal("Welcome, mayor! This little town is yours now.", Dialog());
+
+		Next();
+		Assert.Equal("Its people need food. Let us start with the farm.", Dialog());
+		Next();
+		Assert.Equal("The wheat is ripe. Tap the farm to harvest it!", Dialog());
+		Assert.False(Saves());
+		int wheat = Count("wheat");
+		Tap(Farm);
+		Assert.True(Count("wheat") > wheat);
+
+		Assert.Equal("Citizens ask for goods. Bring them what they want and they pay you well.", Dialog());
+		Next();
+		Assert.Equal("Here is a gift for a good start.", Dialog());
+		int coins = Count("coins");
+		Next();
+		Assert.Equal(coins + 100, Count("coins"));
+		Assert.Equal("Build, produce and grow your town. Good luck!", Dialog());
+		Next();
+		Assert.False(Welcome.IsPlaying());
+		Assert.True(Saves());
+
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.False(Welcome.IsPlaying());
+		Assert.Null(Dialog());
+	}
+
+	// A tutorial of the given stages, each on the tutorial's object in the list of its branch.
+	private static Tutorial Begin(Action<Tutorial> stages)
+	{
+		Game.Start();
+		Welcome.Stop();
+		var tutorial = new GameObject("Test").AddComponent<Tutorial>();
+		tutorial.SavegameKey = "test";
+		stages(tutorial);
+		tutorial.RefreshLinks();
+		tutorial.Begin();
+		return tutorial;
+	}
+
+	private static T Add<T>(Component owner, IList stages) where T : TutorialStage
+	{
+		var stage = owner.gameObject.AddComponent<T>();
+		stages.Add(stage);
+		return stage;
+	}
+
+	private static TutorialActionWait Wait(Component owner, IList stages, float seconds)
+	{
+		var wait = Add<TutorialActionWait>(owner, stages);
+		wait.Seconds = seconds;
+		return wait;
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ParallelBranchWaitsForEveryLineUnlessAnyIsFine(bool anyIsFine)
+	{
+		var tutorial = Begin(t =>
+		{
+			var parallel = Add<TutorialParallel>(t, t.Stages);
+			parallel.AnyIsFine = anyIsFine;
+			Wait(t, Add<TutorialPrefab>(t, parallel.Stages).Stages, 1f);
+			Wait(t, Add<TutorialPrefab>(t, parallel.Stages).Stages, 3f);
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Game.Run(2f);
+		Assert.Equal(anyIsFine, tutorial.currentStage is TutorialActionPause);
+		Game.Run(2f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+
+	[Fact]
+	public void LinearBranchRunsItsStagesInTurnThenHandsBack()
+	{
+		TutorialPrefab line = null;
+		var tutorial = Begin(t =>
+		{
+			line = Add<TutorialPrefab>(t, t.Stages);
+			Wait(t, line.Stages, 1f);
+			Wait(t, line.Stages, 1f);
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Assert.Same(line, tutorial.currentStage);
+		Assert.Same(line.Stages[0], line.currentStage);
+		Game.Run(1.5f);
+		Assert.Same(line.Stages[1], line.currentStage);
+		Game.Run(1f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+
+	[Fact]
+	public void GoToJumpsOverTheStagesBetween()
+	{
+		int coins = 0;
+		var tutorial = Begin(t =>
+		{
+			var goTo = Add<TutorialActionGoTo>(t, t.Stages);
+			Add<TutorialActionGiveItem>(t, t.Stages).Items = new[] { new Mimenia.SDK.Items.Item(ItemDatabase.instance.basicCurrencyId, 7) };
+			goTo.Target = Add<TutorialActionPause>(t, t.Stages);
+			coins = Count("coins");
+		});
+
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		Assert.Equal(coins, Count("coins"));
+		tutorial.Stop();
+	}
+
+	[Fact]
+	public void WaitHoldsTheTutorialForItsSeconds()
+	{
+		var tutorial = Begin(t =>
+		{
+			Wait(t, t.Stages, 2f);
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Game.Run(1.5f);
+		Assert.IsType<TutorialActionWait>(tutorial.currentStage);
+		Game.Run(1f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+
+	[Fact]
+	public void ClickEntityWaitsForATapOnItsTarget()
+	{
+		var tutorial = Begin(t =>
+		{
+			var target = Add<TutorialActionSetTarget>(t, t.Stages);
+			target.Type = TutorialActionSetTarget.SortType.ByEntity;
+			target.Data = new ushort[] { (ushort)EntityDatabase.instance["WheatFarm"].id };
+			Add<TutorialStageClickEntity>(t, t.Stages);
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Tap("Players/Player/Entities/House");
+		Assert.IsType<TutorialStageClickEntity>(tutorial.currentStage);
+		Tap(Farm);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+}
