@@ -43,26 +43,30 @@ public static class Program
 
 	private static void Execute(string[] words)
 	{
+		// A path may hold spaces (the game names objects such as "Shop: House"): it is every word between the
+		// command and its numbers.
+		int numbers = words[0] == "drag" ? 2 : 0;
+		string path = string.Join(" ", words, 1, Math.Max(0, words.Length - 1 - numbers));
 		switch (words[0])
 		{
 			case "wait":
 				Run(float.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
 			case "click":
-				EventSystemStandIn.Click(Find(words[1]));
+				EventSystemStandIn.Click(Find(path));
 				break;
 			case "tap":
-				GameCamera.instance.Tap(Find(words[1]));
+				GameCamera.instance.Tap(Find(path));
 				break;
 			case "drag":
-				Drag(Find(words[1]), new Vector3(float.Parse(words[2], CultureInfo.InvariantCulture), 0f, float.Parse(words[3], CultureInfo.InvariantCulture)));
+				Drag(Find(path), new Vector3(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), 0f, float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture)));
 				break;
 			case "key":
 				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 				break;
 			case "screen":
 				if (words.Length > 1)
-					Print(Find(words[1]), 0);
+					Print(Find(path), 0);
 				else
 					foreach (GameObject root in EngineHost.Roots)
 						Print(root, 0);
@@ -79,11 +83,17 @@ public static class Program
 	public static void Drag(GameObject target, Vector3 point)
 	{
 		Vector3 screen = GameCamera.instance.camera.WorldToScreenPoint(point);
-		EngineHost.SetMouse(screen, true);
 		if (target.GetComponentInParent<Canvas>() != null)
+		{
+			EngineHost.SetMouse(screen, true);
 			EventSystemStandIn.Drag(target, screen);
+		}
 		else
+		{
+			EngineHost.SetMouse(GameCamera.instance.camera.WorldToScreenPoint(target.transform.position), true);
 			GameCamera.instance.Press(target, point);
+			EngineHost.SetMouse(screen, true);
+		}
 		foreach (GameObject root in EngineHost.Roots)
 			foreach (IPointerEnterHandler handler in root.GetComponentsInChildren<IPointerEnterHandler>())
 				if (IsUnder(((Component)handler).transform as RectTransform, screen))

@@ -107,6 +107,10 @@ public class GameCamera : MonoBehaviour
 	private void Awake()
 	{
 		instance = this;
+		// Restrictions are held for the scene's camera: a new camera starts free.
+		blocks.Clear();
+		permissions.Clear();
+		UpdateRestrictions();
 		if (camera == null)
 			camera = GetComponent<Camera>();
 		Zoom(ZoomLevel.Normal);

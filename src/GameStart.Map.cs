@@ -52,4 +52,12 @@ public static partial class GameStart
 				area.Groups.Add(new ClickerArea.ClickerGroup(area, group.Cast(0), null));
 		}
 	}
+
+	// The puff of a collected clicker.
+	private static void AddPuff(SpawnPool particles)
+	{
+		var puff = EngineHost.CreatePrefab("Puff");
+		puff.AddComponent<ParticleSystem>();
+		particles.CreatePrefabPool(new PrefabPool(puff.transform));
+	}
 }

@@ -15,6 +15,12 @@ public static partial class GameStart
 	private static void CreateOrders(Player player)
 	{
 		Fill(player.Quests, scene.Get<JsonObject>("CBQuestManager"));
+		if (SoaringText.instance == null)
+			Create<SoaringText>("SoaringText", GUIManager.Instance.transform, null);
+		// The station's car is the template of the car it sends.
+		var station = ((EntityData)EntityDatabase.instance.entries.Find(e => e.name == "DeliveryStation")).prefab.GetComponent<DeliveryStation>();
+		Fill(station, scene.Get<JsonObject>("DeliveryStation"));
+		station.car.gameObject.SetActive(false);
 
 		var rows = Value<GUIList>(GUIManager.Instance.GetWindow<UICarQuests>(), "CarQuestItems");
 		for (int i = 0; i < player.Quests.MaxCarQuestCount; i++)

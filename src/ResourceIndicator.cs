@@ -47,6 +47,10 @@ public class ResourceIndicator : MonoBehaviour
 			shownValue = targetValue;
 		if (valueText != null)
 			valueText.text = shownValue.ToString();
+		// A bar beside the counter (the exp bar) moves with it.
+		UIValueSlider bar = GetComponent<UIValueSlider>();
+		if (bar != null)
+			bar.Value = shownValue;
 	}
 
 	public void Pulse()

@@ -5,7 +5,8 @@ using UnityEngine;
 
 /// <summary>
 /// A walking character or vehicle: goes through points, along a BezierPath, around a UnitPath graph or within
-/// an area, and tells its appearance when it moves and stops. Points are in the space of the unit's parent.
+/// an area, and tells its appearance when it moves and stops. Points given are in world space (an area's centre in
+/// the space of the unit's parent); the unit walks in its parent's space.
 /// </summary>
 public abstract class Unit : MonoBehaviour
 {
@@ -101,7 +102,7 @@ public abstract class Unit : MonoBehaviour
 
 	public virtual bool Move(params Vector3[] _point)
 	{
-		return Walk(_point);
+		return Walk(_point != null ? Array.ConvertAll(_point, ToLocal) : null);
 	}
 
 	public virtual void Move(BezierPath _path)

@@ -1,13 +1,103 @@
+using System;
+using System.Linq;
+using System.Reflection;
+
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
 using Xunit;
 
+// The HUD and the windows as GameStart joins them under the GUIManager.
 public class GuiTests
 {
-	[Fact]
-	public void Debug1()
+	// Static events outlive a start (Unity never reloads the scene): handlers of objects of an earlier start are
+	// dropped, as they would throw.
+	private static void Start()
 	{
+		EngineHost.Reset();
+		foreach (Type type in typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
+					field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
 		Game.Start();
-		var m = UIMainInterface.MainInterface;
-		Assert.Fail("MAIN " + m.gameObject.activeSelf + " parent " + m.transform.parent?.name + " " + m.transform.parent?.gameObject.activeInHierarchy + " " + m.name);
+	}
+
+	private static string Text(string path)
+	{
+		return EngineHost.Find(path).GetComponent<Text>().text;
+	}
+
+	private static void Click(string path)
+	{
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
+		Game.Run(1f);
+	}
+
+	[Fact]
+	public void HudShowsItemsAndFollowsAChange()
+	{
+		Start();
+		Assert.Equal("1000", Text("GUI/UIMainInterface/coinsCountText"));
+		Assert.Equal("10", Text("GUI/UIMainInterface/crystalCountText"));
+		Assert.Equal("20", Text("GUI/UIMainInterface/itemsCountText"));
+		Assert.Equal("0/10", Text("GUI/UIMainInterface/expSlider/countText"));
+		Assert.Equal(Player.Current.Population.Value.ToString(), Text("GUI/UIMainInterface/peopleCount"));
+
+		Player.Current.Items.AddItem(Player.Current.Items.Coins.id, 50);
+		Player.Current.Items.AddItem(Player.Current.Items.Experience.id, 4);
+		Game.Run(5f);
+		Assert.Equal("1050", Text("GUI/UIMainInterface/coinsCountText"));
+		Assert.Equal("4/10", Text("GUI/UIMainInterface/expSlider/countText"));
+	}
+
+	[Fact]
+	public void HudButtonOpensItsWindowAndTheBackdropClosesIt()
+	{
+		Start();
+		Click("GUI/UIMainInterface/settingsButton");
+		Assert.True(GUIManager.Instance.GetWindow<UISettingsInterface>().IsOpened);
+		Assert.True(GUIManager.Instance.AnyWindowsOpened());
+
+		Click("GUI/WindowBackground");
+		Assert.False(GUIManager.Instance.AnyWindowsOpened());
+		Assert.False(GUIManager.Instance.GetWindow<UISettingsInterface>().gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ShopListsDataItemsInTabs()
+	{
+		Start();
+		Click("GUI/UIMainInterface/shopButton");
+		var shop = GUIManager.Instance.GetWindow<ShopWindow>();
+		var tabs = shop.GetComponentsInChildren<TabItem>();
+		Assert.Equal(5, tabs.Length);
+		Assert.Equal(new[] { "House" }, shop.GetComponentsInChildren<ShopItem>().Select(i => i.entity.name));
+
+		Assert.True(EventSystemStandIn.Click(tabs[1].gameObject));
+		Game.Run(1f);
+		Assert.Equal(new[] { "Bakery" }, shop.GetComponentsInChildren<ShopItem>().Select(i => i.entity.name));
+
+		Click("GUI/ShopWindow/storageButton");
+		Assert.Equal(4, shop.GetComponentsInChildren<TabItem>().Length);
+		Assert.Equal("2/60", Text("GUI/ShopWindow/storageProgress/count"));
+	}
+
+	[Fact]
+	public void BankPurchaseIsRefusedAndCreditsNothing()
+	{
+		Start();
+		int gems = Player.Current.Items.Gems.Count;
+		Click("GUI/UIMainInterface/addCrystalButton");
+		var rows = GUIManager.Instance.GetWindow<UIBank>().GetComponentsInChildren<ItemPrefab>();
+		Assert.NotEmpty(rows);
+
+		Assert.True(EventSystemStandIn.Click(rows[0].gameObject));
+		Game.Run(2f);
+		Assert.Equal(gems, (int)Player.Current.Items.Gems.Count);
+		Assert.Equal(gems.ToString(), Text("GUI/UIMainInterface/crystalCountText"));
 	}
 }

@@ -1,32 +1,223 @@
-using System;
 using System.Linq;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Tutorial;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
 
 using Xunit;
-using Xunit.Abstractions;
 
 public class MapFeatureTests
 {
-	private readonly ITestOutputHelper output;
-	public MapFeatureTests(ITestOutputHelper o) { output = o; }
+	// The welcome tutorial holds the camera; these jobs are played beside it, so it is ended at each start.
+	private static void Start(bool fresh = true)
+	{
+		Game.Start(fresh);
+		foreach (var tutorial in TutorialBase.Active.OfType<Tutorial>().ToArray())
+			tutorial.Stop();
+	}
+
+	private static int Count(string item)
+	{
+		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
+	}
+
+	private static void Set(string item, int count)
+	{
+		var id = ItemDatabase.instance.entries.Find(e => e.name == item).id;
+		Player.Current.Items.RemoveItem(id, Count(item));
+		Player.Current.Items.AddItem(id, count);
+	}
+
+	private static T Entity<T>(string name) where T : EntityBase
+	{
+		return (T)Player.Current.Entities.GetEntities().FirstOrDefault(e => e.EntityData.name == name);
+	}
+
+	private static void Tap(string path)
+	{
+		GameCamera.instance.Tap(EngineHost.Find(path));
+		Game.Run(0.5f);
+	}
+
+	private static void Click(string path)
+	{
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)));
+		Game.Run(0.5f);
+	}
+
+	private static bool Opened<T>() where T : WindowBase
+	{
+		return GUIManager.Instance.GetWindow<T>().IsOpened;
+	}
+
+	private static Area Area1
+	{
+		get { return AreaManager.GetArea(1); }
+	}
+
+	private static void Reload()
+	{
+		EngineHost.Quit();
+		Start(false);
+	}
 
 	[Fact]
-	public void Scratch()
+	public void ClickerOnUnlockedAreaIsCollectedByATapAndItsClickCounted()
 	{
-		Game.Start();
-		var mill = (EntityRepairable)Player.Current.Entities.GetEntities().First(e => e.EntityData.name == "OldMill");
-		GameCamera.instance.Tap(EngineHost.Find("Players/Player/Entities/OldMill"));
-		Game.Run(0.1f);
-		EventSystemStandIn.Click(EngineHost.Find("GUI/UIDefaultNeedItem/okButton"));
-		Game.Run(0.1f);
-		var job = mill.GetData<ComponentJobQueueData>();
-		output.WriteLine("repairing " + mill.IsRepairing + " gotjob " + job.GotJob() + " drop " + job.GotDrop() + " view " + mill.ViewGameObject);
-		Game.Run(25f);
-		output.WriteLine("repairing " + mill.IsRepairing + " gotjob " + job.GotJob() + " drop " + job.GotDrop() + " repaired " + mill.IsRepaired);
+		Start();
+		var clicker = ClickerObject.Existing.Single();
+		Assert.True(AreaManager.GetArea(0).IsInside(clicker.transform.position));
+		int coins = Count("coins");
+
+		Tap("ClickerManager/ClickerArea/Clicker");
+		Assert.Equal(coins + 10, Count("coins"));
+		Assert.Equal(1, Player.Current.Clickers.GetClicks(clicker.Group));
+		Game.Run(1f);
+		Assert.Empty(ClickerObject.Existing);
+
+		Reload();
+		Assert.Equal(coins + 10, Count("coins"));
+	}
+
+	[Fact]
+	public void DroppedItemStaysOverReloadAndATapPicksItUp()
+	{
+		Start();
+		ItemObject.Create(new Item(ItemDatabase.instance.entries.Find(e => e.name == "axe").id, 1), new Vector3(2f, 0f, -3f));
+		Reload();
+		var dropped = ItemObject.Items.Single();
+		Assert.Equal(new Vector3(2f, 0f, -3f), dropped.transform.position);
+		int axes = Count("axe");
+
+		Game.Run(0.5f);
+		GameCamera.instance.Tap(dropped.gameObject);
+		Assert.Equal(axes + 1, Count("axe"));
+		Assert.Empty(ItemObject.Items);
+	}
+
+	[Fact]
+	public void DraggingTheAxeOntoTheStoneClearsIt()
+	{
+		Start();
+		var stone = Entity<EntityGarbage>("Stone");
+		Tap("Players/Player/Entities/Stone");
+		Assert.True(Opened<UIGarbageInterface>());
+
+		Program.Drag(EngineHost.Find("GUI/UIGarbageInterface/RecieptItems/prefab(Clone)"), stone.ViewObjectPosition);
+		Game.Run(1f);
+		Assert.Equal(1, Count("axe"));
+		Assert.Null(Entity<EntityGarbage>("Stone"));
+		Assert.False(Opened<UIGarbageInterface>());
+
+		Reload();
+		Assert.Null(Entity<EntityGarbage>("Stone"));
+	}
+
+	[Fact]
+	public void WithoutTheAxeTheDragOffersToBuyItAndBuyingClearsTheStone()
+	{
+		Start();
+		Set("axe", 0);
+		var stone = Entity<EntityGarbage>("Stone");
+		Tap("Players/Player/Entities/Stone");
+		Program.Drag(EngineHost.Find("GUI/UIGarbageInterface/RecieptItems/prefab(Clone)"), stone.ViewObjectPosition);
+		Game.Run(0.5f);
+		Assert.True(Opened<UINeedResourcesInterface>());
+		Assert.NotNull(Entity<EntityGarbage>("Stone"));
+		int gems = Count("gems");
+
+		Click("GUI/UINeedResourcesInterface/okButton");
+		Game.Run(1f);
+		Assert.Equal(gems - 1, Count("gems"));
+		Assert.Null(Entity<EntityGarbage>("Stone"));
+	}
+
+	[Fact]
+	public void RepairingTheMillTakesItsItemsThenATapClaimsTheReward()
+	{
+		Start();
+		var mill = Entity<EntityRepairable>("OldMill");
+		int coins = Count("coins");
+		Tap("Players/Player/Entities/OldMill");
+		Click("GUI/UIDefaultNeedItem/okButton");
+		Assert.Equal(coins - 50, Count("coins"));
+		Assert.True(mill.IsRepairing);
+
+		Game.Run(21f);
+		Tap("Players/Player/Entities/OldMill");
+		Assert.True(mill.IsRepaired);
+		Assert.Equal(2, Player.Current.level);
+
+		Reload();
+		Assert.True(Entity<EntityRepairable>("OldMill").IsRepaired);
+		Tap("Players/Player/Entities/OldMill");
+		Assert.False(Opened<UIDefaultNeedItem>());
+	}
+
+	[Fact]
+	public void TamingTheDogTakesTheGoodsAndSurvivesReload()
+	{
+		Start();
+		var dog = Entity<EntityPet>("Dog");
+		Tap("Players/Player/Entities/Dog");
+		Assert.True(Opened<UITamePets>());
+		Click("GUI/UITamePets/okButton");
+		Assert.Equal(15, Count("goods"));
+		Assert.True(dog.IsRepairing);
+
+		Game.Run(11f);
+		Tap("Players/Player/Entities/Dog");
+		Assert.True(dog.IsRepaired);
+
+		Reload();
+		Assert.True(Entity<EntityPet>("Dog").IsRepaired);
+	}
+
+	[Fact]
+	public void TappingTheBorderAndPayingUnlocksTheArea()
+	{
+		Start();
+		Assert.False(Area1.Unlocked);
+		Assert.True(Area1.gameObject.activeSelf);
+		int coins = Count("coins");
+
+		Tap("AreaManager/Area1");
+		Assert.True(Opened<UIExtendAreaInterface>());
+		Click("GUI/UIExtendAreaInterface/okButton");
+		Assert.Equal(coins - 500, Count("coins"));
+		Assert.True(Area1.Unlocked);
+		Assert.False(Area1.gameObject.activeSelf);
+		Assert.Contains(Area1, AreaManager.instance.AreasUnlocked);
+
+		Reload();
+		Assert.True(Area1.Unlocked);
+		Assert.False(Area1.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void UnlockWithoutThePriceIsRefused()
+	{
+		Start();
+		System.Console.WriteLine("DBG " + Game.SavePath + " lvl " + Player.Current.level + " a1 " + Area1.Unlocked + " " + System.IO.Directory.GetFiles(Game.SavePath).Length + " coins " + Count("coins"));
+		Set("coins", 100);
+		Set("gems", 0);
+		Tap("AreaManager/Area1");
+		Assert.True(Opened<UIExtendAreaInterface>(), "ext " + GameCamera.GetRestrictions() + " " + Player.Current.level + " " + Area1.Level + " " + Area1.Unlocked + " " + Area1.ZoneBorder.enabled + " " + (EngineHost.Find("AreaManager/Area1").GetComponent<OnTapListener>() != null));
+		Click("GUI/UIExtendAreaInterface/okButton");
+		Assert.True(Opened<UINeedResourcesInterface>());
+		Click("GUI/UINeedResourcesInterface/okButton");
+		Assert.True(Opened<UIBank>());
+		Assert.False(Area1.Unlocked);
+		Assert.Equal(100, Count("coins"));
+
+		Area1.Level = 5;
+		GUIManager.Instance.CloseAllWindows(true);
+		Tap("AreaManager/Area1");
+		Assert.False(Opened<UIExtendAreaInterface>());
 	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Linq;
+using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Tutorial;
@@ -13,6 +15,16 @@ using Xunit;
 public class TutorialTests
 {
 	private const string Farm = "Players/Player/Entities/WheatFarm";
+
+	// Each game here stands for a new run of the app: the tutorials left running end, and Tutorials.Current, which
+	// the app keeps for its whole run, is looked up again.
+	private static void Start(bool fresh = true)
+	{
+		foreach (var tutorial in TutorialBase.Active.OfType<Tutorial>().ToArray())
+			tutorial.Stop();
+		typeof(Tutorials).GetField("current", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Game.Start(fresh);
+	}
 
 	private static Tutorial Welcome
 	{
@@ -54,7 +66,7 @@ public class TutorialTests
 	[Fact]
 	public void WelcomeTutorialWalksToItsEndOnceAndBlocksSavingWhileItGives()
 	{
-		Game.Start();
+		Start();
 		Assert.True(Welcome.IsPlaying());
 		Assert.Equal("Welcome, mayor! This little town is yours now.", Dialog());
 		Assert.True(Saves());
@@ -73,16 +85,17 @@ public class TutorialTests
 		Assert.Equal("Citizens ask for goods. Bring them what they want and they pay you well.", Dialog());
 		Next();
 		Assert.Equal("Here is a gift for a good start.", Dialog());
-		int coins = Count("coins");
+		int gems = Count("gems");
 		Next();
-		Assert.Equal(coins + 100, Count("coins"));
+		Assert.Equal(gems + 5, Count("gems"));
+		Assert.Equal(2, Player.Current.level);
 		Assert.Equal("Build, produce and grow your town. Good luck!", Dialog());
 		Next();
 		Assert.False(Welcome.IsPlaying());
 		Assert.True(Saves());
 
 		EngineHost.Quit();
-		Game.Start(false);
+		Start(false);
 		Assert.False(Welcome.IsPlaying());
 		Assert.Null(Dialog());
 	}
@@ -90,7 +103,7 @@ public class TutorialTests
 	// A tutorial of the given stages, each on the tutorial's object in the list of its branch.
 	private static Tutorial Begin(Action<Tutorial> stages)
 	{
-		Game.Start();
+		Start();
 		Welcome.Stop();
 		var tutorial = new GameObject("Test").AddComponent<Tutorial>();
 		tutorial.SavegameKey = "test";

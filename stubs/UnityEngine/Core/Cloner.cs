@@ -155,6 +155,10 @@ namespace UnityEngine
 				if (!NeedsEmptyValue(f.FieldType))
 					continue;
 				object value = f.GetValue(target);
+				// A ScriptableObject made at runtime is not deserialized: a field of a serializable class stays null
+				// (an entity's Quest until it takes one); its lists and arrays are given empty.
+				if (value == null && depth == 0 && target is ScriptableObject && !f.FieldType.IsArray && !IsList(f.FieldType))
+					continue;
 				if (value == null)
 					f.SetValue(target, Empty(f.FieldType, depth + 1));
 				else if (value is Array array && NeedsEmptyValue(f.FieldType.GetElementType()))

@@ -1,0 +1,293 @@
+using System.Collections.Generic;
+using System.Linq;
+
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Tutorial;
+
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+using Xunit;
+
+// Buildings: bought in the shop and built, producing, collected, sped up, paid for with gems, moved, stored, sold.
+public class BuildingTests
+{
+	private const string House = "Players/Player/Entities/House";
+	private const string Farm = "Players/Player/Entities/WheatFarm";
+	private const string Bakery = "Players/Player/Entities/Bakery";
+	private const string Recipe = "GUI/UIProductionInterface/RecieptItems/prefab(Clone)";
+
+	// A new city (or the saved one again) with the welcome tutorial put aside.
+	private static void Start(bool fresh = true)
+	{
+		Game.Start(fresh);
+		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
+		Game.Run(0.5f);
+	}
+
+	private static void Reload()
+	{
+		EngineHost.Quit();
+		Start(false);
+	}
+
+	private static int Count(string item)
+	{
+		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
+	}
+
+	private static List<EntityBase> Entities(string name)
+	{
+		return Player.Current.Entities.GetEntities().FindAll(e => !(e is EntityBuilder) && e.EntityData.name == name);
+	}
+
+	private static T Entity<T>(string name) where T : EntityBase
+	{
+		return (T)Entities(name).Single();
+	}
+
+	private static List<EntityBuilder> Builders()
+	{
+		return Player.Current.Entities.GetEntities().OfType<EntityBuilder>().ToList();
+	}
+
+	private static int Stored()
+	{
+		return Player.Current.Entities.GetEntitiesInStorage(EntityCategory.House).Count;
+	}
+
+	private static bool Opened<T>() where T : WindowBase
+	{
+		return GUIManager.IsWindowOpened<T>();
+	}
+
+	private static string Text(string path)
+	{
+		return EngineHost.Find(path).GetComponent<Text>().text;
+	}
+
+	private static void Click(string path)
+	{
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
+		Game.Run(0.5f);
+	}
+
+	private static void Tap(GameObject target)
+	{
+		GameCamera.instance.Tap(target);
+		Game.Run(0.5f);
+	}
+
+	private static void Drag(string path, Vector3 point)
+	{
+		Program.Drag(EngineHost.Find(path), point);
+		Game.Run(0.5f);
+	}
+
+	// The point of the map under a button of the main interface.
+	private static Vector3 Under(string button)
+	{
+		return GameCamera.instance.ScreenPointToNavCoord(EngineHost.Find("GUI/UIMainInterface/houseButtonPanel/" + button).transform.position);
+	}
+
+	[Fact]
+	public void ShopBuildingIsPaidBuiltOnTheMapAndStandsAfterItsTimer()
+	{
+		Start();
+		int coins = Count("coins");
+		int exp = Count("exp");
+		Click("GUI/UIMainInterface/shopButton");
+		Drag("GUI/ShopWindow/scroller/items/Shop: House", new Vector3(2f, 0f, -6f));
+		Assert.Equal(coins - 100, Count("coins"));
+		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), Builders().Single().ViewObjectPosition);
+
+		Reload();
+		Tap(Builders().Single().ViewGameObject);
+		Assert.True(Opened<UIProgressInterface>());
+		Game.Run(10f);
+		Tap(Builders().Single().ViewGameObject);
+		Game.Run(5f);
+		Assert.Empty(Builders());
+		Assert.Equal(2, Entities("House").Count);
+		Assert.Equal(exp + 5, Count("exp"));
+
+		Reload();
+		Assert.Equal(2, Entities("House").Count);
+		Assert.Equal(coins - 100, Count("coins"));
+	}
+
+	[Fact]
+	public void PurchaseWithTooFewCoinsAsksForGemsAndDeclinedBuysNothing()
+	{
+		Start();
+		Player.Current.Items.RemoveItem(Player.Current.Items.Coins.id, Count("coins") - 50);
+		Click("GUI/UIMainInterface/shopButton");
+		Drag("GUI/ShopWindow/scroller/items/Shop: House", new Vector3(2f, 0f, -6f));
+		Assert.True(Opened<UINeedResourcesInterface>());
+		Click("GUI/UINeedResourcesInterface/closeButton");
+		Assert.Equal(50, Count("coins"));
+		Assert.Empty(Builders());
+		Assert.Single(Entities("House"));
+	}
+
+	[Fact]
+	public void RecipeStartsOnTheProducerAndABoughtSlotQueuesMoreUntilTheQueueIsFull()
+	{
+		Start();
+		var farm = Entity<EntityFarm>("WheatFarm");
+		int coins = Count("coins");
+		int gems = Count("gems");
+		Tap(farm.ViewGameObject);
+		Drag(Recipe, new Vector3(0f, 0f, 6f));
+		Assert.True(farm.IsWorking());
+		Assert.Equal(coins - 5, Count("coins"));
+
+		Tap(farm.ViewGameObject);
+		Click("GUI/UIProductionInterface/taskPanel/slots1/speedUpButtonHolder/speedUpButton");
+		Assert.Equal(gems - 10, Count("gems"));
+		Assert.Equal(2, farm.jobs.GetQueueSlots());
+		for (int i = 0; i < 3; i++)
+		{
+			Tap(farm.ViewGameObject);
+			Drag(Recipe, new Vector3(0f, 0f, 6f));
+		}
+		Assert.Equal(3, farm.jobs.GetJobs().Count);
+		Assert.Equal(coins - 15, Count("coins"));
+
+		Reload();
+		farm = Entity<EntityFarm>("WheatFarm");
+		Assert.Equal(2, farm.jobs.GetQueueSlots());
+		Assert.Equal(3, farm.jobs.GetJobs().Count);
+	}
+
+	[Fact]
+	public void ReadyProductionIsCollectedFromItsBubbleWithExp()
+	{
+		Start();
+		var farm = Entity<EntityFarm>("WheatFarm");
+		Tap(farm.ViewGameObject);
+		Drag(Recipe, new Vector3(0f, 0f, 6f));
+		Game.Run(16f);
+		Reload();
+		int exp = Count("exp");
+		Assert.True(Entity<EntityFarm>("WheatFarm").IsReady());
+		Click(Farm + "/BubbleNode/Bubbles ind/IconBubble");
+		Assert.Equal(2, Count("wheat"));
+		Assert.Equal(exp + 2, Count("exp"));
+		Assert.True(Entity<EntityFarm>("WheatFarm").IsIdle());
+	}
+
+	[Fact]
+	public void FarmBarnAnimationsFollowTheFarm()
+	{
+		Start();
+		var animators = EngineHost.Find(Farm).GetComponent<FarmBarnAnimatorsController>().animators;
+		Assert.All(animators, a => Assert.Equal(FarmBarmAnimState.idle, a.currentState));
+		Tap(EngineHost.Find(Farm));
+		Drag(Recipe, new Vector3(0f, 0f, 6f));
+		Game.Run(2f);
+		Assert.All(animators, a => Assert.Equal(FarmBarmAnimState.grow, a.currentState));
+		Game.Run(15f);
+		Assert.All(animators, a => Assert.Equal(FarmBarmAnimState.ready, a.currentState));
+		Tap(EngineHost.Find(Farm));
+		Game.Run(2f);
+		Assert.All(animators, a => Assert.Equal(FarmBarmAnimState.harvest, a.currentState));
+	}
+
+	[Fact]
+	public void GemsSpeedUpARunningJobAndTooFewGemsOpenTheBank()
+	{
+		Start();
+		var house = Entity<EntityHouse>("House");
+		int gems = Count("gems");
+		int price = house.jobs.GetCurrentJob().SpeedUpPrice();
+		Tap(house.ViewGameObject);
+		Assert.True(Opened<UIProgressInterface>());
+		Click("GUI/UIProgressInterface/speedUpButton");
+		Assert.Equal(gems - price, Count("gems"));
+		Assert.False(Opened<UIProgressInterface>());
+
+		Player.Current.Items.RemoveItem(Player.Current.Items.Gems.id, Count("gems"));
+		Game.Run(5f);
+		Tap(house.ViewGameObject);
+		Click("GUI/UIProgressInterface/speedUpButton");
+		Assert.True(Opened<UIBank>());
+		Assert.True(house.IsWorking());
+	}
+
+	[Fact]
+	public void MissingResourcesArePaidWithGemsOrTheJobIsLeft()
+	{
+		Start();
+		var bakery = Entity<EntityBusiness>("Bakery");
+		int gems = Count("gems");
+		Tap(bakery.ViewGameObject);
+		Drag(Recipe, new Vector3(6.5f, 0f, 6.5f));
+		Assert.True(Opened<UINeedResourcesInterface>());
+		Click("GUI/UINeedResourcesInterface/closeButton");
+		Assert.False(bakery.IsWorking());
+
+		Tap(bakery.ViewGameObject);
+		Drag(Recipe, new Vector3(6.5f, 0f, 6.5f));
+		Assert.Equal("2", Text("GUI/UINeedResourcesInterface/priceText"));
+		Click("GUI/UINeedResourcesInterface/okButton");
+		Assert.Equal(gems - 2, Count("gems"));
+		Assert.True(bakery.IsWorking());
+	}
+
+	[Fact]
+	public void BuildingMovesToAFreePlaceAndStaysWhereItCannotStand()
+	{
+		Start();
+		Drag(House, new Vector3(0f, 0f, 0f));
+		Assert.Equal(new Vector3(6.5f, 0f, 0.5f), EngineHost.Find(House).transform.position);
+		Drag(House, new Vector3(2f, 0f, -6f));
+		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), EngineHost.Find(House).transform.position);
+
+		Reload();
+		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), EngineHost.Find(House).transform.position);
+	}
+
+	[Fact]
+	public void BuildingGoesIntoStorageAndBackOntoTheMapForFree()
+	{
+		Start();
+		Drag(House, Under("storageButton"));
+		Click("GUI/UIMoveBuildingsInStorage/noButton");
+		Assert.Equal(new Vector3(6.5f, 0f, 0.5f), EngineHost.Find(House).transform.position);
+		Drag(House, Under("storageButton"));
+		Click("GUI/UIMoveBuildingsInStorage/okButton");
+		Assert.Empty(Entities("House"));
+		Assert.Equal(1, Stored());
+
+		Reload();
+		Assert.Equal(1, Stored());
+		int coins = Count("coins");
+		Click("GUI/UIMainInterface/shopButton");
+		Click("GUI/ShopWindow/storageButton");
+		Click("GUI/ShopWindow/tabs/prefab(Clone)");
+		Drag("GUI/ShopWindow/scroller/items/Storage: 0", new Vector3(2f, 0f, -6f));
+		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), EngineHost.Find(House).transform.position);
+		Assert.Equal(0, Stored());
+		Assert.Equal(coins, Count("coins"));
+	}
+
+	[Fact]
+	public void SoldBuildingPaysThreeQuartersOfItsPrice()
+	{
+		Start();
+		int coins = Count("coins");
+		Drag(House, Under("saleButton"));
+		Assert.Equal("75", Text("GUI/UISaleBuilding/priceText"));
+		Click("GUI/UISaleBuilding/okButton");
+		Assert.Equal(coins + 75, Count("coins"));
+		Assert.Empty(Entities("House"));
+
+		Reload();
+		Assert.Empty(Entities("House"));
+		Assert.Equal(coins + 75, Count("coins"));
+	}
+}
