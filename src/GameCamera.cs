@@ -117,12 +117,6 @@ public class GameCamera : MonoBehaviour
 		UpdateTransform();
 	}
 
-	private void OnDestroy()
-	{
-		if (instance == this)
-			instance = null;
-	}
-
 	private void LateUpdate()
 	{
 		if (follow != null)

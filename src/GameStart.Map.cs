@@ -31,7 +31,6 @@ public static partial class GameStart
 		manager.AllAreas.AddRange(areas);
 		manager.Areas.AddRange(areas);
 		Assign(manager, "areasOrdered", areas.ToArray());
-		Assign(manager, "maxID", areas.Count - 1);
 	}
 
 	// Clickers spawn from the "clickers" pool; a group without its own clicker object uses the default one.

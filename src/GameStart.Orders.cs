@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
@@ -8,8 +7,9 @@ using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The orders as the scene held them (data/scene.json, by class): the settings of the player's quests, and the
-// rows of the delivery window, one per order slot, each button calling its row.
+// The orders as the scene held them (data/scene.json, by class): the settings of the player's quests, the rows of the
+// delivery window (one per order slot, each button calling its row), and the train with its routes and its wagon.
+// A route is a list of world points.
 public static partial class GameStart
 {
 	private static void CreateOrders(Player player)
@@ -17,11 +17,11 @@ public static partial class GameStart
 		Fill(player.Quests, scene.Get<JsonObject>("CBQuestManager"));
 		if (SoaringText.instance == null)
 			Create<SoaringText>("SoaringText", GUIManager.Instance.transform, null);
+
 		// The station's car is the template of the car it sends.
 		var station = ((EntityData)EntityDatabase.instance.entries.Find(e => e.name == "DeliveryStation")).prefab.GetComponent<DeliveryStation>();
 		Fill(station, scene.Get<JsonObject>("DeliveryStation"));
 		station.car.gameObject.SetActive(false);
-
 		var rows = Value<GUIList>(GUIManager.Instance.GetWindow<UICarQuests>(), "CarQuestItems");
 		for (int i = 0; i < player.Quests.MaxCarQuestCount; i++)
 		{
@@ -29,5 +29,52 @@ public static partial class GameStart
 			row.name = "quest" + i;
 			row.GetComponent<Button>().onClick.AddListener(row.OnClick);
 		}
+
+		CreateTrain();
+	}
+
+	// The train copies its wagon for the others; each wagon's opening shows its reward and gives it.
+	private static void CreateTrain()
+	{
+		var routes = scene.Get<JsonObject>("TrainRoutes");
+		var train = Create<Train>("Train", null, t =>
+		{
+			t.gameObject.AddComponent<BoxCollider>();
+			foreach (var route in routes)
+				Assign(t, route.Key, Route(route.Key, (JsonArray)route.Value));
+			var wagon = NewChild("wagon", t.transform).AddComponent<Carriage>();
+			wagon.MyCollider = wagon.gameObject.AddComponent<BoxCollider>();
+			wagon.MyAnimatror = wagon.gameObject.AddComponent<Animator>();
+			var open = new AnimationClip { name = "Vagon_open_all", events = new[] { new AnimationEvent { functionName = "Open" } } };
+			wagon.MyAnimatror.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { open } };
+			var task = NewChild("task", wagon.transform);
+			wagon.Icon = NewChild("icon", task.transform).AddComponent<Image>();
+			wagon.Text = NewChild("count", task.transform).AddComponent<Text>();
+			Wire(wagon, 1);
+			t.defaultCarriage = wagon;
+		});
+		// Wagons are named by their place.
+		Action<Player, bool> name = null;
+		name = (p, first) =>
+		{
+			if (train == null)
+				Player.OnLoaded -= name;
+			else
+				for (int i = 0; i < train.Carriages.Length; i++)
+					train.Carriages[i].name = "wagon" + i;
+		};
+		Player.OnLoaded += name;
+	}
+
+	private static BezierPath Route(string name, JsonArray points)
+	{
+		var route = new GameObject(name).AddComponent<BezierPath>();
+		route.nodes = new Transform[points.Count];
+		for (int i = 0; i < points.Count; i++)
+		{
+			route.nodes[i] = NewChild("node" + i, route.transform).transform;
+			route.nodes[i].position = (Vector3)ToValue(points[i], typeof(Vector3), null);
+		}
+		return route;
 	}
 }

@@ -1,133 +1,145 @@
-using System;
-using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
 using Xunit;
-using Xunit.Abstractions;
 
 public class CitizenRoadTests
 {
-	private readonly ITestOutputHelper output;
-	public CitizenRoadTests(ITestOutputHelper o) { output = o; }
+	private const int DecorationTab = 3;
+	private const int RoadTab = 4;
 
-	private static void Click(string path)
-	{
-		Assert.True(UnityEngine.EventSystems.EventSystemStandIn.Click(EngineHost.Find(path)), path);
-		Game.Run(0.5f);
-	}
-
-	private static void Tap(string path)
-	{
-		GameCamera.instance.Tap(EngineHost.Find(path));
-		Game.Run(0.5f);
-	}
-
+	// The builders keep their save hooks in a static list that a new process starts empty.
 	private static void Start(bool fresh = true)
 	{
 		foreach (var key in new[] { "fence", "path", "road" })
 			PlayerData.SerializationUnsubscribe(key);
 		Game.Start(fresh);
-	}
-
-	private static void Tutorial()
-	{
-		EngineHost.Find("Tutorials/Welcome").GetComponent<Mimenia.SDK.Tutorial.Tutorial>().Stop();
-		Game.Run(0.5f);
-	}
-
-	[Fact]
-	public void Explore4()
-	{
-		Start();
-		Tutorial();
-		var citizens = Player.Current.Entities.GetEntities<EntityCitizen>();
-		for (int k = 0; k < 30; k++)
+		if (fresh)
 		{
-			Game.Run(1f);
-			foreach (var c in citizens) output.WriteLine(k + "  " + c.ViewObject + " " + (c.ViewObject != null ? c.ViewObjectPosition.ToString() + " moving " + c.ViewObject.GetComponent<TownUnit>().IsMoving + " nav " + c.ViewObject.GetComponent<NavAgent>().IsMoving() : "") + " target " + c.Target + " quest " + c.Quest);
+			EngineHost.Find("Tutorials/Welcome").GetComponent<Mimenia.SDK.Tutorial.Tutorial>().Stop();
+			Game.Run(0.5f);
 		}
 	}
 
+	private static void Click(GameObject target)
+	{
+		Assert.True(EventSystemStandIn.Click(target), target.name);
+		Game.Run(0.5f);
+	}
+
+	private static void Tap(GameObject target)
+	{
+		GameCamera.instance.Tap(target);
+		Game.Run(0.5f);
+	}
+
+	// Opens the shop on a tab and drags the item out onto the map.
+	private static void Buy(int tab, string item, Vector3 point)
+	{
+		Click(EngineHost.Find("GUI/UIMainInterface/shopButton"));
+		Click(EngineHost.Find("GUI/ShopWindow/tabs").transform.GetChild(tab).gameObject);
+		var shopItem = EngineHost.Find("GUI/ShopWindow/scroller/items/Shop: " + item);
+		Assert.NotNull(shopItem);
+		Program.Drag(shopItem, point);
+		Game.Run(0.5f);
+	}
+
+	private static int Coins
+	{
+		get { return Player.Current.Items.Coins.Count; }
+	}
+
+	private static int Tiles(string tool)
+	{
+		return EngineHost.Find(tool).transform.childCount;
+	}
+
 	[Fact]
-	public void Explore3()
+	public void RoadFromTheShopIsPaidPerTileAndKeptAfterReload()
 	{
 		Start();
-		Tutorial();
-		var fence = (EntityData)EntityDatabase.instance.entries.Find(e => e.name == "Fence");
-		var house = EngineHost.Find("Players/Player/Entities/House");
-		var builder = EntityBuilder.CreateDraggable(fence, true);
-		Game.Run(0.1f);
-		GameCamera.instance.Drag(builder.ViewGameObject, house.transform.position + new Vector3(1.5f, 0, 0));
-		Game.Run(0.5f);
-		var hfb = EngineHost.Find("HouseFenceBuilder");
-		output.WriteLine("fence tiles " + hfb.transform.childCount);
+		int coins = Coins;
+		Buy(RoadTab, "Highway", new Vector3(3f, 0f, 8f));
+		Assert.Equal(0, Tiles("TheRoad"));
+		Tap(Map.instance.CurrenltyDragged.gameObject);
+
+		Assert.Equal(1, Tiles("TheRoad"));
+		Assert.Equal(coins - 5, Coins);
+		Assert.Equal(Mimenia.SDK.Road.TheRoad.RoadTag, AstarPath.active.astarData.gridGraph.GetNearest(new Vector3(3f, 0f, 8f)).Tag);
+
 		EngineHost.Quit();
 		Start(false);
-		Game.Run(1f);
-		hfb = EngineHost.Find("HouseFenceBuilder");
-		output.WriteLine("after reload fence tiles " + hfb.transform.childCount);
-		Tap("HouseFenceBuilder/Fence(Clone)");
-		output.WriteLine("delete active " + EngineHost.Find("HouseFenceBuilder/DeleteButton").activeSelf);
-		output.WriteLine("click delete " + UnityEngine.EventSystems.EventSystemStandIn.Click(EngineHost.Find("HouseFenceBuilder/DeleteButton/delete")));
-		Game.Run(0.5f);
-		output.WriteLine("confirm open " + UIConfirmAction.Instance.IsOpened);
-		var yes = EngineHost.Find("GUI/UIConfirmAction/yesButton");
-		output.WriteLine("click yes " + UnityEngine.EventSystems.EventSystemStandIn.Click(yes));
-		Game.Run(0.5f);
-		output.WriteLine("after delete fence tiles " + hfb.transform.childCount);
+		Assert.Equal(1, Tiles("TheRoad"));
+		Assert.Equal(Mimenia.SDK.Road.TheRoad.RoadTag, AstarPath.active.astarData.gridGraph.GetNearest(new Vector3(3f, 0f, 8f)).Tag);
 	}
 
 	[Fact]
-	public void Explore2()
+	public void RoadPieceGivenUpOrDroppedOnARoadLaysAndCostsNothing()
 	{
 		Start();
-		Tutorial();
-		output.WriteLine("restr0 " + GameCamera.GetRestrictions());
-		var fence = (EntityData)EntityDatabase.instance.entries.Find(e => e.name == "Fence");
-		var house = EngineHost.Find("Players/Player/Entities/House");
-		output.WriteLine("house at " + house.transform.position);
-		var builder = EntityBuilder.CreateDraggable(fence, true);
-		Game.Run(0.1f);
-		GameCamera.instance.Drag(builder.ViewGameObject, house.transform.position + new Vector3(1.5f, 0, 0));
-		Game.Run(0.5f);
-		output.WriteLine("coins " + Player.Current.Items.Coins.Count);
-		var hfb = EngineHost.Find("HouseFenceBuilder");
-		output.WriteLine("fence tiles " + hfb.transform.childCount);
-		for (int i = 0; i < hfb.transform.childCount; i++) output.WriteLine("  " + hfb.transform.GetChild(i).name + " " + hfb.transform.GetChild(i).position + " active " + hfb.transform.GetChild(i).gameObject.activeSelf);
-		var citizens = Player.Current.Entities.GetEntities<EntityCitizen>();
-		output.WriteLine("citizens " + citizens.Count);
-		foreach (var c in citizens) output.WriteLine("  " + c.ViewObject + " " + (c.ViewObject != null ? c.ViewObjectPosition.ToString() : "") + " target " + c.Target);
-		Game.Run(5f);
-		foreach (var c in citizens) output.WriteLine("  " + c.ViewObject + " " + (c.ViewObject != null ? c.ViewObjectPosition.ToString() : "") + " target " + c.Target);
-		Game.Run(20f);
-		foreach (var c in citizens) output.WriteLine("  " + c.ViewObject + " " + (c.ViewObject != null ? c.ViewObjectPosition.ToString() : "") + " target " + c.Target);
-		output.WriteLine("population " + Player.Current.Population.Value);
+		Buy(RoadTab, "Highway", new Vector3(3f, 0f, 8f));
+		Tap(EngineHost.Find("Players/Player/Entities/TownHall"));
+		Assert.Null(Map.instance.CurrenltyDragged);
+		Assert.Equal(0, Tiles("TheRoad"));
+
+		Buy(RoadTab, "Highway", new Vector3(3f, 0f, 8f));
+		Tap(Map.instance.CurrenltyDragged.gameObject);
+		int coins = Coins;
+		Buy(RoadTab, "Highway", new Vector3(3f, 0f, 8f));
+		Assert.Null(Map.instance.CurrenltyDragged);
+		Assert.Equal(1, Tiles("TheRoad"));
+		Assert.Equal(coins, Coins);
 	}
 
 	[Fact]
-	public void Explore()
+	public void FenceFromTheShopRingsTheHouseIsKeptAfterReloadAndGoesOnATap()
 	{
 		Start();
-		Tutorial();
-		output.WriteLine("restr0 " + GameCamera.GetRestrictions());
-		var highway = (EntityData)EntityDatabase.instance.entries.Find(e => e.name == "Highway" && ((EntityData)e).Category == EntityCategory.Road);
-		int coins = Player.Current.Items.Coins.Count;
-		var builder = EntityRoadBuilder.CreateDraggable(highway);
-		Game.Run(0.1f);
-		var view = builder.ViewGameObject;
-		output.WriteLine("view " + view + " at " + view.transform.position);
-		GameCamera.instance.Drag(view, new Vector3(3, 0, 8));
-		Game.Run(0.1f);
-		output.WriteLine("after drag at " + view.transform.position + " dragged " + Map.instance.CurrenltyDragged);
-		var mo = view.GetComponentInParent<MapObject>();
-		output.WriteLine("mo " + mo + " clickable " + (mo != null ? mo.IsClickable.ToString() : "-") + " canplace " + Map.instance.CanPlace(mo));
-		output.WriteLine("restr " + GameCamera.GetRestrictions());
-		GameCamera.instance.Tap(view);
-		output.WriteLine("after tap dragged " + Map.instance.CurrenltyDragged);
+		int coins = Coins;
+		Buy(DecorationTab, "Fence", EngineHost.Find("Players/Player/Entities/House").transform.position);
+		int tiles = Tiles("HouseFenceBuilder");
+		Assert.True(tiles > 1);
+		Assert.Equal(coins - 30, Coins);
+
+		EngineHost.Quit();
+		Start(false);
+		Assert.Equal(tiles, Tiles("HouseFenceBuilder"));
+
+		Tap(EngineHost.Find("HouseFenceBuilder/Fence(Clone)"));
+		Click(EngineHost.Find("HouseFenceBuilder/DeleteButton/delete"));
+		Assert.Equal("delete_fence", EngineHost.Find("GUI/UIConfirmAction/text").GetComponent<Text>().text);
+		Click(EngineHost.Find("GUI/UIConfirmAction/yesButton"));
 		Game.Run(0.5f);
-		var graph = AstarPath.active.astarData.gridGraph;
-		output.WriteLine("tags: " + Enumerable.Count(graph.nodes, n => n.Tag == 1) + " coins " + coins + " to " + Player.Current.Items.Coins.Count);
-		output.WriteLine("TheRoad children " + Mimenia.SDK.Road.TheRoad.Instance.transform.childCount);
+		Assert.Equal(1, Tiles("HouseFenceBuilder"));
+		Assert.False(EngineHost.Find("HouseFenceBuilder/DeleteButton").activeSelf);
+	}
+
+	[Fact]
+	public void CitizenWalksTheGridFromBuildingToBuilding()
+	{
+		Start();
+		var citizen = Player.Current.Entities.GetEntities<EntityCitizen>()[0];
+		var agent = citizen.ViewObject.GetComponent<NavAgent>();
+		Vector3 start = citizen.ViewObjectPosition;
+		Game.Run(2f);
+		Assert.True(agent.IsMoving());
+		Assert.NotNull(citizen.Target);
+		Vector3 position = citizen.ViewObjectPosition;
+		Assert.NotEqual(start, position);
+		Assert.True(Mathf.Abs(position.x - Mathf.RoundToInt(position.x)) < 0.01f || Mathf.Abs(position.z - Mathf.RoundToInt(position.z)) < 0.01f);
+	}
+
+	[Fact]
+	public void PopulationCountsTheResidentsOfTheHouses()
+	{
+		Start();
+		int houses = Player.Current.Entities.GetEntities<EntityHouse>().Count;
+		Assert.True(houses > 0);
+		Assert.Equal(4 * houses, Player.Current.Population.Value);
+		Assert.Equal((4 * houses).ToString(), EngineHost.Find("GUI/UIMainInterface/peopleCount").GetComponent<Text>().text);
 	}
 }

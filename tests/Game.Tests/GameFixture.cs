@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 
 using UnityEngine;
 
@@ -12,11 +14,19 @@ public static class Game
 {
 	public static string SavePath;
 
+	// Static events outlive a start (Unity never reloads the scene): handlers of objects of an earlier start are
+	// dropped, as they would throw.
 	public static void Start(bool fresh = true)
 	{
 		EngineHost.Reset();
+		foreach (Type type in typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
+					field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
 		if (fresh || SavePath == null)
 			SavePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		// A new run of the app: nothing loaded yet (a game without a save would read the last one loaded).
+		Mimenia.SDK.Networking.ServerDataTransfer.lastLoadedData = null;
 		Directory.CreateDirectory(SavePath);
 		EngineHost.SetDataPath(SavePath);
 		GameStart.Start(GameStart.FindDataFolder());

@@ -14,15 +14,8 @@ using Xunit;
 // The HUD and the windows as GameStart joins them under the GUIManager.
 public class GuiTests
 {
-	// Static events outlive a start (Unity never reloads the scene): handlers of objects of an earlier start are
-	// dropped, as they would throw.
 	private static void Start()
 	{
-		EngineHost.Reset();
-		foreach (Type type in typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
-					field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
 		Game.Start();
 	}
 

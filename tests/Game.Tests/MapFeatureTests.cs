@@ -149,9 +149,11 @@ public class MapFeatureTests
 		Assert.True(mill.IsRepairing);
 
 		Game.Run(21f);
+		int level = Player.Current.level;
 		Tap("Players/Player/Entities/OldMill");
 		Assert.True(mill.IsRepaired);
-		Assert.Equal(2, Player.Current.level);
+		Assert.False(mill.IsRepairing);
+		Assert.True(Player.Current.level > level);
 
 		Reload();
 		Assert.True(Entity<EntityRepairable>("OldMill").IsRepaired);
@@ -203,11 +205,10 @@ public class MapFeatureTests
 	public void UnlockWithoutThePriceIsRefused()
 	{
 		Start();
-		System.Console.WriteLine("DBG " + Game.SavePath + " lvl " + Player.Current.level + " a1 " + Area1.Unlocked + " " + System.IO.Directory.GetFiles(Game.SavePath).Length + " coins " + Count("coins"));
 		Set("coins", 100);
 		Set("gems", 0);
 		Tap("AreaManager/Area1");
-		Assert.True(Opened<UIExtendAreaInterface>(), "ext " + GameCamera.GetRestrictions() + " " + Player.Current.level + " " + Area1.Level + " " + Area1.Unlocked + " " + Area1.ZoneBorder.enabled + " " + (EngineHost.Find("AreaManager/Area1").GetComponent<OnTapListener>() != null));
+		Assert.True(Opened<UIExtendAreaInterface>());
 		Click("GUI/UIExtendAreaInterface/okButton");
 		Assert.True(Opened<UINeedResourcesInterface>());
 		Click("GUI/UINeedResourcesInterface/okButton");

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Mimenia.SDK;
+using Mimenia.SDK.Quests;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -13,6 +14,7 @@ using Xunit.Abstractions;
 public class OrderTests
 {
 	private const string Station = "Players/Player/Entities/DeliveryStation";
+	private const string Car = Station + "/car(Clone)";
 
 	private readonly ITestOutputHelper output;
 
@@ -83,24 +85,25 @@ public class OrderTests
 		Assert.True(Quests.DeliveryRepaired);
 		Assert.Equal(coins - 100, Coins);
 
-		Tap(Station);
+		Tap(Car);
 		Assert.True(Shown("GUI/UICarQuests"));
 		Click("GUI/UICarQuests/CarQuestItems/quest1");
 		var order = Quests.CarQuests[1];
 		Assert.Equal(order.Name, Text("GUI/UICarQuests/QuestText"));
 		Stock(order);
+		var stock = order.tasks.ToDictionary(t => t.Item.id, t => Player.Current.Items.ItemCount(t.Item.id));
 		coins = Coins;
 		int reward = order.GetCoinReward();
 		Click("GUI/UICarQuests/SendButton");
 		Assert.Same(order, Quests.ActiveCarQuest);
 		Assert.DoesNotContain(order, Quests.CarQuests);
-		Assert.All(order.tasks, t => Assert.Equal(0, Player.Current.Items.ItemCount(t.Item.id)));
+		Assert.All(order.tasks, t => Assert.Equal(stock[t.Item.id] - (int)t.Item.Count, Player.Current.Items.ItemCount(t.Item.id)));
 
 		Game.Run(5);
-		Tap(Station);
+		Tap(Car);
 		Assert.True(Shown("GUI/UIProgressDelivery"));
 		Game.Run(60);
-		Tap(Station);
+		Tap(Car);
 		Assert.Equal(coins + reward, Coins);
 		Assert.Null(Quests.ActiveCarQuest);
 
@@ -109,5 +112,46 @@ public class OrderTests
 		Game.Start(false);
 		Assert.True(Quests.DeliveryRepaired);
 		Assert.Equal(names, Quests.CarQuests.Select(q => q.Name));
+	}
+
+	private void Print(GameObject t, int d)
+	{
+		if (!t.activeInHierarchy) return;
+		var l = t.GetComponent<Text>();
+		output.WriteLine(new string(' ', d * 2) + t.name + (l != null && !string.IsNullOrEmpty(l.text) ? " \"" + l.text + "\"" : ""));
+		for (int i = 0; i < t.transform.childCount; i++) Print(t.transform.GetChild(i).gameObject, d + 1);
+	}
+
+	[Fact]
+	public void ScratchTrain()
+	{
+		StartGame();
+		output.WriteLine("tasklist " + Quests.CheckTaskList(3) + " level " + Player.Current.level + " lists " + Quests.AllQuests.Count + " orders " + Quests.AllQuests.Sum(l => l.Orders.Count) + " q " + string.Join(",", QuestDatabase.Instance.entries.Select(e => e.name + ":" + Quests.IsPlayingOrComplete((QuestData)e))));
+		var done = (System.Collections.Generic.List<QuestData>)typeof(CBQuestManager).GetField("completeQuests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Quests);
+		foreach (QuestData e in QuestDatabase.Instance.entries) done.Add(e);
+		Game.Run(1);
+		output.WriteLine("tasklist " + Quests.CheckTaskList(3));
+		Tap("Players/Player/Entities/Railway");
+		Print(EngineHost.Find("GUI/UIRepairRailway"), 0);
+		Click("GUI/UIRepairRailway/okButton");
+		output.WriteLine("repaired " + Quests.TrainIsRepaired + " avail " + Train.instance.available + " pos " + Train.instance.transform.position);
+		Game.Run(20);
+		output.WriteLine("avail " + Train.instance.available + " pos " + Train.instance.transform.position);
+		Print(EngineHost.Find("Train"), 0);
+		foreach (var t in Quests.TrainQuest.tasks) Player.Current.Items.AddItem(t.Item.id, (int)t.Item.Count);
+		for (int i = 0; i < 5; i++) Tap("Train/wagon" + i);
+		output.WriteLine("timer " + Quests.currentTrainTimer + " bonus " + Quests.TrainBonus.Count + " avail " + Train.instance.available);
+		Game.Run(20);
+		Tap("Players/Player/Entities/Railway");
+		Print(EngineHost.Find("GUI/UISpeedUpTrain"), 0);
+		Click("GUI/UISpeedUpTrain/couseNowButton");
+		output.WriteLine("timer " + Quests.currentTrainTimer + " gems " + Player.Current.Items.Gems.Count);
+		Game.Run(20);
+		output.WriteLine("avail " + Train.instance.available);
+		Print(EngineHost.Find("Train"), 0);
+		int coins = Coins;
+		for (int i = 0; i < 5; i++) Tap("Train/wagon" + i);
+		output.WriteLine("coins " + coins + " -> " + Coins + " bonus " + Quests.TrainBonus.Count);
+		Print(EngineHost.Find("Train"), 0);
 	}
 }

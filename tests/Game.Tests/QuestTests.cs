@@ -3,7 +3,9 @@ using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Tutorial;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -13,34 +15,24 @@ public class QuestTests
 	public QuestTests(ITestOutputHelper o) { output = o; }
 
 	[Fact]
-	public void Scan()
-	{
-		foreach (var t in typeof(GameStart).Assembly.GetTypes())
-		{
-			if (!typeof(ScriptableObject).IsAssignableFrom(t) || t.IsAbstract) continue;
-			for (var b = t; b != null && b.Assembly == t.Assembly; b = b.BaseType)
-			foreach (var f in b.GetFields(System.Reflection.BindingFlags.DeclaredOnly|System.Reflection.BindingFlags.Instance|System.Reflection.BindingFlags.Public|System.Reflection.BindingFlags.NonPublic))
-			{
-				if (f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
-				var ft = f.FieldType;
-				if (ft.IsClass && !ft.IsArray && !(ft.IsGenericType) && ft != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false))
-					output.WriteLine(t.Name + "." + f.Name + " : " + ft.Name);
-			}
-		}
-	}
-
-	[Fact]
 	public void Scratch()
 	{
-		Mimenia.SDK.Quests.QuestManagerBasic.OnGlobalQuestNew += (m, q) => output.WriteLine("NEW lvl " + Player.Current.level + " loaded " + Player.Current.Loaded + " " + q + Environment.StackTrace);
 		Game.Start();
-		var c = Player.Current.Entities.GetEntities<EntityCitizen>();
-		foreach (var e in c)
-			output.WriteLine("citizen state " + e.CurrentEntityState + " quest " + e.Quest + " view " + e.ViewObject);
-		output.WriteLine("level " + Player.Current.level + " gen " + c[0].Generator + " q2 " + Player.Current.CitizenQuests.GenerateQuest(c[0].Generator) + " active " + Player.Current.CitizenQuests.ActiveQuests.Count);
-		output.WriteLine("restr " + GameCamera.GetRestrictions());
-		GameCamera.instance.Tap(EngineHost.Find("Players/Player/Entities/Citizen"));
-		Game.Run(1f);
-		output.WriteLine("mobs open " + GUIManager.Instance.GetWindow<UIMobsInterface>().IsOpened);
+		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
+		Game.Run(0.5f);
+		Player.Current.Quests.QuestPendingBegin();
+		Game.Run(0.5f);
+		output.WriteLine("restr " + GameCamera.GetRestrictions() + " windows " + GUIManager.Instance.AnyWindowsOpened());
+		EventSystemStandIn.Click(EngineHost.Find("GUI/UIMainInterface/shopButton"));
+		Game.Run(0.5f);
+		GameCamera.instance.OnDragStart += t => output.WriteLine("dragstart " + t + " mouse " + Input.mousePosition);
+		output.WriteLine("restr " + GameCamera.GetRestrictions() + " active " + string.Join(",", TutorialBase.Active));
+		GUIManager.OnWindowOpened += w => output.WriteLine("OPEN " + w.name + " " + Environment.StackTrace.Split('\n').Skip(2).Take(12).Aggregate((a, b) => a + "\n" + b));
+		GUIManager.OnWindowClosed += w => output.WriteLine("CLOSE " + w.name);
+		Program.Drag(EngineHost.Find("GUI/ShopWindow/scroller/items/Shop: House"), new Vector3(2f, 0f, -6f));
+		output.WriteLine("dragged " + Map.instance.CurrenltyDragged + " coins " + Player.Current.Items.Coins.Count + " mouse " + Input.mousePosition);
+		Game.Run(0.5f);
+		output.WriteLine("windows " + string.Join(",", GUIManager.Instance.GetComponentsInChildren<WindowBase>().Where(w => w.IsOpened).Select(w => w.name)));
+		output.WriteLine("coins " + Player.Current.Items.Coins.Count + " builders " + Player.Current.Entities.GetEntities<EntityBuilder>().Count);
 	}
 }

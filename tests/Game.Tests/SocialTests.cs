@@ -47,15 +47,15 @@ public class SocialTests : IDisposable
 		return GameServer.Start(url, ServerFolder);
 	}
 
-	// Starts the game as a device whose sign-in stand-in knows the user, a friend of Ann (2001).
-	private static void StartAs(string id, bool fresh = true)
+	// Starts the game as a device whose sign-in stand-in knows the user, a friend of Ann (2001) or of the friend given.
+	private static void StartAs(string id, bool fresh = true, string friend = "2001")
 	{
 		GC.KeepAlive(Server);
 		FB.LogOut();
 		SocialManager.player = null;
 		SocialManager.friends.Clear();
 		string settings = Path.Combine(ServerFolder, id + ".json");
-		File.WriteAllText(settings, "{\"id\": \"" + id + "\", \"name\": \"User " + id + "\", \"friends\": [{\"id\": \"2001\", \"name\": \"Ann\", \"installed\": true}]}");
+		File.WriteAllText(settings, "{\"id\": \"" + id + "\", \"name\": \"User " + id + "\", \"friends\": [{\"id\": \"" + friend + "\", \"name\": \"Ann\", \"installed\": true}]}");
 		Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", settings);
 		Game.Start(fresh);
 	}
@@ -117,14 +117,7 @@ public class SocialTests : IDisposable
 		Assert.Equal("2001", Player.Active.UserId);
 
 		int coins = Count(ItemDatabase.instance.basicCurrencyId);
-		log.Clear();
-		log.Add("R " + GameCamera.GetRestrictions());
-		foreach (var f in new[] { "blocks", "permissions" })
-			foreach (System.Collections.DictionaryEntry e in (System.Collections.IDictionary)typeof(GameCamera).GetField(f, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))
-				log.Add(f + " " + e.Key + " " + ((e.Key as UnityEngine.Object) == null));
 		GameCamera.instance.Tap(EngineHost.Find("FriendGift(Clone)"));
-		Game.Run(3f);
-		Assert.Fail("DBG " + Count(ItemDatabase.instance.basicCurrencyId) + " coins " + coins + " | " + string.Join(" | ", log.FindAll(l => !l.StartsWith("LocalNotification"))));
 		Game.Run(3f);
 		Assert.True(Count(ItemDatabase.instance.basicCurrencyId) > coins);
 		Assert.Contains("FB.FeedShare to 2001: friendRewardName", log);
@@ -132,6 +125,18 @@ public class SocialTests : IDisposable
 		Click("GUI/UIMainInterface/shopButton");
 		Game.Run(2f);
 		Assert.True(Player.Active.IsCurrent());
+	}
+
+	[Fact]
+	public void FriendWithoutServerSaveCannotBeVisited()
+	{
+		StartAs("1009", true, "2009");
+		SignIn();
+		Click("GUI/UIMainInterface/friendsButton");
+		Click("GUI/UIFriendsInterface/friendsList/prefab(Clone)/inviteButton");
+		Game.Run(3f);
+		Assert.True(Player.Active.IsCurrent());
+		Assert.Single(EngineHost.Find("Players").GetComponentsInChildren<Player>());
 	}
 
 	[Fact]
@@ -183,8 +188,20 @@ public class SocialTests : IDisposable
 	{
 		StartAs("1007");
 		LocalNotification.Notifications.Clear();
-		Player.Current.Save(true);
-		Assert.Contains(LocalNotification.Notifications, n => n.message == "NOTIF_DAY13");
+		EngineHost.Quit();
+		Assert.Contains(LocalNotification.Notifications, n => n.delay == 13 * 24 * 60 * 60);
+	}
+
+	[Fact]
+	public void TutorialStagesAreReportedToAnalytics()
+	{
+		StartAs("1010");
+		var gui = EngineHost.Find("GUI");
+		var names = new List<string>();
+		for (int i = 0; i < gui.transform.childCount; i++) if (gui.transform.GetChild(i).gameObject.activeSelf) names.Add(gui.transform.GetChild(i).name);
+		if (!EngineHost.Find("GUI/UITutorialInterface").activeInHierarchy) Assert.Fail("DBG " + string.Join(",", names) + " | " + string.Join(" | ", log.FindAll(l => !l.StartsWith("LocalNotification"))));
+		Click("GUI/UITutorialInterface/nextButton");
+		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_"));
 	}
 
 	[Fact]

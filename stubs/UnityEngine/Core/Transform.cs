@@ -191,7 +191,9 @@ namespace UnityEngine
 			replacement.CopyFrom(this);
 			replacement.m_Parent = m_Parent;
 			List<Transform> siblings = Siblings;
-			siblings[siblings.IndexOf(this)] = replacement;
+			int index = siblings.IndexOf(this);
+			if (index >= 0)
+				siblings[index] = replacement;
 			replacement.m_Children.AddRange(m_Children);
 			foreach (Transform child in m_Children)
 				child.m_Parent = replacement;

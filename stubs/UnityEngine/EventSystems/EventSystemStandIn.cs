@@ -27,11 +27,14 @@ namespace UnityEngine.EventSystems
 			PointerEventData data = Press(target);
 			if (data == null)
 				return false;
+			// The pointer is pressed on target and is at "to" once the drag has begun.
+			Input.s_MousePosition = data.position;
 			GameObject drag = Handler<IDragHandler>(target);
 			data.position = to;
 			if (drag != null)
 			{
 				Execute<IBeginDragHandler>(drag, h => h.OnBeginDrag(data));
+				Input.s_MousePosition = to;
 				Execute<IDragHandler>(drag, h => h.OnDrag(data));
 			}
 			Release(target, data, false);

@@ -1,10 +1,16 @@
-// Stand-in of the Unity engine: UnityEngine.Animation, AnimationClip and AnimationState (values kept, nothing animated).
+// Stand-in of the Unity engine: UnityEngine.Animation, AnimationClip, AnimationEvent and AnimationState (values kept, nothing animated).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public sealed class AnimationClip : Object
 	{
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+	}
+
+	public sealed class AnimationEvent
+	{
+		public string functionName { get; set; }
 	}
 
 	public sealed class AnimationState

@@ -1,10 +1,13 @@
-// Stand-in of the Unity engine: UnityEngine.Animator (keeps the state and parameters it is given, animates nothing).
+// Stand-in of the Unity engine: UnityEngine.Animator (keeps the state and parameters it is given, animates nothing; the
+// events of a state's clip run when the state is entered).
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public class RuntimeAnimatorController : Object
 	{
+		// The clips of the controller's states, each named as its state.
+		public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
 	}
 
 	public class Animator : Behaviour
@@ -27,8 +30,19 @@ namespace UnityEngine
 			return true;
 		}
 
+		private string state;
+
+		// Entering a state runs its clip at once: the clip's events call their functions on the object (a state
+		// played again while it plays is not entered again).
 		public void Play(string stateName)
 		{
+			if (stateName == state)
+				return;
+			state = stateName;
+			AnimationClip clip = runtimeAnimatorController != null ? System.Array.Find(runtimeAnimatorController.animationClips, c => c.name == stateName) : null;
+			if (clip != null)
+				foreach (AnimationEvent animationEvent in clip.events)
+					gameObject.SendMessage(animationEvent.functionName, null, SendMessageOptions.DontRequireReceiver);
 		}
 
 		public void CrossFade(string stateName, float normalizedTransitionDuration)

@@ -2,9 +2,10 @@
  * Base of every window. A window is a child of the GUIManager and is shown by activating its
  * GameObject. Opening asks the CanOpen handlers first, closes the other windows unless the
  * settings say otherwise, and tells the GUIManager, which keeps the list of opened windows and the
- * backdrop. Closing asks TryClose unless forced, and deactivates the GameObject.
+ * backdrop. Closing asks TryClose unless forced, and deactivates the GameObject after the closing animation.
  */
 using System;
+using System.Collections;
 using Mimenia.SDK.Entities;
 using UnityEngine;
 
@@ -117,6 +118,18 @@ namespace Mimenia.SDK.GUI
 			GUIManager.Instance.WindowClosed(this);
 			OnClose();
 			MarkClosed();
+			if (!IsOpened && isActiveAndEnabled && animationTime > 0f)
+				StartCoroutine(Hide());
+			else if (!IsOpened)
+				gameObject.SetActive(false);
+		}
+
+		/// <summary>
+		/// The window is hidden once its closing animation has played, so what it started while closing still runs.
+		/// </summary>
+		private IEnumerator Hide()
+		{
+			yield return new WaitForSeconds(animationTime);
 			if (!IsOpened)
 				gameObject.SetActive(false);
 		}
