@@ -66,11 +66,14 @@ public static class Bubbles
 			Hide(group, _time);
 	}
 
+	/// <summary>
+	/// Hides the key's group under the node, or under the bubble node of the object given instead.
+	/// </summary>
 	public static void Hide(Transform _node, string _key = "", float _delay = 0f)
 	{
 		if (_node == null)
 			return;
-		var group = _node.Find(GroupName + _key);
+		var group = _node.Find(GroupName + _key) ?? _node.Find(NodeName + "/" + GroupName + _key);
 		if (group != null)
 			Hide(group.GetComponent<BubbleGroup>(), _delay);
 	}

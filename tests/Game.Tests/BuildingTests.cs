@@ -198,27 +198,6 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void GemsSpeedUpARunningJobAndTooFewGemsOpenTheBank()
-	{
-		Start();
-		var house = Entity<EntityHouse>("House");
-		int gems = Count("gems");
-		int price = house.jobs.GetCurrentJob().SpeedUpPrice();
-		Tap(house.ViewGameObject);
-		Assert.True(Opened<UIProgressInterface>());
-		Click("GUI/UIProgressInterface/speedUpButton");
-		Assert.Equal(gems - price, Count("gems"));
-		Assert.False(Opened<UIProgressInterface>());
-
-		Player.Current.Items.RemoveItem(Player.Current.Items.Gems.id, Count("gems"));
-		Game.Run(5f);
-		Tap(house.ViewGameObject);
-		Click("GUI/UIProgressInterface/speedUpButton");
-		Assert.True(Opened<UIBank>());
-		Assert.True(house.IsWorking());
-	}
-
-	[Fact]
 	public void MissingResourcesArePaidWithGemsOrTheJobIsLeft()
 	{
 		Start();

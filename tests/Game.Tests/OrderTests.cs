@@ -123,35 +123,37 @@ public class OrderTests
 	}
 
 	[Fact]
-	public void ScratchTrain()
+	public void ScratchFestival()
 	{
 		StartGame();
-		output.WriteLine("tasklist " + Quests.CheckTaskList(3) + " level " + Player.Current.level + " lists " + Quests.AllQuests.Count + " orders " + Quests.AllQuests.Sum(l => l.Orders.Count) + " q " + string.Join(",", QuestDatabase.Instance.entries.Select(e => e.name + ":" + Quests.IsPlayingOrComplete((QuestData)e))));
 		var done = (System.Collections.Generic.List<QuestData>)typeof(CBQuestManager).GetField("completeQuests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Quests);
 		foreach (QuestData e in QuestDatabase.Instance.entries) done.Add(e);
-		Game.Run(1);
-		output.WriteLine("tasklist " + Quests.CheckTaskList(3));
-		Tap("Players/Player/Entities/Railway");
-		Print(EngineHost.Find("GUI/UIRepairRailway"), 0);
-		Click("GUI/UIRepairRailway/okButton");
-		output.WriteLine("repaired " + Quests.TrainIsRepaired + " avail " + Train.instance.available + " pos " + Train.instance.transform.position);
-		Game.Run(20);
-		output.WriteLine("avail " + Train.instance.available + " pos " + Train.instance.transform.position);
-		Print(EngineHost.Find("Train"), 0);
-		foreach (var t in Quests.TrainQuest.tasks) Player.Current.Items.AddItem(t.Item.id, (int)t.Item.Count);
-		for (int i = 0; i < 5; i++) Tap("Train/wagon" + i);
-		output.WriteLine("timer " + Quests.currentTrainTimer + " bonus " + Quests.TrainBonus.Count + " avail " + Train.instance.available);
-		Game.Run(20);
-		Tap("Players/Player/Entities/Railway");
-		Print(EngineHost.Find("GUI/UISpeedUpTrain"), 0);
-		Click("GUI/UISpeedUpTrain/couseNowButton");
-		output.WriteLine("timer " + Quests.currentTrainTimer + " gems " + Player.Current.Items.Gems.Count);
-		Game.Run(20);
-		output.WriteLine("avail " + Train.instance.available);
-		Print(EngineHost.Find("Train"), 0);
-		int coins = Coins;
-		for (int i = 0; i < 5; i++) Tap("Train/wagon" + i);
-		output.WriteLine("coins " + coins + " -> " + Coins + " bonus " + Quests.TrainBonus.Count);
-		Print(EngineHost.Find("Train"), 0);
+		Tap("Players/Player/Entities/Festival");
+		Print(EngineHost.Find("GUI/UIRepairFestival"), 0);
+		Click("GUI/UIRepairFestival/okButton");
+		output.WriteLine("repaired " + Quests.FestivalIsRepaired);
+		Print(EngineHost.Find("GUI/FestivalFireworks"), 0);
+		Game.Run(3);
+		Tap("Players/Player/Entities/Festival");
+		Print(EngineHost.Find("GUI/UIFestivalInterface"), 0);
+		foreach (var t in Quests.FestivalQuest.tasks) Player.Current.Items.AddItem(t.Item.id, (int)t.Item.Count);
+		Click("GUI/UIFestivalInterface/okButton");
+		output.WriteLine("mult " + CBQuestManager.currentFestivalMultiplier);
+		Print(EngineHost.Find("Players/Player/Entities/Festival"), 0);
+		Print(EngineHost.Find("GUI/FestivalFireworks"), 0);
+		Game.Run(10);
+		Tap("Players/Player/Entities/Festival");
+		Print(EngineHost.Find("GUI/UIProgressFestival"), 0);
+		Click("GUI/UIProgressFestival/speedUpButton");
+		Print(EngineHost.Find("GUI/UIProgressFestival"), 0);
+		output.WriteLine("gems " + Player.Current.Items.Gems.Count);
+		var fe = Player.Current.Entities.GetEntity("Festival");
+		output.WriteLine("job " + fe.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>().GetCurrentJob() + " ser " + Prime31.Json.encode(fe.Serialize()));
+		EngineHost.Quit();
+		Game.Start(false);
+		output.WriteLine("mult " + CBQuestManager.currentFestivalMultiplier + " rep " + Quests.FestivalIsRepaired);
+		fe = Player.Current.Entities.GetEntity("Festival");
+		output.WriteLine("job " + fe.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>().GetCurrentJob() + " ser " + Prime31.Json.encode(fe.Serialize()));
+		Print(EngineHost.Find("Players/Player/Entities/Festival"), 0);
 	}
 }

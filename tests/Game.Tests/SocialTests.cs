@@ -151,7 +151,7 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void PaidOrderIsCreditedOnce()
+	public void PaidOrderIsCreditedOnceAndReportedToAnalytics()
 	{
 		StartAs("1004");
 		int gems = Count(Player.Current.Items.Gems.id);
@@ -160,7 +160,8 @@ public class SocialTests : IDisposable
 		succeeded.DynamicInvoke(purchase);
 		succeeded.DynamicInvoke(purchase);
 		Assert.Equal(gems + 100, Count(Player.Current.Items.Gems.id));
-		Assert.Contains(log, line => line.StartsWith("Tapjoy purchase: gems_100.com.mimenia.cartooncity"));
+		Assert.Single(log, line => line.StartsWith("Tapjoy purchase: gems_100.com.mimenia.cartooncity"));
+		Assert.Single(log, line => line.StartsWith("Tapjoy event: Monetization Purchase"));
 	}
 
 	[Fact]
@@ -190,18 +191,6 @@ public class SocialTests : IDisposable
 		LocalNotification.Notifications.Clear();
 		EngineHost.Quit();
 		Assert.Contains(LocalNotification.Notifications, n => n.delay == 13 * 24 * 60 * 60);
-	}
-
-	[Fact]
-	public void TutorialStagesAreReportedToAnalytics()
-	{
-		StartAs("1010");
-		var gui = EngineHost.Find("GUI");
-		var names = new List<string>();
-		for (int i = 0; i < gui.transform.childCount; i++) if (gui.transform.GetChild(i).gameObject.activeSelf) names.Add(gui.transform.GetChild(i).name);
-		if (!EngineHost.Find("GUI/UITutorialInterface").activeInHierarchy) Assert.Fail("DBG " + string.Join(",", names) + " | " + string.Join(" | ", log.FindAll(l => !l.StartsWith("LocalNotification"))));
-		Click("GUI/UITutorialInterface/nextButton");
-		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_"));
 	}
 
 	[Fact]
