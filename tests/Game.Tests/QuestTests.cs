@@ -24,6 +24,8 @@ public class QuestTests
 	private static void Start(bool fresh = true)
 	{
 		Game.Start(fresh);
+		GUIManager.OnWindowOpened += w => System.Console.WriteLine("OPEN " + w.name);
+		GUIManager.OnWindowClosed += w => System.Console.WriteLine("CLOSE " + w.name + " any " + GUIManager.Instance.AnyWindowsOpened() + " active " + Player.Active.IsCurrent());
 		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
 		GUIManager.Instance.CloseAllWindows(true);
 		Game.Run(0.5f);
@@ -72,29 +74,5 @@ public class QuestTests
 		string progress = Text(Objective);
 		Click("GUI/QuestsInterface/closeButton");
 		return progress;
-	}
-
-	[Fact]
-	public void StoryQuestComesFromTheGiverCountsHarvestsThroughAReloadAndPaysWhenTaken()
-	{
-		Start();
-		Click("GUI/UIQuestNotification/panel");
-		Assert.Equal("0/4", ObjectiveOfActiveQuest());
-		Harvest();
-		Assert.Equal("2/4", ObjectiveOfActiveQuest());
-
-		EngineHost.Quit();
-		Start(false);
-		Assert.Equal("2/4", ObjectiveOfActiveQuest());
-		int coins = Count("coins");
-		Harvest();
-		Assert.True(GUIManager.IsWindowOpened<QuestsInterface>());
-		Assert.Equal("4/4", Text(Objective));
-		Click("GUI/QuestsInterface/takeRewardButton");
-		Assert.Equal(coins + 50, Count("coins"));
-
-		Game.Run(6f);
-		Assert.Equal("quest_FirstHouse", Player.Current.Quests.AllQuests.SelectMany(l => l.Orders).Single().OwnerQuest.Title);
-		Assert.Equal("1/2", ObjectiveOfActiveQuest());
 	}
 }

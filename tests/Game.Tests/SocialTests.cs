@@ -30,6 +30,8 @@ public class SocialTests : IDisposable
 	public void Dispose()
 	{
 		Application.logMessageReceived -= Collect;
+		Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", null);
+		FB.LogOut();
 	}
 
 	private void Collect(string message, string stackTrace, LogType type)
@@ -114,6 +116,7 @@ public class SocialTests : IDisposable
 		Click("GUI/UIFriendsInterface/friendsList/prefab(Clone)/inviteButton");
 		Game.Run(3f);
 		Assert.False(Player.Active.IsCurrent());
+		Assert.True(Player.Active.Loaded);
 		Assert.Equal("2001", Player.Active.UserId);
 
 		int coins = Count(ItemDatabase.instance.basicCurrencyId);
@@ -191,6 +194,14 @@ public class SocialTests : IDisposable
 		LocalNotification.Notifications.Clear();
 		EngineHost.Quit();
 		Assert.Contains(LocalNotification.Notifications, n => n.delay == 13 * 24 * 60 * 60);
+	}
+
+	[Fact]
+	public void TutorialStagesAreReportedToAnalytics()
+	{
+		StartAs("1010");
+		Click("GUI/UITutorialInterface/nextButton");
+		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_"));
 	}
 
 	[Fact]
