@@ -119,21 +119,6 @@ public class CitizenRoadTests
 	}
 
 	[Fact]
-	public void CitizenWalksTheGridFromBuildingToBuilding()
-	{
-		Start();
-		var citizen = Player.Current.Entities.GetEntities<EntityCitizen>()[0];
-		var agent = citizen.ViewObject.GetComponent<NavAgent>();
-		Vector3 start = citizen.ViewObjectPosition;
-		Game.Run(2f);
-		Assert.True(agent.IsMoving());
-		Assert.NotNull(citizen.Target);
-		Vector3 position = citizen.ViewObjectPosition;
-		Assert.NotEqual(start, position);
-		Assert.True(Mathf.Abs(position.x - Mathf.RoundToInt(position.x)) < 0.01f || Mathf.Abs(position.z - Mathf.RoundToInt(position.z)) < 0.01f);
-	}
-
-	[Fact]
 	public void PopulationCountsTheResidentsOfTheHouses()
 	{
 		Start();

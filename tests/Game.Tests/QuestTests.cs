@@ -16,6 +16,7 @@ using Xunit;
 // Story quests, citizens' requests and achievements, driven as the player does.
 public class QuestTests
 {
+	static System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	private const string Farm = "Players/Player/Entities/WheatFarm";
 	private const string Citizen = "Players/Player/Entities/Citizen";
 	private const string Objective = "GUI/QuestsInterface/questItem/prefab(Clone)/countText";
@@ -24,8 +25,8 @@ public class QuestTests
 	private static void Start(bool fresh = true)
 	{
 		Game.Start(fresh);
-		GUIManager.OnWindowOpened += w => System.Console.WriteLine("OPEN " + w.name);
-		GUIManager.OnWindowClosed += w => System.Console.WriteLine("CLOSE " + w.name + " any " + GUIManager.Instance.AnyWindowsOpened() + " active " + Player.Active.IsCurrent());
+		GUIManager.OnWindowOpened += w => Log.Append("OPEN " + w.name);
+		GUIManager.OnWindowClosed += w => Log.Append("CLOSE " + w.name + " any " + GUIManager.Instance.AnyWindowsOpened() + " active " + Player.Active.IsCurrent());
 		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
 		GUIManager.Instance.CloseAllWindows(true);
 		Game.Run(0.5f);

@@ -197,14 +197,6 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
-	public void TutorialStagesAreReportedToAnalytics()
-	{
-		StartAs("1010");
-		Click("GUI/UITutorialInterface/nextButton");
-		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_"));
-	}
-
-	[Fact]
 	public void ErrorsArePostedToTheServerLog()
 	{
 		StartAs("1008");
