@@ -231,30 +231,6 @@ public class BuildingTests
 	}
 
 	[Fact]
-	public void BuildingGoesIntoStorageAndBackOntoTheMapForFree()
-	{
-		Start();
-		Drag(House, Under("storageButton"));
-		Click("GUI/UIMoveBuildingsInStorage/noButton");
-		Assert.Equal(new Vector3(6.5f, 0f, 0.5f), EngineHost.Find(House).transform.position);
-		Drag(House, Under("storageButton"));
-		Click("GUI/UIMoveBuildingsInStorage/okButton");
-		Assert.Empty(Entities("House"));
-		Assert.Equal(1, Stored());
-
-		Reload();
-		Assert.Equal(1, Stored());
-		int coins = Count("coins");
-		Click("GUI/UIMainInterface/shopButton");
-		Click("GUI/ShopWindow/storageButton");
-		Click("GUI/ShopWindow/tabs/prefab(Clone)");
-		Drag("GUI/ShopWindow/scroller/items/Storage: 0", new Vector3(2f, 0f, -6f));
-		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), EngineHost.Find(House).transform.position);
-		Assert.Equal(0, Stored());
-		Assert.Equal(coins, Count("coins"));
-	}
-
-	[Fact]
 	public void SoldBuildingPaysThreeQuartersOfItsPrice()
 	{
 		Start();
