@@ -27,6 +27,8 @@ public static class Game
 			SavePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		// A new run of the app: nothing loaded yet (a game without a save would read the last one loaded).
 		Mimenia.SDK.Networking.ServerDataTransfer.lastLoadedData = null;
+		typeof(Tutorials).GetField("current", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		((System.Collections.IList)typeof(Tutorials).GetField("Active", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		Directory.CreateDirectory(SavePath);
 		EngineHost.SetDataPath(SavePath);
 		GameStart.Start(GameStart.FindDataFolder());
