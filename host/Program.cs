@@ -79,7 +79,7 @@ public static class Program
 
 	// A drag to the world point: a UI object gets begin-drag, drag and end-drag as Unity's EventSystem sends them, a
 	// world object goes to the game's camera. The pointer ends over the point's screen position, where the UI
-	// that takes pointer-enter is told it is under the pointer before the finger lets go.
+	// that takes pointer-enter is told it is under the pointer; a frame later the finger lets go.
 	public static void Drag(GameObject target, Vector3 point)
 	{
 		Vector3 screen = GameCamera.instance.camera.WorldToScreenPoint(point);
@@ -98,6 +98,8 @@ public static class Program
 			foreach (IPointerEnterHandler handler in root.GetComponentsInChildren<IPointerEnterHandler>())
 				if (IsUnder(((Component)handler).transform as RectTransform, screen))
 					EventSystemStandIn.Hover(((Component)handler).gameObject, true);
+		// The finger is held a frame before it lets go, as in any real drag.
+		EngineHost.Step(FrameTime);
 		EngineHost.SetMouse(screen, false);
 		GameCamera.instance.Release(point);
 	}

@@ -198,6 +198,28 @@ public class BuildingTests
 	}
 
 	[Fact]
+	public void GemsSpeedUpARunningJobAndTooFewGemsOpenTheBank()
+	{
+		Start();
+		var house = Entity<EntityHouse>("House");
+		int gems = Count("gems");
+		int price = house.jobs.GetCurrentJob().SpeedUpPrice();
+		Tap(house.ViewGameObject);
+		Assert.True(Opened<UIProgressInterface>());
+		Click("GUI/UIProgressInterface/speedUpButton");
+		Assert.Equal(gems - price, Count("gems"));
+		Assert.False(Opened<UIProgressInterface>());
+		Assert.True(house.IsReady());
+
+		Player.Current.Items.RemoveItem(Player.Current.Items.Gems.id, Count("gems"));
+		Tap(house.ViewGameObject);
+		Tap(house.ViewGameObject);
+		Click("GUI/UIProgressInterface/speedUpButton");
+		Assert.True(Opened<UIBank>());
+		Assert.True(house.IsWorking());
+	}
+
+	[Fact]
 	public void MissingResourcesArePaidWithGemsOrTheJobIsLeft()
 	{
 		Start();
@@ -228,6 +250,31 @@ public class BuildingTests
 
 		Reload();
 		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), EngineHost.Find(House).transform.position);
+	}
+
+	[Fact]
+	public void BuildingGoesIntoStorageAndBackOntoTheMapForFree()
+	{
+		Start();
+		Drag(House, Under("storageButton"));
+		Click("GUI/UIMoveBuildingsInStorage/noButton");
+		Assert.Equal(new Vector3(6.5f, 0f, 0.5f), EngineHost.Find(House).transform.position);
+		Drag(House, Under("storageButton"));
+		Click("GUI/UIMoveBuildingsInStorage/okButton");
+		Assert.Empty(Entities("House"));
+		Assert.Equal(1, Stored());
+
+		Reload();
+		Assert.Equal(1, Stored());
+		int coins = Count("coins");
+		Click("GUI/UIMainInterface/shopButton");
+		Click("GUI/ShopWindow/storageButton");
+		Click("GUI/ShopWindow/tabs/prefab(Clone)");
+		Drag("GUI/ShopWindow/scroller/items/Storage: 0", new Vector3(2f, 0f, -6f));
+		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), Entity<EntityHouse>("House").ViewObjectPosition);
+		Assert.Single(EngineHost.Find("Players/Player/Entities").GetComponentsInChildren<MapObject>(), m => m.name == "House");
+		Assert.Equal(0, Stored());
+		Assert.Equal(coins, Count("coins"));
 	}
 
 	[Fact]

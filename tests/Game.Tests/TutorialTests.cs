@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 
 using Mimenia.SDK;
+using Mimenia.SDK.Items;
 using Mimenia.SDK.Tutorial;
 
 using UnityEngine;
@@ -170,35 +171,21 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void GoToJumpsOverTheStagesBetween()
+	public void GoToBackInABranchRunsItsStagesAgain()
 	{
 		int coins = 0;
 		var tutorial = Begin(t =>
 		{
-			var goTo = Add<TutorialActionGoTo>(t, t.Stages);
-			Add<TutorialActionGiveItem>(t, t.Stages).Items = new[] { new Mimenia.SDK.Items.Item(ItemDatabase.instance.basicCurrencyId, 7) };
-			goTo.Target = Add<TutorialActionPause>(t, t.Stages);
+			var line = Add<TutorialPrefab>(t, t.Stages);
+			var gift = Add<TutorialActionGiveItem>(t, line.Stages);
+			gift.Items = new[] { new Item(ItemDatabase.instance.basicCurrencyId, 7) };
+			Wait(t, line.Stages, 1f);
+			Add<TutorialActionGoTo>(t, line.Stages).Target = gift;
 			coins = Count("coins");
 		});
 
-		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
-		Assert.Equal(coins, Count("coins"));
-		tutorial.Stop();
-	}
-
-	[Fact]
-	public void WaitHoldsTheTutorialForItsSeconds()
-	{
-		var tutorial = Begin(t =>
-		{
-			Wait(t, t.Stages, 2f);
-			Add<TutorialActionPause>(t, t.Stages);
-		});
-
-		Game.Run(1.5f);
-		Assert.IsType<TutorialActionWait>(tutorial.currentStage);
-		Game.Run(1f);
-		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		Game.Run(2.5f);
+		Assert.Equal(coins + 3 * 7, Count("coins"));
 		tutorial.Stop();
 	}
 
