@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 using Xunit.Abstractions;
 
-public class OrderTests
+public partial class OrderTests
 {
 	private const string Station = "Players/Player/Entities/DeliveryStation";
 	private const string Car = Station + "/car(Clone)";
