@@ -9,6 +9,9 @@ using Xunit;
 // The delivery station, the railway, the festival and the tourist zone.
 public partial class OrderTests
 {
+	private const string Railway = "Players/Player/Entities/Railway";
+	private const string Farm = "Players/Player/Entities/WheatFarm";
+
 	[Fact]
 	public void DeliveryStationIsRepairedThenSendsTheCarWithAnOrderAndPaysItsReward()
 	{
@@ -47,5 +50,67 @@ public partial class OrderTests
 		Game.Start(false);
 		Assert.True(Quests.DeliveryRepaired);
 		Assert.Equal(names, Quests.CarQuests.Select(q => q.Name));
+	}
+
+	[Fact]
+	public void RailwayIsRepairedThenItsLoadedTrainLeavesIsCalledBackWithGemsAndBringsTheRewards()
+	{
+		StartGame();
+		FinishFirstQuest();
+		int coins = Coins;
+		Tap(Railway);
+		Assert.True(Shown("GUI/UIRepairRailway"));
+		Click("GUI/UIRepairRailway/okButton");
+		Assert.True(Quests.TrainIsRepaired);
+		Assert.Equal(coins - 200, Coins);
+
+		Game.Run(30);
+		Assert.True(Train.instance.available);
+		Stock(Quests.TrainQuest);
+		for (int i = 0; i < Train.instance.Carriages.Length; i++)
+			Tap("Train/wagon" + i);
+		Assert.False(Train.instance.available);
+		int reward = Quests.TrainBonus.SelectMany(r => r).Where(r => r.id == Player.Current.Items.Coins.id).Sum(r => (int)r.Count);
+		Assert.True(reward > 0);
+
+		Game.Run(10);
+		Tap(Railway);
+		Assert.True(Shown("GUI/UISpeedUpTrain"));
+		int gems = (int)Player.Current.Items.Gems.Count;
+		int price = int.Parse(Text("GUI/UISpeedUpTrain/speedUpPriceText"));
+		Click("GUI/UISpeedUpTrain/couseNowButton");
+		Assert.Equal(gems - price, (int)Player.Current.Items.Gems.Count);
+		Game.Run(40);
+		Assert.True(Train.instance.available);
+
+		coins = Coins;
+		for (int i = 0; i < Train.instance.Carriages.Length; i++)
+			Tap("Train/wagon" + i);
+		Game.Run(2);
+		Assert.Empty(Quests.TrainBonus);
+		Assert.True(Coins >= coins + reward);
+
+		var tasks = Quests.TrainQuest.tasks.Select(t => t.Item.id + "x" + t.Item.Count).ToList();
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.True(Quests.TrainIsRepaired);
+		Assert.Equal(tasks, Quests.TrainQuest.tasks.Select(t => t.Item.id + "x" + t.Item.Count));
+	}
+
+	// The level reached in the tutorial shown, then the story's first quest (four wheat from the farm) taken, played
+	// and paid: the railway waits for it.
+	private static void FinishFirstQuest()
+	{
+		Click("GUI/UILevelUpInterface/closeButton");
+		Click("GUI/UIQuestNotification");
+		for (int i = 0; i < 2; i++)
+		{
+			Tap(Farm);
+			Program.Drag(EngineHost.Find("GUI/UIProductionInterface/RecieptItems/prefab(Clone)"), new Vector3(0f, 0f, 6f));
+			Game.Run(16f);
+			Tap(Farm);
+		}
+		Click("GUI/QuestsInterface/takeRewardButton");
+		Game.Run(3);
 	}
 }
