@@ -353,7 +353,10 @@ public class GameCamera : MonoBehaviour
 	private void DragMove(Vector3 _point)
 	{
 		if (dragged == null)
+		{
 			Show(_point);
+			Festival.UpdateSwipe();
+		}
 		else if (Map.instance.DragTo(_point) && onDragCellProgress != null)
 			onDragCellProgress();
 	}

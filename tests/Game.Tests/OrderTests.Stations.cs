@@ -1,6 +1,7 @@
 using System.Linq;
 
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 
 using UnityEngine;
 
@@ -11,6 +12,7 @@ public partial class OrderTests
 {
 	private const string Railway = "Players/Player/Entities/Railway";
 	private const string Farm = "Players/Player/Entities/WheatFarm";
+	private const string Fest = "Players/Player/Entities/Festival";
 
 	[Fact]
 	public void DeliveryStationIsRepairedThenSendsTheCarWithAnOrderAndPaysItsReward()
@@ -95,6 +97,49 @@ public partial class OrderTests
 		Game.Start(false);
 		Assert.True(Quests.TrainIsRepaired);
 		Assert.Equal(tasks, Quests.TrainQuest.tasks.Select(t => t.Item.id + "x" + t.Item.Count));
+	}
+
+	[Fact]
+	public void FestivalIsRepairedStartedForItsItemsSpedUpWithGemsAndShowsFireworksOnSwipes()
+	{
+		StartGame();
+		FinishFirstQuest();
+		int coins = Coins;
+		Tap(Fest);
+		Assert.True(Shown("GUI/UIRepairFestival"));
+		Click("GUI/UIRepairFestival/okButton");
+		Assert.True(Quests.FestivalIsRepaired);
+		Assert.Equal(coins - 150, Coins);
+		Game.Run(3);
+
+		Tap(Fest);
+		Assert.True(Shown("GUI/UIFestivalInterface"));
+		Stock(Quests.FestivalQuest);
+		Click("GUI/UIFestivalInterface/okButton");
+		var jobs = Player.Current.Entities.GetEntity("Festival").GetData<ComponentJobQueueData>();
+		Assert.NotNull(jobs.GetCurrentJob());
+		Assert.Equal(Quests.festivalMultiplier, CBQuestManager.currentFestivalMultiplier);
+		Assert.True(Shown("GUI/FestivalFireworks"));
+
+		Game.Run(3);
+		Tap(Fest);
+		Assert.True(Shown("GUI/UIProgressFestival"));
+		int gems = (int)Player.Current.Items.Gems.Count;
+		int time = jobs.GetCurrentJob().Timer;
+		Click("GUI/UIProgressFestival/speedUpButton");
+		Assert.Equal(gems - Quests.FestivalSpeedUp, (int)Player.Current.Items.Gems.Count);
+		Assert.InRange(jobs.GetCurrentJob().Timer, time + Quests.addedFestivalTime - 2, time + Quests.addedFestivalTime);
+
+		Game.Run(3);
+		Assert.False(Shown("GUI/FestivalFireworks"));
+		for (int i = 0; i < 10; i++)
+			Program.Drag(EngineHost.Find("Train"), new Vector3(i, 0f, 0f));
+		Assert.True(Shown("GUI/FestivalFireworks"));
+
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.NotNull(Player.Current.Entities.GetEntity("Festival").GetData<ComponentJobQueueData>().GetCurrentJob());
+		Assert.Equal(Quests.festivalMultiplier, CBQuestManager.currentFestivalMultiplier);
 	}
 
 	// The level reached in the tutorial shown, then the story's first quest (four wheat from the farm) taken, played
