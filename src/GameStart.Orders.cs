@@ -31,6 +31,7 @@ public static partial class GameStart
 		}
 
 		CreateTrain();
+		CreateTouristZone();
 	}
 
 	// The train copies its wagon for the others; each wagon's opening shows its reward and gives it.

@@ -109,6 +109,12 @@ public class UIShopInTouristZoneInterface : WindowBase
         StopAllCoroutines();
     }
 
+    public override bool Open(Mimenia.SDK.Entities.EntityBase _entity)
+    {
+        Show((EntityCustomer)_entity);
+        return IsOpened;
+    }
+
     public static void Show(EntityCustomer entity)
     {
         var instance = GUIManager.Instance.GetWindow<UIShopInTouristZoneInterface>();

@@ -13,6 +13,7 @@ public partial class OrderTests
 	private const string Railway = "Players/Player/Entities/Railway";
 	private const string Farm = "Players/Player/Entities/WheatFarm";
 	private const string Fest = "Players/Player/Entities/Festival";
+	private const string Tourist = "Players/Player/Entities/Tourist";
 
 	[Fact]
 	public void DeliveryStationIsRepairedThenSendsTheCarWithAnOrderAndPaysItsReward()
@@ -140,6 +141,34 @@ public partial class OrderTests
 		Game.Start(false);
 		Assert.NotNull(Player.Current.Entities.GetEntity("Festival").GetData<ComponentJobQueueData>().GetCurrentJob());
 		Assert.Equal(Quests.festivalMultiplier, CBQuestManager.currentFestivalMultiplier);
+	}
+
+	[Fact]
+	public void TouristIsServedInTheTouristShopPaysAndComesBackWithANewRequest()
+	{
+		StartGame();
+		var tourist = (EntityCustomer)Player.Current.Entities.GetEntity("Tourist");
+		Assert.True(tourist.IsWaitingForQuest);
+		var quest = tourist.Quest;
+		foreach (var task in quest.tasks)
+			Player.Current.Items.AddItem(task.itemID, task.itemCount);
+		int coins = Coins;
+		int reward = quest.rewards.Where(r => r.itemID == Player.Current.Items.Coins.id).Sum(r => r.itemCount);
+		Tap(Tourist);
+		Assert.True(Shown("GUI/UIShopInTouristZoneInterface"));
+		Program.Drag(EngineHost.Find("GUI/UIShopInTouristZoneInterface/taskItems/prefab(Clone)"), new Vector3(4f, 0f, -7f));
+		Game.Run(1);
+		Assert.Equal(coins + reward, Coins);
+		Assert.Null(tourist.Quest);
+		Assert.False(Shown("GUI/UIShopInTouristZoneInterface"));
+
+		Game.Run(150);
+		Assert.True(tourist.IsWaitingForQuest);
+		var tasks = tourist.Quest.tasks.Select(t => t.itemID + "x" + t.itemCount).ToList();
+		EngineHost.Quit();
+		Game.Start(false);
+		tourist = (EntityCustomer)Player.Current.Entities.GetEntity("Tourist");
+		Assert.Equal(tasks, tourist.Quest.tasks.Select(t => t.itemID + "x" + t.itemCount));
 	}
 
 	// The level reached in the tutorial shown, then the story's first quest (four wheat from the farm) taken, played
