@@ -16,7 +16,6 @@ using Xunit;
 // Story quests, citizens' requests and achievements, driven as the player does.
 public class QuestTests
 {
-	static System.Text.StringBuilder Log = new System.Text.StringBuilder();
 	private const string Farm = "Players/Player/Entities/WheatFarm";
 	private const string Citizen = "Players/Player/Entities/Citizen";
 	private const string Objective = "GUI/QuestsInterface/questItem/prefab(Clone)/countText";
@@ -25,10 +24,8 @@ public class QuestTests
 	private static void Start(bool fresh = true)
 	{
 		Game.Start(fresh);
-		GUIManager.OnWindowOpened += w => Log.Append("OPEN " + w.name);
-		GUIManager.OnWindowClosed += w => Log.Append("CLOSE " + w.name + " any " + GUIManager.Instance.AnyWindowsOpened() + " active " + Player.Active.IsCurrent());
 		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
-		GUIManager.Instance.CloseAllWindows(true);
+		UITutorialInterface.Hide();
 		Game.Run(0.5f);
 	}
 
@@ -71,9 +68,33 @@ public class QuestTests
 
 	private static string ObjectiveOfActiveQuest()
 	{
-		Click("GUI/UIActiveQuest/questGuiList/prefab(Clone)/button");
+		Click("GUI/questGuiList/prefab(Clone)/button");
 		string progress = Text(Objective);
 		Click("GUI/QuestsInterface/closeButton");
 		return progress;
+	}
+
+	[Fact]
+	public void StoryQuestComesFromTheGiverCountsHarvestsThroughAReloadAndPaysWhenTaken()
+	{
+		Start();
+		Click("GUI/UIQuestNotification/panel");
+		Assert.Equal("0/4", ObjectiveOfActiveQuest());
+		Harvest();
+		Assert.Equal("2/4", ObjectiveOfActiveQuest());
+
+		EngineHost.Quit();
+		Start(false);
+		Assert.Equal("2/4", ObjectiveOfActiveQuest());
+		Harvest();
+		Assert.True(GUIManager.IsWindowOpened<QuestsInterface>());
+		Assert.Equal("4/4", Text(Objective));
+		int coins = Count("coins");
+		Click("GUI/QuestsInterface/takeRewardButton");
+		Assert.Equal(coins + 50, Count("coins"));
+
+		Game.Run(6f);
+		Assert.Equal("quest_FirstHouse", Player.Current.Quests.AllQuests.SelectMany(l => l.Orders).Single().OwnerQuest.Title);
+		Assert.Equal("1/2", ObjectiveOfActiveQuest());
 	}
 }
