@@ -19,6 +19,9 @@ public class QuestTests
 	private const string Farm = "Players/Player/Entities/WheatFarm";
 	private const string Citizen = "Players/Player/Entities/Citizen";
 	private const string Objective = "GUI/QuestsInterface/questItem/prefab(Clone)/countText";
+	private const string Task = "GUI/UIMobsInterface/taskItems/prefab(Clone)";
+	private const string AchievementBubble = "Players/Player/Entities/TownHall/BubbleNode/Bubbles /iconPrefab(Clone)";
+	private const string Achievement = "GUI/UIAchievementInterface/achievementList/prefab(Clone)";
 
 	// A new city (or the saved one again) with the welcome tutorial put aside and its dialog closed.
 	private static void Start(bool fresh = true)
@@ -29,9 +32,14 @@ public class QuestTests
 		Game.Run(0.5f);
 	}
 
+	private static int Id(string item)
+	{
+		return ItemDatabase.instance.entries.Find(e => e.name == item).id;
+	}
+
 	private static int Count(string item)
 	{
-		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
+		return Player.Current.Items.ItemCount(Id(item));
 	}
 
 	private static string Text(string path)
@@ -96,5 +104,44 @@ public class QuestTests
 		Game.Run(6f);
 		Assert.Equal("quest_FirstHouse", Player.Current.Quests.AllQuests.SelectMany(l => l.Orders).Single().OwnerQuest.Title);
 		Assert.Equal("1/2", ObjectiveOfActiveQuest());
+	}
+
+	[Fact]
+	public void CitizenRefusesAHandOverWithoutTheItemsAndPaysWhenHandedThem()
+	{
+		Start();
+		var citizen = Player.Current.Entities.GetEntities<EntityCitizen>().Single();
+		var needs = citizen.Quest.tasks.ConvertAll(t => (Item)t);
+		int reward = citizen.Quest.rewards.Where(r => r.itemID == Id("coins")).Sum(r => r.itemCount);
+		Tap(Citizen);
+		Drag(Task, citizen.ViewObjectPosition);
+		Assert.True(GUIManager.IsWindowOpened<UINeedResourcesInterface>());
+		Assert.NotNull(citizen.Quest);
+		Click("GUI/UINeedResourcesInterface/closeButton");
+
+		Player.Current.Items.AddItems(needs);
+		int coins = Count("coins");
+		Tap(Citizen);
+		Drag(Task, citizen.ViewObjectPosition);
+		Assert.False(GUIManager.IsWindowOpened<UIMobsInterface>());
+		Assert.Null(citizen.Quest);
+		Assert.Equal(coins + reward, Count("coins"));
+		Assert.All(needs, n => Assert.Equal(0, Player.Current.Items.ItemCount(n.id)));
+	}
+
+	[Fact]
+	public void AchievementCountsHarvestsThroughAReloadAndPaysFromItsWindow()
+	{
+		Start();
+		Harvest();
+		EngineHost.Quit();
+		Start(false);
+		int coins = Count("coins");
+		Tap(AchievementBubble);
+		Assert.Equal("2/2", Text(Achievement + "/countText"));
+		Click(Achievement);
+		Assert.Equal(coins + 50, Count("coins"));
+		Assert.Equal("0/10", Text(Achievement + "/countText"));
+		Assert.Null(EngineHost.Find(AchievementBubble));
 	}
 }
