@@ -36,6 +36,8 @@ public static class Program
 				Console.WriteLine("error: " + e.Message);
 			}
 			Run(FrameTime);
+			if (EngineHost.QuitRequested)
+				break;
 		}
 		EngineHost.Quit();
 		return 0;

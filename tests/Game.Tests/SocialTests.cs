@@ -185,6 +185,21 @@ public class SocialTests : IDisposable
 		LoadedFile banner = Assert.Single(BannerRouter.banners);
 		Assert.Equal("More city games", banner.GetValue(FileParam.DESCR));
 		Assert.Equal(8, banner.asTexture.width);
+
+		// The back key on the city shows the banner on the exit screen; a tap on it opens its link.
+		EngineHost.PressKey(KeyCode.Escape);
+		Game.Run(0.5f);
+		Assert.Equal("More city games", EngineHost.Find("GUI/BannerRouterWindow/bannerButton/text").GetComponent<UnityEngine.UI.Text>().text);
+		Click("GUI/BannerRouterWindow/bannerButton");
+		Assert.Contains("Application.OpenURL: market://details?id=com.example.othergame", log);
+	}
+
+	[Fact]
+	public void TutorialStagesAreReportedToAnalytics()
+	{
+		Game.Start();
+		Click("GUI/UITutorialInterface/nextButton");
+		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_welcome"));
 	}
 
 	[Fact]

@@ -32,6 +32,13 @@ namespace Mimenia.SDK.GUI
 			Instance = this;
 		}
 
+		// The device's back key on the city: the exit screen, which shows a banner before the app quits.
+		private void Update()
+		{
+			if (Input.GetKeyDown(KeyCode.Escape) && !AnyWindowsOpened())
+				OpenWindow<BannerRouter.BannerRouterWindow>();
+		}
+
 		public T GetWindow<T>() where T : WindowBase
 		{
 			return (T)GetWindow(typeof(T));
