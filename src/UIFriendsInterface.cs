@@ -66,5 +66,7 @@ public class UIFriendsInterface : WindowBase {
     public override void OnClose() {
         Player.OnActiveChanged -= PlayerOnOnActiveChanged;
         closeButton.onClick.RemoveAllListeners();
+        facebookButton.onClick.RemoveAllListeners();
+        addButton.onClick.RemoveAllListeners();
     }
 }

@@ -89,7 +89,7 @@ public class SocialTests : IDisposable
 		Assert.False(EngineHost.Find("GUI/UIFriendsInterface/facebookButtonHolder").activeSelf);
 		Assert.Equal("Ann", EngineHost.Find("GUI/UIFriendsInterface/friendsList/prefab(Clone)/name").GetComponent<UnityEngine.UI.Text>().text);
 		Click("GUI/UIFriendsInterface/addButton");
-		Assert.Contains("FB.AppRequest: Please Help!", log);
+		Assert.Single(log, line => line == "FB.AppRequest: Please Help!");
 	}
 
 	[Fact]
