@@ -90,6 +90,9 @@ public class TutorialTests
 		Next();
 		Assert.Equal(gems + 5, Count("gems"));
 		Assert.Equal(2, Player.Current.level);
+		// The tutorial goes on when the exp bar has run to the new level.
+		Assert.Null(Dialog());
+		Game.Run(3f);
 		Assert.Equal("Build, produce and grow your town. Good luck!", Dialog());
 		Next();
 		Assert.False(Welcome.IsPlaying());
