@@ -1,0 +1,86 @@
+using System.Linq;
+
+using Mimenia.SDK;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.Tutorial;
+
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+using Xunit;
+
+// The remaining screens: the warehouse extension, hints, the promotion windows and the developer's hotkeys.
+public class ExtraScreenTests
+{
+	private const string ExtendItem = "GUI/UIExtendStorageInterface/items/prefab(Clone)";
+
+	// A new city (or the saved one again) with the welcome tutorial and its window put aside.
+	private static void Start(bool fresh = true)
+	{
+		Game.Start(fresh);
+		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
+		UITutorialInterface.Hide();
+		Game.Run(0.5f);
+	}
+
+	private static int Count(string item)
+	{
+		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
+	}
+
+	private static string Text(string path)
+	{
+		return EngineHost.Find(path).GetComponent<Text>().text;
+	}
+
+	private static void Click(string path)
+	{
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
+		Game.Run(1f);
+	}
+
+	private static void Key(KeyCode key)
+	{
+		EngineHost.PressKey(key);
+		Game.Run(1f);
+	}
+
+	// From the storage window to the extension window.
+	private static void OpenExtension()
+	{
+		Click("GUI/UIMainInterface/shopButton");
+		Click("GUI/ShopWindow/storageButton");
+		Click("GUI/ShopWindow/storageProgress/extendStorageButton");
+		Assert.True(GUIManager.IsWindowOpened<UIExtendStorageInterface>());
+	}
+
+	[Fact]
+	public void WarehouseExtendsForItsItemsAndStaysExtendedAfterReload()
+	{
+		Start();
+		OpenExtension();
+		Assert.Equal("increase_space 80", Text("GUI/UIExtendStorageInterface/text"));
+		Assert.Equal("2/1", Text(ExtendItem + "/countText"));
+		Click("GUI/UIExtendStorageInterface/extendButton");
+		Assert.Equal(80, Player.Current.Items.Size);
+		Assert.Equal(1, Count("axe"));
+
+		EngineHost.Quit();
+		Start(false);
+		Assert.Equal(80, Player.Current.Items.Size);
+		OpenExtension();
+		Assert.Equal("1/2", Text(ExtendItem + "/countText"));
+	}
+
+	[Fact]
+	public void WarehouseExtensionWithoutTheItemsAsksForGemsAndKeepsTheSize()
+	{
+		Start();
+		Player.Current.Items.RemoveItem(ItemDatabase.instance.entries.Find(e => e.name == "axe").id, 2);
+		OpenExtension();
+		Click("GUI/UIExtendStorageInterface/extendButton");
+		Assert.True(GUIManager.IsWindowOpened<UINeedResourcesInterface>());
+		Assert.Equal(60, Player.Current.Items.Size);
+	}
+}
