@@ -83,4 +83,34 @@ public class ExtraScreenTests
 		Assert.True(GUIManager.IsWindowOpened<UINeedResourcesInterface>());
 		Assert.Equal(60, Player.Current.Items.Size);
 	}
+
+	[Fact]
+	public void ItemAndDecorationHintsShowWhatTheyAreAbout()
+	{
+		Start();
+		OpenExtension();
+		Click(ExtendItem + "/ImageButton");
+		Assert.True(GUIManager.IsWindowOpened<UIItemHInt>());
+		Assert.Equal("Axe", Text("GUI/UIItemHInt/titleText"));
+
+		GUIManager.Instance.CloseAllWindows(true);
+		GameCamera.instance.Tap(EngineHost.Find("Players/Player/Entities/Fountain"));
+		Game.Run(1f);
+		Assert.True(GUIManager.IsWindowOpened<UIDecorHint>());
+		Assert.Equal("+10%", Text("GUI/UIDecorHint/componentsItems/prefab(Clone)/countText"));
+	}
+
+	[Fact]
+	public void HouseBeyondThePopulationLimitShowsTheNeedPeopleHint()
+	{
+		Start();
+		foreach (var point in new[] { new Vector3(2f, 0f, -6f), new Vector3(-2f, 0f, -6f), new Vector3(6f, 0f, -6f), new Vector3(-8f, 0f, -6f), new Vector3(2f, 0f, -2f), new Vector3(-2f, 0f, -2f) })
+		{
+			Click("GUI/UIMainInterface/shopButton");
+			Program.Drag(EngineHost.Find("GUI/ShopWindow/scroller/items/Shop: House"), point);
+			Game.Run(1f);
+		}
+		Assert.True(GUIManager.IsWindowOpened<NeedPeopleMessages>());
+		Assert.Equal(500, Count("coins"));
+	}
 }
