@@ -22,5 +22,7 @@ public class UISuperOfferInterface : WindowBase
 
     private void BuyDiamondsNow()
     {
+        Close(false);
+        UIBank.ShowGem("Super Offer");
     }
 }

@@ -113,4 +113,27 @@ public class ExtraScreenTests
 		Assert.True(GUIManager.IsWindowOpened<NeedPeopleMessages>());
 		Assert.Equal(500, Count("coins"));
 	}
+
+	[Fact]
+	public void PromotionButtonsOpenTheirWindowsAndTheWheelSpinsOncePerOpening()
+	{
+		Start();
+		Click("GUI/UIMainInterface/UIGiftInterfaceButton");
+		Assert.True(GUIManager.IsWindowOpened<UIGiftInterface>());
+		Click("GUI/UIMainInterface/UISuperOfferInterfaceButton");
+		Click("GUI/UISuperOfferInterface/buyNowButton");
+		Assert.True(GUIManager.IsWindowOpened<UIBank>());
+		Assert.Equal(10, Count("gems"));
+
+		Click("GUI/UIMainInterface/UIRouletteButton");
+		var wheel = EngineHost.Find("GUI/UIRoulette/roll").GetComponent<HingeJoint2D>();
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find("GUI/UIRoulette/rollButton")));
+		Game.Run(0.5f);
+		Assert.True(wheel.useMotor);
+		Game.Run(1f);
+		Assert.False(wheel.useMotor);
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find("GUI/UIRoulette/rollButton2")));
+		Game.Run(0.1f);
+		Assert.False(wheel.useMotor);
+	}
 }
