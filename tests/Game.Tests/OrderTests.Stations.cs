@@ -53,6 +53,12 @@ public partial class OrderTests
 		Game.Start(false);
 		Assert.True(Quests.DeliveryRepaired);
 		Assert.Equal(names, Quests.CarQuests.Select(q => q.Name));
+		Tap(Car);
+		Stock(Quests.CarQuests[0]);
+		Click("GUI/UICarQuests/SendButton");
+		Game.Run(5);
+		Tap(Car);
+		Assert.True(Shown("GUI/UIProgressDelivery"));
 	}
 
 	[Fact]
