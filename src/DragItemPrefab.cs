@@ -15,6 +15,7 @@ public class DragItemPrefab : ItemPrefab, IBeginDragHandler, IDragHandler, IEndD
 	public int ItemId { get; private set; }
 
 	private Vector3 startPosition;
+	private Item need;
 
 	public override void Init(int id, string count)
 	{
@@ -32,14 +33,20 @@ public class DragItemPrefab : ItemPrefab, IBeginDragHandler, IDragHandler, IEndD
 	}
 
 	/// <summary>
-	/// A task item: shows stock against need and reports the item as needed.
+	/// A task item: shows stock against need and reports what the task items of its list need so far.
 	/// </summary>
 	public DragItemPrefab Init(Item _item, Action<List<Item>> _onNeeds)
 	{
 		base.Init(_item);
 		ItemId = _item.id;
+		need = _item;
 		if (_onNeeds != null)
-			_onNeeds(new List<Item> { _item });
+		{
+			var needs = new List<Item>();
+			foreach (DragItemPrefab cell in transform.parent.GetComponentsInChildren<DragItemPrefab>())
+				needs.Add(cell.need);
+			_onNeeds(needs);
+		}
 		return this;
 	}
 

@@ -156,6 +156,7 @@ public partial class OrderTests
 		var tourist = (EntityCustomer)Player.Current.Entities.GetEntity("Tourist");
 		Assert.True(tourist.IsWaitingForQuest);
 		var quest = tourist.Quest;
+		var stock = quest.tasks.ToDictionary(t => t.itemID, t => Player.Current.Items.ItemCount(t.itemID));
 		foreach (var task in quest.tasks)
 			Player.Current.Items.AddItem(task.itemID, task.itemCount);
 		int coins = Coins;
@@ -165,6 +166,7 @@ public partial class OrderTests
 		Program.Drag(EngineHost.Find("GUI/UIShopInTouristZoneInterface/taskItems/prefab(Clone)"), new Vector3(4f, 0f, -7f));
 		Game.Run(1);
 		Assert.Equal(coins + reward, Coins);
+		Assert.All(quest.tasks, t => Assert.Equal(stock[t.itemID], Player.Current.Items.ItemCount(t.itemID)));
 		Assert.Null(tourist.Quest);
 		Assert.False(Shown("GUI/UIShopInTouristZoneInterface"));
 
