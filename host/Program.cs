@@ -127,7 +127,7 @@ public static class Program
 			EngineHost.Step(FrameTime);
 	}
 
-	// The host's display: the active objects under an object, with their texts.
+	// The host's display: the active objects under an object, with their texts and, for world objects, their places.
 	private static void Print(GameObject target, int depth)
 	{
 		if (!target.activeInHierarchy)
@@ -139,7 +139,9 @@ public static class Program
 		TextMesh mesh = target.GetComponent<TextMesh>();
 		if (mesh != null)
 			text = mesh.text;
-		Console.WriteLine(new string(' ', depth * 2) + target.name + (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", "\\n") + "\""));
+		Transform parent = target.transform.parent;
+		string place = target.transform is RectTransform || (parent != null && parent.position == target.transform.position) ? "" : " at " + target.transform.position;
+		Console.WriteLine(new string(' ', depth * 2) + target.name + place + (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", "\\n") + "\""));
 		for (int i = 0; i < target.transform.childCount; i++)
 			Print(target.transform.GetChild(i).gameObject, depth + 1);
 	}

@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// A category tab of the shop or the storage: icon, background, a label (the category name, or the
-/// number of new items) and a click that reports the tab's index. The selected tab is lit.
+/// number of new items) and a click that reports the tab's index, after which the tab is named. The
+/// selected tab is lit.
 /// </summary>
 [RequireComponent(typeof(Button))]
 public class TabItem : MonoBehaviour
@@ -42,6 +43,7 @@ public class TabItem : MonoBehaviour
 		background.sprite = _tabImage;
 		label.text = _name;
 		index = _index;
+		name = "tab" + _index;
 		onClick = _onClick;
 		Reset(_selected);
 	}

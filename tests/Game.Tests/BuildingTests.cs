@@ -269,7 +269,7 @@ public class BuildingTests
 		int coins = Count("coins");
 		Click("GUI/UIMainInterface/shopButton");
 		Click("GUI/ShopWindow/storageButton");
-		Click("GUI/ShopWindow/tabs/prefab(Clone)");
+		Click("GUI/ShopWindow/tabs/tab0");
 		Drag("GUI/ShopWindow/scroller/items/Storage: 0", new Vector3(2f, 0f, -6f));
 		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), Entity<EntityHouse>("House").ViewObjectPosition);
 		Assert.Single(EngineHost.Find("Players/Player/Entities").GetComponentsInChildren<MapObject>(), m => m.name == "House");

@@ -119,12 +119,75 @@ public class CitizenRoadTests
 	}
 
 	[Fact]
-	public void PopulationCountsTheResidentsOfTheHouses()
+	public void FencedHouseYieldsTheFenceCoinBonus()
 	{
 		Start();
-		int houses = Player.Current.Entities.GetEntities<EntityHouse>().Count;
-		Assert.True(houses > 0);
-		Assert.Equal(4 * houses, Player.Current.Population.Value);
-		Assert.Equal((4 * houses).ToString(), EngineHost.Find("GUI/UIMainInterface/peopleCount").GetComponent<Text>().text);
+		var house = EngineHost.Find("Players/Player/Entities/House");
+		Game.Run(30f);
+		int coins = Coins;
+		Tap(house);
+		Assert.Equal(coins + 10, Coins);
+
+		Buy(DecorationTab, "Fence", house.transform.position);
+		Game.Run(30f);
+		coins = Coins;
+		Tap(house);
+		Assert.Equal(coins + 11, Coins);
+	}
+
+	[Fact]
+	public void NewHouseGetsAPathToTheNearestRoad()
+	{
+		Start();
+		Buy(RoadTab, "Highway", new Vector3(6f, 0f, -6f));
+		Tap(Map.instance.CurrenltyDragged.gameObject);
+		Buy(0, "House", new Vector3(2f, 0f, -6f));
+
+		Assert.Equal(2, Tiles("Path"));
+		Assert.Equal(Mimenia.SDK.Road.Path.PathTag, AstarPath.active.astarData.gridGraph.GetNearest(new Vector3(5f, 0f, -6f)).Tag);
+	}
+
+	[Fact]
+	public void CitizenWalksTheGridFromBuildingToBuilding()
+	{
+		Start();
+		var citizen = Player.Current.Entities.GetEntities<EntityCitizen>()[0];
+		EntityBase target = null;
+		int reached = 0;
+		bool onGrid = false;
+		for (int i = 0; i < 240 && reached < 2; i++)
+		{
+			Game.Run(0.25f);
+			var view = citizen.ViewObject;
+			onGrid |= view != null && view.GetComponent<NavAgent>().IsMoving();
+			if (view != null && citizen.Target != null)
+				target = citizen.Target;
+			else if (target != null)
+			{
+				if (view == null || (view.transform.position - target.ViewObjectPosition).magnitude < 3f)
+					reached++;
+				target = null;
+			}
+		}
+		Assert.True(onGrid);
+		Assert.Equal(2, reached);
+	}
+
+	[Fact]
+	public void PopulationCountsTheResidentsOfBuiltHouses()
+	{
+		Start();
+		var people = EngineHost.Find("GUI/UIMainInterface/peopleCount").GetComponent<Text>();
+		Assert.Equal(4, Player.Current.Population.Value);
+		Assert.Equal("4", people.text);
+
+		Buy(0, "House", new Vector3(2f, 0f, -6f));
+		var builder = Player.Current.Entities.GetEntities<EntityBuilder>()[0];
+		Assert.Equal(4, Player.Current.Population.Value);
+		Game.Run(11f);
+		Tap(builder.ViewGameObject);
+		Game.Run(5f);
+		Assert.Equal(8, Player.Current.Population.Value);
+		Assert.Equal("8", people.text);
 	}
 }
