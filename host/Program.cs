@@ -139,8 +139,8 @@ public static class Program
 		TextMesh mesh = target.GetComponent<TextMesh>();
 		if (mesh != null)
 			text = mesh.text;
-		Transform parent = target.transform.parent;
-		string place = target.transform is RectTransform || (parent != null && parent.position == target.transform.position) ? "" : " at " + target.transform.position;
+		Vector3 origin = target.transform.parent != null ? target.transform.parent.position : Vector3.zero;
+		string place = target.transform is RectTransform || target.transform.position == origin ? "" : " at " + target.transform.position;
 		Console.WriteLine(new string(' ', depth * 2) + target.name + place + (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", "\\n") + "\""));
 		for (int i = 0; i < target.transform.childCount; i++)
 			Print(target.transform.GetChild(i).gameObject, depth + 1);
