@@ -65,6 +65,10 @@ public partial class OrderTests
 		Tap("Players/Player/Entities/WheatFarm");
 		while (UITutorialInterface.IsOpen())
 			Click("GUI/UITutorialInterface/nextButton");
+		// The tutorial goes on when the exp bar has run to the new level.
+		Game.Run(3f);
+		while (UITutorialInterface.IsOpen())
+			Click("GUI/UITutorialInterface/nextButton");
 	}
 
 	// The player has made what the order asks for.
