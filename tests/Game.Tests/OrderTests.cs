@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 using Xunit.Abstractions;
 
-public class OrderTests
+public partial class OrderTests
 {
 	private const string Station = "Players/Player/Entities/DeliveryStation";
 	private const string Car = Station + "/car(Clone)";
@@ -63,6 +63,10 @@ public class OrderTests
 		Click("GUI/UITutorialInterface/nextButton");
 		Click("GUI/UITutorialInterface/nextButton");
 		Tap("Players/Player/Entities/WheatFarm");
+		while (UITutorialInterface.IsOpen())
+			Click("GUI/UITutorialInterface/nextButton");
+		// The tutorial goes on when the exp bar has run to the new level.
+		Game.Run(3f);
 		while (UITutorialInterface.IsOpen())
 			Click("GUI/UITutorialInterface/nextButton");
 	}
