@@ -297,16 +297,12 @@ public class GameCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// What a touch on the object hits: the collider it is part of, nothing where its map object has its colliders
-	/// switched off.
+	/// What a touch on the object hits: nothing where its map object has its colliders switched off.
 	/// </summary>
 	private static Transform Hit(GameObject _target)
 	{
 		MapObject mapObject = _target != null ? _target.GetComponentInParent<MapObject>() : null;
-		if (_target == null || mapObject != null && !mapObject.IsClickable)
-			return null;
-		Collider collider = _target.GetComponentInParent<Collider>();
-		return collider != null ? collider.transform : _target.transform;
+		return _target == null || mapObject != null && !mapObject.IsClickable ? null : _target.transform;
 	}
 
 	private void Click(Transform _target)

@@ -15,7 +15,7 @@ public static class Game
 	public static string SavePath;
 
 	// Static events outlive a start (Unity never reloads the scene): handlers of objects of an earlier start are
-	// dropped, as they would throw.
+	// dropped, as they would throw. Database entries kept in statics belong to the earlier start's data: forgotten.
 	public static void Start(bool fresh = true)
 	{
 		EngineHost.Reset();
@@ -23,6 +23,8 @@ public static class Game
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
 					field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+				else if (typeof(DatabaseEntry).IsAssignableFrom(field.FieldType) && !field.IsInitOnly)
+					field.SetValue(null, null);
 		if (fresh || SavePath == null)
 			SavePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		// A new run of the app: nothing loaded yet (a game without a save would read the last one loaded).

@@ -68,18 +68,16 @@ namespace UnityEngine
 			return m_Children[index];
 		}
 
-		// As in Unity, a path goes on through the next child of the same name when the first has no match.
 		public Transform Find(string path)
 		{
-			int slash = path.IndexOf('/');
-			string part = slash < 0 ? path : path.Substring(0, slash);
-			foreach (Transform child in m_Children)
+			Transform current = this;
+			foreach (string part in path.Split('/'))
 			{
-				Transform found = child.name != part ? null : slash < 0 ? child : child.Find(path.Substring(slash + 1));
-				if (found != null)
-					return found;
+				current = current.m_Children.Find(c => c.name == part);
+				if (current == null)
+					return null;
 			}
-			return null;
+			return current;
 		}
 
 		internal bool IsChildOf(Transform parent)
