@@ -29,6 +29,9 @@ public static class Game
 		Mimenia.SDK.Networking.ServerDataTransfer.lastLoadedData = null;
 		typeof(Tutorials).GetField("current", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		((System.Collections.IList)typeof(Tutorials).GetField("Active", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		// The map objects' activation queue (and its coroutine, which an earlier start may have left midway) starts empty.
+		typeof(MapObject).GetField("routine", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		((System.Collections.IList)typeof(MapObject).GetField("ActivationQueue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 		Directory.CreateDirectory(SavePath);
 		EngineHost.SetDataPath(SavePath);
 		GameStart.Start(GameStart.FindDataFolder());
