@@ -62,4 +62,34 @@ public class ScreenTests
 		Assert.NotEmpty(news.NewEntities);
 		Assert.Equal(news.NewEntities.Count + news.NewReceipes.Count(r => r.Category != ItemCategory.Currency) + news.IncreasedCapacity.Count, EngineHost.Find("GUI/UILevelUpInterface/newItemPanel").GetComponentsInChildren<NewItemsPrefab>().Length);
 	}
+
+	private static void Type(params KeyCode[] keys)
+	{
+		foreach (KeyCode key in keys)
+		{
+			EngineHost.PressKey(key);
+			Game.Run(0.05f);
+		}
+	}
+
+	// The name is typed into the billboard window; a name of spaces only is refused and the old one stays.
+	[Fact]
+	public void RenamedCityKeepsItsNameOverReloadAndABlankNameIsRefused()
+	{
+		Start();
+		Click("GUI/UIMainInterface/renameCityButton");
+		Click("GUI/BillboardInterface/nameField");
+		Type(KeyCode.O, KeyCode.A, KeyCode.K, KeyCode.Space, KeyCode.B, KeyCode.A, KeyCode.Y);
+		Click("GUI/BillboardInterface/okButton");
+		Assert.False(Opened<BillboardInterface>());
+		Assert.Equal("oak bay", Text("GUI/UIMainInterface/cityNameText"));
+
+		Reload();
+		Assert.Equal("oak bay", Text("GUI/UIMainInterface/cityNameText"));
+		Click("GUI/UIMainInterface/renameCityButton");
+		Click("GUI/BillboardInterface/nameField");
+		Type(KeyCode.Space);
+		Click("GUI/BillboardInterface/okButton");
+		Assert.Equal("oak bay", Text("GUI/UIMainInterface/cityNameText"));
+	}
 }
