@@ -23,6 +23,14 @@ public static class Game
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.GetValue(null) is Delegate handlers)
 					field.SetValue(null, Delegate.Combine(handlers.GetInvocationList().Where(h => !(h.Target is UnityEngine.Object o) || o != null).ToArray()));
+		// So are the savers that objects of an earlier start subscribed to the player's data.
+		var savers = (System.Collections.IDictionary)typeof(PlayerData).GetField("CustomSerializers", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		foreach (object key in new System.Collections.ArrayList(savers.Keys))
+		{
+			object wrap = ((Delegate)savers[key].GetType().GetField("Serialize").GetValue(savers[key]))?.Target;
+			if (wrap != null && wrap.GetType().GetFields().Select(f => f.GetValue(wrap)).OfType<Delegate>().Any(d => d.Target is UnityEngine.Object o && o == null))
+				savers.Remove(key);
+		}
 		if (fresh || SavePath == null)
 			SavePath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 		// A new run of the app: nothing loaded yet (a game without a save would read the last one loaded).

@@ -92,4 +92,96 @@ public class ScreenTests
 		Click("GUI/BillboardInterface/okButton");
 		Assert.Equal("oak bay", Text("GUI/UIMainInterface/cityNameText"));
 	}
+
+	private static int Coins
+	{
+		get { return (int)Player.Current.Items.Coins.Count; }
+	}
+
+	// From level 5 the daily bonus opens at the start; the first day pays K + L * 5 coins once, and the streak and
+	// the collected flag are saved.
+	[Fact]
+	public void DailyBonusOpensFromLevelFivePaysItsFormulaOnceADay()
+	{
+		Start();
+		Player.Current.level = 5;
+		Reload();
+		Game.Run(3f);
+		Assert.True(Opened<UIDailyBonus>());
+		Assert.Equal("35", EngineHost.Find("GUI/UIDailyBonus/rewardList").GetComponentInChildren<Text>().text);
+		int coins = Coins;
+		Click("GUI/UIDailyBonus/takeButton");
+		Assert.False(Opened<UIDailyBonus>());
+		Assert.Equal(coins + 35, Coins);
+
+		Reload();
+		Game.Run(3f);
+		Assert.False(Opened<UIDailyBonus>());
+		Assert.Equal(0, UIDailyBonus.Instance.InARow);
+		Assert.True(UIDailyBonus.Instance.IsCollected);
+	}
+
+	// The next day the streak goes on to the second day's bonus; a day missed starts it over.
+	[Fact]
+	public void DailyStreakGoesOnTheNextDayAndStartsOverAfterAMissedDay()
+	{
+		Start();
+		Player.Current.level = 5;
+		UIDailyBonus.Instance.CollectAll();
+		Player.Current.IsDateChanged = true;
+		Player.Current.IsDaily = true;
+		UIDailyBonus.Instance.Deserialize(Player.Current, UIDailyBonus.Instance.Serialize(Player.Current));
+		Assert.Equal(1, UIDailyBonus.Instance.InARow);
+		Assert.False(UIDailyBonus.Instance.IsCollected);
+		Assert.Equal(20 + 25, UIDailyBonus.Instance.DailyBonusFind(1).Coins);
+
+		Player.Current.IsDaily = false;
+		UIDailyBonus.Instance.Deserialize(Player.Current, UIDailyBonus.Instance.Serialize(Player.Current));
+		Assert.Equal(0, UIDailyBonus.Instance.InARow);
+	}
+
+	// From level 6 (after the daily bonus) a gain with 10 exp asks once for a vote; voting opens the store page and is remembered over a reload.
+	[Fact]
+	public void VotePromptComesAtLevelSixAndAVoteIsRemembered()
+	{
+		Start();
+		Player.Current.level = 6;
+		Reload();
+		Game.Run(3f);
+		Click("GUI/UIDailyBonus/takeButton");
+		Assert.False(Opened<UIVoteInterface>());
+		Player.Current.Items.AddItem(ItemDatabase.instance.expId, 10);
+		Game.Run(2f);
+		Assert.True(Opened<UIVoteInterface>());
+		Click("GUI/UIVoteInterface/voteButton");
+		Assert.False(Opened<UIVoteInterface>());
+
+		Reload();
+		Player.Current.Items.AddItem(ItemDatabase.instance.expId, 10);
+		Game.Run(2f);
+		Assert.False(Opened<UIVoteInterface>());
+	}
+
+	// Sound and music go off and stay off over a reload; a language button rewrites the labels in that language and
+	// the choice is kept.
+	[Fact]
+	public void SettingsKeepSoundMusicAndLanguageOverReload()
+	{
+		Start();
+		Click("GUI/UIMainInterface/settingsButton");
+		Assert.Equal("Sound", Text("GUI/UISettingsInterface/soundButton/label"));
+		Click("GUI/UISettingsInterface/soundButton");
+		Click("GUI/UISettingsInterface/musicButton");
+		Click("GUI/UISettingsInterface/frButton");
+		Assert.Equal("Son", Text("GUI/UISettingsInterface/soundButton/label"));
+		Assert.Equal("Paramètres", Text("GUI/UISettingsInterface/titleText"));
+
+		Reload();
+		Assert.False(SoundManager.sfx);
+		Assert.False(SoundManager.music);
+		Assert.Equal("Ma ville", Text("GUI/UIMainInterface/cityNameText"));
+		Click("GUI/UIMainInterface/settingsButton");
+		Assert.Equal("Son", Text("GUI/UISettingsInterface/soundButton/label"));
+		Assert.True(EngineHost.Find("GUI/UISettingsInterface/frButton/okImage").activeSelf);
+	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the ClockStone Audio Toolkit (AudioController, AudioObject, AudioCategory, AudioItem,
-// PoolableReference): nothing is heard, Play returns no AudioObject, category volumes are kept.
+// PoolableReference): nothing is heard, Play returns no AudioObject, category volumes are kept (a change is logged).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -68,6 +68,8 @@ public static class AudioController
 
 	public static void SetCategoryVolume(string name, float volume)
 	{
+		if (GetCategory(name).Volume != volume)
+			Debug.Log("Audio: " + name + " volume " + volume);
 		GetCategory(name).Volume = volume;
 	}
 
