@@ -1,7 +1,10 @@
 using System;
+using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Quests;
+using Mimenia.SDK.Serializable;
 using Prime31;
 
 using UnityEngine;
@@ -31,6 +34,33 @@ public static partial class GameStart
 		}
 
 		CreateTrain();
+		CreateBoards(player);
+		// The trader's wares come without a vehicle.
+		var trader = Create<Trader>("Trader", null, null, false);
+		UnityEngine.Object.DestroyImmediate(Value<Vehicle>(trader, "TargetObject").gameObject);
+		Assign(trader, "TargetObject", null);
+		trader.gameObject.SetActive(true);
+	}
+
+	// The plane and the steamship, and the order boards they serve on the player (optional parts of the player, which
+	// the scene's player held); each board's desk shows its orders.
+	private static void CreateBoards(Player player)
+	{
+		Create<Airplane>("Airplane", null, null);
+		Create<Steamship>("Steamship", null, s =>
+		{
+			s.gameObject.AddComponent<BoxCollider>();
+			Assign(s, "path", Route("ShipRoute", scene.Get<JsonArray>("ShipRoute")));
+			Fill(s.gameObject.AddComponent<Boat>(), scene.Get<JsonObject>("Boat"));
+		});
+		var add = typeof(Player).GetMethod("AddComponent", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Type) }, null);
+		foreach (var type in new[] { typeof(QuestManagerBoard), typeof(QuestManagerBoat) })
+		{
+			var board = (QuestManagerBasic)add.Invoke(player, new object[] { type });
+			Fill(board, scene.Get<JsonObject>(type.Name));
+			Wire(board, 0);
+			var desk = ((EntityData)EntityDatabase.instance.entries.Find(e => e.name == board.GetTarget().EntityData.name)).prefab;
+		}
 	}
 
 	// The train copies its wagon for the others; each wagon's opening shows its reward and gives it.

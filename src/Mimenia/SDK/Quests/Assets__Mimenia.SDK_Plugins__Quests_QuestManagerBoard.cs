@@ -285,7 +285,7 @@ namespace Mimenia.SDK.Quests
 		
 		public override QuestInfo LoadQuest (JsonObject questData)
 		{
-			if (questData.TryGetValue("id", out var tmp)) { //premade quest
+			if (questData.TryGetValue("id", out var tmp) && (int)tmp >= 0) { //premade quest
 				PremadeQuest premade = getPremadeById( (int)tmp );
 				if (premade == null) {
 					Debug.LogError("Premade quest not found");

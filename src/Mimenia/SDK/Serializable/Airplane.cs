@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 namespace Mimenia.SDK.Serializable
@@ -13,6 +14,7 @@ namespace Mimenia.SDK.Serializable
 		public event Action onReturn;
 
 		[SerializeField] private bool isAvailable = true;
+		[SerializeField] private float flightTime = 30f;
 
 		public bool available
 		{
@@ -31,6 +33,23 @@ namespace Mimenia.SDK.Serializable
 		private void Awake()
 		{
 			instance = this;
+		}
+
+		/// <summary>
+		/// The plane flies the orders out and is back after its flight.
+		/// </summary>
+		public void Send(Action _onArrived)
+		{
+			StopAllCoroutines();
+			available = false;
+			StartCoroutine(Fly(_onArrived));
+		}
+
+		private IEnumerator Fly(Action _onArrived)
+		{
+			yield return new WaitForSeconds(flightTime);
+			available = true;
+			_onArrived.Execute();
 		}
 	}
 }
