@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
@@ -35,32 +34,36 @@ public static partial class GameStart
 
 		CreateTrain();
 		CreateBoards(player);
-		// The trader's wares come without a vehicle.
-		var trader = Create<Trader>("Trader", null, null, false);
-		UnityEngine.Object.DestroyImmediate(Value<Vehicle>(trader, "TargetObject").gameObject);
-		Assign(trader, "TargetObject", null);
-		trader.gameObject.SetActive(true);
+		CreateTrader();
 	}
 
-	// The plane and the steamship, and the order boards they serve on the player (optional parts of the player, which
-	// the scene's player held); each board's desk shows its orders.
+	// The player's order boards (the plane's and the port's), with the data the scene's Player object held, and the
+	// steamship that takes the port's crates along its route.
 	private static void CreateBoards(Player player)
 	{
-		Create<Airplane>("Airplane", null, null);
+		foreach (QuestManagerBasic board in new QuestManagerBasic[] { player.GetComponent<QuestManagerBoard>(), player.GetComponent<QuestManagerBoat>() })
+		{
+			Fill(board, scene.Get<JsonObject>(board.GetType().Name));
+			Wire(board, 0);
+		}
 		Create<Steamship>("Steamship", null, s =>
 		{
 			s.gameObject.AddComponent<BoxCollider>();
 			Assign(s, "path", Route("ShipRoute", scene.Get<JsonArray>("ShipRoute")));
-			Fill(s.gameObject.AddComponent<Boat>(), scene.Get<JsonObject>("Boat"));
+			s.gameObject.AddComponent<Boat>();
 		});
-		var add = typeof(Player).GetMethod("AddComponent", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(Type) }, null);
-		foreach (var type in new[] { typeof(QuestManagerBoard), typeof(QuestManagerBoat) })
+	}
+
+	// The trader and the vehicle that brings its goods along its route; a tap on the vehicle opens the trader's window.
+	private static void CreateTrader()
+	{
+		var vehicle = Create<Vehicle>("TraderVehicle", null, v =>
 		{
-			var board = (QuestManagerBasic)add.Invoke(player, new object[] { type });
-			Fill(board, scene.Get<JsonObject>(type.Name));
-			Wire(board, 0);
-			var desk = ((EntityData)EntityDatabase.instance.entries.Find(e => e.name == board.GetTarget().EntityData.name)).prefab;
-		}
+			v.gameObject.AddComponent<BoxCollider>();
+			Assign(v, "path", Route("TraderRoute", scene.Get<JsonArray>("TraderRoute")));
+			v.gameObject.AddComponent<OnTapListener>().onTap = () => GUIManager.Instance.OpenWindow<UITraderInterface>();
+		});
+		Create<Trader>("Trader", null, t => Assign(t, "TargetObject", vehicle));
 	}
 
 	// The train copies its wagon for the others; each wagon's opening shows its reward and gives it.

@@ -66,7 +66,7 @@ public class UIPortInterface : WindowBase
 			var quest = ready ? manager.ActiveQuests.Get(i, null) : null;
 			var crate = (UIPortOrderItem)crates.getElement(i);
 			bool active = quest != null && quest.tasks.Count > 0;
-			crate.Set(active, active && quest.state == QuestState.Complete, false, null, active ? quest.tasks[0].itemCount : 0, Load);
+			crate.Set(active, active && quest.state == QuestState.Complete, false, active ? ItemDatabase.instance[quest.tasks[0].itemID].icon : null, active ? quest.tasks[0].itemCount : 0, Load);
 			crate.name = "crate" + i + (active ? " " + ItemDatabase.instance[quest.tasks[0].itemID].name : string.Empty);
 		}
 	}

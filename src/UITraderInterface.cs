@@ -1,12 +1,15 @@
 /*
- * The trader's window, opened by a tap on the market. It lists the trader's goods of the day (count and price; a
- * tap buys one lot) and the player's goods the trader takes (count and what they fetch; a tap sells them). The
- * money for sold goods waits with the trader and is taken with the reward button once the trader is back.
+ * The trader's window, opened by a tap on the trader's vehicle. It lists the trader's goods of the day (count and
+ * price; a tap buys one lot) and the player's goods the trader takes (count and what they fetch; a tap sells them).
+ * The money for sold goods comes with the vehicle: it is taken with the reward button once the trader is back, and
+ * the trip can be cut short for gems.
  */
+using System;
 using System.Collections.Generic;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Tools;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,6 +20,8 @@ public class UITraderInterface : WindowBase
 	[SerializeField] private Button closeButton;
 	[SerializeField] private Button rewardButton;
 	[SerializeField] private Text rewardText;
+	[SerializeField] private Button speedUpButton;
+	[SerializeField] private Text speedUpPriceText;
 
 	private Trader trader;
 
@@ -25,6 +30,7 @@ public class UITraderInterface : WindowBase
 		trader = Trader.Current;
 		closeButton.onClick.AddListener(() => Close());
 		rewardButton.onClick.AddListener(TakeReward);
+		speedUpButton.onClick.AddListener(SpeedUp);
 		Player.Current.Items.ItemsUpdatedEvent += OnItems;
 		trader.OnAvailable += Refresh;
 		Refresh();
@@ -34,6 +40,7 @@ public class UITraderInterface : WindowBase
 	{
 		closeButton.onClick.RemoveAllListeners();
 		rewardButton.onClick.RemoveAllListeners();
+		speedUpButton.onClick.RemoveAllListeners();
 		Player.Current.Items.ItemsUpdatedEvent -= OnItems;
 		trader.OnAvailable -= Refresh;
 	}
@@ -41,6 +48,11 @@ public class UITraderInterface : WindowBase
 	private void OnItems(int _id, int _count)
 	{
 		Refresh();
+	}
+
+	private int SpeedUpPrice
+	{
+		get { return GamePricing.SpeedUpPrice(Clocks.time + (long)(trader.NextAvailable - DateTime.Now).TotalSeconds); }
 	}
 
 	private void Refresh()
@@ -66,6 +78,8 @@ public class UITraderInterface : WindowBase
 			reward += (int)item.Count;
 		rewardButton.gameObject.SetActive(trader.IsPendingReward && trader.IsAvailable);
 		rewardText.text = reward.ToString();
+		speedUpButton.gameObject.SetActive(trader.NextAvailable > DateTime.Now);
+		speedUpPriceText.text = SpeedUpPrice.ToString();
 	}
 
 	private static void Row(GUIList _list, int _index, Item _item, string _text, UnityEngine.Events.UnityAction _onClick)
@@ -83,5 +97,14 @@ public class UITraderInterface : WindowBase
 		foreach (var item in new List<Item>(trader.Reward))
 			trader.GetReward(item);
 		Refresh();
+	}
+
+	private void SpeedUp()
+	{
+		Payment.Pay(new Item(Player.Current.Items.Gems.id, SpeedUpPrice), () =>
+		{
+			trader.SpeedUp();
+			Refresh();
+		}, null, null, "SpeedUp Trader");
 	}
 }

@@ -3,6 +3,7 @@ using System.Linq;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Quests;
+using Mimenia.SDK.Serializable;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,10 +12,12 @@ using UnityEngine.UI;
 using Xunit;
 using Xunit.Abstractions;
 
-public class OrderTests
+public partial class OrderTests
 {
 	private const string Station = "Players/Player/Entities/DeliveryStation";
 	private const string Car = Station + "/car(Clone)";
+	private const string Port = "Players/Player/Entities/Desk_ship";
+	private const string Board = "Players/Player/Entities/Desk_plane";
 
 	private readonly ITestOutputHelper output;
 
@@ -56,12 +59,10 @@ public class OrderTests
 		return EngineHost.Find(path).GetComponent<Text>().text;
 	}
 
-	// A new game with the welcome tutorial (when it plays) played to its end.
+	// A new game with the welcome tutorial played to its end.
 	private static void StartGame()
 	{
 		Game.Start();
-		if (!UITutorialInterface.IsOpen())
-			return;
 		Click("GUI/UITutorialInterface/nextButton");
 		Click("GUI/UITutorialInterface/nextButton");
 		Tap("Players/Player/Entities/WheatFarm");
@@ -84,71 +85,111 @@ public class OrderTests
 		for (int i = 0; i < t.transform.childCount; i++) Print(t.transform.GetChild(i).gameObject, d + 1);
 	}
 
-	[Fact]
-	public void DeliveryStationIsRepairedThenSendsTheCarWithAnOrderAndPaysItsReward()
+	private static int Gems
 	{
-		StartGame();
-		int coins = Coins;
-		Tap(Station);
-		Assert.True(Shown("GUI/UIRepairDelivery"));
-		Click("GUI/UIRepairDelivery/okButton");
-		Assert.True(Quests.DeliveryRepaired);
-		Assert.Equal(coins - 100, Coins);
+		get { return (int)Player.Current.Items.Gems.Count; }
+	}
 
-		Tap(Car);
-		Assert.True(Shown("GUI/UICarQuests"));
-		Click("GUI/UICarQuests/CarQuestItems/quest1");
-		var order = Quests.CarQuests[1];
-		Assert.Equal(order.Name, Text("GUI/UICarQuests/QuestText"));
-		Stock(order);
-		var stock = order.tasks.ToDictionary(t => t.Item.id, t => Player.Current.Items.ItemCount(t.Item.id));
-		coins = Coins;
-		int reward = order.GetCoinReward();
-		Click("GUI/UICarQuests/SendButton");
-		Assert.Same(order, Quests.ActiveCarQuest);
-		Assert.DoesNotContain(order, Quests.CarQuests);
-		Assert.All(order.tasks, t => Assert.Equal(stock[t.Item.id] - (int)t.Item.Count, Player.Current.Items.ItemCount(t.Item.id)));
-
-		Game.Run(5);
-		Tap(Car);
-		Assert.True(Shown("GUI/UIProgressDelivery"));
-		Game.Run(60);
-		Tap(Car);
-		Assert.Equal(coins + reward, Coins);
-		Assert.Null(Quests.ActiveCarQuest);
-
-		var names = Quests.CarQuests.Select(q => q.Name).ToList();
-		EngineHost.Quit();
-		Game.Start(false);
-		Assert.True(Quests.DeliveryRepaired);
-		Assert.Equal(names, Quests.CarQuests.Select(q => q.Name));
+	private static int CoinReward(QuestInfo quest)
+	{
+		return quest.rewards.Where(r => r.itemID == ItemDatabase.instance.basicCurrencyId).Sum(r => r.itemCount);
 	}
 
 	[Fact]
-	public void ScratchFestival()
+	public void PortIsRepairedThenTheSteamshipsCratesAreFilledAndPaidAndStayFilledOverAReload()
 	{
 		StartGame();
-		var done = (System.Collections.Generic.List<QuestData>)typeof(CBQuestManager).GetField("completeQuests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Quests);
-		foreach (QuestData e in QuestDatabase.Instance.entries) done.Add(e);
-		Tap("Players/Player/Entities/Festival");
-		Click("GUI/UIRepairFestival/okButton");
-		output.WriteLine("repaired " + Quests.FestivalIsRepaired);
-		Game.Run(3);
-		Tap("Players/Player/Entities/Festival");
-		foreach (var t in Quests.FestivalQuest.tasks) Player.Current.Items.AddItem(t.Item.id, (int)t.Item.Count);
-		Click("GUI/UIFestivalInterface/okButton");
-		output.WriteLine("mult " + CBQuestManager.currentFestivalMultiplier);
-		Game.Run(10);
-		Tap("Players/Player/Entities/Festival");
-		Click("GUI/UIProgressFestival/speedUpButton");
-		output.WriteLine("gems " + Player.Current.Items.Gems.Count);
-		var fe = Player.Current.Entities.GetEntity("Festival");
-		output.WriteLine("job " + fe.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>().GetCurrentJob() + " ser " + Prime31.Json.encode(fe.Serialize()));
+		int coins = Coins;
+		Tap(Port);
+		Click("GUI/UIRepairBoatInterface/upgradeButton");
+		Assert.True(Player.Current.GetComponent<QuestManagerBoat>().IsRepaired);
+		Assert.Equal(coins - 200, Coins);
+		Game.Run(30);
 		EngineHost.Quit();
 		Game.Start(false);
-		output.WriteLine("mult " + CBQuestManager.currentFestivalMultiplier + " rep " + Quests.FestivalIsRepaired);
-		fe = Player.Current.Entities.GetEntity("Festival");
-		output.WriteLine("job " + fe.GetData<Mimenia.SDK.Entities.ComponentJobQueueData>().GetCurrentJob() + " ser " + Prime31.Json.encode(fe.Serialize()));
-		Print(EngineHost.Find("Players/Player/Entities/Festival"), 0);
+
+		var port = Player.Current.GetComponent<QuestManagerBoat>();
+		Tap(Port);
+		var crate = port.ActiveQuests[0];
+		string path = "GUI/UIPortInterface/crates/crate0 " + ItemDatabase.instance[crate.tasks[0].itemID].name;
+		Assert.Equal(crate.tasks[0].itemCount.ToString(), Text(path + "/label"));
+		Player.Current.Items.AddItem(crate.tasks[0].itemID, crate.tasks[0].itemCount);
+		coins = Coins;
+		Click(path + "/button");
+		Assert.Equal(QuestState.Complete, crate.state);
+		Assert.Equal(coins + CoinReward(crate), Coins);
+
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.Equal(QuestState.Complete, Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests[0].state);
+	}
+
+	[Fact]
+	public void BoardOrderFliesOutItsRewardIsCollectedOnThePlanesReturnAndARefusedOrderIsReplacedForGems()
+	{
+		StartGame();
+		var board = Player.Current.GetComponent<QuestManagerBoard>();
+		Tap(Board);
+		var order = board.ActiveQuests[0];
+		Assert.Equal(string.Join(", ", order.tasks.Select(t => ItemDatabase.instance[t.itemID].name + " " + t.itemCount)), Text("GUI/UIBoardInterface/orders/order0/name"));
+		foreach (var task in order.tasks)
+			Player.Current.Items.AddItem(task.itemID, task.itemCount);
+		Click("GUI/UIBoardInterface/orders/order0/button");
+		Click("GUI/UIBoardInterface/sendButton");
+		Assert.DoesNotContain(order, board.ActiveQuests);
+		Assert.False(Airplane.instance.available);
+		Game.Run(31);
+		int coins = Coins;
+		Click("GUI/UIBoardInterface/collectButton");
+		Assert.Equal(coins + CoinReward(order), Coins);
+
+		var refused = board.ActiveQuests[1];
+		Click("GUI/UIBoardInterface/orders/order1/button");
+		Click("GUI/UIBoardInterface/rejectButton");
+		Assert.True(refused.time > 0);
+		int gems = Gems;
+		Click("GUI/UIBoardInterface/speedUpButton");
+		Assert.DoesNotContain(refused, board.ActiveQuests);
+		Assert.True(Gems < gems);
+
+		var tasks = board.ActiveQuests.Select(q => q.tasks[0].itemID).ToList();
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.Equal(tasks, Player.Current.GetComponent<QuestManagerBoard>().ActiveQuests.Select(q => q.tasks[0].itemID));
+	}
+
+	[Fact]
+	public void TraderSellsItsGoodsAndBuysThePlayersWhoseMoneyComesBackWithItsVehicle()
+	{
+		StartGame();
+		Game.Run(10);
+		Tap("TraderVehicle");
+		var trader = Trader.Current;
+		var lot = trader.Items[0];
+		int coins = Coins, stock = Player.Current.Items.ItemCount(lot.id);
+		Click("GUI/UITraderInterface/goods/" + lot.Data.name);
+		Assert.True(lot.IsBought);
+		Assert.Equal(stock + (int)lot.Count, Player.Current.Items.ItemCount(lot.id));
+		Assert.Equal(coins - (int)trader.GetBuyPrice(lot).Count, Coins);
+
+		var flour = ItemDatabase.instance.entries.Find(e => e.name == "flour").id;
+		Player.Current.Items.AddItem(flour, 3);
+		stock = Player.Current.Items.ItemCount(flour);
+		int sold = Math.Min(stock, trader.GetMaxBuyCount(ItemDatabase.instance[flour])), price = (int)trader.GetSellPrice(new Mimenia.SDK.Items.Item(flour, sold)).Count;
+		Click("GUI/UITraderInterface/sale/flour");
+		Assert.Equal(stock - sold, Player.Current.Items.ItemCount(flour));
+		Assert.False(trader.IsAvailable);
+		EngineHost.Quit();
+		Game.Start(false);
+		trader = Trader.Current;
+		Assert.True(trader.IsPendingReward);
+
+		Tap("TraderVehicle");
+		Click("GUI/UITraderInterface/speedUpButton");
+		Game.Run(20);
+		coins = Coins;
+		Click("GUI/UITraderInterface/rewardButton");
+		Assert.Equal(coins + price, Coins);
+		Assert.False(trader.IsPendingReward);
 	}
 }

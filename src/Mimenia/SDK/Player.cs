@@ -354,6 +354,8 @@ namespace Mimenia.SDK {
       Quests = AddComponent<CBQuestManager>();
       Population = AddComponent<Population>();
       CitizenQuests = AddComponent<QuestManagerCitizen>();
+      AddComponent<QuestManagerBoard>();
+      AddComponent<QuestManagerBoat>();
     }
 
     public void SetEnabled(bool _isEnabled) {

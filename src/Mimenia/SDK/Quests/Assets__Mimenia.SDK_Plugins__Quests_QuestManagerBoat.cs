@@ -111,6 +111,7 @@ namespace Mimenia.SDK.Quests
 			}
 
 			IsRepaired = true;
+			changed = true;
 			OnRepaired.Execute(this);
 			onUpdate.Execute();
 
@@ -194,6 +195,7 @@ namespace Mimenia.SDK.Quests
                     onUpdate.Execute();
                 }, 1);
             }
+            changed = true;
 
 			if (ActiveQuestCount() <= 0) {
 				GenerateQuests();
@@ -211,7 +213,7 @@ namespace Mimenia.SDK.Quests
 			}
 
 			Player.Current.Items.AddItems(reward, null, ProcessMethod.NoCheck, DisplayType.Normal);
-			quest.state = QuestState.Complete;
+			quest.SetComplete();
 			changed = true;
 
 			onQuestComplete.Execute(quest);
@@ -223,6 +225,7 @@ namespace Mimenia.SDK.Quests
 		public void SummonBoatNow () {
 			if (currentTimer < 0) {
 				currentTimer = Clocks.time + taskActiveTime;
+				changed = true;
 
 				Boat.instance.Summon(() => {
 					onUpdate.Execute();

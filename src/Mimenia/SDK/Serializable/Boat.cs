@@ -5,7 +5,7 @@ using UnityEngine;
 namespace Mimenia.SDK.Serializable
 {
 	/// <summary>
-	/// The ship that takes the crates of the boat quests: it is available while moored.
+	/// The ship that takes the crates of the boat quests: it is available while moored, as it is at the start.
 	/// </summary>
 	public class Boat : MonoBehaviour
 	{
@@ -18,6 +18,7 @@ namespace Mimenia.SDK.Serializable
 		private void Awake()
 		{
 			instance = this;
+			available = true;
 		}
 
 		/// <summary>
