@@ -86,7 +86,7 @@ public class UIBoardInterface : WindowBase
 		rejectButton.gameObject.SetActive(chosen != null && !waiting);
 		speedUpButton.gameObject.SetActive(waiting);
 		speedUpPriceText.text = waiting ? GamePricing.SpeedUpPrice(QuestType.Board, chosen.time).ToString() : string.Empty;
-		collectButton.gameObject.SetActive(manager.pendingReward.Count > 0);
+		collectButton.gameObject.SetActive(manager.pendingReward.Count > 0 && manager.isReady);
 	}
 
 	private static List<Item> Needs(QuestInfo _quest)

@@ -82,7 +82,7 @@ public class UITraderInterface : WindowBase
 		speedUpPriceText.text = SpeedUpPrice.ToString();
 	}
 
-	private static void Row(GUIList _list, int _index, Item _item, string _text, UnityEngine.Events.UnityAction _onClick)
+	private void Row(GUIList _list, int _index, Item _item, string _text, UnityEngine.Events.UnityAction _onClick)
 	{
 		var row = (ItemPrefab)_list.getElement(_index);
 		row.name = _item.Data.name;
@@ -90,6 +90,7 @@ public class UITraderInterface : WindowBase
 		var button = row.GetComponent<Button>();
 		button.onClick.RemoveAllListeners();
 		button.onClick.AddListener(_onClick);
+		button.onClick.AddListener(Refresh);
 	}
 
 	private void TakeReward()
