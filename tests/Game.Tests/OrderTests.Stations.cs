@@ -1,0 +1,161 @@
+using System.Linq;
+
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+
+using UnityEngine;
+
+using Xunit;
+
+// The delivery station, the railway, the festival and the tourist zone.
+public partial class OrderTests
+{
+	private const string Railway = "Players/Player/Entities/Railway";
+	private const string Farm = "Players/Player/Entities/WheatFarm";
+	private const string Fest = "Players/Player/Entities/Festival";
+
+	[Fact]
+	public void DeliveryStationIsRepairedThenSendsTheCarWithAnOrderAndPaysItsReward()
+	{
+		StartGame();
+		int coins = Coins;
+		Tap(Station);
+		Assert.True(Shown("GUI/UIRepairDelivery"));
+		Click("GUI/UIRepairDelivery/okButton");
+		Assert.True(Quests.DeliveryRepaired);
+		Assert.Equal(coins - 100, Coins);
+
+		Tap(Car);
+		Assert.True(Shown("GUI/UICarQuests"));
+		Click("GUI/UICarQuests/CarQuestItems/quest1");
+		var order = Quests.CarQuests[1];
+		Assert.Equal(order.Name, Text("GUI/UICarQuests/QuestText"));
+		Stock(order);
+		var stock = order.tasks.ToDictionary(t => t.Item.id, t => Player.Current.Items.ItemCount(t.Item.id));
+		coins = Coins;
+		int reward = order.GetCoinReward();
+		Click("GUI/UICarQuests/SendButton");
+		Assert.Same(order, Quests.ActiveCarQuest);
+		Assert.DoesNotContain(order, Quests.CarQuests);
+		Assert.All(order.tasks, t => Assert.Equal(stock[t.Item.id] - (int)t.Item.Count, Player.Current.Items.ItemCount(t.Item.id)));
+
+		Game.Run(5);
+		Tap(Car);
+		Assert.True(Shown("GUI/UIProgressDelivery"));
+		Game.Run(60);
+		Tap(Car);
+		Assert.Equal(coins + reward, Coins);
+		Assert.Null(Quests.ActiveCarQuest);
+
+		var names = Quests.CarQuests.Select(q => q.Name).ToList();
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.True(Quests.DeliveryRepaired);
+		Assert.Equal(names, Quests.CarQuests.Select(q => q.Name));
+	}
+
+	[Fact]
+	public void RailwayIsRepairedThenItsLoadedTrainLeavesIsCalledBackWithGemsAndBringsTheRewards()
+	{
+		StartGame();
+		FinishFirstQuest();
+		int coins = Coins;
+		Tap(Railway);
+		Assert.True(Shown("GUI/UIRepairRailway"));
+		Click("GUI/UIRepairRailway/okButton");
+		Assert.True(Quests.TrainIsRepaired);
+		Assert.Equal(coins - 200, Coins);
+
+		Game.Run(30);
+		Assert.True(Train.instance.available);
+		Stock(Quests.TrainQuest);
+		for (int i = 0; i < Train.instance.Carriages.Length; i++)
+			Tap("Train/wagon" + i);
+		Assert.False(Train.instance.available);
+		int reward = Quests.TrainBonus.SelectMany(r => r).Where(r => r.id == Player.Current.Items.Coins.id).Sum(r => (int)r.Count);
+		Assert.True(reward > 0);
+
+		Game.Run(10);
+		Tap(Railway);
+		Assert.True(Shown("GUI/UISpeedUpTrain"));
+		int gems = (int)Player.Current.Items.Gems.Count;
+		int price = int.Parse(Text("GUI/UISpeedUpTrain/speedUpPriceText"));
+		Click("GUI/UISpeedUpTrain/couseNowButton");
+		Assert.Equal(gems - price, (int)Player.Current.Items.Gems.Count);
+		Game.Run(40);
+		Assert.True(Train.instance.available);
+
+		coins = Coins;
+		for (int i = 0; i < Train.instance.Carriages.Length; i++)
+			Tap("Train/wagon" + i);
+		Game.Run(2);
+		Assert.Empty(Quests.TrainBonus);
+		Assert.True(Coins >= coins + reward);
+
+		var tasks = Quests.TrainQuest.tasks.Select(t => t.Item.id + "x" + t.Item.Count).ToList();
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.True(Quests.TrainIsRepaired);
+		Assert.Equal(tasks, Quests.TrainQuest.tasks.Select(t => t.Item.id + "x" + t.Item.Count));
+	}
+
+	[Fact]
+	public void FestivalIsRepairedStartedForItsItemsSpedUpWithGemsAndShowsFireworksOnSwipes()
+	{
+		StartGame();
+		FinishFirstQuest();
+		int coins = Coins;
+		Tap(Fest);
+		Assert.True(Shown("GUI/UIRepairFestival"));
+		Click("GUI/UIRepairFestival/okButton");
+		Assert.True(Quests.FestivalIsRepaired);
+		Assert.Equal(coins - 150, Coins);
+		Game.Run(3);
+
+		Tap(Fest);
+		Assert.True(Shown("GUI/UIFestivalInterface"));
+		Stock(Quests.FestivalQuest);
+		Click("GUI/UIFestivalInterface/okButton");
+		var jobs = Player.Current.Entities.GetEntity("Festival").GetData<ComponentJobQueueData>();
+		Assert.NotNull(jobs.GetCurrentJob());
+		Assert.Equal(Quests.festivalMultiplier, CBQuestManager.currentFestivalMultiplier);
+		Assert.True(Shown("GUI/FestivalFireworks"));
+
+		Game.Run(3);
+		Tap(Fest);
+		Assert.True(Shown("GUI/UIProgressFestival"));
+		int gems = (int)Player.Current.Items.Gems.Count;
+		int time = jobs.GetCurrentJob().Timer;
+		Click("GUI/UIProgressFestival/speedUpButton");
+		Assert.Equal(gems - Quests.FestivalSpeedUp, (int)Player.Current.Items.Gems.Count);
+		Assert.InRange(jobs.GetCurrentJob().Timer, time + Quests.addedFestivalTime - 2, time + Quests.addedFestivalTime);
+
+		Game.Run(3);
+		Assert.False(Shown("GUI/FestivalFireworks"));
+		for (int i = 0; i < 10; i++)
+			Program.Drag(EngineHost.Find("Train"), new Vector3(i, 0f, 0f));
+		Assert.True(Shown("GUI/FestivalFireworks"));
+
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.NotNull(Player.Current.Entities.GetEntity("Festival").GetData<ComponentJobQueueData>().GetCurrentJob());
+		Assert.Equal(Quests.festivalMultiplier, CBQuestManager.currentFestivalMultiplier);
+	}
+
+	// The level reached in the tutorial shown, then the story's first quest (four wheat from the farm) taken, played
+	// and paid: the railway waits for it.
+	private static void FinishFirstQuest()
+	{
+		Click("GUI/UILevelUpInterface/closeButton");
+		Click("GUI/UIQuestNotification");
+		for (int i = 0; i < 2; i++)
+		{
+			Tap(Farm);
+			Program.Drag(EngineHost.Find("GUI/UIProductionInterface/RecieptItems/prefab(Clone)"), new Vector3(0f, 0f, 6f));
+			Game.Run(16f);
+			Tap(Farm);
+		}
+		Click("GUI/QuestsInterface/takeRewardButton");
+		Game.Run(3);
+	}
+}
