@@ -2,6 +2,8 @@ using System;
 
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
+using Mimenia.SDK.Quests;
+using Mimenia.SDK.Serializable;
 using Prime31;
 
 using UnityEngine;
@@ -32,6 +34,37 @@ public static partial class GameStart
 
 		CreateTrain();
 		CreateTouristZone();
+		CreateBoards(player);
+		CreateTrader();
+	}
+
+	// The player's order boards (the plane's and the port's), with the data the scene's Player object held, and the
+	// steamship that takes the port's crates along its route.
+	private static void CreateBoards(Player player)
+	{
+		foreach (QuestManagerBasic board in new QuestManagerBasic[] { player.GetComponent<QuestManagerBoard>(), player.GetComponent<QuestManagerBoat>() })
+		{
+			Fill(board, scene.Get<JsonObject>(board.GetType().Name));
+			Wire(board, 0);
+		}
+		Create<Steamship>("Steamship", null, s =>
+		{
+			s.gameObject.AddComponent<BoxCollider>();
+			Assign(s, "path", Route("ShipRoute", scene.Get<JsonArray>("ShipRoute")));
+			s.gameObject.AddComponent<Boat>();
+		});
+	}
+
+	// The trader and the vehicle that brings its goods along its route; a tap on the vehicle opens the trader's window.
+	private static void CreateTrader()
+	{
+		var vehicle = Create<Vehicle>("TraderVehicle", null, v =>
+		{
+			v.gameObject.AddComponent<BoxCollider>();
+			Assign(v, "path", Route("TraderRoute", scene.Get<JsonArray>("TraderRoute")));
+			v.gameObject.AddComponent<OnTapListener>().onTap = () => GUIManager.Instance.OpenWindow<UITraderInterface>();
+		});
+		Create<Trader>("Trader", null, t => Assign(t, "TargetObject", vehicle));
 	}
 
 	// The train copies its wagon for the others; each wagon's opening shows its reward and gives it.

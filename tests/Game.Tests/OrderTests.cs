@@ -3,6 +3,7 @@ using System.Linq;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Quests;
+using Mimenia.SDK.Serializable;
 
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,6 +16,8 @@ public partial class OrderTests
 {
 	private const string Station = "Players/Player/Entities/DeliveryStation";
 	private const string Car = Station + "/car(Clone)";
+	private const string Port = "Players/Player/Entities/Desk_ship";
+	private const string Board = "Players/Player/Entities/Desk_plane";
 
 	private readonly ITestOutputHelper output;
 
@@ -67,7 +70,8 @@ public partial class OrderTests
 			Click("GUI/UITutorialInterface/nextButton");
 		// The tutorial goes on when the exp bar has run to the new level.
 		Game.Run(3f);
-		Click("GUI/UITutorialInterface/nextButton");
+		while (UITutorialInterface.IsOpen())
+			Click("GUI/UITutorialInterface/nextButton");
 	}
 
 	// The player has made what the order asks for.
@@ -83,5 +87,113 @@ public partial class OrderTests
 		var l = t.GetComponent<Text>();
 		output.WriteLine(new string(' ', d * 2) + t.name + (l != null && !string.IsNullOrEmpty(l.text) ? " \"" + l.text + "\"" : ""));
 		for (int i = 0; i < t.transform.childCount; i++) Print(t.transform.GetChild(i).gameObject, d + 1);
+	}
+
+	private static int Gems
+	{
+		get { return (int)Player.Current.Items.Gems.Count; }
+	}
+
+	private static int CoinReward(QuestInfo quest)
+	{
+		return quest.rewards.Where(r => r.itemID == ItemDatabase.instance.basicCurrencyId).Sum(r => r.itemCount);
+	}
+
+	[Fact]
+	public void PortIsRepairedThenTheSteamshipsCratesAreFilledAndPaidAndStayFilledOverAReload()
+	{
+		StartGame();
+		int coins = Coins;
+		Tap(Port);
+		Click("GUI/UIRepairBoatInterface/upgradeButton");
+		Assert.True(Player.Current.GetComponent<QuestManagerBoat>().IsRepaired);
+		Assert.Equal(coins - 200, Coins);
+		Game.Run(30);
+		EngineHost.Quit();
+		Game.Start(false);
+
+		var port = Player.Current.GetComponent<QuestManagerBoat>();
+		Tap(Port);
+		var crate = port.ActiveQuests[0];
+		string path = "GUI/UIPortInterface/crates/crate0 " + ItemDatabase.instance[crate.tasks[0].itemID].name;
+		Assert.Equal(crate.tasks[0].itemCount.ToString(), Text(path + "/label"));
+		Player.Current.Items.AddItem(crate.tasks[0].itemID, crate.tasks[0].itemCount);
+		coins = Coins;
+		Click(path + "/button");
+		Assert.Equal(QuestState.Complete, crate.state);
+		Assert.Equal(coins + CoinReward(crate), Coins);
+
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.Equal(QuestState.Complete, Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests[0].state);
+	}
+
+	[Fact]
+	public void BoardOrderFliesOutItsRewardIsCollectedOnThePlanesReturnAndARefusedOrderIsReplacedForGems()
+	{
+		StartGame();
+		var board = Player.Current.GetComponent<QuestManagerBoard>();
+		Tap(Board);
+		var order = board.ActiveQuests[0];
+		Assert.Equal(string.Join(", ", order.tasks.Select(t => ItemDatabase.instance[t.itemID].name + " " + t.itemCount)), Text("GUI/UIBoardInterface/orders/order0/name"));
+		foreach (var task in order.tasks)
+			Player.Current.Items.AddItem(task.itemID, task.itemCount);
+		Click("GUI/UIBoardInterface/orders/order0/button");
+		Click("GUI/UIBoardInterface/sendButton");
+		Assert.DoesNotContain(order, board.ActiveQuests);
+		Assert.False(Airplane.instance.available);
+		Game.Run(31);
+		int coins = Coins;
+		Click("GUI/UIBoardInterface/collectButton");
+		Assert.Equal(coins + CoinReward(order), Coins);
+
+		var refused = board.ActiveQuests[1];
+		Click("GUI/UIBoardInterface/orders/order1/button");
+		Click("GUI/UIBoardInterface/rejectButton");
+		Assert.True(refused.time > 0);
+		int gems = Gems;
+		Click("GUI/UIBoardInterface/speedUpButton");
+		Assert.DoesNotContain(refused, board.ActiveQuests);
+		Assert.True(Gems < gems);
+
+		var tasks = board.ActiveQuests.Select(q => q.tasks[0].itemID).ToList();
+		EngineHost.Quit();
+		Game.Start(false);
+		Assert.Equal(tasks, Player.Current.GetComponent<QuestManagerBoard>().ActiveQuests.Select(q => q.tasks[0].itemID));
+	}
+
+	[Fact]
+	public void TraderSellsItsGoodsAndBuysThePlayersWhoseMoneyComesBackWithItsVehicle()
+	{
+		StartGame();
+		Game.Run(10);
+		Tap("TraderVehicle");
+		var trader = Trader.Current;
+		var lot = trader.Items[0];
+		int coins = Coins, stock = Player.Current.Items.ItemCount(lot.id);
+		Click("GUI/UITraderInterface/goods/" + lot.Data.name);
+		Assert.True(lot.IsBought);
+		Assert.Equal(stock + (int)lot.Count, Player.Current.Items.ItemCount(lot.id));
+		Assert.Equal(coins - (int)trader.GetBuyPrice(lot).Count, Coins);
+
+		var flour = ItemDatabase.instance.entries.Find(e => e.name == "flour").id;
+		Player.Current.Items.AddItem(flour, 3);
+		stock = Player.Current.Items.ItemCount(flour);
+		int sold = Math.Min(stock, trader.GetMaxBuyCount(ItemDatabase.instance[flour])), price = (int)trader.GetSellPrice(new Mimenia.SDK.Items.Item(flour, sold)).Count;
+		Click("GUI/UITraderInterface/sale/flour");
+		Assert.Equal(stock - sold, Player.Current.Items.ItemCount(flour));
+		Assert.False(trader.IsAvailable);
+		EngineHost.Quit();
+		Game.Start(false);
+		trader = Trader.Current;
+		Assert.True(trader.IsPendingReward);
+
+		Tap("TraderVehicle");
+		Click("GUI/UITraderInterface/speedUpButton");
+		Game.Run(20);
+		coins = Coins;
+		Click("GUI/UITraderInterface/rewardButton");
+		Assert.Equal(coins + price, Coins);
+		Assert.False(trader.IsPendingReward);
 	}
 }
