@@ -149,7 +149,7 @@ public class SocialTests : IDisposable
 		int gems = Count(Player.Current.Items.Gems.id);
 		Click("GUI/UIMainInterface/addCrystalButton");
 		Click("GUI/UIBank/bundleList/prefab(Clone)");
-		Assert.Contains("GoogleIAB: purchase of gems_100.com.mimenia.cartooncity failed, billing unavailable", log);
+		Assert.Contains("GoogleIAB: purchase of gems_100." + CurrentBundle.identifier + " failed, billing unavailable", log);
 		Assert.Equal(gems, Count(Player.Current.Items.Gems.id));
 	}
 
@@ -158,12 +158,12 @@ public class SocialTests : IDisposable
 	{
 		StartAs("1004");
 		int gems = Count(Player.Current.Items.Gems.id);
-		var purchase = new GooglePurchase { orderId = "order-1", productId = "gems_100.com.mimenia.cartooncity" };
+		var purchase = new GooglePurchase { orderId = "order-1", productId = "gems_100." + CurrentBundle.identifier };
 		var succeeded = (MulticastDelegate)typeof(GoogleIABManager).GetField("purchaseSucceededEvent", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
 		succeeded.DynamicInvoke(purchase);
 		succeeded.DynamicInvoke(purchase);
 		Assert.Equal(gems + 100, Count(Player.Current.Items.Gems.id));
-		Assert.Single(log, line => line.StartsWith("Tapjoy purchase: gems_100.com.mimenia.cartooncity"));
+		Assert.Single(log, line => line.StartsWith("Tapjoy purchase: gems_100." + CurrentBundle.identifier));
 		Assert.Single(log, line => line.StartsWith("Tapjoy event: Monetization Purchase"));
 	}
 
