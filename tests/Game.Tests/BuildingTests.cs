@@ -12,6 +12,8 @@ using UnityEngine.UI;
 
 using Xunit;
 
+using static Game;
+
 // Buildings: bought in the shop and built, producing, collected, sped up, paid for with gems, moved, stored, sold.
 public class BuildingTests
 {
@@ -32,11 +34,6 @@ public class BuildingTests
 	{
 		EngineHost.Quit();
 		Start(false);
-	}
-
-	private static int Count(string item)
-	{
-		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
 	}
 
 	private static List<EntityBase> Entities(string name)
@@ -62,17 +59,6 @@ public class BuildingTests
 	private static bool Opened<T>() where T : WindowBase
 	{
 		return GUIManager.IsWindowOpened<T>();
-	}
-
-	private static string Text(string path)
-	{
-		return EngineHost.Find(path).GetComponent<Text>().text;
-	}
-
-	private static void Click(string path)
-	{
-		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
-		Game.Run(0.5f);
 	}
 
 	private static void Tap(GameObject target)

@@ -10,6 +10,8 @@ using UnityEngine.UI;
 
 using Xunit;
 
+using static Game;
+
 // The remaining screens: the warehouse extension, hints, the promotion windows and the developer's hotkeys.
 public class ExtraScreenTests
 {
@@ -22,16 +24,6 @@ public class ExtraScreenTests
 		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
 		UITutorialInterface.Hide();
 		Game.Run(0.5f);
-	}
-
-	private static int Count(string item)
-	{
-		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
-	}
-
-	private static string Text(string path)
-	{
-		return EngineHost.Find(path).GetComponent<Text>().text;
 	}
 
 	private static void Click(string path)

@@ -48,6 +48,30 @@ public static class Game
 		Run(1f);
 	}
 
+	// The player's ways in, as the host gives them: a click on a UI object or a tap on a world object, then half a
+	// second of frames.
+	public static void Click(string path)
+	{
+		Assert.True(UnityEngine.EventSystems.EventSystemStandIn.Click(EngineHost.Find(path)), path);
+		Run(0.5f);
+	}
+
+	public static void Tap(string path)
+	{
+		GameCamera.instance.Tap(EngineHost.Find(path));
+		Run(0.5f);
+	}
+
+	public static string Text(string path)
+	{
+		return EngineHost.Find(path).GetComponent<UnityEngine.UI.Text>().text;
+	}
+
+	public static int Count(string item)
+	{
+		return Mimenia.SDK.Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
+	}
+
 	public static void Run(float seconds)
 	{
 		for (float passed = 0f; passed < seconds - 0.0001f; passed += 0.05f)

@@ -11,17 +11,14 @@ using UnityEngine.UI;
 
 using Xunit;
 
+using static Game;
+
 // The HUD and the windows as GameStart joins them under the GUIManager.
 public class GuiTests
 {
 	private static void Start()
 	{
 		Game.Start();
-	}
-
-	private static string Text(string path)
-	{
-		return EngineHost.Find(path).GetComponent<Text>().text;
 	}
 
 	private static void Click(string path)

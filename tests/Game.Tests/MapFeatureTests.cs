@@ -11,6 +11,8 @@ using UnityEngine.EventSystems;
 
 using Xunit;
 
+using static Game;
+
 public class MapFeatureTests
 {
 	// The welcome tutorial holds the camera; these jobs are played beside it, so it is ended at each start.
@@ -19,11 +21,6 @@ public class MapFeatureTests
 		Game.Start(fresh);
 		foreach (var tutorial in TutorialBase.Active.OfType<Tutorial>().ToArray())
 			tutorial.Stop();
-	}
-
-	private static int Count(string item)
-	{
-		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
 	}
 
 	private static void Set(string item, int count)
@@ -36,18 +33,6 @@ public class MapFeatureTests
 	private static T Entity<T>(string name) where T : EntityBase
 	{
 		return (T)Player.Current.Entities.GetEntities().FirstOrDefault(e => e.EntityData.name == name);
-	}
-
-	private static void Tap(string path)
-	{
-		GameCamera.instance.Tap(EngineHost.Find(path));
-		Game.Run(0.5f);
-	}
-
-	private static void Click(string path)
-	{
-		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)));
-		Game.Run(0.5f);
 	}
 
 	private static bool Opened<T>() where T : WindowBase

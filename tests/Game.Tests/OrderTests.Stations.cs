@@ -7,6 +7,8 @@ using UnityEngine;
 
 using Xunit;
 
+using static Game;
+
 // The delivery station, the railway, the festival and the tourist zone.
 public partial class OrderTests
 {

@@ -10,7 +10,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 using Xunit;
-using Xunit.Abstractions;
+
+using static Game;
 
 public partial class OrderTests
 {
@@ -18,13 +19,6 @@ public partial class OrderTests
 	private const string Car = Station + "/car(Clone)";
 	private const string Port = "Players/Player/Entities/Desk_ship";
 	private const string Board = "Players/Player/Entities/Desk_plane";
-
-	private readonly ITestOutputHelper output;
-
-	public OrderTests(ITestOutputHelper _output)
-	{
-		output = _output;
-	}
 
 	private static CBQuestManager Quests
 	{
@@ -36,27 +30,10 @@ public partial class OrderTests
 		get { return (int)Player.Current.Items.Coins.Count; }
 	}
 
-	private static void Click(string path)
-	{
-		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
-		Game.Run(0.5f);
-	}
-
-	private static void Tap(string path)
-	{
-		GameCamera.instance.Tap(EngineHost.Find(path));
-		Game.Run(0.5f);
-	}
-
 	private static bool Shown(string path)
 	{
 		var target = EngineHost.Find(path);
 		return target != null && target.activeInHierarchy;
-	}
-
-	private static string Text(string path)
-	{
-		return EngineHost.Find(path).GetComponent<Text>().text;
 	}
 
 	// A new game with the welcome tutorial played to its end.
@@ -79,14 +56,6 @@ public partial class OrderTests
 	{
 		foreach (var task in quest.tasks)
 			Player.Current.Items.AddItem(task.Item.id, (int)task.Item.Count);
-	}
-
-	private void Print(GameObject t, int d)
-	{
-		if (!t.activeInHierarchy) return;
-		var l = t.GetComponent<Text>();
-		output.WriteLine(new string(' ', d * 2) + t.name + (l != null && !string.IsNullOrEmpty(l.text) ? " \"" + l.text + "\"" : ""));
-		for (int i = 0; i < t.transform.childCount; i++) Print(t.transform.GetChild(i).gameObject, d + 1);
 	}
 
 	private static int Gems

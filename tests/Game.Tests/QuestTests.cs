@@ -13,6 +13,8 @@ using UnityEngine.UI;
 
 using Xunit;
 
+using static Game;
+
 // Story quests, citizens' requests and achievements, driven as the player does.
 public class QuestTests
 {
@@ -40,23 +42,6 @@ public class QuestTests
 	private static int Count(string item)
 	{
 		return Player.Current.Items.ItemCount(Id(item));
-	}
-
-	private static string Text(string path)
-	{
-		return EngineHost.Find(path).GetComponent<Text>().text;
-	}
-
-	private static void Click(string path)
-	{
-		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
-		Game.Run(0.5f);
-	}
-
-	private static void Tap(string path)
-	{
-		GameCamera.instance.Tap(EngineHost.Find(path));
-		Game.Run(0.5f);
 	}
 
 	private static void Drag(string path, Vector3 point)

@@ -11,6 +11,8 @@ using UnityEngine.UI;
 
 using Xunit;
 
+using static Game;
+
 // The remaining screens: level up, settings, rename, daily bonus, vote.
 public class ScreenTests
 {
@@ -33,11 +35,6 @@ public class ScreenTests
 	{
 		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
 		Game.Run(1f);
-	}
-
-	private static string Text(string path)
-	{
-		return EngineHost.Find(path).GetComponent<Text>().text;
 	}
 
 	private static bool Opened<T>() where T : WindowBase

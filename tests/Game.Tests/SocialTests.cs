@@ -14,6 +14,8 @@ using UnityEngine.EventSystems;
 
 using Xunit;
 
+using static Game;
+
 // The jobs that talk to outside services, through their stand-ins; the profile server stand-in runs in-process.
 public class SocialTests : IDisposable
 {
@@ -60,12 +62,6 @@ public class SocialTests : IDisposable
 		File.WriteAllText(settings, "{\"id\": \"" + id + "\", \"name\": \"User " + id + "\", \"friends\": [{\"id\": \"" + friend + "\", \"name\": \"Ann\", \"installed\": true}]}");
 		Environment.SetEnvironmentVariable("FACEBOOK_SETTINGS", settings);
 		Game.Start(fresh);
-	}
-
-	private static void Click(string path)
-	{
-		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
-		Game.Run(0.5f);
 	}
 
 	private static void SignIn()

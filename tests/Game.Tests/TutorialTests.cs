@@ -13,6 +13,8 @@ using UnityEngine.UI;
 
 using Xunit;
 
+using static Game;
+
 public class TutorialTests
 {
 	private const string Farm = "Players/Player/Entities/WheatFarm";
@@ -43,12 +45,6 @@ public class TutorialTests
 		Game.Run(0.5f);
 	}
 
-	private static void Tap(string path)
-	{
-		GameCamera.instance.Tap(EngineHost.Find(path));
-		Game.Run(0.5f);
-	}
-
 	private static bool Saves()
 	{
 		var saved = false;
@@ -57,11 +53,6 @@ public class TutorialTests
 		Player.Current.Save();
 		Player.OnSaved -= onSaved;
 		return saved;
-	}
-
-	private static int Count(string item)
-	{
-		return Player.Current.Items.ItemCount(ItemDatabase.instance.entries.Find(e => e.name == item).id);
 	}
 
 	[Fact]
