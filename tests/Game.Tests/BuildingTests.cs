@@ -22,20 +22,6 @@ public class BuildingTests
 	private const string Bakery = "Players/Player/Entities/Bakery";
 	private const string Recipe = "GUI/UIProductionInterface/RecieptItems/prefab(Clone)";
 
-	// A new city (or the saved one again) with the welcome tutorial put aside.
-	private static void Start(bool fresh = true)
-	{
-		Game.Start(fresh);
-		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
-		Game.Run(0.5f);
-	}
-
-	private static void Reload()
-	{
-		EngineHost.Quit();
-		Start(false);
-	}
-
 	private static List<EntityBase> Entities(string name)
 	{
 		return Player.Current.Entities.GetEntities().FindAll(e => !(e is EntityBuilder) && e.EntityData.name == name);
@@ -82,7 +68,7 @@ public class BuildingTests
 	[Fact]
 	public void ShopBuildingIsPaidBuiltOnTheMapAndStandsAfterItsTimer()
 	{
-		Start();
+		StartPlaying();
 		int coins = Count("coins");
 		int exp = Count("exp");
 		Click("GUI/UIMainInterface/shopButton");
@@ -108,7 +94,7 @@ public class BuildingTests
 	[Fact]
 	public void PurchaseWithTooFewCoinsAsksForGemsAndDeclinedBuysNothing()
 	{
-		Start();
+		StartPlaying();
 		Player.Current.Items.RemoveItem(Player.Current.Items.Coins.id, Count("coins") - 50);
 		Click("GUI/UIMainInterface/shopButton");
 		Drag("GUI/ShopWindow/scroller/items/Shop: House", new Vector3(2f, 0f, -6f));
@@ -122,7 +108,7 @@ public class BuildingTests
 	[Fact]
 	public void RecipeStartsOnTheProducerAndABoughtSlotQueuesMoreUntilTheQueueIsFull()
 	{
-		Start();
+		StartPlaying();
 		var farm = Entity<EntityFarm>("WheatFarm");
 		int coins = Count("coins");
 		int gems = Count("gems");
@@ -152,7 +138,7 @@ public class BuildingTests
 	[Fact]
 	public void ReadyProductionIsCollectedFromItsBubbleWithExp()
 	{
-		Start();
+		StartPlaying();
 		var farm = Entity<EntityFarm>("WheatFarm");
 		Tap(farm.ViewGameObject);
 		Drag(Recipe, new Vector3(0f, 0f, 6f));
@@ -169,7 +155,7 @@ public class BuildingTests
 	[Fact]
 	public void FarmBarnAnimationsFollowTheFarm()
 	{
-		Start();
+		StartPlaying();
 		var animators = EngineHost.Find(Farm).GetComponent<FarmBarnAnimatorsController>().animators;
 		Assert.All(animators, a => Assert.Equal(FarmBarmAnimState.idle, a.currentState));
 		Tap(EngineHost.Find(Farm));
@@ -186,7 +172,7 @@ public class BuildingTests
 	[Fact]
 	public void GemsSpeedUpARunningJobAndTooFewGemsOpenTheBank()
 	{
-		Start();
+		StartPlaying();
 		var house = Entity<EntityHouse>("House");
 		int gems = Count("gems");
 		int price = house.jobs.GetCurrentJob().SpeedUpPrice();
@@ -208,7 +194,7 @@ public class BuildingTests
 	[Fact]
 	public void MissingResourcesArePaidWithGemsOrTheJobIsLeft()
 	{
-		Start();
+		StartPlaying();
 		var bakery = Entity<EntityBusiness>("Bakery");
 		int gems = Count("gems");
 		Tap(bakery.ViewGameObject);
@@ -228,7 +214,7 @@ public class BuildingTests
 	[Fact]
 	public void BuildingMovesToAFreePlaceAndStaysWhereItCannotStand()
 	{
-		Start();
+		StartPlaying();
 		Drag(House, new Vector3(0f, 0f, 0f));
 		Assert.Equal(new Vector3(6.5f, 0f, 0.5f), EngineHost.Find(House).transform.position);
 		Drag(House, new Vector3(2f, 0f, -6f));
@@ -241,7 +227,7 @@ public class BuildingTests
 	[Fact]
 	public void BuildingGoesIntoStorageAndBackOntoTheMapForFree()
 	{
-		Start();
+		StartPlaying();
 		Drag(House, Under("storageButton"));
 		Click("GUI/UIMoveBuildingsInStorage/noButton");
 		Assert.Equal(new Vector3(6.5f, 0f, 0.5f), EngineHost.Find(House).transform.position);
@@ -266,7 +252,7 @@ public class BuildingTests
 	[Fact]
 	public void SoldBuildingPaysThreeQuartersOfItsPrice()
 	{
-		Start();
+		StartPlaying();
 		int coins = Count("coins");
 		Drag(House, Under("saleButton"));
 		Assert.Equal("75", Text("GUI/UISaleBuilding/priceText"));

@@ -12,11 +12,8 @@ public class CitizenRoadTests
 	private const int DecorationTab = 3;
 	private const int RoadTab = 4;
 
-	// The builders keep their save hooks in a static list that a new process starts empty.
 	private static void Start(bool fresh = true)
 	{
-		foreach (var key in new[] { "fence", "path", "road" })
-			PlayerData.SerializationUnsubscribe(key);
 		Game.Start(fresh);
 		if (fresh)
 		{

@@ -17,15 +17,6 @@ public class ExtraScreenTests
 {
 	private const string ExtendItem = "GUI/UIExtendStorageInterface/items/prefab(Clone)";
 
-	// A new city (or the saved one again) with the welcome tutorial and its window put aside.
-	private static void Start(bool fresh = true)
-	{
-		Game.Start(fresh);
-		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
-		UITutorialInterface.Hide();
-		Game.Run(0.5f);
-	}
-
 	private static void Click(string path)
 	{
 		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
@@ -50,7 +41,7 @@ public class ExtraScreenTests
 	[Fact]
 	public void WarehouseExtendsForItsItemsAndStaysExtendedAfterReload()
 	{
-		Start();
+		StartPlaying();
 		OpenExtension();
 		Assert.Equal("increase_space 80", Text("GUI/UIExtendStorageInterface/text"));
 		Assert.Equal("2/1", Text(ExtendItem + "/countText"));
@@ -58,8 +49,7 @@ public class ExtraScreenTests
 		Assert.Equal(80, Player.Current.Items.Size);
 		Assert.Equal(1, Count("axe"));
 
-		EngineHost.Quit();
-		Start(false);
+		Reload();
 		Assert.Equal(80, Player.Current.Items.Size);
 		OpenExtension();
 		Assert.Equal("1/2", Text(ExtendItem + "/countText"));
@@ -68,7 +58,7 @@ public class ExtraScreenTests
 	[Fact]
 	public void WarehouseExtensionWithoutTheItemsAsksForGemsAndKeepsTheSize()
 	{
-		Start();
+		StartPlaying();
 		Player.Current.Items.RemoveItem(ItemDatabase.instance.entries.Find(e => e.name == "axe").id, 2);
 		OpenExtension();
 		Click("GUI/UIExtendStorageInterface/extendButton");
@@ -79,7 +69,7 @@ public class ExtraScreenTests
 	[Fact]
 	public void ItemAndDecorationHintsShowWhatTheyAreAbout()
 	{
-		Start();
+		StartPlaying();
 		OpenExtension();
 		Click(ExtendItem + "/ImageButton");
 		Assert.True(GUIManager.IsWindowOpened<UIItemHInt>());
@@ -95,7 +85,7 @@ public class ExtraScreenTests
 	[Fact]
 	public void HouseBeyondThePopulationLimitShowsTheNeedPeopleHint()
 	{
-		Start();
+		StartPlaying();
 		foreach (var point in new[] { new Vector3(2f, 0f, -6f), new Vector3(-2f, 0f, -6f), new Vector3(6f, 0f, -6f), new Vector3(-8f, 0f, -6f), new Vector3(2f, 0f, -2f), new Vector3(-2f, 0f, -2f) })
 		{
 			Click("GUI/UIMainInterface/shopButton");
@@ -109,7 +99,7 @@ public class ExtraScreenTests
 	[Fact]
 	public void PromotionButtonsOpenTheirWindowsAndTheWheelSpinsOncePerOpening()
 	{
-		Start();
+		StartPlaying();
 		Click("GUI/UIMainInterface/UIGiftInterfaceButton");
 		Assert.True(GUIManager.IsWindowOpened<UIGiftInterface>());
 		Click("GUI/UIMainInterface/UISuperOfferInterfaceButton");
@@ -132,7 +122,7 @@ public class ExtraScreenTests
 	[Fact]
 	public void DebugHotkeysAddItemsAndFocusTheCamera()
 	{
-		Start();
+		StartPlaying();
 		int coins = Count("coins");
 		Key(KeyCode.Alpha5);
 		Assert.Equal(coins + 15, Count("coins"));

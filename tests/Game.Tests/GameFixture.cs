@@ -48,6 +48,23 @@ public static class Game
 		Run(1f);
 	}
 
+	// A new city (or the saved one again) played beside the welcome tutorial, which is put aside with its dialog.
+	public static void StartPlaying(bool fresh = true)
+	{
+		Start(fresh);
+		foreach (var tutorial in Mimenia.SDK.Tutorial.TutorialBase.Active.OfType<Mimenia.SDK.Tutorial.Tutorial>().ToArray())
+			tutorial.Stop();
+		UITutorialInterface.Hide();
+		Run(0.5f);
+	}
+
+	// The app closed (and saved) and started again on its save.
+	public static void Reload()
+	{
+		EngineHost.Quit();
+		StartPlaying(false);
+	}
+
 	// The player's ways in, as the host gives them: a click on a UI object or a tap on a world object, then half a
 	// second of frames.
 	public static void Click(string path)

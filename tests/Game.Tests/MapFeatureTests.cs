@@ -15,14 +15,6 @@ using static Game;
 
 public class MapFeatureTests
 {
-	// The welcome tutorial holds the camera; these jobs are played beside it, so it is ended at each start.
-	private static void Start(bool fresh = true)
-	{
-		Game.Start(fresh);
-		foreach (var tutorial in TutorialBase.Active.OfType<Tutorial>().ToArray())
-			tutorial.Stop();
-	}
-
 	private static void Set(string item, int count)
 	{
 		var id = ItemDatabase.instance.entries.Find(e => e.name == item).id;
@@ -45,16 +37,10 @@ public class MapFeatureTests
 		get { return AreaManager.GetArea(1); }
 	}
 
-	private static void Reload()
-	{
-		EngineHost.Quit();
-		Start(false);
-	}
-
 	[Fact]
 	public void ClickerOnUnlockedAreaIsCollectedByATapAndItsClickCounted()
 	{
-		Start();
+		StartPlaying();
 		var clicker = ClickerObject.Existing.Single();
 		Assert.True(AreaManager.GetArea(0).IsInside(clicker.transform.position));
 		int coins = Count("coins");
@@ -72,7 +58,7 @@ public class MapFeatureTests
 	[Fact]
 	public void DroppedItemStaysOverReloadAndATapPicksItUp()
 	{
-		Start();
+		StartPlaying();
 		ItemObject.Create(new Item(ItemDatabase.instance.entries.Find(e => e.name == "axe").id, 1), new Vector3(2f, 0f, -3f));
 		Reload();
 		var dropped = ItemObject.Items.Single();
@@ -88,7 +74,7 @@ public class MapFeatureTests
 	[Fact]
 	public void DraggingTheAxeOntoTheStoneClearsIt()
 	{
-		Start();
+		StartPlaying();
 		var stone = Entity<EntityGarbage>("Stone");
 		Tap("Players/Player/Entities/Stone");
 		Assert.True(Opened<UIGarbageInterface>());
@@ -106,7 +92,7 @@ public class MapFeatureTests
 	[Fact]
 	public void WithoutTheAxeTheDragOffersToBuyItAndBuyingClearsTheStone()
 	{
-		Start();
+		StartPlaying();
 		Set("axe", 0);
 		var stone = Entity<EntityGarbage>("Stone");
 		Tap("Players/Player/Entities/Stone");
@@ -125,7 +111,7 @@ public class MapFeatureTests
 	[Fact]
 	public void RepairingTheMillTakesItsItemsThenATapClaimsTheReward()
 	{
-		Start();
+		StartPlaying();
 		var mill = Entity<EntityRepairable>("OldMill");
 		int coins = Count("coins");
 		Tap("Players/Player/Entities/OldMill");
@@ -149,7 +135,7 @@ public class MapFeatureTests
 	[Fact]
 	public void TamingTheDogTakesTheGoodsAndSurvivesReload()
 	{
-		Start();
+		StartPlaying();
 		var dog = Entity<EntityPet>("Dog");
 		Tap("Players/Player/Entities/Dog");
 		Assert.True(Opened<UITamePets>());
@@ -168,7 +154,7 @@ public class MapFeatureTests
 	[Fact]
 	public void TappingTheBorderAndPayingUnlocksTheArea()
 	{
-		Start();
+		StartPlaying();
 		Assert.False(Area1.Unlocked);
 		Assert.True(Area1.gameObject.activeSelf);
 		int coins = Count("coins");
@@ -189,7 +175,7 @@ public class MapFeatureTests
 	[Fact]
 	public void UnlockWithoutThePriceIsRefused()
 	{
-		Start();
+		StartPlaying();
 		Set("coins", 100);
 		Set("gems", 0);
 		Tap("AreaManager/Area1");

@@ -25,15 +25,6 @@ public class QuestTests
 	private const string AchievementBubble = "Players/Player/Entities/TownHall/BubbleNode/Bubbles /iconPrefab(Clone)";
 	private const string Achievement = "GUI/UIAchievementInterface/achievementList/prefab(Clone)";
 
-	// A new city (or the saved one again) with the welcome tutorial put aside and its dialog closed.
-	private static void Start(bool fresh = true)
-	{
-		Game.Start(fresh);
-		EngineHost.Find("Tutorials/Welcome").GetComponent<Tutorial>().Stop();
-		UITutorialInterface.Hide();
-		Game.Run(0.5f);
-	}
-
 	private static int Id(string item)
 	{
 		return ItemDatabase.instance.entries.Find(e => e.name == item).id;
@@ -70,14 +61,13 @@ public class QuestTests
 	[Fact]
 	public void StoryQuestComesFromTheGiverCountsHarvestsThroughAReloadAndPaysWhenTaken()
 	{
-		Start();
+		StartPlaying();
 		Click("GUI/UIQuestNotification/panel");
 		Assert.Equal("0/4", ObjectiveOfActiveQuest());
 		Harvest();
 		Assert.Equal("2/4", ObjectiveOfActiveQuest());
 
-		EngineHost.Quit();
-		Start(false);
+		Reload();
 		Assert.Equal("2/4", ObjectiveOfActiveQuest());
 		Harvest();
 		Assert.True(GUIManager.IsWindowOpened<QuestsInterface>());
@@ -94,7 +84,7 @@ public class QuestTests
 	[Fact]
 	public void CitizenRefusesAHandOverWithoutTheItemsAndPaysWhenHandedThem()
 	{
-		Start();
+		StartPlaying();
 		var citizen = Player.Current.Entities.GetEntities<EntityCitizen>().Single();
 		var needs = citizen.Quest.tasks.ConvertAll(t => (Item)t);
 		int reward = citizen.Quest.rewards.Where(r => r.itemID == Id("coins")).Sum(r => r.itemCount);
@@ -117,10 +107,9 @@ public class QuestTests
 	[Fact]
 	public void AchievementCountsHarvestsThroughAReloadAndPaysFromItsWindow()
 	{
-		Start();
+		StartPlaying();
 		Harvest();
-		EngineHost.Quit();
-		Start(false);
+		Reload();
 		int coins = Count("coins");
 		Tap(AchievementBubble);
 		Assert.Equal("2/2", Text(Achievement + "/countText"));

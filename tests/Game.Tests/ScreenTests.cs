@@ -16,21 +16,6 @@ using static Game;
 // The remaining screens: level up, settings, rename, daily bonus, vote.
 public class ScreenTests
 {
-	private static void Start(bool fresh = true)
-	{
-		Game.Start(fresh);
-		foreach (var tutorial in TutorialBase.Active.OfType<Tutorial>().ToArray())
-			tutorial.Stop();
-		UITutorialInterface.Hide();
-		Game.Run(0.5f);
-	}
-
-	private static void Reload()
-	{
-		EngineHost.Quit();
-		Start(false);
-	}
-
 	private static void Click(string path)
 	{
 		Assert.True(EventSystemStandIn.Click(EngineHost.Find(path)), path);
@@ -46,7 +31,7 @@ public class ScreenTests
 	[Fact]
 	public void LevelUpWindowOpensWhenTheExpBarHasRunAndListsTheLevel()
 	{
-		Start();
+		StartPlaying();
 		Player.Current.Items.AddItem(ItemDatabase.instance.expId, PlayerExperience.maxExp);
 		Assert.Equal(2, Player.Current.level);
 		Assert.False(Opened<UILevelUpInterface>());
@@ -73,7 +58,7 @@ public class ScreenTests
 	[Fact]
 	public void RenamedCityKeepsItsNameOverReloadAndABlankNameIsRefused()
 	{
-		Start();
+		StartPlaying();
 		Click("GUI/UIMainInterface/renameCityButton");
 		Click("GUI/BillboardInterface/nameField");
 		Type(KeyCode.O, KeyCode.A, KeyCode.K, KeyCode.Space, KeyCode.B, KeyCode.A, KeyCode.Y);
@@ -100,7 +85,7 @@ public class ScreenTests
 	[Fact]
 	public void DailyBonusOpensFromLevelFivePaysItsFormulaOnceADay()
 	{
-		Start();
+		StartPlaying();
 		Player.Current.level = 5;
 		Reload();
 		Game.Run(3f);
@@ -122,7 +107,7 @@ public class ScreenTests
 	[Fact]
 	public void DailyStreakGoesOnTheNextDayAndStartsOverAfterAMissedDay()
 	{
-		Start();
+		StartPlaying();
 		Player.Current.level = 5;
 		UIDailyBonus.Instance.CollectAll();
 		Player.Current.IsDateChanged = true;
@@ -141,7 +126,7 @@ public class ScreenTests
 	[Fact]
 	public void VotePromptComesAtLevelSixAndAVoteIsRemembered()
 	{
-		Start();
+		StartPlaying();
 		Player.Current.level = 6;
 		Reload();
 		Game.Run(3f);
@@ -164,7 +149,7 @@ public class ScreenTests
 	[Fact]
 	public void SettingsKeepSoundMusicAndLanguageOverReload()
 	{
-		Start();
+		StartPlaying();
 		Click("GUI/UIMainInterface/settingsButton");
 		Assert.Equal("Sound", Text("GUI/UISettingsInterface/soundButton/label"));
 		Click("GUI/UISettingsInterface/soundButton");
