@@ -101,7 +101,9 @@ public class CityBillboard : MonoBehaviour
 
 	private void Deserialize(Player arg1, JsonObject _jsonObject)
 	{
-		_cityName = JSONHelper.Get<string>(_jsonObject, "cityname", string.Empty);
+		// The name is the home city's: a visited player's data leaves it as it is.
+		if (arg1.IsCurrent())
+			_cityName = JSONHelper.Get<string>(_jsonObject, "cityname", string.Empty);
 	}
 
 	private void Awake()

@@ -3,7 +3,6 @@ using System;
 using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Quests;
-using Mimenia.SDK.Serializable;
 using Prime31;
 
 using UnityEngine;
@@ -17,8 +16,9 @@ public static partial class GameStart
 	private static void CreateOrders(Player player)
 	{
 		Fill(player.Quests, scene.Get<JsonObject>("CBQuestManager"));
+		// Its text shows only while a message floats.
 		if (SoaringText.instance == null)
-			Create<SoaringText>("SoaringText", GUIManager.Instance.transform, null);
+			Value<Text>(Create<SoaringText>("SoaringText", GUIManager.Instance.transform, null), "text").gameObject.SetActive(false);
 
 		// The station's car is the template of the car it sends.
 		var station = ((EntityData)EntityDatabase.instance.entries.Find(e => e.name == "DeliveryStation")).prefab.GetComponent<DeliveryStation>();
@@ -51,7 +51,6 @@ public static partial class GameStart
 		{
 			s.gameObject.AddComponent<BoxCollider>();
 			Assign(s, "path", Route("ShipRoute", scene.Get<JsonArray>("ShipRoute")));
-			s.gameObject.AddComponent<Boat>();
 		});
 	}
 

@@ -91,6 +91,12 @@ public class Map : MonoBehaviour
 			node.Walkable = _walkable;
 			_object.Nodes.Add(node);
 		}
+		// The two rings of nodes around it, where decorations give it their bonus.
+		Bounds bonus = _bounds;
+		bonus.size += new Vector3(4f, 0f, 4f);
+		foreach (GraphNode node in graph.GetNodesInArea(bonus))
+			if (!_object.Nodes.Contains(node))
+				_object.BonusNodes.Add(node);
 
 		if (type != MapObject.Type.NormalWithSafety)
 			return;
@@ -111,6 +117,8 @@ public class Map : MonoBehaviour
 			_object.Nodes = new List<GraphNode>();
 		if (_object.SafetyNodes == null)
 			_object.SafetyNodes = new List<GraphNode>();
+		if (_object.BonusNodes == null)
+			_object.BonusNodes = new List<GraphNode>();
 		IEnumerable<GraphNode> nodes = _everywhere ? Graph.nodes : (IEnumerable<GraphNode>)_object.Nodes.ToArray();
 		foreach (GraphNode node in nodes)
 			if (node.mapObject == _object)
@@ -119,6 +127,7 @@ public class Map : MonoBehaviour
 			node.SafetyZones.Remove(_object);
 		_object.Nodes.Clear();
 		_object.SafetyNodes.Clear();
+		_object.BonusNodes.Clear();
 	}
 
 	private static void Free(GraphNode _node)
@@ -170,7 +179,7 @@ public class Map : MonoBehaviour
 	public void StartDrag(MapObject _object, Action _onDragConfirm, Action _onDragCancel)
 	{
 		if (CurrenltyDragged != null && CurrenltyDragged != _object)
-			DeselectCurrentMapObject(null);
+			Cancel(false);
 		Begin(_object, true);
 		onConfirm = _onDragConfirm;
 		onCancel = _onDragCancel;

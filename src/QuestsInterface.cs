@@ -80,7 +80,8 @@ public class QuestsInterface : WindowBase{
         {
             var items = ((MonoBehaviour)questItem.getElement(i++, true)).GetComponent<CheckListItemPrefab>();
             var amount = Mathf.Min(item.Progress, item.MaxProgress);
-            items.Init(amount, item.MaxProgress, item.Icon, null);
+            var collect = item.Owner as QuestLogicCollect;
+            items.Init(amount, item.MaxProgress, item.Icon, collect != null ? Extensions.InstanceItem(collect.Item.Data, (int)collect.Item.Count) : null);
 
             if (_isSkip && questActionsOrder.IsAllActsDone)
             {

@@ -73,6 +73,13 @@ public class Steamship : Vehicle
     protected override void PathDone()
     {
         myAnimator.CrossFade("Off", 0);
+        // Moored at the route's end: the ship takes crates again and its summoner is told.
+        available = path.nodes[path.nodes.Length - 1].position == transform.position;
+        if (available)
+        {
+            OnReturn();
+            collider.enabled = true;
+        }
     }
     
     protected override void PathBegin()

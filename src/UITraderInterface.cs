@@ -61,7 +61,11 @@ public class UITraderInterface : WindowBase
 		for (int i = 0; i < trader.Items.Count; i++)
 		{
 			var item = trader.Items[i];
-			Row(goods, i, item, item.IsBought ? "-" : item.Count + " / " + trader.GetBuyPrice(item).Count, () => trader.Buy(item));
+			Row(goods, i, item, item.IsBought ? "-" : item.Count + " / " + trader.GetBuyPrice(item).Count, () =>
+			{
+				if (!item.IsBought)
+					trader.Buy(item);
+			});
 		}
 
 		sale.Clear();

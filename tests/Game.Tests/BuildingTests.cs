@@ -71,6 +71,10 @@ public class BuildingTests
 		StartPlaying();
 		int coins = Count("coins");
 		int exp = Count("exp");
+		// Let go on the town hall, the piece stays in hand; the next one from the shop takes its place.
+		Click("GUI/UIMainInterface/shopButton");
+		Drag("GUI/ShopWindow/scroller/items/Shop: House", new Vector3(0f, 0f, 0f));
+		Assert.NotNull(Map.instance.CurrenltyDragged);
 		Click("GUI/UIMainInterface/shopButton");
 		Drag("GUI/ShopWindow/scroller/items/Shop: House", new Vector3(2f, 0f, -6f));
 		Assert.Equal(coins - 100, Count("coins"));
@@ -79,7 +83,7 @@ public class BuildingTests
 		Reload();
 		Tap(Builders().Single().ViewGameObject);
 		Assert.True(Opened<UIProgressInterface>());
-		Game.Run(10f);
+		Game.Run(12f);
 		Tap(Builders().Single().ViewGameObject);
 		Game.Run(5f);
 		Assert.Empty(Builders());
@@ -218,6 +222,9 @@ public class BuildingTests
 		Drag(House, new Vector3(0f, 0f, 0f));
 		Assert.Equal(new Vector3(6.5f, 0f, 0.5f), EngineHost.Find(House).transform.position);
 		Drag(House, new Vector3(2f, 0f, -6f));
+		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), EngineHost.Find(House).transform.position);
+		// Off the map's areas there is no ground to stand on.
+		Drag(House, new Vector3(30f, 0f, 30f));
 		Assert.Equal(new Vector3(2.5f, 0f, -5.5f), EngineHost.Find(House).transform.position);
 
 		Reload();

@@ -116,20 +116,20 @@ public class CitizenRoadTests
 	}
 
 	[Fact]
-	public void FencedHouseYieldsTheFenceCoinBonus()
+	public void HouseYieldsTheNearbyFountainsAndItsFencesCoinBonus()
 	{
 		Start();
 		var house = EngineHost.Find("Players/Player/Entities/House");
 		Game.Run(30f);
 		int coins = Coins;
 		Tap(house);
-		Assert.Equal(coins + 10, Coins);
+		Assert.Equal(coins + 11, Coins);
 
 		Buy(DecorationTab, "Fence", house.transform.position);
 		Game.Run(30f);
 		coins = Coins;
 		Tap(house);
-		Assert.Equal(coins + 11, Coins);
+		Assert.Equal(coins + 12, Coins);
 	}
 
 	[Fact]
@@ -179,10 +179,10 @@ public class CitizenRoadTests
 		Assert.Equal("4", people.text);
 
 		Buy(0, "House", new Vector3(2f, 0f, -6f));
-		var builder = Player.Current.Entities.GetEntities<EntityBuilder>()[0];
 		Assert.Equal(4, Player.Current.Population.Value);
 		Game.Run(11f);
-		Tap(builder.ViewGameObject);
+		// The host names the second house of the city by its number.
+		Tap(EngineHost.Find("Players/Player/Entities/House#2"));
 		Game.Run(5f);
 		Assert.Equal(8, Player.Current.Population.Value);
 		Assert.Equal("8", people.text);

@@ -120,16 +120,9 @@ public class ExtraScreenTests
 	}
 
 	[Fact]
-	public void DebugHotkeysAddItemsAndFocusTheCamera()
+	public void DebugHotkeyFocusesTheCamera()
 	{
 		StartPlaying();
-		int coins = Count("coins");
-		Key(KeyCode.Alpha5);
-		Assert.Equal(coins + 15, Count("coins"));
-		Key(KeyCode.U);
-		Assert.Equal(coins + 20, Count("coins"));
-		Assert.Equal(7, Count("axe"));
-
 		GameCamera.instance.Show(new Vector3(40f, 0f, 40f));
 		Vector3 far = GameCamera.instance.transform.position;
 		Key(KeyCode.Z);

@@ -67,6 +67,9 @@ public partial class OrderTests
 	public void RailwayIsRepairedThenItsLoadedTrainLeavesIsCalledBackWithGemsAndBringsTheRewards()
 	{
 		StartGame();
+		// Before the first quest is done, the railway only floats a message.
+		Tap(Railway);
+		Assert.Equal("train_sorry", Text("GUI/SoaringText/text"));
 		FinishFirstQuest();
 		int coins = Coins;
 		Tap(Railway);

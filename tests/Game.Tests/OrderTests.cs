@@ -80,6 +80,8 @@ public partial class OrderTests
 		Game.Run(30);
 		EngineHost.Quit();
 		Game.Start(false);
+		// The steamship sails in to its mooring.
+		Game.Run(4);
 
 		var port = Player.Current.GetComponent<QuestManagerBoat>();
 		Tap(Port);
@@ -95,6 +97,26 @@ public partial class OrderTests
 		EngineHost.Quit();
 		Game.Start(false);
 		Assert.Equal(QuestState.Complete, Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests[0].state);
+
+		// The last crate filled, the ship sails away; called back for gems, it moors again.
+		Game.Run(4);
+		Tap(Port);
+		var crates = Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests.ToArray();
+		for (int i = 0; i < crates.Length; i++)
+			if (crates[i] != null && crates[i].tasks.Count > 0 && crates[i].state != QuestState.Complete)
+			{
+				foreach (var task in crates[i].tasks)
+					Player.Current.Items.AddItem(task.itemID, task.itemCount);
+				Click("GUI/UIPortInterface/crates/crate" + i + " " + ItemDatabase.instance[crates[i].tasks[0].itemID].name + "/button");
+			}
+		Game.Run(4);
+		Assert.False(Boat.instance.available);
+		Assert.Equal(new Vector3(-40f, 0f, -2f), Boat.instance.transform.position);
+		Player.Current.Items.AddItem(Player.Current.Items.Gems.id, 100);
+		Click("GUI/UIPortInterface/summonButton");
+		Game.Run(4);
+		Assert.True(Boat.instance.available);
+		Assert.Equal(new Vector3(-13f, 0f, -2f), Boat.instance.transform.position);
 	}
 
 	[Fact]
@@ -143,6 +165,9 @@ public partial class OrderTests
 		Click("GUI/UITraderInterface/goods/" + lot.Data.name);
 		Assert.True(lot.IsBought);
 		Assert.Equal(stock + (int)lot.Count, Player.Current.Items.ItemCount(lot.id));
+		Assert.Equal(coins - (int)trader.GetBuyPrice(lot).Count, Coins);
+		// A bought lot is not sold again.
+		Click("GUI/UITraderInterface/goods/" + lot.Data.name);
 		Assert.Equal(coins - (int)trader.GetBuyPrice(lot).Count, Coins);
 
 		var flour = ItemDatabase.instance.entries.Find(e => e.name == "flour").id;

@@ -64,6 +64,12 @@ public class QuestTests
 		StartPlaying();
 		Click("GUI/UIQuestNotification/panel");
 		Assert.Equal("0/4", ObjectiveOfActiveQuest());
+		// The objective's hint names its item and shows where it is made.
+		Click("GUI/questGuiList/prefab(Clone)/button");
+		Click("GUI/QuestsInterface/questItem/prefab(Clone)/hintButton");
+		Assert.Equal("Wheat", Text("GUI/UIItemHInt/titleText"));
+		Click("GUI/UIItemHInt/ShowButton");
+		Assert.False(GUIManager.IsWindowOpened<UIItemHInt>());
 		Harvest();
 		Assert.Equal("2/4", ObjectiveOfActiveQuest());
 

@@ -104,6 +104,8 @@ public class SocialTests : IDisposable
 	{
 		StartAs("2001");
 		SignIn();
+		CityBillboard.Instance.SetCityName("annville");
+		EngineHost.Quit();
 		StartAs("2001", false);
 		Game.Run(1f);
 		StartAs("1001");
@@ -124,6 +126,10 @@ public class SocialTests : IDisposable
 		Click("GUI/UIMainInterface/shopButton");
 		Game.Run(2f);
 		Assert.True(Player.Active.IsCurrent());
+		// The home city keeps its own name.
+		EngineHost.Quit();
+		StartAs("1001", false);
+		Assert.True(CityBillboard.IsDefaultName);
 	}
 
 	[Fact]

@@ -1,6 +1,7 @@
 // Stand-in of the Unity engine: the driver the console host uses to run frames (Unity's player loop).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -100,15 +101,24 @@ namespace UnityEngine
 		public static GameObject Find(string path)
 		{
 			string[] names = path.Split('/');
-			foreach (Transform root in s_Roots)
+			foreach (Transform root in Named(s_Roots, names[0]))
 			{
-				if (root.name != names[0])
-					continue;
-				Transform found = names.Length == 1 ? root : root.Find(string.Join("/", names, 1, names.Length - 1));
+				Transform found = root;
+				for (int i = 1; i < names.Length && found != null; i++)
+					found = Named(found.m_Children, names[i]).FirstOrDefault();
 				if (found != null)
 					return found.m_GameObject;
 			}
 			return null;
+		}
+
+		// The objects a path step names; "name#N" is the N-th of those that share the name (from 1).
+		private static IEnumerable<Transform> Named(List<Transform> list, string step)
+		{
+			int hash = step.LastIndexOf('#');
+			if (hash > 0 && int.TryParse(step.Substring(hash + 1), out int n))
+				return list.Where(t => t.name == step.Substring(0, hash)).Skip(n - 1).Take(1);
+			return list.Where(t => t.name == step);
 		}
 
 		public static GameObject CreatePrefab(string name)
