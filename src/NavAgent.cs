@@ -11,6 +11,11 @@ public class NavAgent : MonoBehaviour
 {
 	public float ReachDistance = 0.05f;
 
+	/// <summary>
+	/// The node tags the agent keeps to, a bit for each (roads are tag 1, paths and gates tag 3); 0 walks any node.
+	/// </summary>
+	public int TraversableTags;
+
 	public event Action<Vector3> onMove;
 
 	public Action onStop;
@@ -57,7 +62,7 @@ public class NavAgent : MonoBehaviour
 		GridGraph graph = AstarPath.active != null ? AstarPath.active.astarData.gridGraph : null;
 		GraphNode start = graph != null ? graph.GetNearest(_from) : null;
 		GraphNode end = graph != null ? graph.GetNearest(_to) : null;
-		List<GraphNode> path = start != null && end != null ? graph.Search(start, _n => _n == end, _n => _n.Walkable || _n.mapObject == null) : null;
+		List<GraphNode> path = start != null && end != null ? KeepToTags(graph, start, end) ?? graph.Search(start, _n => _n == end, Free) : null;
 		if (path != null)
 			for (int i = 1; i < path.Count - 1; i++)
 			{
@@ -65,6 +70,35 @@ public class NavAgent : MonoBehaviour
 				waypoints.Add(new Vector3(node.x, _to.y, node.z));
 			}
 		waypoints.Add(_to);
+	}
+
+	private static bool Free(GraphNode _node)
+	{
+		return _node.Walkable || _node.mapObject == null;
+	}
+
+	private bool Traversable(GraphNode _node)
+	{
+		return (TraversableTags & (1 << (int)_node.Tag)) != 0;
+	}
+
+	/// <summary>
+	/// For an agent with tags: from the start to the nearest node of its tags, along them to the one nearest the end,
+	/// and on to the end; null when they do not join the two.
+	/// </summary>
+	private List<GraphNode> KeepToTags(GridGraph _graph, GraphNode _start, GraphNode _end)
+	{
+		if (TraversableTags == 0)
+			return null;
+		List<GraphNode> onto = _graph.Search(_start, Traversable, Free);
+		List<GraphNode> off = _graph.Search(_end, Traversable, Free);
+		List<GraphNode> along = onto != null && off != null ? _graph.Search(onto[onto.Count - 1], _n => _n == off[off.Count - 1], Traversable) : null;
+		if (along == null)
+			return null;
+		off.Reverse();
+		onto.AddRange(along.GetRange(1, along.Count - 1));
+		onto.AddRange(off.GetRange(1, off.Count - 1));
+		return onto;
 	}
 
 	public void Stop()

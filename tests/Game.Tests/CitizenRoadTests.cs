@@ -171,6 +171,27 @@ public class CitizenRoadTests
 	}
 
 	[Fact]
+	public void CitizenKeepsToTheRoadBetweenItsPoints()
+	{
+		Start();
+		for (int x = -2; x <= 2; x++)
+		{
+			Buy(RoadTab, "Highway", new Vector3(x, 0f, -6f));
+			Tap(Map.instance.CurrenltyDragged.gameObject);
+		}
+		var unit = Object.Instantiate(EntityDatabase.instance["Citizen"].prefab, new Vector3(-2f, 0f, -4f), Quaternion.identity).GetComponent<TownUnit>();
+		unit.Move(new Vector3(2f, 0f, -4f));
+		bool onRoad = false;
+		for (int i = 0; i < 200 && unit.IsMoving; i++)
+		{
+			Game.Run(0.05f);
+			onRoad |= (unit.transform.position - new Vector3(0f, 0f, -6f)).magnitude < 0.1f;
+		}
+		Assert.True(onRoad);
+		Assert.True((unit.transform.position - new Vector3(2f, 0f, -4f)).magnitude < 0.1f);
+	}
+
+	[Fact]
 	public void PopulationCountsTheResidentsOfBuiltHouses()
 	{
 		Start();
