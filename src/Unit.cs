@@ -170,7 +170,8 @@ public abstract class Unit : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Steps aside from the other units that come closer than the unit's half size.
+	/// Steps aside from the other units that come closer than the unit's half size, at half its pace, so that
+	/// two units that meet head-on still pass each other.
 	/// </summary>
 	public void DoLocalAvoidance()
 	{
@@ -183,7 +184,7 @@ public abstract class Unit : MonoBehaviour
 			away.y = 0f;
 			float distance = away.magnitude;
 			if (distance > 0f && distance < size)
-				Trans.position += away / distance * Mathf.Min(size - distance, GetSpeed() * Time.deltaTime);
+				Trans.position += away / distance * Mathf.Min(size - distance, GetSpeed() * Time.deltaTime / 2f);
 		}
 	}
 

@@ -179,16 +179,23 @@ public class CitizenRoadTests
 			Buy(RoadTab, "Highway", new Vector3(x, 0f, -6f));
 			Tap(Map.instance.CurrenltyDragged.gameObject);
 		}
+		// The town's own walkers stay out of the way.
+		EngineHost.Find("Players/Player/Entities/Citizen").SetActive(false);
+		EngineHost.Find("Players/Player/Entities/Tourist").SetActive(false);
 		var unit = Object.Instantiate(EntityDatabase.instance["Citizen"].prefab, new Vector3(-2f, 0f, -4f), Quaternion.identity).GetComponent<TownUnit>();
 		unit.Move(new Vector3(2f, 0f, -4f));
+		// One coming the other way along the road: they meet head-on and pass each other.
+		var other = Object.Instantiate(EntityDatabase.instance["Citizen"].prefab, new Vector3(2f, 0f, -4f), Quaternion.identity).GetComponent<TownUnit>();
+		other.Move(new Vector3(-2f, 0f, -4f));
 		bool onRoad = false;
-		for (int i = 0; i < 200 && unit.IsMoving; i++)
+		for (int i = 0; i < 200 && (unit.IsMoving || other.IsMoving); i++)
 		{
 			Game.Run(0.05f);
-			onRoad |= (unit.transform.position - new Vector3(0f, 0f, -6f)).magnitude < 0.1f;
+			onRoad |= unit.transform.position.z < -5.5f;
 		}
 		Assert.True(onRoad);
 		Assert.True((unit.transform.position - new Vector3(2f, 0f, -4f)).magnitude < 0.1f);
+		Assert.True((other.transform.position - new Vector3(-2f, 0f, -4f)).magnitude < 0.1f);
 	}
 
 	[Fact]
