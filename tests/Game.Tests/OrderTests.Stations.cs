@@ -46,8 +46,11 @@ public partial class OrderTests
 		Tap(Car);
 		Assert.True(Shown("GUI/UIProgressDelivery"));
 		Game.Run(60);
+		int level = Player.Current.level;
 		Tap(Car);
-		Assert.Equal(coins + reward, Coins);
+		// Its exp may bring a new level, which pays the level's coins too.
+		int levelCoins = Enumerable.Range(level + 1, Player.Current.level - level).Sum(l => (int)PlayerExperience.BasicReward(l)[0].Count);
+		Assert.Equal(coins + reward + levelCoins, Coins);
 		Assert.Null(Quests.ActiveCarQuest);
 
 		var names = Quests.CarQuests.Select(q => q.Name).ToList();
