@@ -1,13 +1,15 @@
 /*
  * The port's order window, opened by a tap on the port. A port not yet repaired asks for its repair first. While the
  * steamship is moored, its crates are shown (each named after the item it asks for) and a crate is filled by paying
- * its items; while it is away, the window shows when it comes back and calls it at once for gems.
+ * its items; while it is away, the window shows when it comes back and calls it at once for gems. The open window
+ * refreshes when the ship moors and after a paid summon.
  */
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Quests;
+using Mimenia.SDK.Serializable;
 using Mimenia.SDK.Tools;
 using UnityEngine;
 using UnityEngine.UI;
@@ -40,6 +42,7 @@ public class UIPortInterface : WindowBase
 		closeButton.onClick.AddListener(() => Close());
 		summonButton.onClick.AddListener(Summon);
 		manager.OnUpdate += Refresh;
+		Boat.instance.onReturn += Refresh;
 		Refresh();
 	}
 
@@ -48,6 +51,7 @@ public class UIPortInterface : WindowBase
 		closeButton.onClick.RemoveAllListeners();
 		summonButton.onClick.RemoveAllListeners();
 		manager.OnUpdate -= Refresh;
+		Boat.instance.onReturn -= Refresh;
 	}
 
 	private int SummonPrice
@@ -84,6 +88,6 @@ public class UIPortInterface : WindowBase
 
 	private void Summon()
 	{
-		Payment.Pay(new Item(Player.Current.Items.Gems.id, SummonPrice), manager.SummonBoatNow, null, null, "SpeedUp Boat");
+		Payment.Pay(new Item(Player.Current.Items.Gems.id, SummonPrice), () => { manager.SummonBoatNow(); Refresh(); }, null, null, "SpeedUp Boat");
 	}
 }

@@ -80,11 +80,11 @@ public partial class OrderTests
 		Game.Run(30);
 		EngineHost.Quit();
 		Game.Start(false);
-		// The steamship sails in to its mooring.
+		// The window opened while the steamship sails in shows its crates once it moors.
+		Tap(Port);
 		Game.Run(4);
 
 		var port = Player.Current.GetComponent<QuestManagerBoat>();
-		Tap(Port);
 		var crate = port.ActiveQuests[0];
 		string path = "GUI/UIPortInterface/crates/crate0 " + ItemDatabase.instance[crate.tasks[0].itemID].name;
 		Assert.Equal(crate.tasks[0].itemCount.ToString(), Text(path + "/label"));
@@ -101,14 +101,18 @@ public partial class OrderTests
 		// The last crate filled, the ship sails away; called back for gems, it moors again.
 		Game.Run(4);
 		Tap(Port);
-		var crates = Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests.ToArray();
-		for (int i = 0; i < crates.Length; i++)
-			if (crates[i] != null && crates[i].tasks.Count > 0 && crates[i].state != QuestState.Complete)
-			{
-				foreach (var task in crates[i].tasks)
-					Player.Current.Items.AddItem(task.itemID, task.itemCount);
-				Click("GUI/UIPortInterface/crates/crate" + i + " " + ItemDatabase.instance[crates[i].tasks[0].itemID].name + "/button");
-			}
+		Action fillAll = () =>
+		{
+			var crates = Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests.ToArray();
+			for (int i = 0; i < crates.Length; i++)
+				if (crates[i] != null && crates[i].tasks.Count > 0 && crates[i].state != QuestState.Complete)
+				{
+					foreach (var task in crates[i].tasks)
+						Player.Current.Items.AddItem(task.itemID, task.itemCount);
+					Click("GUI/UIPortInterface/crates/crate" + i + " " + ItemDatabase.instance[crates[i].tasks[0].itemID].name + "/button");
+				}
+		};
+		fillAll();
 		Game.Run(4);
 		Assert.False(Boat.instance.available);
 		Assert.Equal(new Vector3(-40f, 0f, -2f), Boat.instance.transform.position);
@@ -117,6 +121,16 @@ public partial class OrderTests
 		Game.Run(4);
 		Assert.True(Boat.instance.available);
 		Assert.Equal(new Vector3(-13f, 0f, -2f), Boat.instance.transform.position);
+
+		// Sent off again, the ship sails in at a restart; summoned there, it shows its crates in the open window.
+		fillAll();
+		EngineHost.Quit();
+		Game.Start(false);
+		Game.Run(10);
+		Tap(Port);
+		Click("GUI/UIPortInterface/summonButton");
+		var first = Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests[0];
+		Assert.True(Shown("GUI/UIPortInterface/crates/crate0 " + ItemDatabase.instance[first.tasks[0].itemID].name));
 	}
 
 	[Fact]
