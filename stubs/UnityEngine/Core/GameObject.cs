@@ -199,7 +199,7 @@ namespace UnityEngine
 					transform.ReplaceWith(new RectTransform());
 				return componentType.IsInstanceOfType(transform) ? transform : null;
 			}
-			if (componentType.IsAbstract || !typeof(Component).IsAssignableFrom(componentType))
+			if (componentType.IsAbstract || componentType == typeof(MonoBehaviour) || !typeof(Component).IsAssignableFrom(componentType))
 			{
 				Debug.LogError("AddComponent: cannot add a component of type " + componentType);
 				return null;

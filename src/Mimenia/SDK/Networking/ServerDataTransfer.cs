@@ -16,6 +16,10 @@ public class ServerDataTransfer
 
 	private static MonoBehaviour _coroutiner;
 
+	private class Transfers : MonoBehaviour
+	{
+	}
+
 	private static MonoBehaviour Coroutiner
 	{
 		get
@@ -23,7 +27,7 @@ public class ServerDataTransfer
 			if (_coroutiner == null)
 			{
 				GameObject gameObject = new GameObject();
-				_coroutiner = gameObject.AddComponent<MonoBehaviour>();
+				_coroutiner = gameObject.AddComponent<Transfers>();
 				_coroutiner.name = "ServerDataTransfers";
 			}
 			return _coroutiner;
