@@ -184,6 +184,25 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void BeginLeavesAPlayingTutorialGoingWhileBreakAndDestroyEndIt()
+	{
+		var tutorial = Begin(t => Add<TutorialActionPause>(t, t.Stages));
+		tutorial.Begin();
+		Assert.Contains(tutorial, TutorialBase.Active);
+
+		// A broken tutorial ends without counting as played.
+		tutorial.Break();
+		Assert.False(tutorial.IsPlaying());
+		Assert.DoesNotContain(tutorial, TutorialBase.Active);
+		Assert.Equal(0, Tutorials.PlayCount(tutorial));
+
+		tutorial.Begin();
+		tutorial.Destroy();
+		Assert.False(tutorial.IsPlaying());
+		Assert.DoesNotContain(tutorial, TutorialBase.Active);
+	}
+
+	[Fact]
 	public void ClickEntityWaitsForATapOnItsTarget()
 	{
 		var tutorial = Begin(t =>

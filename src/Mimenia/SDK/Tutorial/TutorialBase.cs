@@ -76,7 +76,8 @@ namespace Mimenia.SDK.Tutorial
 		[UsedImplicitly]
 		public void Begin()
 		{
-			if( Stages.Count == 0 || IsPlaying() )
+			if( IsPlaying() ) return;
+			if( Stages.Count == 0 )
 			{
 				OnStopEvent.Execute( this );
 				return;
@@ -148,10 +149,14 @@ namespace Mimenia.SDK.Tutorial
 				Stage.StageEnd();
 			}
 			Stage		= null;
-			IsWeak		= false;
+			isWeak		= false;
 			isPlaying	= false;
 
 			FloatingGUI.Hide(this);
+
+			OnStop();
+
+			OnStopEvent.Execute( this );
 
 			GameCamera.Unblock( this );
 			GameCamera.Disallow( this );
@@ -159,8 +164,8 @@ namespace Mimenia.SDK.Tutorial
 
 		public void Destroy()
 		{
-			OnStopEvent = null;
 			Stop();
+			OnStopEvent = null;
 			Destroy( gameObject );
 		}
 
