@@ -196,6 +196,20 @@ public class SocialTests : IDisposable
 		Assert.Contains("Application.OpenURL: market://details?id=com.example.othergame", log);
 	}
 
+	// The banner router's file list finds a file by its name, and saves no file that it has dropped.
+	[Fact]
+	public void BannerFilesAreFoundByNameAndDroppedOnesAreNotSaved()
+	{
+		Game.Start();
+		var files = new FileLoader("test", BannerRouter.instance, string.Empty);
+		LoadedFile config = files.getFile("config", FileType.SETTINGS);
+		Assert.Same(config, files.getFile("config", FileType.SETTINGS));
+		files.Serialize();
+		files.Actualize();
+		files.DelNonActual();
+		Assert.Equal("[]", files.Serialize());
+	}
+
 	[Fact]
 	public void TutorialStagesAreReportedToAnalytics()
 	{

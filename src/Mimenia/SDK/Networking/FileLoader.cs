@@ -47,7 +47,7 @@ public class FileLoader : ISerializable<string>
 				return file;
 			}
 		}
-		LoadedFile loadedFile = new LoadedFile(string.Empty, basePath, pType);
+		LoadedFile loadedFile = new LoadedFile(pName, basePath, pType);
 		files.Add(loadedFile);
 		changed = true;
 		return loadedFile;
@@ -171,6 +171,7 @@ public class FileLoader : ISerializable<string>
 		foreach (LoadedFile item in list)
 		{
 			files.Remove(item);
+			changed = true;
 		}
 	}
 
