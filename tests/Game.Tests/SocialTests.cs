@@ -216,6 +216,13 @@ public class SocialTests : IDisposable
 		Game.Start();
 		Click("GUI/UITutorialInterface/nextButton");
 		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_welcome"));
+		// A story quest's stage is no tutorial's, and a tutorial begun after it is still reported.
+		Game.StartPlaying();
+		Click("GUI/UIQuestNotification/panel");
+		log.Clear();
+		EngineHost.Find("Tutorials/Welcome").GetComponent<Mimenia.SDK.Tutorial.Tutorial>().Begin();
+		Game.Run(0.5f);
+		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_welcome"));
 	}
 
 	[Fact]

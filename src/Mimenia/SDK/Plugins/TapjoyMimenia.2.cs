@@ -73,7 +73,7 @@ namespace Mimenia.SDK.Plugins
 			if (lastStage != null)
 			{
 				var tut = lastStage.Root as Tutorial.Tutorial;
-				if (tut == null) yield break;
+				if (tut == null) { lastStage = null; yield break; }
 				string name = lastStage.name.Replace(' ', '_');
 				Statistics.TrackEvent("Tutorial", "Stage_" + tut.SavegameKey, string.Empty, 0);
 			}
