@@ -232,6 +232,11 @@ public class SocialTests : IDisposable
 		LocalNotification.Notifications.Clear();
 		EngineHost.Quit();
 		Assert.Contains(LocalNotification.Notifications, n => n.delay == 13 * 24 * 60 * 60);
+		// The house's job ends within a minute, and the first reminder more than four hours after it is kept too: the
+		// trader's update at five o'clock when it is that far off, else the first day's.
+		DateTime now = DateTime.Now, update = now.Date.AddHours(now.Hour > 5 ? 29 : 5);
+		string first = (update - now).TotalSeconds > 4 * 60 * 60 + 60 ? "TRADER_UPDATE_TRD" : "NOTIF_DAY1";
+		Assert.Contains(LocalNotification.Notifications, n => n.message == Language.Get(first));
 	}
 
 	[Fact]

@@ -94,7 +94,7 @@ namespace Mimenia.SDK.Plugins
 						if (SetNotif(dummyNotif, pId))
 						{
 							pId++;
-							lastTime = current.TimeTillEvent;
+							lastTime = dummyNotif.TimeTillEvent;
 						}
 					}
 				}
