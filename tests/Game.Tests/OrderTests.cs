@@ -148,9 +148,17 @@ public partial class OrderTests
 		Assert.DoesNotContain(order, board.ActiveQuests);
 		Assert.False(Airplane.instance.available);
 		Game.Run(31);
+		// The app put aside while the plane flies saves its reward; once collected, it is not paid again after a restart.
+		EngineHost.Pause(true);
+		EngineHost.Pause(false);
 		int coins = Coins;
 		Click("GUI/UIBoardInterface/collectButton");
 		Assert.Equal(coins + CoinReward(order), Coins);
+		EngineHost.Quit();
+		Game.Start(false);
+		board = Player.Current.GetComponent<QuestManagerBoard>();
+		Assert.Empty(board.pendingReward);
+		Tap(Board);
 
 		var refused = board.ActiveQuests[1];
 		Click("GUI/UIBoardInterface/orders/order1/button");

@@ -129,6 +129,7 @@ namespace Mimenia.SDK.Quests
 
 				Player.Current.Items.AddItems(pendingReward, null, ProcessMethod.NoCheck, DisplayType.Normal);
 				pendingReward.Clear();
+				changed = true;
 
 				if (safe != null) {
 					safe.Play("collect");
