@@ -286,8 +286,8 @@ namespace Mimenia.SDK.Quests
 		
 		public override QuestInfo LoadQuest (JsonObject questData)
 		{
-			if (questData.TryGetValue("id", out var tmp) && (int)tmp >= 0) { //premade quest
-				PremadeQuest premade = getPremadeById( (int)tmp );
+			if (questData.TryGetValue("id", out var tmp) && Convert.ToInt32(tmp) >= 0) { //premade quest
+				PremadeQuest premade = getPremadeById( Convert.ToInt32(tmp) );
 				if (premade == null) {
 					Debug.LogError("Premade quest not found");
 					return null;

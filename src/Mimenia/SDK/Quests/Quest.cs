@@ -335,7 +335,7 @@ namespace Mimenia.SDK.Quests
           object progress;
           if (taskObj.TryGetValue("p", out progress))
           {
-            tasks[i].progress = (int)((long)progress);
+            tasks[i].progress = Convert.ToInt32(progress);
           }
           i++;
         }
@@ -797,9 +797,9 @@ namespace Mimenia.SDK.Quests
     public virtual QuestInfo LoadQuest(JsonObject questData)
     {
       object preId;
-      if (questData.TryGetValue("id", out preId))
+      if (questData.TryGetValue("id", out preId) && Convert.ToInt32(preId) >= 0)
       {
-        PremadeQuest preQuest = getPremadeById((int)preId);
+        PremadeQuest preQuest = getPremadeById(Convert.ToInt32(preId));
         if (preQuest == null)
         {
           Debug.LogError("Premade quest not found");
