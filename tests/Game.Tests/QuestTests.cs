@@ -5,6 +5,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.GUI.Window;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tutorial;
 
 using UnityEngine;
@@ -108,6 +109,17 @@ public class QuestTests
 		Assert.Null(citizen.Quest);
 		Assert.Equal(coins + reward, Count("coins"));
 		Assert.All(needs, n => Assert.Equal(0, Player.Current.Items.ItemCount(n.id)));
+	}
+
+	[Fact]
+	public void RefusedPremadeRequestIsNotOfferedAgainAfterAReload()
+	{
+		StartPlaying();
+		var premade = new PremadeQuest { ID = 7, state = QuestState.Active };
+		Player.Current.Save();
+		Assert.True(Player.Current.CitizenQuests.tryReject(premade));
+		Reload();
+		Assert.False(Player.Current.CitizenQuests.checkAvaliable(premade));
 	}
 
 	[Fact]

@@ -643,6 +643,7 @@ namespace Mimenia.SDK.Quests
       {
         this.completePremades.Add((quest as PremadeQuest).ComplexID);
       }
+      this.changed = true;
       this.forceReject(quest);
       return true;
     }
