@@ -196,11 +196,32 @@ public class SocialTests : IDisposable
 		Assert.Contains("Application.OpenURL: market://details?id=com.example.othergame", log);
 	}
 
+	// The banner router's file list finds a file by its name, and saves no file that it has dropped.
+	[Fact]
+	public void BannerFilesAreFoundByNameAndDroppedOnesAreNotSaved()
+	{
+		Game.Start();
+		var files = new FileLoader("test", BannerRouter.instance, string.Empty);
+		LoadedFile config = files.getFile("config", FileType.SETTINGS);
+		Assert.Same(config, files.getFile("config", FileType.SETTINGS));
+		files.Serialize();
+		files.Actualize();
+		files.DelNonActual();
+		Assert.Equal("[]", files.Serialize());
+	}
+
 	[Fact]
 	public void TutorialStagesAreReportedToAnalytics()
 	{
 		Game.Start();
 		Click("GUI/UITutorialInterface/nextButton");
+		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_welcome"));
+		// A story quest's stage is no tutorial's, and a tutorial begun after it is still reported.
+		Game.StartPlaying();
+		Click("GUI/UIQuestNotification/panel");
+		log.Clear();
+		EngineHost.Find("Tutorials/Welcome").GetComponent<Mimenia.SDK.Tutorial.Tutorial>().Begin();
+		Game.Run(0.5f);
 		Assert.Contains(log, line => line.StartsWith("Tapjoy event: Tutorial Stage_welcome"));
 	}
 
@@ -211,6 +232,11 @@ public class SocialTests : IDisposable
 		LocalNotification.Notifications.Clear();
 		EngineHost.Quit();
 		Assert.Contains(LocalNotification.Notifications, n => n.delay == 13 * 24 * 60 * 60);
+		// The house's job ends within a minute, and the first reminder more than four hours after it is kept too: the
+		// trader's update at five o'clock when it is that far off, else the first day's.
+		DateTime now = DateTime.Now, update = now.Date.AddHours(now.Hour > 5 ? 29 : 5);
+		string first = (update - now).TotalSeconds > 4 * 60 * 60 + 60 ? "TRADER_UPDATE_TRD" : "NOTIF_DAY1";
+		Assert.Contains(LocalNotification.Notifications, n => n.message == Language.Get(first));
 	}
 
 	[Fact]
