@@ -5,6 +5,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.GUI.Window;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Quests;
 using Mimenia.SDK.Tutorial;
 
 using UnityEngine;
@@ -102,12 +103,23 @@ public class QuestTests
 
 		Player.Current.Items.AddItems(needs);
 		int coins = Count("coins");
+		var quest = citizen.Quest;
+		QuestInfo sold = null, rejected = null;
+		citizen.OnSold += (c, q) => sold = q;
 		Tap(Citizen);
 		Drag(Task, citizen.ViewObjectPosition);
 		Assert.False(GUIManager.IsWindowOpened<UIMobsInterface>());
 		Assert.Null(citizen.Quest);
+		Assert.Same(quest, sold);
 		Assert.Equal(coins + reward, Count("coins"));
 		Assert.All(needs, n => Assert.Equal(0, Player.Current.Items.ItemCount(n.id)));
+
+		// A request the citizen gives up is handed to the rejection's handlers too.
+		citizen.GiveQuest();
+		quest = citizen.Quest;
+		citizen.OnRejected += (c, q) => rejected = q;
+		Assert.True(citizen.TryRejectQuest());
+		Assert.Same(quest, rejected);
 	}
 
 	[Fact]

@@ -140,10 +140,11 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 		if (Quest == null || !Controller.Player.CitizenQuests.complete(Quest))
 			return false;
 		
+		var _quest = Quest;
 		TakeReward();
 		CompleteQuest();
-		Extensions.Execute(OnGlobalSold, this, Quest);
-		Extensions.Execute(OnSold, this, Quest);
+		Extensions.Execute(OnGlobalSold, this, _quest);
+		Extensions.Execute(OnSold, this, _quest);
 		return true;
 	}
 
@@ -160,10 +161,11 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 	{
 		if (Quest == null)
 			return false;
+		var _quest = Quest;
 		Controller.Player.CitizenQuests.forceReject(Quest);
 		CompleteQuest();
-		Extensions.Execute(OnGlobalRejected, this, Quest);
-		Extensions.Execute(OnRejected, this, Quest);
+		Extensions.Execute(OnGlobalRejected, this, _quest);
+		Extensions.Execute(OnRejected, this, _quest);
 		return true;
 	}
 
@@ -369,7 +371,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 			}
 			
 			if (!_pathWay)
-				StartMoving();
+				unit.MoveAround(ViewObjectPosition, Vector2.one * 2);
 		}
 		else
 		{
