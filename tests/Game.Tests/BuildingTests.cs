@@ -125,18 +125,23 @@ public class BuildingTests
 		Click("GUI/UIProductionInterface/taskPanel/slots1/speedUpButtonHolder/speedUpButton");
 		Assert.Equal(gems - 10, Count("gems"));
 		Assert.Equal(2, farm.jobs.GetQueueSlots());
-		for (int i = 0; i < 3; i++)
+		Tap(farm.ViewGameObject);
+		Drag(Recipe, new Vector3(0f, 0f, 6f));
+		Assert.Equal(2, farm.jobs.GetJobs().Count);
+
+		// After a reload the next job queues behind the last one.
+		Reload();
+		farm = Entity<EntityFarm>("WheatFarm");
+		Assert.Equal(2, farm.jobs.GetQueueSlots());
+		for (int i = 0; i < 2; i++)
 		{
 			Tap(farm.ViewGameObject);
 			Drag(Recipe, new Vector3(0f, 0f, 6f));
 		}
-		Assert.Equal(3, farm.jobs.GetJobs().Count);
+		var jobs = farm.jobs.GetJobs().ToArray();
+		Assert.Equal(3, jobs.Length);
 		Assert.Equal(coins - 15, Count("coins"));
-
-		Reload();
-		farm = Entity<EntityFarm>("WheatFarm");
-		Assert.Equal(2, farm.jobs.GetQueueSlots());
-		Assert.Equal(3, farm.jobs.GetJobs().Count);
+		Assert.Equal(jobs[1].endingTime - jobs[0].endingTime, jobs[2].endingTime - jobs[1].endingTime);
 	}
 
 	[Fact]

@@ -364,8 +364,7 @@ namespace Mimenia.SDK.Entities
           while (enumerator.MoveNext())
           {
             EntityJob _newJob = new EntityJob((JsonObject) enumerator.Current);
-            if (this.lastAddedJob == null)
-              this.lastAddedJob = _newJob;
+            this.lastAddedJob = _newJob;
             this.jobs.Enqueue(_newJob);
           }
         }
