@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Mimenia.SDK;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Quests;
 using Mimenia.SDK.Serializable;
 
@@ -176,6 +177,16 @@ public partial class OrderTests
 		var trader = Trader.Current;
 		var lot = trader.Items[0];
 		int coins = Coins, stock = Player.Current.Items.ItemCount(lot.id);
+		// A full warehouse takes no lot: the extension is offered and nothing is paid.
+		var bread = ItemDatabase.instance.entries.Find(e => e.name == "bread").id;
+		int free = Player.Current.Items.Size - Player.Current.Items.StorageItemsCount();
+		Player.Current.Items.AddItem(bread, free);
+		Click("GUI/UITraderInterface/goods/" + lot.Data.name);
+		Assert.True(GUIManager.IsWindowOpened<UIExtendStorageInterface>());
+		Assert.False(lot.IsBought);
+		Assert.Equal(coins, Coins);
+		Player.Current.Items.RemoveItem(bread, free);
+		Tap("TraderVehicle");
 		Click("GUI/UITraderInterface/goods/" + lot.Data.name);
 		Assert.True(lot.IsBought);
 		Assert.Equal(stock + (int)lot.Count, Player.Current.Items.ItemCount(lot.id));

@@ -199,7 +199,10 @@ namespace Mimenia.SDK.Entities
             flag = false;
         }
       if (!flag && _onlyAll)
+      {
+        UIExtendStorageInterface.Show();
         return false;
+      }
       bool flag1 = false;
       int index = 0;
       while (index < this.drop.Count)

@@ -139,7 +139,7 @@ namespace Mimenia.SDK.Items
 
 			var clone = _clone ? new Item[_items.Length] : _items;
 
-			if (_items.Length == 0 || _boost <= 0)
+			if (_items.Length == 0 || _boost <= 0 && !_clone)
 				return clone;
 
 			for (int i = 0; i < _items.Length; i++)
@@ -156,7 +156,7 @@ namespace Mimenia.SDK.Items
 
 			var clone = _clone ? new List<Item>(_items) : _items;
 			
-			if (_items.Count == 0 || _boost <= 0)
+			if (_items.Count == 0 || _boost <= 0 && !_clone)
 				return clone;
 
 			for (int i = 0; i < _items.Count; i++)

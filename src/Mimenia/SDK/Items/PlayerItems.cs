@@ -148,8 +148,7 @@ namespace Mimenia.SDK.Items
 
 			if (destinationList == null)
 			{
-				destinationList = new List<Item>();
-				destinationList.AddRange(addItems);
+				return AddItemsToListWithoutDuplicates(addItems, new List<Item>());
 			}
 			else
 				for (var i = 0; i < addItems.Count; i++)
@@ -177,7 +176,7 @@ namespace Mimenia.SDK.Items
 
 			if (_destinationList == null)
 			{
-				_destinationList = new List<Item> {_item};
+				_destinationList = new List<Item> {new Item(_item)};
 			}
 			else
 			{
@@ -303,8 +302,8 @@ namespace Mimenia.SDK.Items
 
 						case ProcessMethod.Truncate:
 
-							pCount = out_item.maxCapacity - out_item.Count;
-							if (tmp_count > 0)
+							pCount = out_item.maxCapacity - StorageItemsCount();
+							if (pCount > 0)
 							{
 								out_item += pCount;
 							}
@@ -534,7 +533,7 @@ namespace Mimenia.SDK.Items
 					var item = GetItemForced(pId);
 					if (item.Data == null || item.IsWeightless) return true;
 					return item.maxCapacity == 0 ||
-					       (item.Count + pCount) < item.maxCapacity;
+					       StorageItemsCount() + pCount <= item.maxCapacity;
 				default:
 					Debug.LogError("Unknown method: " + pMethod);
 					break;
