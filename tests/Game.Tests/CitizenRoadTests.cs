@@ -116,6 +116,17 @@ public class CitizenRoadTests
 	}
 
 	[Fact]
+	public void FenceBuilderLetsGoOfTheCameraWhenDestroyed()
+	{
+		Start();
+		var builder = Mimenia.SDK.Fences.HouseFenceBuilder.Instance;
+		Object.Destroy(builder.gameObject);
+		Game.Run(0.1f);
+		var clicks = (System.Delegate)typeof(GameCamera).GetField("OnClick", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		Assert.DoesNotContain(clicks?.GetInvocationList() ?? new System.Delegate[0], h => h.Target == builder);
+	}
+
+	[Fact]
 	public void HouseYieldsTheNearbyFountainsAndItsFencesCoinBonus()
 	{
 		Start();

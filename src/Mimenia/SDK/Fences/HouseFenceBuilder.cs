@@ -70,9 +70,10 @@ namespace Mimenia.SDK.Fences
 			GameCamera.OnClick -= OnClick;
 		}
 
-		private void Destroy()
+		private void OnDestroy()
 		{
 			UnSuscribe();
+			PlayerData.SerializationUnsubscribe("fence");
 		}
 
 		private void OnClick(Transform target)
@@ -501,7 +502,7 @@ namespace Mimenia.SDK.Fences
 							nodeMo.Node = gridGraph.nodes[((GridNode) nodeMo.Node).NodeInGridIndex + gridGraph.neighbourOffsets[3]];
 						place = (Vector3) nodeMo.Node.position + new Vector3(0.5f, 0, 0);
 						rotation = new Vector3(0, 90, 0);
-						unitsCount[Direction.DOWN]++;
+						unitsCount[nodeMo.Direction]++;
 					}
 						break;
 					case Direction.DOWN:
@@ -510,7 +511,7 @@ namespace Mimenia.SDK.Fences
 							nodeMo.Node = gridGraph.nodes[((GridNode) nodeMo.Node).NodeInGridIndex + gridGraph.neighbourOffsets[0]];
 						place = (Vector3) nodeMo.Node.position + new Vector3(0, 0, 0.5f);
 						rotation = new Vector3(0, 180, 0);
-						unitsCount[Direction.LEFT]++;
+						unitsCount[nodeMo.Direction]++;
 					}
 						break;
 					case Direction.RIGHT:
