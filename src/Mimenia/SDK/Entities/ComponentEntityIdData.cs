@@ -26,7 +26,7 @@ namespace Mimenia.SDK.Entities
 
 		public override JsonObject Serialize ()
 		{
-			var obj = base.Serialize();
+			var obj = base.Serialize() ?? new JsonObject();
 			obj.Add("id", Id);
 			return obj;
 		}

@@ -589,7 +589,7 @@ namespace Mimenia.SDK.Entities
         {
             if (ViewObject == null) return;
             
-            ViewObjectPosition = ViewObject.Transform.position;
+            ViewObjectPosition = ViewObject.Transform.localPosition;
             
             if (this.OnThisEntityVisibility != null)
                 OnThisEntityVisibility(ViewObject, false);

@@ -34,6 +34,7 @@ namespace Mimenia.SDK.GUI
 		{
 			if (go != null)
 			{
+				dropText.gameObject.SetActive(true);
 				dropText.text = text;
 				anchorGameObject = go;
 				randomOffset = new Vector3(Random.Range(-20f, 20f), Random.Range(-20f, 20f), 0f);

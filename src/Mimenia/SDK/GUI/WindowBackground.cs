@@ -143,6 +143,7 @@ namespace Mimenia.SDK.GUI
 				if(backs != null && backs.Length > 0) {
 					Instance = backs[0];
 					Instance.backImage = Instance.gameObject.GetComponent<Image>();
+					Instance.alphaTweener = Instance.gameObject.GetComponent<TweenAlpha>();
 				} else return;
 			}
 
