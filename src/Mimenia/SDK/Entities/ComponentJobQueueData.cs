@@ -199,7 +199,10 @@ namespace Mimenia.SDK.Entities
             flag = false;
         }
       if (!flag && _onlyAll)
+      {
+        UIExtendStorageInterface.Show();
         return false;
+      }
       bool flag1 = false;
       int index = 0;
       while (index < this.drop.Count)
@@ -364,8 +367,7 @@ namespace Mimenia.SDK.Entities
           while (enumerator.MoveNext())
           {
             EntityJob _newJob = new EntityJob((JsonObject) enumerator.Current);
-            if (this.lastAddedJob == null)
-              this.lastAddedJob = _newJob;
+            this.lastAddedJob = _newJob;
             this.jobs.Enqueue(_newJob);
           }
         }
