@@ -20,7 +20,7 @@ public class TutorialActionCameraMove: TutorialAction
 			GameCamera.instance.Zoom(Zoom);
 			Complete();
 		}
-		else if (Owner.UITargets.Count > 0 && !(Owner.UITargets[0].transform is RectTransform))
+		else if (Owner.UITargets.Count > 0 && Owner.UITargets[0] != null && !(Owner.UITargets[0].transform is RectTransform))
 		{
 			if (!Follow)
 				GameCamera.instance.Show(Owner.UITargets[0].transform.position);

@@ -1,8 +1,8 @@
 /*
  * Sends each target's Unit to the Target point and completes once every moved unit has raised
- * OnStop, or at once when WaitForComplete is off. Entity targets are tried before UI targets, and
- * units are found among each object's children. Entities that react to tutorial moves are told
- * when the walk begins and when it ends.
+ * OnStop, or at once when WaitForComplete is off or no unit was moved. Entity targets are tried
+ * before UI targets, and units are found among each object's children. Entities that react to
+ * tutorial moves are told when the walk begins and when it ends.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -66,7 +66,7 @@ public class TutorialActionMove : TutorialAction
 			}
 		}
 		
-		if (!WaitForComplete)
+		if (!WaitForComplete || waitList.Count == 0)
 		{
 			Complete();
 		}
@@ -74,7 +74,7 @@ public class TutorialActionMove : TutorialAction
 
 	private bool Move(GameObject _object)
 	{
-		Unit caller = _object.GetComponentInChildren<Unit>();
+		Unit caller = _object != null ? _object.GetComponentInChildren<Unit>() : null;
 		if (caller == null)
 		{
 			return false;

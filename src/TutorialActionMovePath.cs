@@ -1,7 +1,7 @@
 /*
  * Walks the units of the current targets along the BezierPath, trying entity targets before UI
  * ones. It completes when every moved unit has raised OnStop, or immediately when WaitForComplete
- * is off, and sends no reactor events.
+ * is off or no unit was moved, and sends no reactor events.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -58,7 +58,7 @@ public class TutorialActionMovePath : TutorialAction
 			}
 		}
 		
-		if (!WaitForComplete)
+		if (!WaitForComplete || waitList.Count == 0)
 		{
 			Complete();
 		}
@@ -66,7 +66,7 @@ public class TutorialActionMovePath : TutorialAction
 
 	private bool Move(GameObject _object)
 	{
-		Unit caller = _object.GetComponentInChildren<Unit>();
+		Unit caller = _object != null ? _object.GetComponentInChildren<Unit>() : null;
 		if (caller == null)
 		{
 			return false;

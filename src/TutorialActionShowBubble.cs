@@ -44,6 +44,7 @@ public class TutorialActionShowBubble : TutorialAction
 
 		foreach (var item in Owner.UITargets)
 		{
+			if (item == null) continue;
 			ApplyBubble(item.transform);
 			if (FirstTargetOnly)
 			{

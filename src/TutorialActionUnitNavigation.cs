@@ -25,6 +25,7 @@ public class TutorialActionUnitNavigation : TutorialAction
 		}
 		foreach (var item in Owner.UITargets)
 		{
+			if (item == null) continue;
 			var unit = item.GetComponent<TownUnit>();
 			if (unit != null)
 			{

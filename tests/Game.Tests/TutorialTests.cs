@@ -201,4 +201,33 @@ public class TutorialTests
 		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
 		tutorial.Stop();
 	}
+
+	private static void TargetFarm(Tutorial t)
+	{
+		var target = Add<TutorialActionSetTarget>(t, t.Stages);
+		target.Type = TutorialActionSetTarget.SortType.ByEntity;
+		target.Data = new ushort[] { (ushort)EntityDatabase.instance["WheatFarm"].id };
+	}
+
+	// The farm has no unit to walk and the UI target list keeps the one empty slot of its select step.
+	[Fact]
+	public void TargetStepsGoOnWithoutAUnitOrWithAnEmptyUiSlot()
+	{
+		var tutorial = Begin(t =>
+		{
+			TargetFarm(t);
+			Add<TutorialActionSetUITarget>(t, t.Stages);
+			Add<TutorialActionMove>(t, t.Stages);
+			Add<TutorialActionMovePath>(t, t.Stages).Path = t.gameObject.AddComponent<BezierPath>();
+			Add<TutorialActionShowBubble>(t, t.Stages).FirstTargetOnly = false;
+			Add<TutorialActionUnitNavigation>(t, t.Stages);
+			Add<TutorialActionClearTarget>(t, t.Stages).ClearUIs = false;
+			Add<TutorialActionCameraMove>(t, t.Stages);
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Game.Run(0.5f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
 }
