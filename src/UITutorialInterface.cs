@@ -144,12 +144,12 @@ public class UITutorialInterface : WindowBase
             inst.Open();
         }
 
+        inst.ShowMob(mob);
+
         if (inst.gameObject.activeSelf)
         {
             inst.StartCoroutine(inst.JustShownRoutine());
         }
-
-        inst.ShowMob(mob);
     }
 
     public static void Hide(bool _weak = false)

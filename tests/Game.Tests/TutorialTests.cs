@@ -230,4 +230,24 @@ public class TutorialTests
 		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
 		tutorial.Stop();
 	}
+
+	[Fact]
+	public void DialogLeftOpenClosesOnALaterWeakHide()
+	{
+		var tutorial = Begin(t =>
+		{
+			var dialog = Add<TutorialStageDialog>(t, t.Stages);
+			dialog.Text = new StringLocale("Look at the farm.");
+			dialog.HideNextButton = true;
+			Wait(t, t.Stages, 1f);
+			Add<TutorialStageDialogClose>(t, t.Stages).Weak = true;
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Assert.Equal("Look at the farm.", Dialog());
+		Game.Run(1.5f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		Assert.Null(Dialog());
+		tutorial.Stop();
+	}
 }
