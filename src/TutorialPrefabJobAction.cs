@@ -76,7 +76,7 @@ public abstract class TutorialPrefabJobAction : TutorialPrefab {
             return;
 
         if (!CheckConditions()) {
-            Fail(!CheckFailed());
+            Fail(CheckFailed());
         }
     }
 	

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 
 using Mimenia.SDK;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tutorial;
 
@@ -18,6 +19,7 @@ using static Game;
 public class TutorialTests
 {
 	private const string Farm = "Players/Player/Entities/WheatFarm";
+	private const string Recipe = "GUI/UIProductionInterface/RecieptItems/prefab(Clone)";
 
 	// Each game here stands for a new run of the app: the tutorials left running end, and Tutorials.Current, which
 	// the app keeps for its whole run, is looked up again.
@@ -248,6 +250,34 @@ public class TutorialTests
 		Game.Run(1.5f);
 		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
 		Assert.Null(Dialog());
+		tutorial.Stop();
+	}
+
+	// A recipe let go beside the farm leaves its window open and asks for the recipe again; on the farm it starts.
+	[Fact]
+	public void JobStartStepAsksForTheRecipeAgainWhenItMissesTheFarm()
+	{
+		var tutorial = Begin(t =>
+		{
+			TargetFarm(t);
+			var job = Add<TutorialPrefabJobStart>(t, t.Stages);
+			job.Item = (ItemData)ItemDatabase.instance.entries.Find(e => e.name == "wheat");
+			job.DoNotCloseWindow = true;
+			job.TextTap = new StringLocale("Tap the farm.");
+			job.TextAction = new StringLocale("Drag the wheat onto the farm.");
+			job.TextFail = new StringLocale("Onto the farm, please.");
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Tap(Farm);
+		Assert.Equal("Drag the wheat onto the farm.", Dialog());
+		Program.Drag(EngineHost.Find(Recipe), new Vector3(-6f, 0f, -6f));
+		Game.Run(0.5f);
+		Assert.True(GUIManager.IsWindowOpened<UIProductionInterface>());
+		Assert.Equal("Onto the farm, please.", Dialog());
+		Program.Drag(EngineHost.Find(Recipe), new Vector3(0f, 0f, 6f));
+		Game.Run(0.5f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
 		tutorial.Stop();
 	}
 }
