@@ -232,7 +232,6 @@ public class TutorialPrefabBuyItem : TutorialPrefab {
 			return;
 
 		builder = _entityBuilder;
-		EntityBuilder.OnGlobalPlaced -= OnPlaced;
 		
 		GameCamera.Disallow(this);
 		state = State.Placing;
@@ -259,6 +258,7 @@ public class TutorialPrefabBuyItem : TutorialPrefab {
 		if (!_success) {
             Debug.Log("It was cancelled! Damn it!");
 			state = State.Shopping;
+			UpdateStage();
 		} else {
 			if (AutoTarget) {
 				Owner.Targets.Clear();

@@ -20,6 +20,7 @@ public class TutorialTests
 {
 	private const string Farm = "Players/Player/Entities/WheatFarm";
 	private const string Recipe = "GUI/UIProductionInterface/RecieptItems/prefab(Clone)";
+	private const string ShopHouse = "GUI/ShopWindow/scroller/items/Shop: House";
 
 	// Each game here stands for a new run of the app: the tutorials left running end, and Tutorials.Current, which
 	// the app keeps for its whole run, is looked up again.
@@ -276,6 +277,40 @@ public class TutorialTests
 		Assert.True(GUIManager.IsWindowOpened<UIProductionInterface>());
 		Assert.Equal("Onto the farm, please.", Dialog());
 		Program.Drag(EngineHost.Find(Recipe), new Vector3(0f, 0f, 6f));
+		Game.Run(0.5f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+
+	// A purchase declined for want of coins goes back to the shop step; the next one is guided while it is placed.
+	[Fact]
+	public void BuyStepGuidesEveryPlacingAfterACancelledOne()
+	{
+		var tutorial = Begin(t =>
+		{
+			var buy = Add<TutorialPrefabBuyItem>(t, t.Stages);
+			buy.Entity = EntityDatabase.instance["House"];
+			buy.TextClickShop = new StringLocale("Open the shop.");
+			buy.TextConfirmBought = new StringLocale("Put the house down.");
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+		int coins = Count("coins");
+		Player.Current.Items.RemoveItem(Player.Current.Items.Coins.id, coins - 50);
+
+		Assert.Equal("Open the shop.", Dialog());
+		Click("GUI/UIMainInterface/shopButton");
+		Program.Drag(EngineHost.Find(ShopHouse), new Vector3(2f, 0f, -6f));
+		Game.Run(0.5f);
+		Click("GUI/UINeedResourcesInterface/closeButton");
+		Assert.Equal("Open the shop.", Dialog());
+
+		Player.Current.Items.AddItem(Player.Current.Items.Coins.id, coins);
+		Click("GUI/UIMainInterface/shopButton");
+		Program.Drag(EngineHost.Find(ShopHouse), new Vector3(0f, 0f, 0f));
+		Game.Run(0.5f);
+		Assert.Equal("Put the house down.", Dialog());
+		Click("GUI/UIMainInterface/shopButton");
+		Program.Drag(EngineHost.Find(ShopHouse), new Vector3(2f, 0f, -6f));
 		Game.Run(0.5f);
 		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
 		tutorial.Stop();
