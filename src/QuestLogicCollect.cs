@@ -215,6 +215,7 @@ public class QuestLogicCollect : QuestLogic
 
 	public override void Deserialize(JsonObject _data)
 	{
+		base.Deserialize(_data);
 		progress = JSONHelper.Get(_data, "p", 0);
 	}
 }

@@ -124,4 +124,21 @@ public class QuestTests
 		Assert.Equal("0/10", Text(Achievement + "/countText"));
 		Assert.Null(EngineHost.Find(AchievementBubble));
 	}
+
+	private static QuestActions.Objective ObjectiveOfTheQuest()
+	{
+		return Player.Current.Quests.AllQuests.SelectMany(l => l.Orders).Single().Active.GetObjectives().Single();
+	}
+
+	[Fact]
+	public void SkippedObjectiveStaysDoneThroughAReload()
+	{
+		StartPlaying();
+		Click("GUI/UIQuestNotification/panel");
+		ObjectiveOfTheQuest().Skip();
+		Assert.True(ObjectiveOfTheQuest().IsComplete);
+
+		Reload();
+		Assert.True(ObjectiveOfTheQuest().IsComplete);
+	}
 }
