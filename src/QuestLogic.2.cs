@@ -53,9 +53,8 @@ public abstract class QuestLogic<TObj> : QuestLogic where TObj: Objective, new()
 			if (obj != null)
 			{
 				obj.OnGenerate();
+				OnGenerate();
 			}
-
-			OnGenerate();
 		}
 	}
 	

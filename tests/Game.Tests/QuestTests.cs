@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -140,5 +142,22 @@ public class QuestTests
 
 		Reload();
 		Assert.True(ObjectiveOfTheQuest().IsComplete);
+	}
+
+	// An objective meant for a later level waits for it; its line in the quest window has a target meanwhile.
+	[Fact]
+	public void MoneyObjectiveOfALaterLevelWaitsForIt()
+	{
+		StartPlaying();
+		var holder = new GameObject("Money");
+		holder.SetActive(false);
+		var money = holder.AddComponent<QuestLogicCollectMoney>();
+		money.ItemType = (ItemData)ItemDatabase.instance.entries.Find(e => e.name == "coins");
+		var objectives = typeof(QuestLogic<ObjectiveMoney>).GetField("Objectives", BindingFlags.Instance | BindingFlags.NonPublic);
+		((List<ObjectiveMoney>)objectives.GetValue(money)).Add(new ObjectiveMoney { Level = 10 });
+		holder.SetActive(true);
+
+		money.InitObjectives();
+		Assert.Equal(500, money.GetObjectivesInfo().MaxProgress);
 	}
 }
