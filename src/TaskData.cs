@@ -7,7 +7,7 @@ using Mimenia.SDK.Items;
 [Serializable]
 public class TaskData : DatabaseEntry
 {
-	private static Dictionary<Expression, float[]> weightCaches = new Dictionary<Expression, float[]>();
+	private static Dictionary<(Expression, WeightedItemBase), float[]> weightCaches = new Dictionary<(Expression, WeightedItemBase), float[]>();
 
 	[SerializeField]
 	private QuestType category;
@@ -229,7 +229,7 @@ public class TaskData : DatabaseEntry
 
 		public ItemData FindRandom(Expression _weightFormula = null)
 		{
-			return this.FindRandom(this.ParseListCached(_weightFormula)).Item;
+			return this.FindRandom(this.ParseListCached(_weightFormula))?.Item;
 		}
 
 		public WeightedItem FindRandom(ParsedList _cache)
@@ -259,7 +259,7 @@ public class TaskData : DatabaseEntry
 				}
 				else
 				{
-					right = pivot;
+					right = pivot - 1;
 				}
 			}
 		}
@@ -331,7 +331,7 @@ public class TaskData : DatabaseEntry
 	public static Single CalculateWeight(Expression _weightFormula, ItemData _item, WeightedItemBase _group)
 	{
 		float[] cache;
-		if (weightCaches.TryGetValue(_weightFormula, out cache))
+		if (weightCaches.TryGetValue((_weightFormula, _group), out cache))
 		{
 			var value = cache[_item.id];
 			if (value >= 0)
@@ -344,7 +344,7 @@ public class TaskData : DatabaseEntry
 			cache = new float[ItemDatabase.instance.maxID + 1];
 			for (int i = cache.Length - 1; i >= 0; --i)
 				cache[i] = -1;
-			weightCaches.Add(_weightFormula, cache);
+			weightCaches.Add((_weightFormula, _group), cache);
 		}
 
 

@@ -160,4 +160,25 @@ public class QuestTests
 		money.InitObjectives();
 		Assert.Equal(500, money.GetObjectivesInfo().MaxProgress);
 	}
+
+	// Citizens' task lists: an empty one draws nothing, a draw below the first item's bound ends, and an item in
+	// two groups weighs by each group.
+	[Fact]
+	public void TaskListsDrawOnlyWhatTheyHoldAndWeighEachGroup()
+	{
+		StartPlaying();
+		Assert.Null(new TaskData.WeightedList().FindRandom());
+
+		var drifted = new TaskData.WeightedList.ParsedList { MaxWeight = 1f };
+		drifted.List.Add(new TaskData.WeightedItem { WeightLeft = 1f, WeightRight = 2f });
+		var draw = System.Threading.Tasks.Task.Run(() => new TaskData.WeightedList().FindRandom(drifted));
+		Assert.True(draw.Wait(5000));
+		Assert.Null(draw.Result);
+
+		var wheat = (ItemData)ItemDatabase.instance.entries.Find(e => e.name == "wheat");
+		var list = new TaskData.WeightedList();
+		foreach (float weight in new[] { 1f, 3f })
+			list.SourceList.Add(new TaskData.WeightedItems { Weight = weight, Items = { new TaskData.TagItem { Item = wheat } } });
+		Assert.Equal(4f, list.GetTotalWeight(new Expression("W")));
+	}
 }
