@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -146,5 +148,60 @@ public class QuestTests
 		Assert.Equal(coins + 50, Count("coins"));
 		Assert.Equal("0/10", Text(Achievement + "/countText"));
 		Assert.Null(EngineHost.Find(AchievementBubble));
+	}
+
+	private static QuestActions.Objective ObjectiveOfTheQuest()
+	{
+		return Player.Current.Quests.AllQuests.SelectMany(l => l.Orders).Single().Active.GetObjectives().Single();
+	}
+
+	[Fact]
+	public void SkippedObjectiveStaysDoneThroughAReload()
+	{
+		StartPlaying();
+		Click("GUI/UIQuestNotification/panel");
+		ObjectiveOfTheQuest().Skip();
+		Assert.True(ObjectiveOfTheQuest().IsComplete);
+
+		Reload();
+		Assert.True(ObjectiveOfTheQuest().IsComplete);
+	}
+
+	// An objective meant for a later level waits for it; its line in the quest window has a target meanwhile.
+	[Fact]
+	public void MoneyObjectiveOfALaterLevelWaitsForIt()
+	{
+		StartPlaying();
+		var holder = new GameObject("Money");
+		holder.SetActive(false);
+		var money = holder.AddComponent<QuestLogicCollectMoney>();
+		money.ItemType = (ItemData)ItemDatabase.instance.entries.Find(e => e.name == "coins");
+		var objectives = typeof(QuestLogic<ObjectiveMoney>).GetField("Objectives", BindingFlags.Instance | BindingFlags.NonPublic);
+		((List<ObjectiveMoney>)objectives.GetValue(money)).Add(new ObjectiveMoney { Level = 10 });
+		holder.SetActive(true);
+
+		money.InitObjectives();
+		Assert.Equal(500, money.GetObjectivesInfo().MaxProgress);
+	}
+
+	// Citizens' task lists: an empty one draws nothing, a draw below the first item's bound ends, and an item in
+	// two groups weighs by each group.
+	[Fact]
+	public void TaskListsDrawOnlyWhatTheyHoldAndWeighEachGroup()
+	{
+		StartPlaying();
+		Assert.Null(new TaskData.WeightedList().FindRandom());
+
+		var drifted = new TaskData.WeightedList.ParsedList { MaxWeight = 1f };
+		drifted.List.Add(new TaskData.WeightedItem { WeightLeft = 1f, WeightRight = 2f });
+		var draw = System.Threading.Tasks.Task.Run(() => new TaskData.WeightedList().FindRandom(drifted));
+		Assert.True(draw.Wait(5000));
+		Assert.Null(draw.Result);
+
+		var wheat = (ItemData)ItemDatabase.instance.entries.Find(e => e.name == "wheat");
+		var list = new TaskData.WeightedList();
+		foreach (float weight in new[] { 1f, 3f })
+			list.SourceList.Add(new TaskData.WeightedItems { Weight = weight, Items = { new TaskData.TagItem { Item = wheat } } });
+		Assert.Equal(4f, list.GetTotalWeight(new Expression("W")));
 	}
 }

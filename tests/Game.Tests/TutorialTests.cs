@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 
 using Mimenia.SDK;
+using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Tutorial;
 
@@ -18,6 +19,8 @@ using static Game;
 public class TutorialTests
 {
 	private const string Farm = "Players/Player/Entities/WheatFarm";
+	private const string Recipe = "GUI/UIProductionInterface/RecieptItems/prefab(Clone)";
+	private const string ShopHouse = "GUI/ShopWindow/scroller/items/Shop: House";
 
 	// Each game here stands for a new run of the app: the tutorials left running end, and Tutorials.Current, which
 	// the app keeps for its whole run, is looked up again.
@@ -217,6 +220,117 @@ public class TutorialTests
 		Tap("Players/Player/Entities/House");
 		Assert.IsType<TutorialStageClickEntity>(tutorial.currentStage);
 		Tap(Farm);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+
+	private static void TargetFarm(Tutorial t)
+	{
+		var target = Add<TutorialActionSetTarget>(t, t.Stages);
+		target.Type = TutorialActionSetTarget.SortType.ByEntity;
+		target.Data = new ushort[] { (ushort)EntityDatabase.instance["WheatFarm"].id };
+	}
+
+	// The farm has no unit to walk and the UI target list keeps the one empty slot of its select step.
+	[Fact]
+	public void TargetStepsGoOnWithoutAUnitOrWithAnEmptyUiSlot()
+	{
+		var tutorial = Begin(t =>
+		{
+			TargetFarm(t);
+			Add<TutorialActionSetUITarget>(t, t.Stages);
+			Add<TutorialActionMove>(t, t.Stages);
+			Add<TutorialActionMovePath>(t, t.Stages).Path = t.gameObject.AddComponent<BezierPath>();
+			Add<TutorialActionShowBubble>(t, t.Stages).FirstTargetOnly = false;
+			Add<TutorialActionUnitNavigation>(t, t.Stages);
+			Add<TutorialActionClearTarget>(t, t.Stages).ClearUIs = false;
+			Add<TutorialActionCameraMove>(t, t.Stages);
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Game.Run(0.5f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+
+	[Fact]
+	public void DialogLeftOpenClosesOnALaterWeakHide()
+	{
+		var tutorial = Begin(t =>
+		{
+			var dialog = Add<TutorialStageDialog>(t, t.Stages);
+			dialog.Text = new StringLocale("Look at the farm.");
+			dialog.HideNextButton = true;
+			Wait(t, t.Stages, 1f);
+			Add<TutorialStageDialogClose>(t, t.Stages).Weak = true;
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Assert.Equal("Look at the farm.", Dialog());
+		Game.Run(1.5f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		Assert.Null(Dialog());
+		tutorial.Stop();
+	}
+
+	// A recipe let go beside the farm leaves its window open and asks for the recipe again; on the farm it starts.
+	[Fact]
+	public void JobStartStepAsksForTheRecipeAgainWhenItMissesTheFarm()
+	{
+		var tutorial = Begin(t =>
+		{
+			TargetFarm(t);
+			var job = Add<TutorialPrefabJobStart>(t, t.Stages);
+			job.Item = (ItemData)ItemDatabase.instance.entries.Find(e => e.name == "wheat");
+			job.DoNotCloseWindow = true;
+			job.TextTap = new StringLocale("Tap the farm.");
+			job.TextAction = new StringLocale("Drag the wheat onto the farm.");
+			job.TextFail = new StringLocale("Onto the farm, please.");
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+
+		Tap(Farm);
+		Assert.Equal("Drag the wheat onto the farm.", Dialog());
+		Program.Drag(EngineHost.Find(Recipe), new Vector3(-6f, 0f, -6f));
+		Game.Run(0.5f);
+		Assert.True(GUIManager.IsWindowOpened<UIProductionInterface>());
+		Assert.Equal("Onto the farm, please.", Dialog());
+		Program.Drag(EngineHost.Find(Recipe), new Vector3(0f, 0f, 6f));
+		Game.Run(0.5f);
+		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
+		tutorial.Stop();
+	}
+
+	// A purchase declined for want of coins goes back to the shop step; the next one is guided while it is placed.
+	[Fact]
+	public void BuyStepGuidesEveryPlacingAfterACancelledOne()
+	{
+		var tutorial = Begin(t =>
+		{
+			var buy = Add<TutorialPrefabBuyItem>(t, t.Stages);
+			buy.Entity = EntityDatabase.instance["House"];
+			buy.TextClickShop = new StringLocale("Open the shop.");
+			buy.TextConfirmBought = new StringLocale("Put the house down.");
+			Add<TutorialActionPause>(t, t.Stages);
+		});
+		int coins = Count("coins");
+		Player.Current.Items.RemoveItem(Player.Current.Items.Coins.id, coins - 50);
+
+		Assert.Equal("Open the shop.", Dialog());
+		Click("GUI/UIMainInterface/shopButton");
+		Program.Drag(EngineHost.Find(ShopHouse), new Vector3(2f, 0f, -6f));
+		Game.Run(0.5f);
+		Click("GUI/UINeedResourcesInterface/closeButton");
+		Assert.Equal("Open the shop.", Dialog());
+
+		Player.Current.Items.AddItem(Player.Current.Items.Coins.id, coins);
+		Click("GUI/UIMainInterface/shopButton");
+		Program.Drag(EngineHost.Find(ShopHouse), new Vector3(0f, 0f, 0f));
+		Game.Run(0.5f);
+		Assert.Equal("Put the house down.", Dialog());
+		Click("GUI/UIMainInterface/shopButton");
+		Program.Drag(EngineHost.Find(ShopHouse), new Vector3(2f, 0f, -6f));
+		Game.Run(0.5f);
 		Assert.IsType<TutorialActionPause>(tutorial.currentStage);
 		tutorial.Stop();
 	}
