@@ -78,7 +78,7 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
     private void Activate(ParsedInfo _info)
     {
         int cnt = _info.Group.Group.AvailableCount;
-        if(cnt <= 0) return;
+        if(cnt <= 0 || objects.Count >= MaxCount) return;
         
         ClickerObject obj = PoolManager.Pools["clickers"].Spawn(_info.Info.Object is ClickerObject ? _info.Info.Object.name : Owner.DefaultObject.name).GetComponent<ClickerObject>();
         

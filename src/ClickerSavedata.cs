@@ -109,7 +109,7 @@ public class ClickerSavedata : PlayerStored
 		{
 			var itm = clicksList[i];
 			var hasChanges = false;
-			while (time >= itm.NextDecrease)
+			while (itm.Clicks > 0 && time >= itm.NextDecrease)
 			{
 				hasChanges = true;
 				itm.FreeClick();

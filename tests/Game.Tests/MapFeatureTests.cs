@@ -1,4 +1,7 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -53,6 +56,36 @@ public class MapFeatureTests
 
 		Reload();
 		Assert.Equal(coins + 10, Count("coins"));
+	}
+
+	// A map whose clicker area holds at most three of its group's four kinds of clicker, whose clicks come back at once.
+	[Fact]
+	public void ClickerAreaSpawnsUpToItsMaxCountAndAClickWithNoRestoreTimeComesBack()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(data);
+		foreach (string file in Directory.GetFiles(GameStart.FindDataFolder()))
+			File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+		string map = Path.Combine(data, "map.json");
+		File.WriteAllText(map, File.ReadAllText(map).Replace("\"restoreSpeed\": 60, \"Limit\": 3", "\"restoreSpeed\": 0, \"Limit\": 5")
+			.Replace("\"Clickers\": [ {} ]", "\"Clickers\": [ {}, {}, {}, {} ]"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+		try
+		{
+			StartPlaying();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		}
+		Assert.Equal(3, ClickerObject.Existing.Count);
+
+		var group = ClickerObject.Existing[0].Group;
+		GameCamera.instance.Tap(ClickerObject.Existing[0].gameObject);
+		Assert.Equal(1, Player.Current.Clickers.GetClicks(group));
+		// The minute's check of clicks that came back ends.
+		Assert.True(Task.Run(() => Game.Run(61f)).Wait(TimeSpan.FromSeconds(60)));
+		Assert.Equal(0, Player.Current.Clickers.GetClicks(group));
 	}
 
 	[Fact]
