@@ -23,7 +23,7 @@ public class DepthOffset : MonoBehaviour
             if (!value) return;
             // Each true assignment moves the object by Value units along the main camera's forward
             // vector; positive values move it away from the camera.
-            transform.Translate(Camera.main.transform.forward * Value);
+            transform.Translate(Camera.main.transform.forward * Value, Space.World);
         }
     }
 }

@@ -88,6 +88,17 @@ public class MapFeatureTests
 		Assert.Equal(0, Player.Current.Clickers.GetClicks(group));
 	}
 
+	// The inspector's depth offset moves a turned object along the camera's view, one unit away from it.
+	[Fact]
+	public void DepthOffsetMovesATurnedObjectAlongTheView()
+	{
+		Game.Start();
+		var target = new GameObject("target");
+		target.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		target.AddComponent<DepthOffset>().Apply = true;
+		Assert.True((target.transform.position - Camera.main.transform.forward).magnitude < 0.001f);
+	}
+
 	[Fact]
 	public void DroppedItemStaysOverReloadAndATapPicksItUp()
 	{
