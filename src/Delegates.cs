@@ -34,7 +34,7 @@ public class Delegates
 	{
 		var delegateType = _eventInfo.EventHandlerType;
 		Acts += _action;
-		var handler = new DynamicMethod(string.Empty, MethodAttributes.Static | MethodAttributes.Final
+		var handler = new DynamicMethod(string.Empty, MethodAttributes.Public | MethodAttributes.Static
 		                                , CallingConventions.Standard, GetDelegateReturnType(delegateType)
 		                                , GetDelegateParameterTypes(delegateType), typeof (Delegates)
 		                                , false);

@@ -76,4 +76,23 @@ public class PlayerTests
 		Assert.Equal(coins + reward, (int)items.Coins.Count);
 		Assert.Equal(0, items.ItemCount(ItemDatabase.instance.expId));
 	}
+
+	// A handler made for any event (here the level-up) runs the queued action when the event is raised.
+	[Fact]
+	public void HandlerMadeForAnEventRunsItsActionWhenTheEventIsRaised()
+	{
+		Game.Start();
+		bool ran = false;
+		var handler = (Action<Player>)Delegates.Make(typeof(Player).GetEvent("OnLevelUp"), () => ran = true);
+		Player.OnLevelUp += handler;
+		try
+		{
+			Player.Current.Items.AddItem(ItemDatabase.instance.expId, PlayerExperience.maxExp);
+		}
+		finally
+		{
+			Player.OnLevelUp -= handler;
+		}
+		Assert.True(ran);
+	}
 }
