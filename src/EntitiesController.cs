@@ -673,6 +673,7 @@ public class EntitiesController : PlayerStored
         entities.Clear();
         removed.Clear();
         freeIDs.Clear();
+        entitiesInStorage.Clear();
     }
 
     void OnDestroy()

@@ -110,6 +110,8 @@ public class SocialTests : IDisposable
 		Game.Run(1f);
 		StartAs("1001");
 		SignIn();
+		// A house put in storage before the visit (the welcome tutorial keeps the player from dragging it there).
+		Player.Current.Entities.AddEntityInStorage(Player.Current.Entities.GetEntity("House"));
 		Click("GUI/UIMainInterface/friendsButton");
 		Click("GUI/UIFriendsInterface/friendsList/prefab(Clone)/inviteButton");
 		Game.Run(3f);
@@ -126,6 +128,7 @@ public class SocialTests : IDisposable
 		Click("GUI/UIMainInterface/shopButton");
 		Game.Run(2f);
 		Assert.True(Player.Active.IsCurrent());
+		Assert.Equal(1, Player.Current.Entities.storageCount());
 		// The home city keeps its own name.
 		EngineHost.Quit();
 		StartAs("1001", false);
