@@ -287,7 +287,10 @@ public class EntityBuilder : EntityBase, TentGenerator.ITent {
             ViewObjectDestroy();
             if (_nodeObject != null) {
                 if (!HouseFenceBuilder.Instance.FenceExists(_nodeObject.data.Entity.ID, Entity.id)) {
-                    if (_forced || TakeMoney()) {
+                    if (_forced || !takeMoney || TakeMoney()) {
+                        if (!takeMoney) {
+                            Player.Entities.RemoveEntityFromStorage(Entity);
+                        }
                         HouseFenceBuilder.Instance.AddFence(Entity, _nodeObject.data.Entity.ID);
                     }
                 }

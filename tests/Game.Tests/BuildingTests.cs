@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Fences;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Tutorial;
 
@@ -254,6 +256,27 @@ public class BuildingTests
 		Assert.Single(EngineHost.Find("Players/Player/Entities").GetComponentsInChildren<MapObject>(), m => m.name == "House");
 		Assert.Equal(0, Stored());
 		Assert.Equal(coins, Count("coins"));
+	}
+
+	// A save that keeps a fence in storage, in a storage window that shows fences with the decorations: the fence goes
+	// round a house for free and leaves the storage.
+	[Fact]
+	public void FenceFromStorageGoesRoundAHouseForFree()
+	{
+		StartPlaying();
+		var fence = (EntityData)EntityDatabase.instance.entries.Find(e => e.name == "Fence");
+		((List<EntityData>)typeof(EntitiesController).GetField("entitiesInStorage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Player.Current.Entities)).Add(fence);
+		Reload();
+		var categories = (StorageCategories[])typeof(UIStorage).GetField("Categories", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(EngineHost.Find("GUI/ShopWindow").GetComponent<UIStorage>());
+		categories[1].EntityCategory = new[] { EntityCategory.Decoration, EntityCategory.Fence, EntityCategory.Road };
+		int coins = Count("coins");
+		Click("GUI/UIMainInterface/shopButton");
+		Click("GUI/ShopWindow/storageButton");
+		Click("GUI/ShopWindow/tabs/tab1");
+		Drag("GUI/ShopWindow/scroller/items/Storage: 0", EngineHost.Find(House).transform.position);
+		Assert.True(HouseFenceBuilder.Instance.FenceExists(Entity<EntityHouse>("House").ID));
+		Assert.Equal(coins, Count("coins"));
+		Assert.Equal(0, Player.Current.Entities.storageCount());
 	}
 
 	[Fact]
