@@ -168,7 +168,7 @@ public class Train : Vehicle
         iTween.Stop(gameObject);
         PathBegin();
         var len = 0f;
-        for (var i = 1; i < currentPath.Length - 1; i++)
+        for (var i = 1; i < currentPath.Length; i++)
         {
             len += Vector3.Distance(currentPath[i].position, currentPath[i - 1].position);
         }

@@ -177,7 +177,7 @@ public class Vehicle : MonoBehaviour {
 
         float length = 0f;
 
-        for (int i = 1; i < path.Length - 1; i++) {
+        for (int i = 1; i < path.Length; i++) {
             length += Vector3.Distance (path[i].position, path[i-1].position);
         }
 

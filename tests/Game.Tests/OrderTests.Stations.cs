@@ -81,7 +81,10 @@ public partial class OrderTests
 		Assert.True(Quests.TrainIsRepaired);
 		Assert.Equal(coins - 200, Coins);
 
-		Game.Run(30);
+		// The train comes along its whole route at its pace: 28 units at 2 a second.
+		Game.Run(10);
+		Assert.False(Train.instance.available);
+		Game.Run(20);
 		Assert.True(Train.instance.available);
 		Stock(Quests.TrainQuest);
 		for (int i = 0; i < Train.instance.Carriages.Length; i++)

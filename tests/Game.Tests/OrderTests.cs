@@ -113,11 +113,16 @@ public partial class OrderTests
 				}
 		};
 		fillAll();
+		// It sails the whole route at its pace: 27 units at 5 a second.
 		Game.Run(4);
+		Assert.NotEqual(new Vector3(-40f, 0f, -2f), Boat.instance.transform.position);
+		Game.Run(2);
 		Assert.False(Boat.instance.available);
 		Assert.Equal(new Vector3(-40f, 0f, -2f), Boat.instance.transform.position);
 		Player.Current.Items.AddItem(Player.Current.Items.Gems.id, 100);
 		Click("GUI/UIPortInterface/summonButton");
+		// Called back, it sails the last two points of its route, at its pace too.
+		Assert.False(Boat.instance.available);
 		Game.Run(4);
 		Assert.True(Boat.instance.available);
 		Assert.Equal(new Vector3(-13f, 0f, -2f), Boat.instance.transform.position);
@@ -191,6 +196,11 @@ public partial class OrderTests
 		Click("GUI/UITraderInterface/sale/flour");
 		Assert.Equal(stock - sold, Player.Current.Items.ItemCount(flour));
 		Assert.False(trader.IsAvailable);
+		// Its vehicle drives off along its whole route at its pace (27 units at 5 a second) once it has turned.
+		Game.Run(6);
+		Assert.NotEqual(new Vector3(-40f, 0f, 14f), EngineHost.Find("TraderVehicle").transform.position);
+		Game.Run(1.5f);
+		Assert.Equal(new Vector3(-40f, 0f, 14f), EngineHost.Find("TraderVehicle").transform.position);
 		EngineHost.Quit();
 		Game.Start(false);
 		trader = Trader.Current;
