@@ -136,6 +136,7 @@ public class Train : Vehicle
 	public void SendTrain(EventHandler onReturn = null)
 	{
         if (!available || !unlocked) return;
+		this.onReturn -= onReturnOnce;
 		onReturnOnce = onReturn;
 		if (onReturnOnce != null)
 		{
@@ -151,6 +152,7 @@ public class Train : Vehicle
 	public void SummonTrain(EventHandler onReturn = null, bool speedUp = false)
 	{
         if (available || !unlocked) return;
+		this.onReturn -= onReturnOnce;
 		onReturnOnce = onReturn;
 		if (onReturnOnce != null)
 		{

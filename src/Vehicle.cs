@@ -17,7 +17,7 @@ public class Vehicle : MonoBehaviour {
     protected Collider collider;
     /// <summary>
     /// Callback of the latest Send or Summon; it is added to onReturn and removed again once
-    /// OnReturn fires.
+    /// OnReturn fires, or when a later Send or Summon replaces it.
     /// </summary>
     protected EventHandler onReturnOnce;
 
@@ -95,6 +95,7 @@ public class Vehicle : MonoBehaviour {
     public void Send (EventHandler onReturn = null) {
         if (!available || !unlocked) return;
 
+        this.onReturn -= onReturnOnce;
         onReturnOnce = onReturn;
 
         if (onReturnOnce != null) this.onReturn += onReturnOnce;
@@ -105,6 +106,7 @@ public class Vehicle : MonoBehaviour {
     public void Summon (EventHandler onReturn = null, int skipPoints = 0) {
         if (available || !unlocked) return;
 
+        this.onReturn -= onReturnOnce;
         onReturnOnce = onReturn;
 
         if (onReturnOnce != null) this.onReturn += onReturnOnce;

@@ -138,6 +138,29 @@ public partial class OrderTests
 		Assert.True(Shown("GUI/UIPortInterface/crates/crate0 " + ItemDatabase.instance[first.tasks[0].itemID].name));
 	}
 
+	// A callback waits for the next return only: one that a later send or summon replaced is not kept for every
+	// return after it.
+	[Fact]
+	public void AVehiclesReturnCallbackIsNotKeptPastTheCallThatReplacedIt()
+	{
+		Game.Start();
+		Game.Run(6);
+		int sent = 0, summoned = 0;
+		Boat.instance.Send(() => sent++);
+		Boat.instance.Summon(() => summoned++);
+		Game.Run(8);
+		Assert.True(Boat.instance.available);
+		Assert.Equal(1, summoned);
+		int fired = sent;
+		Boat.instance.Send(null);
+		Game.Run(8);
+		Boat.instance.Summon(null);
+		Game.Run(8);
+		Assert.True(Boat.instance.available);
+		Assert.Equal(fired, sent);
+		Assert.Equal(1, summoned);
+	}
+
 	[Fact]
 	public void BoardOrderFliesOutItsRewardIsCollectedOnThePlanesReturnAndARefusedOrderIsReplacedForGems()
 	{
