@@ -325,6 +325,10 @@ public class Train : Vehicle
 		int carCount = Player.Current.Quests.trainCarriageCount;
 		if(Carriages == null || Carriages.Length == carCount) return;
 
+		for (int i = 1; i < Carriages.Length; i++)
+		{
+			Destroy(Carriages[i].gameObject);
+		}
 		Carriages = new Carriage[carCount];
 
 		Carriages[0] = defaultCarriage;

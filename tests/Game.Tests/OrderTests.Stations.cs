@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -115,6 +118,18 @@ public partial class OrderTests
 		Game.Start(false);
 		Assert.True(Quests.TrainIsRepaired);
 		Assert.Equal(tasks, Quests.TrainQuest.tasks.Select(t => t.Item.id + "x" + t.Item.Count));
+	}
+
+	// The city loaded again (as on coming home from a visit) with another number of wagons set: the train has just
+	// that many, none left over from before.
+	[Fact]
+	public void TrainLoadedAgainWithAnotherWagonCountHasJustThatMany()
+	{
+		StartPlaying();
+		typeof(CBQuestManager).GetField("carriageCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Quests, 3);
+		Player.Current.Load();
+		Game.Run(1);
+		Assert.Equal(3, EngineHost.Find("Train").GetComponentsInChildren<Carriage>(true).Length);
 	}
 
 	[Fact]
