@@ -59,6 +59,7 @@ public class FestivalFireworks : WindowBase {
         foreach (GameObject go in fireworks) {
             Destroy(go.gameObject);
         }
+        fireworks.Clear();
         Close();
     }
 }

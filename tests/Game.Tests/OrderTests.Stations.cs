@@ -168,6 +168,9 @@ public partial class OrderTests
 		for (int i = 0; i < 10; i++)
 			Program.Drag(EngineHost.Find("Train"), new Vector3(i, 0f, 0f));
 		Assert.True(Shown("GUI/FestivalFireworks"));
+		// The new show's fireworks are its own, none destroyed with the last show.
+		var fireworks = typeof(FestivalFireworks).GetField("fireworks", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.DoesNotContain((List<GameObject>)fireworks.GetValue(EngineHost.Find("GUI/FestivalFireworks").GetComponent<FestivalFireworks>()), f => f == null);
 
 		EngineHost.Quit();
 		Game.Start(false);
