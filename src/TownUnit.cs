@@ -128,6 +128,11 @@ public class TownUnit : Unit
 
 	public override void MoveAround(UnitPath _pathData, BoxCollider _firstPoint = null)
 	{
+		if (_firstPoint == null && (_pathData == null || _pathData.IsEmtpy()))
+		{
+			base.MoveAround(_pathData, _firstPoint);
+			return;
+		}
 		IsMoving = true;
 		var randomPos = _firstPoint != null ? _firstPoint.GetRandomPoint() : _pathData.GetFirst().GetRandomPoint();
 		navAgent.MoveToPoint(randomPos);

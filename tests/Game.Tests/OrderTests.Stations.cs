@@ -208,6 +208,19 @@ public partial class OrderTests
 		Assert.Equal(tasks, tourist.Quest.tasks.Select(t => t.itemID + "x" + t.itemCount));
 	}
 
+	// A tourist sent round a walk with no points (the spawner's walk for a tourist it was given none) stays put.
+	[Fact]
+	public void TouristSentRoundAnEmptyWalkStaysPut()
+	{
+		StartPlaying();
+		var unit = EngineHost.Find(Tourist).GetComponent<TownUnit>();
+		Vector3 place = unit.transform.position;
+		unit.MoveAround(new UnitPath());
+		unit.MoveAround(null);
+		Game.Run(1);
+		Assert.Equal(place, unit.transform.position);
+	}
+
 	// The level reached in the tutorial shown, then the story's first quest (four wheat from the farm) taken, played
 	// and paid: the railway waits for it.
 	private static void FinishFirstQuest()
