@@ -254,7 +254,7 @@ public class FarmBarnAnimator : MonoBehaviour
                 {
                     if (unit == this)
                         continue;
-                    Vector3 dst = trans.localPosition - unit.gameObject.transform.position;
+                    Vector3 dst = trans.localPosition - unit.gameObject.transform.localPosition;
                     dstFloat = dst.magnitude;
                     if (dstFloat < size)
                     {
