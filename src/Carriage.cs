@@ -115,6 +115,11 @@ public class Carriage : MonoBehaviour
 		Icon.transform.parent.gameObject.SetActive(false);
 	}
 
+	private void OnDestroy()
+	{
+		Player.Current.Items.ItemsUpdatedEvent -= ItemUpdate;
+	}
+
 	public void OnTap()
 	{
 		if (!Player.Active.IsCurrent()) return;

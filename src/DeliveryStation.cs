@@ -285,12 +285,14 @@ public class DeliveryStation : MonoBehaviour
     }
     #endregion
 
-    void Destroy()
+    void OnDestroy()
     {
         Player.Current.Items.ItemsUpdatedEvent -= OnItemsUpdated;
         Player.OnLevelUp -= OnLevelUp;
         GameCamera.OnClick -= CarClick_OnClick;
-        car.Stop();
+        // A closed station's car is the hidden one that InitCar copies, which never woke.
+        if (car.gameObject.activeSelf)
+            car.Stop();
     }
 
     public void StartQuest()

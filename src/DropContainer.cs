@@ -7,6 +7,7 @@ public class DropContainer : MonoBehaviour {
     private RectTransform r;
     private Camera c;
     private float time;
+    private System.Action<Player, bool> onAfterLoaded, onBeforeLoad;
 
     private void OnItemUpdate(int id, int count, GameObject _object, DisplayType _type, bool _isFirst) {
         if (count < 0) {
@@ -60,10 +61,10 @@ public class DropContainer : MonoBehaviour {
     }
 
     public void Awake() {
-        Player.OnAfterLoaded += delegate {
+        Player.OnAfterLoaded += onAfterLoaded = delegate {
             Init();
         };
-        Player.OnBeforeLoad += delegate {
+        Player.OnBeforeLoad += onBeforeLoad = delegate {
             Population.OnValuesUP -= Population_OnValuesUP;
             Population.OnLimitUP -= PopulationOnOnLimitUp;
             Population.OnValuesDown -= PopulationOnOnValuesDown;
@@ -73,6 +74,16 @@ public class DropContainer : MonoBehaviour {
         Player.Current.Items.ItemUpdatedEventEnd += OnItemUpdate;
         Player.OnActiveChanged += PlayerOnOnActiveChanged;
         Instance = this;
+    }
+
+    private void OnDestroy() {
+        Player.OnAfterLoaded -= onAfterLoaded;
+        Player.OnBeforeLoad -= onBeforeLoad;
+        Player.Current.Items.ItemUpdatedEventEnd -= OnItemUpdate;
+        Player.OnActiveChanged -= PlayerOnOnActiveChanged;
+        Population.OnValuesUP -= Population_OnValuesUP;
+        Population.OnLimitUP -= PopulationOnOnLimitUp;
+        Population.OnValuesDown -= PopulationOnOnValuesDown;
     }
 
     private void PlayerOnOnActiveChanged(Player player) {

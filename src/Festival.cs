@@ -130,29 +130,25 @@ public class Festival : MonoBehaviour
             return;
         }
         _festivalEntityBase = entProp.Entity;
-        _festivalEntityBase.OnThisEntityVisibility += (entityView, b) =>
-        {
-            if (b)
-            {
-                Init();
-            }
-        };
+        _festivalEntityBase.OnThisEntityVisibility += Entity_OnThisEntityVisibility;
     }
 
     private void OnDisable()
     {
         festivalTimer.Unsubscribe();
+    }
 
-
+    private void OnDestroy()
+    {
+        CBQuestManager.OnFestivalRepaired -= CBQuestManager_OnFestivalRepaired;
+        if (festivalEntity != null)
+        {
+            festivalEntity.OnProduceBegin -= Festival_OnProduceBegin;
+            festivalEntity.OnProduceFinish -= OnProduceFinish;
+        }
         if (_festivalEntityBase)
         {
-            _festivalEntityBase.OnThisEntityVisibility -= (entityView, b) =>
-            {
-                if (b)
-                {
-                    Init();
-                }
-            };
+            _festivalEntityBase.OnThisEntityVisibility -= Entity_OnThisEntityVisibility;
         }
     }
 }

@@ -52,6 +52,11 @@ public class Steamship : Vehicle
 		Player.OnLoaded += OnLoad;
 	}
 
+	private void OnDestroy()
+	{
+		Player.OnLoaded -= OnLoad;
+	}
+
     public void SendTrain(EventHandler onReturn = null)
     {
         Set(path.nodes);

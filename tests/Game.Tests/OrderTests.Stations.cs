@@ -221,6 +221,37 @@ public partial class OrderTests
 		Assert.Equal(place, unit.transform.position);
 	}
 
+	// The objects of a scene (the station, the festival, the train and its wagons, the steamship, the HUD's drops),
+	// destroyed as a scene change destroys them, leave no handler on the events of the game that outlive them.
+	[Fact]
+	public void DestroyedStationsTrainShipAndDropsLeaveNoHandlersOnTheEventsThatOutliveThem()
+	{
+		StartGame();
+		FinishFirstQuest();
+		Tap(Railway);
+		Click("GUI/UIRepairRailway/okButton");
+		Tap(Fest);
+		Click("GUI/UIRepairFestival/okButton");
+		Game.Run(30);
+		Tap(Fest);
+		Stock(Quests.FestivalQuest);
+		Click("GUI/UIFestivalInterface/okButton");
+		var festival = Player.Current.Entities.GetEntity("Festival");
+		var lasting = new object[] { Player.Current.Items, festival, festival.GetData<ComponentJobQueueData>() };
+		foreach (string path in new[] { Station, Fest, "Train", "Steamship", "GUI/DropContainer" })
+			UnityEngine.Object.Destroy(EngineHost.Find(path));
+		Game.Run(0.5f);
+
+		var fields = typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Select(f => f.GetValue(null));
+		foreach (object owner in lasting)
+			for (Type type = owner.GetType(); type != null; type = type.BaseType)
+				fields = fields.Concat(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Select(f => f.GetValue(owner)));
+		var destroyed = new[] { typeof(DeliveryStation), typeof(Festival), typeof(Carriage), typeof(Steamship), typeof(DropContainer) };
+		Assert.DoesNotContain(fields.OfType<Delegate>().SelectMany(d => d.GetInvocationList()),
+			h => h.Target is MonoBehaviour target && target == null && destroyed.Contains(target.GetType()));
+	}
+
 	// The level reached in the tutorial shown, then the story's first quest (four wheat from the farm) taken, played
 	// and paid: the railway waits for it.
 	private static void FinishFirstQuest()
