@@ -52,6 +52,11 @@ public class Steamship : Vehicle
 		Player.OnLoaded += OnLoad;
 	}
 
+	private void OnDestroy()
+	{
+		Player.OnLoaded -= OnLoad;
+	}
+
     public void SendTrain(EventHandler onReturn = null)
     {
         Set(path.nodes);
@@ -62,7 +67,7 @@ public class Steamship : Vehicle
         iTween.Stop(gameObject);
         PathBegin();
         var len = 0f;
-        for (var i = 1; i < currentPath.Length - 1; i++)
+        for (var i = 1; i < currentPath.Length; i++)
         {
             len += Vector3.Distance(currentPath[i].position, currentPath[i - 1].position);
         }

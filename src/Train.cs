@@ -136,6 +136,7 @@ public class Train : Vehicle
 	public void SendTrain(EventHandler onReturn = null)
 	{
         if (!available || !unlocked) return;
+		this.onReturn -= onReturnOnce;
 		onReturnOnce = onReturn;
 		if (onReturnOnce != null)
 		{
@@ -151,6 +152,7 @@ public class Train : Vehicle
 	public void SummonTrain(EventHandler onReturn = null, bool speedUp = false)
 	{
         if (available || !unlocked) return;
+		this.onReturn -= onReturnOnce;
 		onReturnOnce = onReturn;
 		if (onReturnOnce != null)
 		{
@@ -168,7 +170,7 @@ public class Train : Vehicle
         iTween.Stop(gameObject);
         PathBegin();
         var len = 0f;
-        for (var i = 1; i < currentPath.Length - 1; i++)
+        for (var i = 1; i < currentPath.Length; i++)
         {
             len += Vector3.Distance(currentPath[i].position, currentPath[i - 1].position);
         }
@@ -323,6 +325,10 @@ public class Train : Vehicle
 		int carCount = Player.Current.Quests.trainCarriageCount;
 		if(Carriages == null || Carriages.Length == carCount) return;
 
+		for (int i = 1; i < Carriages.Length; i++)
+		{
+			Destroy(Carriages[i].gameObject);
+		}
 		Carriages = new Carriage[carCount];
 
 		Carriages[0] = defaultCarriage;

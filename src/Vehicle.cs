@@ -17,7 +17,7 @@ public class Vehicle : MonoBehaviour {
     protected Collider collider;
     /// <summary>
     /// Callback of the latest Send or Summon; it is added to onReturn and removed again once
-    /// OnReturn fires.
+    /// OnReturn fires, or when a later Send or Summon replaces it.
     /// </summary>
     protected EventHandler onReturnOnce;
 
@@ -95,6 +95,7 @@ public class Vehicle : MonoBehaviour {
     public void Send (EventHandler onReturn = null) {
         if (!available || !unlocked) return;
 
+        this.onReturn -= onReturnOnce;
         onReturnOnce = onReturn;
 
         if (onReturnOnce != null) this.onReturn += onReturnOnce;
@@ -105,6 +106,7 @@ public class Vehicle : MonoBehaviour {
     public void Summon (EventHandler onReturn = null, int skipPoints = 0) {
         if (available || !unlocked) return;
 
+        this.onReturn -= onReturnOnce;
         onReturnOnce = onReturn;
 
         if (onReturnOnce != null) this.onReturn += onReturnOnce;
@@ -177,7 +179,7 @@ public class Vehicle : MonoBehaviour {
 
         float length = 0f;
 
-        for (int i = 1; i < path.Length - 1; i++) {
+        for (int i = 1; i < path.Length; i++) {
             length += Vector3.Distance (path[i].position, path[i-1].position);
         }
 

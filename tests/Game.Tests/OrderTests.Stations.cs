@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
@@ -81,7 +84,10 @@ public partial class OrderTests
 		Assert.True(Quests.TrainIsRepaired);
 		Assert.Equal(coins - 200, Coins);
 
-		Game.Run(30);
+		// The train comes along its whole route at its pace: 28 units at 2 a second.
+		Game.Run(10);
+		Assert.False(Train.instance.available);
+		Game.Run(20);
 		Assert.True(Train.instance.available);
 		Stock(Quests.TrainQuest);
 		for (int i = 0; i < Train.instance.Carriages.Length; i++)
@@ -112,6 +118,18 @@ public partial class OrderTests
 		Game.Start(false);
 		Assert.True(Quests.TrainIsRepaired);
 		Assert.Equal(tasks, Quests.TrainQuest.tasks.Select(t => t.Item.id + "x" + t.Item.Count));
+	}
+
+	// The city loaded again (as on coming home from a visit) with another number of wagons set: the train has just
+	// that many, none left over from before.
+	[Fact]
+	public void TrainLoadedAgainWithAnotherWagonCountHasJustThatMany()
+	{
+		StartPlaying();
+		typeof(CBQuestManager).GetField("carriageCount", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Quests, 3);
+		Player.Current.Load();
+		Game.Run(1);
+		Assert.Equal(3, EngineHost.Find("Train").GetComponentsInChildren<Carriage>(true).Length);
 	}
 
 	[Fact]
@@ -150,6 +168,9 @@ public partial class OrderTests
 		for (int i = 0; i < 10; i++)
 			Program.Drag(EngineHost.Find("Train"), new Vector3(i, 0f, 0f));
 		Assert.True(Shown("GUI/FestivalFireworks"));
+		// The new show's fireworks are its own, none destroyed with the last show.
+		var fireworks = typeof(FestivalFireworks).GetField("fireworks", BindingFlags.Instance | BindingFlags.NonPublic);
+		Assert.DoesNotContain((List<GameObject>)fireworks.GetValue(EngineHost.Find("GUI/FestivalFireworks").GetComponent<FestivalFireworks>()), f => f == null);
 
 		EngineHost.Quit();
 		Game.Start(false);
@@ -185,6 +206,50 @@ public partial class OrderTests
 		Game.Start(false);
 		tourist = (EntityCustomer)Player.Current.Entities.GetEntity("Tourist");
 		Assert.Equal(tasks, tourist.Quest.tasks.Select(t => t.itemID + "x" + t.itemCount));
+	}
+
+	// A tourist sent round a walk with no points (the spawner's walk for a tourist it was given none) stays put.
+	[Fact]
+	public void TouristSentRoundAnEmptyWalkStaysPut()
+	{
+		StartPlaying();
+		var unit = EngineHost.Find(Tourist).GetComponent<TownUnit>();
+		Vector3 place = unit.transform.position;
+		unit.MoveAround(new UnitPath());
+		unit.MoveAround(null);
+		Game.Run(1);
+		Assert.Equal(place, unit.transform.position);
+	}
+
+	// The objects of a scene (the station, the festival, the train and its wagons, the steamship, the HUD's drops),
+	// destroyed as a scene change destroys them, leave no handler on the events of the game that outlive them.
+	[Fact]
+	public void DestroyedStationsTrainShipAndDropsLeaveNoHandlersOnTheEventsThatOutliveThem()
+	{
+		StartGame();
+		FinishFirstQuest();
+		Tap(Railway);
+		Click("GUI/UIRepairRailway/okButton");
+		Tap(Fest);
+		Click("GUI/UIRepairFestival/okButton");
+		Game.Run(30);
+		Tap(Fest);
+		Stock(Quests.FestivalQuest);
+		Click("GUI/UIFestivalInterface/okButton");
+		var festival = Player.Current.Entities.GetEntity("Festival");
+		var lasting = new object[] { Player.Current.Items, festival, festival.GetData<ComponentJobQueueData>() };
+		foreach (string path in new[] { Station, Fest, "Train", "Steamship", "GUI/DropContainer" })
+			UnityEngine.Object.Destroy(EngineHost.Find(path));
+		Game.Run(0.5f);
+
+		var fields = typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)).Select(f => f.GetValue(null));
+		foreach (object owner in lasting)
+			for (Type type = owner.GetType(); type != null; type = type.BaseType)
+				fields = fields.Concat(type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Select(f => f.GetValue(owner)));
+		var destroyed = new[] { typeof(DeliveryStation), typeof(Festival), typeof(Carriage), typeof(Steamship), typeof(DropContainer) };
+		Assert.DoesNotContain(fields.OfType<Delegate>().SelectMany(d => d.GetInvocationList()),
+			h => h.Target is MonoBehaviour target && target == null && destroyed.Contains(target.GetType()));
 	}
 
 	// The level reached in the tutorial shown, then the story's first quest (four wheat from the farm) taken, played

@@ -114,11 +114,16 @@ public partial class OrderTests
 				}
 		};
 		fillAll();
+		// It sails the whole route at its pace: 27 units at 5 a second.
 		Game.Run(4);
+		Assert.NotEqual(new Vector3(-40f, 0f, -2f), Boat.instance.transform.position);
+		Game.Run(2);
 		Assert.False(Boat.instance.available);
 		Assert.Equal(new Vector3(-40f, 0f, -2f), Boat.instance.transform.position);
 		Player.Current.Items.AddItem(Player.Current.Items.Gems.id, 100);
 		Click("GUI/UIPortInterface/summonButton");
+		// Called back, it sails the last two points of its route, at its pace too.
+		Assert.False(Boat.instance.available);
 		Game.Run(4);
 		Assert.True(Boat.instance.available);
 		Assert.Equal(new Vector3(-13f, 0f, -2f), Boat.instance.transform.position);
@@ -132,6 +137,29 @@ public partial class OrderTests
 		Click("GUI/UIPortInterface/summonButton");
 		var first = Player.Current.GetComponent<QuestManagerBoat>().ActiveQuests[0];
 		Assert.True(Shown("GUI/UIPortInterface/crates/crate0 " + ItemDatabase.instance[first.tasks[0].itemID].name));
+	}
+
+	// A callback waits for the next return only: one that a later send or summon replaced is not kept for every
+	// return after it.
+	[Fact]
+	public void AVehiclesReturnCallbackIsNotKeptPastTheCallThatReplacedIt()
+	{
+		Game.Start();
+		Game.Run(6);
+		int sent = 0, summoned = 0;
+		Boat.instance.Send(() => sent++);
+		Boat.instance.Summon(() => summoned++);
+		Game.Run(8);
+		Assert.True(Boat.instance.available);
+		Assert.Equal(1, summoned);
+		int fired = sent;
+		Boat.instance.Send(null);
+		Game.Run(8);
+		Boat.instance.Summon(null);
+		Game.Run(8);
+		Assert.True(Boat.instance.available);
+		Assert.Equal(fired, sent);
+		Assert.Equal(1, summoned);
 	}
 
 	[Fact]
@@ -210,6 +238,11 @@ public partial class OrderTests
 		Click("GUI/UITraderInterface/sale/flour");
 		Assert.Equal(stock - sold, Player.Current.Items.ItemCount(flour));
 		Assert.False(trader.IsAvailable);
+		// Its vehicle drives off along its whole route at its pace (27 units at 5 a second) once it has turned.
+		Game.Run(6);
+		Assert.NotEqual(new Vector3(-40f, 0f, 14f), EngineHost.Find("TraderVehicle").transform.position);
+		Game.Run(1.5f);
+		Assert.Equal(new Vector3(-40f, 0f, 14f), EngineHost.Find("TraderVehicle").transform.position);
 		EngineHost.Quit();
 		Game.Start(false);
 		trader = Trader.Current;
