@@ -137,7 +137,15 @@ public class zipLoader
         }
         else
         {
-            doneNorm = LoadZip(www.bytes, FBID);
+            try
+            {
+                doneNorm = LoadZip(www.bytes, FBID);
+            }
+            catch (Exception e)
+            {
+                errorText = e.Message;
+                loaded.Clear();
+            }
             working = false;
         }
     }

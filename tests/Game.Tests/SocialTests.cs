@@ -145,6 +145,22 @@ public class SocialTests : IDisposable
 	}
 
 	[Fact]
+	public void FriendWhoseServerSaveDoesNotOpenCannotBeVisited()
+	{
+		// A save locked for another user.
+		File.WriteAllBytes(Path.Combine(ServerFolder, "2010.zip"), new zipLoader().getZip("2011", new Dictionary<string, string> { { "level", "5" } }));
+		StartAs("1010", true, "2010");
+		SignIn();
+		Click("GUI/UIMainInterface/friendsButton");
+		Click("GUI/UIFriendsInterface/friendsList/prefab(Clone)/inviteButton");
+		Game.Run(3f);
+		Assert.True(Player.Active.IsCurrent());
+		Assert.Single(EngineHost.Find("Players").GetComponentsInChildren<Player>());
+		// The load ends as a failed load, not in an exception.
+		Assert.DoesNotContain(log, line => line.Contains("Exception"));
+	}
+
+	[Fact]
 	public void UnpaidGemPurchaseCreditsNothing()
 	{
 		StartAs("1003");
