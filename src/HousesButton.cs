@@ -41,7 +41,7 @@ public class HousesButton : MonoBehaviour, IPointerUpHandler, IPointerEnterHandl
         out mousePosition);
 
         mousePosition = myCanvas.transform.TransformPoint(mousePosition);
-        if (Vector3.Angle(transform.position, mousePosition) < 10)
+        if (Vector3.Distance(transform.position, mousePosition) < 10)
             return;
 
         if (button)
@@ -49,6 +49,7 @@ public class HousesButton : MonoBehaviour, IPointerUpHandler, IPointerEnterHandl
 
         draggedObj = null;
         imWork = false;
+        StopAllCoroutines();
     }
 
     IEnumerator WaitMouseUP()

@@ -256,6 +256,41 @@ public class BuildingTests
 		Assert.Equal(coins, Count("coins"));
 	}
 
+	// The finger, holding the house, goes onto or off a button of the house panel, at a point of the screen, and at
+	// last lets go where it is.
+	private static void DragOver(params (string button, bool enter, Vector3 screen)[] moves)
+	{
+		GameObject house = EngineHost.Find(House);
+		EngineHost.SetMouse(GameCamera.instance.camera.WorldToScreenPoint(house.transform.position), true);
+		GameCamera.instance.Press(house, house.transform.position);
+		foreach (var move in moves)
+		{
+			EngineHost.SetMouse(move.screen, true);
+			EventSystemStandIn.Hover(EngineHost.Find("GUI/UIMainInterface/houseButtonPanel/" + move.button), move.enter);
+			Game.Run(0.1f);
+		}
+		EngineHost.SetMouse(Input.mousePosition, false);
+		GameCamera.instance.Release(house.transform.position);
+		Game.Run(0.5f);
+	}
+
+	[Fact]
+	public void BuildingLetGoOffTheHouseButtonsStaysAndLetGoOnTheSaleButtonPastTheStorageButtonIsSold()
+	{
+		StartPlaying();
+		Vector3 storage = EngineHost.Find("GUI/UIMainInterface/houseButtonPanel/storageButton").transform.position;
+		Vector3 sale = EngineHost.Find("GUI/UIMainInterface/houseButtonPanel/saleButton").transform.position;
+		// Let go halfway between the storage button and the screen's corner: nothing is asked.
+		DragOver(("storageButton", true, storage), ("storageButton", false, storage / 2f));
+		Assert.False(Opened<UIMoveBuildingsInStorage>());
+
+		int coins = Count("coins");
+		DragOver(("storageButton", true, storage), ("storageButton", false, sale), ("saleButton", true, sale));
+		Click("GUI/UISaleBuilding/okButton");
+		Assert.Equal(coins + 75, Count("coins"));
+		Assert.Empty(Entities("House"));
+	}
+
 	[Fact]
 	public void SoldBuildingPaysThreeQuartersOfItsPrice()
 	{
