@@ -40,7 +40,7 @@ public class HUD : MonoBehaviour {
         rect = GetComponent<RectTransform>();
     }
 
-    private void Destroy() {
+    private void OnDestroy() {
         instance = null;
     }
 
@@ -152,8 +152,6 @@ public class HUD : MonoBehaviour {
         if (goldId == id) {
             var targetIndicator = GetIndicator(id);
             var attractedParticles = SpawnResourceParticle(targetIndicator.target.position, itemData.icon);
-            PoolManager.Pools["particles"].Spawn(particlePrefab, targetIndicator.target.position, Quaternion.identity)
-                .GetComponent<AttractedParticles>();
 
             var num = attractedParticles.Set(null, position, removedAmount, null, null, delegate {
                 targetIndicator.ValueTweenProgress();

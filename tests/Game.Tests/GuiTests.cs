@@ -42,6 +42,12 @@ public class GuiTests
 		Game.Run(5f);
 		Assert.Equal("1050", Text("GUI/UIMainInterface/coinsCountText"));
 		Assert.Equal("4/10", Text("GUI/UIMainInterface/expSlider/countText"));
+
+		// Coins spent fly off the counter, and no particle stays behind.
+		Player.Current.Items.RemoveItem(Player.Current.Items.Coins, 30, null, "test");
+		Game.Run(5f);
+		Assert.Equal("1020", Text("GUI/UIMainInterface/coinsCountText"));
+		Assert.Empty(EngineHost.Find("particles").GetComponentsInChildren<AttractedParticles>());
 	}
 
 	[Fact]
