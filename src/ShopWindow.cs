@@ -203,7 +203,8 @@ public class ShopWindow : WindowBase
 
 	/// <summary>
 	/// Walks list elements from index 0 until one shows the path's item, then scrolls the list to
-	/// that element. Returns null when the path's subcategory is not the one shown.
+	/// that element. Returns null when the path's subcategory is not the one shown or no element
+	/// shows the item.
 	/// </summary>
 	public GUIItem GetItemObject(ShopItemPath _path)
 	{
@@ -215,10 +216,11 @@ public class ShopWindow : WindowBase
 		var i = 0;
 		do
 		{
-			element = items.getElement(i++, true);
+			element = i < items.count ? items[i++] : null;
 		} while (element != null && ((element as ShopItem).entity != _path.Item));
 		
-		SetRectPosition(element.index);
+		if (element != null)
+			SetRectPosition(element.index);
 
 		return element;
 	}
@@ -271,7 +273,7 @@ public class ShopWindow : WindowBase
 	IEnumerator LoadItems()
 	{
 		// Tabs fill in their own coroutine, so tab and item setup advance together frame by frame.
-		StartCoroutine(FillTabs(currentCatNo));
+		var tabsLoad = StartCoroutine(FillTabs(currentCatNo));
 
 		var listId = FillItems(currentSubCat.entetys);
 
@@ -295,6 +297,8 @@ public class ShopWindow : WindowBase
 			// frames.
 			yield return null;
 		}
+		// The counter shows the new items that FillTabs sums over every tab.
+		yield return tabsLoad;
 		LoadAllItems();
 	}
 

@@ -83,6 +83,20 @@ public class GuiTests
 	}
 
 	[Fact]
+	public void ShopCountsTheNewItemsOfEveryTab()
+	{
+		Game.StartPlaying();
+		// Level 2 brings a new decoration, in the fourth tab.
+		Player.Current.Items.AddItem(Player.Current.Items.Experience.id, 10);
+		Game.Run(5f);
+		Click("GUI/UILevelUpInterface/closeButton");
+		Click("GUI/UIMainInterface/shopButton");
+		Assert.Equal("1", Text("GUI/ShopWindow/tabs/tab3/label"));
+		Assert.True(EngineHost.Find("GUI/ShopWindow/newInShopCountTextHolder").activeSelf);
+		Assert.Equal("1", Text("GUI/ShopWindow/newInShopCountTextHolder/newInShopCountText"));
+	}
+
+	[Fact]
 	public void BankPurchaseIsRefusedAndCreditsNothing()
 	{
 		Start();
