@@ -339,6 +339,7 @@ public class UIMobsInterface : WindowBase
         _needs = entity.Quest.tasks.ConvertAll(task => (Item)task);
 
         StopAllCoroutines();
+        taskItems.Clear();
         StartCoroutine(InitTask(_entityCustomer.Quest.tasks));
 
         if (_entityCustomer.Quest.time > 0)
@@ -357,6 +358,7 @@ public class UIMobsInterface : WindowBase
     IEnumerator InitReward(IList<QuestReward> rewards)
     {
         var counter = 0;
+        rewardItems.Clear(0);
         foreach (var reward in rewards)
         {
             if (reward.visibility != QuestRewardVisibility.Hidden)

@@ -111,6 +111,18 @@ public class QuestTests
 	}
 
 	[Fact]
+	public void CitizenWindowOpenedAgainAtOnceListsTheRequestOnce()
+	{
+		StartPlaying();
+		var citizen = Player.Current.Entities.GetEntities<EntityCitizen>().Single();
+		Tap(Citizen);
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find("GUI/WindowBackground")));
+		Game.Run(0.05f);
+		Tap(Citizen);
+		Assert.Equal(citizen.Quest.tasks.Count, EngineHost.Find("GUI/UIMobsInterface/taskItems").GetComponentsInChildren<DragItemPrefab>().Length);
+	}
+
+	[Fact]
 	public void AchievementCountsHarvestsThroughAReloadAndPaysFromItsWindow()
 	{
 		StartPlaying();
