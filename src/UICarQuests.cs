@@ -41,6 +41,8 @@ public class UICarQuests : WindowBase
 
     int MaxQuestCount;
 
+    Action<CarQuestInfo> questEnabled;
+
     protected override void Awake()
 	{
         Instance = this;
@@ -77,7 +79,7 @@ public class UICarQuests : WindowBase
 		DeleteButton.onClick.AddListener(() => {DeleteQuest(SelectedQuest);});
 		SendButton.onClick.AddListener(() => {OkButtonClick();});
 
-		Player.Current.Quests.OnQuestEnabled += (CarQuestInfo carQuestInfo) =>
+		Player.Current.Quests.OnQuestEnabled += questEnabled = (CarQuestInfo carQuestInfo) =>
         {
             for (int i = 0; i < CarQuestItems.count; i++)
             {
@@ -100,6 +102,7 @@ public class UICarQuests : WindowBase
 		CloseButton.onClick.RemoveAllListeners();
 		DeleteButton.onClick.RemoveAllListeners();
 		SendButton.onClick.RemoveAllListeners();
+		Player.Current.Quests.OnQuestEnabled -= questEnabled;
 
 		Frame.transform.position = new Vector3(Frame.transform.position.x,
 		                                       ((CarQuestItem)CarQuestItems.getElement(0)).transform.position.y,
@@ -113,7 +116,7 @@ public class UICarQuests : WindowBase
 	public void Select(CarQuestItem selectedItem)
 	{
         SelectedQuest = selectedItem;
-	    if (SelectedQuest != null && Player.Current.Quests.DeletedCarQuestsManager.ContainsKey(SelectedQuest.QuestInfo))
+	    if (SelectedQuest != null && SelectedQuest.IsDeleted())
 	    {
 	        deliveryTimer.ShowPanel(SelectedQuest.QuestInfo);
 	    }
@@ -129,7 +132,7 @@ public class UICarQuests : WindowBase
 		QuestText.text = selectedItem.QuestName.text;
 		QuestNumber.text = selectedItem.Number.ToString();
 
-		if (QuestInfo == null || SelectedQuest.IsDeleted())
+		if (SelectedQuest.QuestInfo == null || SelectedQuest.IsDeleted())
 	    {
 	        QuestItems.Clear();
 	        QuestInfo.SetActive(false);
@@ -210,7 +213,7 @@ public class UICarQuests : WindowBase
 
 	void OkButtonClick()
 	{
-	    if (QuestInfo == null || SelectedQuest.IsDeleted())
+	    if (SelectedQuest.QuestInfo == null || SelectedQuest.IsDeleted())
 	    {
 	        return;
 	    }

@@ -67,6 +67,33 @@ public partial class OrderTests
 	}
 
 	[Fact]
+	public void DeliveryWindowLeavesNoHandlerWhenClosedAndARowWithoutOrderHasNothingToSend()
+	{
+		StartGame();
+		Tap(Station);
+		Click("GUI/UIRepairDelivery/okButton");
+		var enabled = typeof(CBQuestManager).GetField("OnQuestEnabled", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		for (int i = 0; i < 2; i++)
+		{
+			Tap(Car);
+			Click("GUI/UICarQuests/CloseButton");
+		}
+		Assert.DoesNotContain(((System.Delegate)enabled.GetValue(Quests))?.GetInvocationList() ?? new System.Delegate[0], h => h.Target is UICarQuests);
+
+		// The fourth row holds no order before level 5.
+		Tap(Car);
+		UICarQuests.Instance.Select(EngineHost.Find("GUI/UICarQuests/CarQuestItems/quest3").GetComponent<CarQuestItem>());
+		Assert.False(Shown("GUI/UICarQuests/QuestInfo"));
+		var errors = new System.Collections.Generic.List<string>();
+		Application.LogCallback collect = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message); };
+		Application.logMessageReceived += collect;
+		Click("GUI/UICarQuests/SendButton");
+		Application.logMessageReceived -= collect;
+		Assert.Empty(errors);
+		Assert.Null(Quests.ActiveCarQuest);
+	}
+
+	[Fact]
 	public void RailwayIsRepairedThenItsLoadedTrainLeavesIsCalledBackWithGemsAndBringsTheRewards()
 	{
 		StartGame();
