@@ -48,7 +48,7 @@ public class TableItem : MonoBehaviour
 				collider.isTrigger = true;
 				if (sprite != null)
 				{
-					Set(sprite.sprite);
+					Set(sprite.sprite, false);
 				}
 			}
 			else if (collider != null)
@@ -124,7 +124,6 @@ public class TableItem : MonoBehaviour
         if (_resetDrop) Drop = null;
         gameObject.SetActive(_sprite != null);
 		if (_sprite == null) return;
-		if (this.sprite.sprite == _sprite) return;
 		this.sprite.sprite = _sprite;
         float localScale;
         if (autoScale)

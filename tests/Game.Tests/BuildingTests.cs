@@ -256,6 +256,24 @@ public class BuildingTests
 		Assert.Equal(coins, Count("coins"));
 	}
 
+	// A cell of a building's table of goods (no building in the data shows one), its drop's picture shown: scaled to
+	// it when its scaling is turned on, and made clickable.
+	[Fact]
+	public void TableCellMadeClickableKeepsItsDropAndFitsItsColliderToItsPicture()
+	{
+		Game.Start();
+		var cell = new GameObject("cell").AddComponent<TableItem>();
+		cell.Reset();
+		cell.AutoScale = false;
+		var drop = new EntityDrop();
+		cell.Set(drop, Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), Vector2.zero));
+		cell.AutoScale = true;
+		Assert.Equal(0.8f, cell.transform.localScale.x, 3);
+		cell.IsClickable = true;
+		Assert.Same(drop, cell.Drop);
+		Assert.Equal(0.625f, cell.GetComponent<BoxCollider>().size.x, 3);
+	}
+
 	// The finger, holding the house, goes onto or off a button of the house panel, at a point of the screen, and at
 	// last lets go where it is.
 	private static void DragOver(params (string button, bool enter, Vector3 screen)[] moves)
