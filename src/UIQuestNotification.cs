@@ -27,6 +27,14 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         Player.OnActiveChanged += PlayerOnOnAfterLoaded;
     }
 
+    void OnDestroy()
+    {
+        CBQuestManager.OnQuestPending -= CBQuestManager_OnQuestPending;
+        GUIManager.OnWindowOpened -= GUIManager_OnWindowOpened;
+        GUIManager.OnWindowClosed -= GUIManager_OnWindowClosed;
+        Player.OnActiveChanged -= PlayerOnOnAfterLoaded;
+    }
+
     private void PlayerOnOnAfterLoaded(Player player)
     {
         if (player.IsCurrent())

@@ -17,6 +17,7 @@ public class UiActiveQuestButton : GUIItem
     
     public void Init(QuestActionsOrder _questActionsOrder, bool isNew)
     {
+        CBQuestManager.OnQuestUpdateProgress -= CBQuestManager_OnQuestUpdateProgress;
         CBQuestManager.OnQuestUpdateProgress += CBQuestManager_OnQuestUpdateProgress;
         image.sprite = _questActionsOrder.OwnerQuest.icon;
         this._questActionsOrder = _questActionsOrder;
@@ -37,6 +38,11 @@ public class UiActiveQuestButton : GUIItem
             HideIndicators();
             QuestsInterface.Show(_questActionsOrder);
         });
+    }
+
+    private void OnDestroy()
+    {
+        CBQuestManager.OnQuestUpdateProgress -= CBQuestManager_OnQuestUpdateProgress;
     }
 
     private void HideAllIndicators()

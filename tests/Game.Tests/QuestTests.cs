@@ -85,6 +85,23 @@ public class QuestTests
 		Game.Run(6f);
 		Assert.Equal("quest_FirstHouse", Player.Current.Quests.AllQuests.SelectMany(l => l.Orders).Single().OwnerQuest.Title);
 		Assert.Equal("1/2", ObjectiveOfActiveQuest());
+		// The bar's button, shown again for the next quest, listens to the progress once.
+		Assert.All(StaticHandlers().Where(h => h.Target is UiActiveQuestButton).GroupBy(h => h.Target), g => Assert.Single(g));
+
+		// The giver's notification, once destroyed, listens no more.
+		var notification = EngineHost.Find("GUI/UIQuestNotification");
+		Object.Destroy(notification);
+		Game.Run(0.1f);
+		Assert.DoesNotContain(StaticHandlers(), h => h.Target is Component c && (object)c.gameObject == notification);
+	}
+
+	// Every handler on the game's static events.
+	private static System.Collections.Generic.IEnumerable<System.Delegate> StaticHandlers()
+	{
+		return typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			.Where(f => typeof(System.Delegate).IsAssignableFrom(f.FieldType)).Select(f => (System.Delegate)f.GetValue(null))
+			.Where(d => d != null).SelectMany(d => d.GetInvocationList());
 	}
 
 	[Fact]
