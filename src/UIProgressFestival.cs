@@ -112,8 +112,11 @@ public class UIProgressFestival : WindowBase
 
     public override void OnClose()
 	{
-        jobData.OnProduceFinish -= JobFinish;
-        jobData.OnProduceUpdate -= OnUpdate;
+        if (jobData != null)
+        {
+            jobData.OnProduceFinish -= JobFinish;
+            jobData.OnProduceUpdate -= OnUpdate;
+        }
 
         gameObject.SetActive(false);
 	}

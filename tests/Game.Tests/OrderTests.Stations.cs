@@ -142,6 +142,18 @@ public partial class OrderTests
 	}
 
 	[Fact]
+	public void FestivalProgressWindowOpenedForABuildingWithoutJobsCloses()
+	{
+		Game.StartPlaying();
+		var fountain = Player.Current.Entities.GetEntity("Fountain");
+		Assert.Null(fountain.GetData<ComponentJobQueueData>());
+		var window = Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UIProgressFestival>();
+		Assert.True(window.Open(fountain));
+		window.Close();
+		Assert.False(window.IsOpened);
+	}
+
+	[Fact]
 	public void FestivalIsRepairedStartedForItsItemsSpedUpWithGemsAndShowsFireworksOnSwipes()
 	{
 		StartGame();
