@@ -43,7 +43,7 @@ public abstract class ScreenTransition : MonoBehaviour
 			gameObject.SetActive(true);
 		}
 
-		StopCoroutine(TransitionRoutine(onSwap));
+		StopAllCoroutines();
 		StartCoroutine(TransitionRoutine(onSwap));
 
 	}

@@ -13,7 +13,7 @@ using Xunit;
 
 using static Game;
 
-// The remaining screens: level up, settings, rename, daily bonus, vote.
+// The remaining screens: level up, settings, rename, daily bonus, vote, the blackout between game modes.
 public class ScreenTests
 {
 	private static void Click(string path)
@@ -146,6 +146,23 @@ public class ScreenTests
 
 	// Sound and music go off and stay off over a reload; a language button rewrites the labels in that language and
 	// the choice is kept.
+	// The blackout between game modes (no mode change uses it yet): started again while it runs, it swaps once.
+	[Fact]
+	public void BlackoutStartedAgainWhileItRunsSwapsOnce()
+	{
+		Game.Start();
+		var blackout = new GameObject("blackout");
+		blackout.AddComponent<CanvasGroup>();
+		var transition = blackout.AddComponent<BlackoutScreenTransition>();
+		int swaps = 0;
+		transition.StartTransition(() => swaps++);
+		Game.Run(0.2f);
+		transition.StartTransition(() => swaps++);
+		Game.Run(10f);
+		Assert.Equal(1, swaps);
+		Assert.False(blackout.activeSelf);
+	}
+
 	[Fact]
 	public void SettingsKeepSoundMusicAndLanguageOverReload()
 	{
