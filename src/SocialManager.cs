@@ -10,6 +10,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Facebook.Unity;
 using Facebook.Unity.Mobile.Android;
@@ -356,6 +357,13 @@ public class SocialManager : PlayerStored
 	{
 		FB.API("/me?fields=id,birthday,name,gender", HttpMethod.GET, delegate (IGraphResult result) 
 		{
+			// A failed request leaves player as it is.
+			if (!string.IsNullOrEmpty(result.Error))
+			{
+				Debug.LogError("FB Me error: " + result.Error);
+				return;
+			}
+
 			// The decoded response replaces player entirely, and the game is then saved so the
 			// profile persists.
 			JsonObject data = (JsonObject)Json.decode(result.RawResult);
@@ -446,8 +454,8 @@ public class SocialManager : PlayerStored
 
 	private static void ShareResultCall(IResult results)
 	{
-		// A failed share asks for publish permission. When that login returns any raw result, the
-		// post is retried with the current player's level.
+		// A failed share asks for publish permission. When that login grants it, the post is
+		// retried with the current player's level.
 		if (!string.IsNullOrEmpty(results.Error))
 		{
 			var permissions = new List<String>();
@@ -455,7 +463,7 @@ public class SocialManager : PlayerStored
 					
 			FB.LogInWithPublishPermissions(permissions, (result) => 
 			{
-				if (!string.IsNullOrEmpty(result.RawResult))
+				if (AccessToken.CurrentAccessToken != null && AccessToken.CurrentAccessToken.Permissions.Contains("publish_actions"))
 				{
 					FacebookPostLevelUp(Player.Current.level);
 				}

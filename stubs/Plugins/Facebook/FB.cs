@@ -59,6 +59,9 @@ namespace Facebook.Unity
 		public static AccessToken CurrentAccessToken { get; internal set; }
 
 		public string TokenString { get; internal set; }
+
+		// The permissions of the last login, all of which the stand-in grants.
+		public IEnumerable<string> Permissions { get; internal set; }
 	}
 
 	/// <summary>
@@ -86,12 +89,12 @@ namespace Facebook.Unity
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
-			LogIn(callback);
+			LogIn(permissions, callback);
 		}
 
 		public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
 		{
-			LogIn(callback);
+			LogIn(permissions, callback);
 		}
 
 		public static void LogOut()
@@ -155,7 +158,7 @@ namespace Facebook.Unity
 				callback((T)(IResult)result);
 		}
 
-		static void LogIn(FacebookDelegate<ILoginResult> callback)
+		static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			var result = new Result();
 			string path = Environment.GetEnvironmentVariable("FACEBOOK_SETTINGS");
@@ -171,7 +174,7 @@ namespace Facebook.Unity
 				else
 				{
 					user = settings;
-					AccessToken.CurrentAccessToken = new AccessToken { TokenString = "standin-" + settings["id"] };
+					AccessToken.CurrentAccessToken = new AccessToken { TokenString = "standin-" + settings["id"], Permissions = permissions ?? new string[0] };
 					result.RawResult = Json.encode(new JsonObject { { "user_id", settings["id"] }, { "access_token", AccessToken.CurrentAccessToken.TokenString } });
 				}
 			}
