@@ -66,8 +66,6 @@ public class QuestsInterface : WindowBase{
         descriptionText.text = description;
         bool isQuestConditional = questActionsOrder.OwnerQuest.Type == 2;
         
-        gameObject.SetActive(!isQuestConditional);
-        UIActiveQuest.instance.gameObject.SetActive(isQuestConditional);
         yield return null;
         bool questComplete = false;
         int i = 0;
@@ -115,6 +113,9 @@ public class QuestsInterface : WindowBase{
             takeRewardButton.GetComponentInChildren<Text>().text = Language.Get("button_apply", new string[0]).ToUpper();
             takeRewardButton.onClick.AddListener(() => { Close(false); });
         }
+        // Hiding its own object stops this routine, so the window is set up first.
+        gameObject.SetActive(!isQuestConditional);
+        UIActiveQuest.instance.gameObject.SetActive(isQuestConditional);
     }
 
     private void LoadData(QuestActionsOrder questActionsOrder, bool isSkip)

@@ -95,6 +95,19 @@ public class QuestTests
 		Assert.DoesNotContain(StaticHandlers(), h => h.Target is Component c && (object)c.gameObject == notification);
 	}
 
+	// A conditional quest (none in the data is) shows in the quest bar; its window gives way to the bar once set up.
+	[Fact]
+	public void ConditionalQuestsWindowIsSetUpBeforeItGivesWayToTheQuestBar()
+	{
+		StartPlaying();
+		((QuestData)QuestDatabase.Instance.entries.Find(e => e.name == "FirstHarvest")).Type = 2;
+		Click("GUI/UIQuestNotification/panel");
+		Click("GUI/questGuiList/prefab(Clone)/button");
+		Assert.False(EngineHost.Find("GUI/QuestsInterface").activeSelf);
+		Assert.Equal("0/4", Text(Objective));
+		Assert.Equal(Language.Get("watch_to_end", new string[0]).ToUpper(), Text("GUI/QuestsInterface/takeRewardButton"));
+	}
+
 	// Every handler on the game's static events.
 	private static System.Collections.Generic.IEnumerable<System.Delegate> StaticHandlers()
 	{
