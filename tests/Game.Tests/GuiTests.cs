@@ -42,6 +42,12 @@ public class GuiTests
 		Game.Run(5f);
 		Assert.Equal("1050", Text("GUI/UIMainInterface/coinsCountText"));
 		Assert.Equal("4/10", Text("GUI/UIMainInterface/expSlider/countText"));
+
+		// Coins spent fly off the counter, and no particle stays behind.
+		Player.Current.Items.RemoveItem(Player.Current.Items.Coins, 30, null, "test");
+		Game.Run(5f);
+		Assert.Equal("1020", Text("GUI/UIMainInterface/coinsCountText"));
+		Assert.Empty(EngineHost.Find("particles").GetComponentsInChildren<AttractedParticles>());
 	}
 
 	[Fact]
@@ -74,6 +80,20 @@ public class GuiTests
 		Click("GUI/ShopWindow/storageButton");
 		Assert.Equal(4, shop.GetComponentsInChildren<TabItem>().Length);
 		Assert.Equal("2/60", Text("GUI/ShopWindow/storageProgress/count"));
+	}
+
+	[Fact]
+	public void ShopCountsTheNewItemsOfEveryTab()
+	{
+		Game.StartPlaying();
+		// Level 2 brings a new decoration, in the fourth tab.
+		Player.Current.Items.AddItem(Player.Current.Items.Experience.id, 10);
+		Game.Run(5f);
+		Click("GUI/UILevelUpInterface/closeButton");
+		Click("GUI/UIMainInterface/shopButton");
+		Assert.Equal("1", Text("GUI/ShopWindow/tabs/tab3/label"));
+		Assert.True(EngineHost.Find("GUI/ShopWindow/newInShopCountTextHolder").activeSelf);
+		Assert.Equal("1", Text("GUI/ShopWindow/newInShopCountTextHolder/newInShopCountText"));
 	}
 
 	[Fact]

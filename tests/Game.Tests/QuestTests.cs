@@ -88,6 +88,36 @@ public class QuestTests
 		Game.Run(6f);
 		Assert.Equal("quest_FirstHouse", Player.Current.Quests.AllQuests.SelectMany(l => l.Orders).Single().OwnerQuest.Title);
 		Assert.Equal("1/2", ObjectiveOfActiveQuest());
+		// The bar's button, shown again for the next quest, listens to the progress once.
+		Assert.All(StaticHandlers().Where(h => h.Target is UiActiveQuestButton).GroupBy(h => h.Target), g => Assert.Single(g));
+
+		// The giver's notification, once destroyed, listens no more.
+		var notification = EngineHost.Find("GUI/UIQuestNotification");
+		Object.Destroy(notification);
+		Game.Run(0.1f);
+		Assert.DoesNotContain(StaticHandlers(), h => h.Target is Component c && (object)c.gameObject == notification);
+	}
+
+	// A conditional quest (none in the data is) shows in the quest bar; its window gives way to the bar once set up.
+	[Fact]
+	public void ConditionalQuestsWindowIsSetUpBeforeItGivesWayToTheQuestBar()
+	{
+		StartPlaying();
+		((QuestData)QuestDatabase.Instance.entries.Find(e => e.name == "FirstHarvest")).Type = 2;
+		Click("GUI/UIQuestNotification/panel");
+		Click("GUI/questGuiList/prefab(Clone)/button");
+		Assert.False(EngineHost.Find("GUI/QuestsInterface").activeSelf);
+		Assert.Equal("0/4", Text(Objective));
+		Assert.Equal(Language.Get("watch_to_end", new string[0]).ToUpper(), Text("GUI/QuestsInterface/takeRewardButton"));
+	}
+
+	// Every handler on the game's static events.
+	private static System.Collections.Generic.IEnumerable<System.Delegate> StaticHandlers()
+	{
+		return typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+			.SelectMany(t => t.GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			.Where(f => typeof(System.Delegate).IsAssignableFrom(f.FieldType)).Select(f => (System.Delegate)f.GetValue(null))
+			.Where(d => d != null).SelectMany(d => d.GetInvocationList());
 	}
 
 	[Fact]
@@ -133,6 +163,18 @@ public class QuestTests
 		Assert.True(Player.Current.CitizenQuests.tryReject(premade));
 		Reload();
 		Assert.False(Player.Current.CitizenQuests.checkAvaliable(premade));
+	}
+
+	[Fact]
+	public void CitizenWindowOpenedAgainAtOnceListsTheRequestOnce()
+	{
+		StartPlaying();
+		var citizen = Player.Current.Entities.GetEntities<EntityCitizen>().Single();
+		Tap(Citizen);
+		Assert.True(EventSystemStandIn.Click(EngineHost.Find("GUI/WindowBackground")));
+		Game.Run(0.05f);
+		Tap(Citizen);
+		Assert.Equal(citizen.Quest.tasks.Count, EngineHost.Find("GUI/UIMobsInterface/taskItems").GetComponentsInChildren<DragItemPrefab>().Length);
 	}
 
 	[Fact]
