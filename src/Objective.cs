@@ -32,11 +32,10 @@ public abstract class Objective : ISerializable<JsonObject>
 
     public virtual JsonObject Serialize()
     {
-        var result = new JsonObject
+        return new JsonObject
                      {
                          {"l", Level}
                      };
-        return result;
     }
 
     public virtual void Deserialize(JsonObject _data)

@@ -93,16 +93,16 @@ public class OtherQuestInfo
 
 	public List<Item> NeededItemQuest()
 	{
-		List<Item> forR = new List<Item>();
+		List<Item> neededItems = new List<Item>();
 		foreach (var task in tasks)
 		{
 			if (task.State != OtherQuestState.done)
 			{
-				forR.Add(task.Item);
+				neededItems.Add(task.Item);
 			}
 		}
 
-		return forR;
+		return neededItems;
 	}
 
 	public virtual void Deserialize(JsonObject data)
@@ -231,7 +231,6 @@ public class OtherQuestInfo
 
 	public OtherQuestInfo Clone()
 	{
-		OtherQuestInfo returnQuest = MemberwiseClone() as OtherQuestInfo;
-		return returnQuest;
+		return MemberwiseClone() as OtherQuestInfo;
 	}
 }

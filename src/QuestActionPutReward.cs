@@ -31,7 +31,7 @@ public class QuestActionPutReward : Mimenia.SDK.Tutorial.TutorialAction
 
 		Player.Current.Quests.PutReward(quest.Orders);
 
-		CBQuestManager.OnQuestClaimed += Waiting;
+		CBQuestManager.OnQuestClaimed += OnQuestClaimed;
 
 		if (gotExp)
 			UIItemCountSlider.OnAnimationEnd += CheckAnim;
@@ -95,11 +95,11 @@ public class QuestActionPutReward : Mimenia.SDK.Tutorial.TutorialAction
 
 		UIItemCountSlider.OnAnimationEnd -= CheckAnim;
 		
-		CBQuestManager.OnQuestClaimed -= Waiting;
+		CBQuestManager.OnQuestClaimed -= OnQuestClaimed;
 		CBQuestManager.OnQuestUpdateProgress -= CheckProgress;
 	}
 
-	private void Waiting(QuestData _quest, List<Item> _items)
+	private void OnQuestClaimed(QuestData _quest, List<Item> _items)
 	{
 		if (quest.OwnerQuest == _quest)
 			StartCoroutine(CompleteTimout());

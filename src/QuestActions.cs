@@ -340,23 +340,21 @@ public class QuestActions : TutorialBase, ISerializable<JsonObject>
         if (logic.Length == 0)
             return null;
 
-        var towns = new JsonArray(logic.Length);
-        foreach (QuestLogic t in logic)
-            towns.Add(t.Serialize());
+        var logicData = new JsonArray(logic.Length);
+        foreach (QuestLogic questLogic in logic)
+            logicData.Add(questLogic.Serialize());
 
-        if (towns.Count == 0)
+        if (logicData.Count == 0)
             return null;
 
-        var tData = new JsonObject {{"d", towns }, { "h", GetSaveHash() }, { "l", LevelFixed } };
-
-        return tData;
+        return new JsonObject {{"d", logicData }, { "h", GetSaveHash() }, { "l", LevelFixed } };
     }
 
     public void Deserialize(JsonObject _data)
     {
         LevelFixed = _data.Get("l", Player.Current.level);
-        var towns = _data.Get<JsonArray>("d");
-        if (towns == null)
+        var logicData = _data.Get<JsonArray>("d");
+        if (logicData == null)
             return;
 
         if(_data.Get("h", 0)!=GetSaveHash())
@@ -367,9 +365,9 @@ public class QuestActions : TutorialBase, ISerializable<JsonObject>
 
         for (int i = 0; i < logic.Length; i++)
         {
-            var townAction = logic[i];
-            var data = towns[i] as JsonObject;
-            townAction.Deserialize(data);
+            var questLogic = logic[i];
+            var data = logicData[i] as JsonObject;
+            questLogic.Deserialize(data);
         }
     }
 }

@@ -49,10 +49,10 @@ public class QuestDatabase : Database
     public List<QuestData> GetByCategory(QuestCategory _cat)
     {
         var result = new List<QuestData>(10);
-        foreach (QuestData td in entries)
+        foreach (QuestData quest in entries)
         {
-            if (td.Category == _cat)
-                result.Add(td);
+            if (quest.Category == _cat)
+                result.Add(quest);
         }
         return result;
     }

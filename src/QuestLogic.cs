@@ -70,11 +70,10 @@ public abstract class QuestLogic : TutorialPrefab, ISerializable<JsonObject>
 
     public virtual JsonObject Serialize()
     {
-        var json = new JsonObject
+        return new JsonObject
                    {
                        {"skp", IsSkipped}
                    };
-        return json;
     }
 
     protected bool IsLoaded { get; private set; }

@@ -10,9 +10,9 @@ public class QuestLogicBuildFence : QuestLogicBuild
 	public override int GetProgress()
 	{
 		int ret = 0;
-		foreach (EntityBase housePool in Player.Current.Entities.GetEntities(EntityCategory.House))
+		foreach (EntityBase house in Player.Current.Entities.GetEntities(EntityCategory.House))
 		{
-			if(HouseFenceBuilder.Instance.FenceExists(housePool.ID, Data.id))
+			if(HouseFenceBuilder.Instance.FenceExists(house.ID, Data.id))
 				++ret;
 		}
 

@@ -107,9 +107,9 @@ public class QuestLogicBuyArea : QuestLogic
 		Area.OnGlobalUnlocked -= CheckUnlocked;
 	}
 
-	private void CheckUnlocked(Area _area, bool _b)
+	private void CheckUnlocked(Area _area, bool _unlocked)
 	{
-		if (_area.Index != AreaIndex || !_b)
+		if (_area.Index != AreaIndex || !_unlocked)
 			return;
 
 		onProgressUpdate.Execute();

@@ -29,8 +29,8 @@ public class QuestLogicGetDrop_Objective : Objective
 	{
 		if (_item == null)
 			return;
-		float d = 0;
-		int currencyId = (int)ItemDatabase.instance.basicCurrencyId;
+		float dropChance = 0;
+		int currencyId = ItemDatabase.instance.basicCurrencyId;
 		ToolsDropper.ItemKeys info = ToolsDropper.GetDropperInfo(_item.id);
 		foreach (ToolsDropper.KeyInfo key in info.Info)
 		{
@@ -42,9 +42,9 @@ public class QuestLogicGetDrop_Objective : Objective
 				if (entity.EntityData == key.Entity)
 					count++;
 			}
-			d = 1-(1-d) * (float)Math.Pow(1-key.Chance, count);
+			dropChance = 1-(1-dropChance) * (float)Math.Pow(1-key.Chance, count);
 		}
-		Target = new Item(_item, Mathf.CeilToInt(d * Koef));
+		Target = new Item(_item, Mathf.CeilToInt(dropChance * Koef));
 	}
 
 	public override JsonObject Serialize()

@@ -38,17 +38,17 @@ public class QuestLogicGetRandomDrop : QuestLogic
 
 	void OnCollect(EntityProducer _entityProducer)
 	{
-		int c = GetProgress();
+		int progress = GetProgress();
 
 		// The collection passes only when Random.value is at or below DropChance; with 0.01, that
 		// is about one collection in a hundred.
-		if(c >= (int)ItemToGet.Count || UnityEngine.Random.value > DropChance)
+		if(progress >= (int)ItemToGet.Count || UnityEngine.Random.value > DropChance)
 			return;
 
 		Mimenia.SDK.Player.Current.Items.AddItem(ItemToGet.id, 1, null);
 
 		// Counts the added item locally instead of reading the inventory again.
-		if((++c) >= (int)ItemToGet.Count)
+		if((++progress) >= (int)ItemToGet.Count)
 			Complete();
 	}
 

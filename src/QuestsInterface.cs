@@ -56,7 +56,7 @@ public class QuestsInterface : WindowBase{
 	#region Other methods
 
 
-    IEnumerator IenumeratorLoad(QuestActionsOrder questActionsOrder)
+    IEnumerator LoadRoutine(QuestActionsOrder questActionsOrder)
     {
         yield return new WaitUntil(() => CBQuest.available);
         questGiverImage.sprite = questGiverSprite;
@@ -71,15 +71,15 @@ public class QuestsInterface : WindowBase{
         int i = 0;
         questItem.Clear(0);
         var acts = questActionsOrder.Acts.ToList();
-        QuestActions act1 = acts[acts.Count - 1];
+        QuestActions lastAct = acts[acts.Count - 1];
        
 
-        foreach (var item in act1.GetObjectives())
+        foreach (var item in lastAct.GetObjectives())
         {
-            var items = ((MonoBehaviour)questItem.getElement(i++, true)).GetComponent<CheckListItemPrefab>();
+            var checkListItem = questItem.getElement(i++, true).GetComponent<CheckListItemPrefab>();
             var amount = Mathf.Min(item.Progress, item.MaxProgress);
             var collect = item.Owner as QuestLogicCollect;
-            items.Init(amount, item.MaxProgress, item.Icon, collect != null ? Extensions.InstanceItem(collect.Item.Data, (int)collect.Item.Count) : null);
+            checkListItem.Init(amount, item.MaxProgress, item.Icon, collect != null ? Extensions.InstanceItem(collect.Item.Data, (int)collect.Item.Count) : null);
 
             if (_isSkip && questActionsOrder.IsAllActsDone)
             {
@@ -124,7 +124,7 @@ public class QuestsInterface : WindowBase{
         _isSkip = isSkip;
         _questActionsOrder = questActionsOrder;
         
-        StartCoroutine(IenumeratorLoad(questActionsOrder));
+        StartCoroutine(LoadRoutine(questActionsOrder));
     }
 	
 	private void SetRewardItems(IList<Item> items)
