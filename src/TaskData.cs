@@ -71,23 +71,23 @@ public class TaskData : DatabaseEntry
 
 		public override IList<ItemData> GetItems()
 		{
-			var Items = new List<ItemData>();
+			var items = new List<ItemData>();
 			if (this.Items == null)
 			{
-				return Items;
+				return items;
 			}
 			foreach (var item in this.Items)
 			{
 				if (item.Item != null)
 				{
-					Items.Add(item.Item);
+					items.Add(item.Item);
 				}
 				else
 				{
-					Items.AddRange(ItemDatabase.instance.GetByTag(item.TagMask));	
+					items.AddRange(ItemDatabase.instance.GetByTag(item.TagMask));	
 				}
 			}
-			return Items;
+			return items;
 		}
 	}
 
@@ -413,13 +413,13 @@ public class TaskData : DatabaseEntry
 				sizeCur += source.SourceList.Size * (((float)count - nominalCount) / nominalCount);
 				for (int j = i - 1; j >= 0; --j)
 				{
-					var item2 = requestList[j];
-					item2.Item.Count = Math.Max(1, CalculateForItem(settings.TaskItemCount,
-						   item2.Source.Item,
-						   item2.Source.SourceList,
+					var earlierItem = requestList[j];
+					earlierItem.Item.Count = Math.Max(1, CalculateForItem(settings.TaskItemCount,
+						   earlierItem.Source.Item,
+						   earlierItem.Source.SourceList,
 						   new Expression.Arg[] {
 							rand,baseArgs,
-							new Expression.Arg("S", item2.Source.SourceList.Size),
+							new Expression.Arg("S", earlierItem.Source.SourceList.Size),
 							new Expression.Arg("SF", sizeCur)
 						   }
 						   ));
