@@ -22,31 +22,31 @@ public class TutorialActionDestroy: TutorialAction
 		}
 		else
 		{
-			var objs = new List<Transform>(Owner.Targets.Count + Owner.UITargets.Count);
+			var targets = new List<Transform>(Owner.Targets.Count + Owner.UITargets.Count);
 			foreach (var entity in Owner.Targets)
 			{
 				if (entity == null || entity.ViewObject == null) continue;
-				objs.Add(entity.ViewObjectTransform);
+				targets.Add(entity.ViewObjectTransform);
 				if (FirstTargetOnly) break;
 			}
-			if (!FirstTargetOnly || objs.Count==0)
+			if (!FirstTargetOnly || targets.Count==0)
 				foreach (var ui in Owner.UITargets)
 				{
 					if (ui == null || ui.transform is RectTransform) continue;
-					objs.Add(ui.transform);
+					targets.Add(ui.transform);
 					if (FirstTargetOnly) break;
 				}
 
-			if (objs.Count >= 0)
+			if (targets.Count >= 0)
 			{
-				Player.Current.StartCoroutine(routine(objs));
+				Player.Current.StartCoroutine(ShrinkAndDestroy(targets));
 				if (!WaitForAnimation) Complete();
 			}
 			else Complete();
 		}
 	}
 
-	private IEnumerator routine(List<Transform> _targets)
+	private IEnumerator ShrinkAndDestroy(List<Transform> _targets)
 	{
 		yield return null;
 		var time = 0.0f;

@@ -35,12 +35,12 @@ public class TutorialActionJobAdd : TutorialAction
 						var entityJob = jobQueue.AddJob(Job);
 						if (entityJob == null)
 						{
-							string _list = "Error adding job for object " + entity.name + " at " + Owner + ", " + Root + ". Full list: ";
+							string message = "Error adding job for object " + entity.name + " at " + Owner + ", " + Root + ". Full list: ";
 							for (int i = 0; i < Owner.Targets.Count; i++) {
-								if (i > 0) _list += ", ";
-								_list += Owner.Targets[i].name;
+								if (i > 0) message += ", ";
+								message += Owner.Targets[i].name;
 							}
-							Debug.LogError(_list);
+							Debug.LogError(message);
 						}
 					}
 				}

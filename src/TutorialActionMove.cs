@@ -37,10 +37,10 @@ public class TutorialActionMove : TutorialAction
 
 		foreach (var target in Owner.Targets)
 		{
-			TutorialActionMoveReactor component = target as TutorialActionMoveReactor;
-			if (component != null)
+			TutorialActionMoveReactor reactor = target as TutorialActionMoveReactor;
+			if (reactor != null)
 			{
-				component.TutorialMoveBegin();
+				reactor.TutorialMoveBegin();
 			}
 			if (Move(target.ViewGameObject))
 			{
@@ -74,21 +74,21 @@ public class TutorialActionMove : TutorialAction
 
 	private bool Move(GameObject _object)
 	{
-		Unit caller = _object != null ? _object.GetComponentInChildren<Unit>() : null;
-		if (caller == null)
+		Unit unit = _object != null ? _object.GetComponentInChildren<Unit>() : null;
+		if (unit == null)
 		{
 			return false;
 		}
-		caller.OnStop += StopChecker;
-		waitList.Add(caller);
+		unit.OnStop += StopChecker;
+		waitList.Add(unit);
 
 		// A zero AreaSize means a plain move to the point; otherwise the unit roams an area of
 		// that size around it.
 		if (AreaSize != Vector2.zero)
 		{
-			caller.MoveAroundGlobal(Target, AreaSize);
+			unit.MoveAroundGlobal(Target, AreaSize);
 		} else {
-			caller.Move(Target);
+			unit.Move(Target);
 		}
 
 		return true;
@@ -103,10 +103,10 @@ public class TutorialActionMove : TutorialAction
 		EntityView entityView = _caller.GetComponent<EntityView>();
 		if (entityView != null)
 		{
-			TutorialActionMoveReactor component = entityView.Entity as TutorialActionMoveReactor;
-			if (component != null)
+			TutorialActionMoveReactor reactor = entityView.Entity as TutorialActionMoveReactor;
+			if (reactor != null)
 			{
-				component.TutorialMoveEnd();
+				reactor.TutorialMoveEnd();
 			}
 		}
 

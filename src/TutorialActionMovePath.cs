@@ -66,15 +66,15 @@ public class TutorialActionMovePath : TutorialAction
 
 	private bool Move(GameObject _object)
 	{
-		Unit caller = _object != null ? _object.GetComponentInChildren<Unit>() : null;
-		if (caller == null)
+		Unit unit = _object != null ? _object.GetComponentInChildren<Unit>() : null;
+		if (unit == null)
 		{
 			return false;
 		}
-		caller.OnStop += StopChecker;
-		waitList.Add(caller);
+		unit.OnStop += StopChecker;
+		waitList.Add(unit);
 
-		caller.Move(Path);
+		unit.Move(Path);
 
 		return true;
 	}

@@ -14,9 +14,9 @@ public class TutorialActionPackEntity : TutorialAction
 
 	protected override void Begin()
 	{
-		foreach (var Entity in Owner.Targets)
+		foreach (var entity in Owner.Targets)
 		{
-			PackEntity(Entity);
+			PackEntity(entity);
 		}
 		Complete();
 	}
@@ -26,8 +26,8 @@ public class TutorialActionPackEntity : TutorialAction
 		Vector3 position = _entity.ViewObjectWorldPosition;
 		var data = _entity.Serialize();
 		_entity.Destroy(false, true);
-		EntityBuilder e = EntityBuilder.CreateStatic(_entity.EntityData, position, false);
-		e.BuildTimerComplete();
-		e.JSONData = data;
+		EntityBuilder builder = EntityBuilder.CreateStatic(_entity.EntityData, position, false);
+		builder.BuildTimerComplete();
+		builder.JSONData = data;
 	}
 }

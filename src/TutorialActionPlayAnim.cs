@@ -14,13 +14,13 @@ public class TutorialActionPlayAnim : TutorialAction
 
 	protected override void Begin()
 	{
-		foreach (var Entity in Owner.Targets)
+		foreach (var entity in Owner.Targets)
 		{
-			PlayOn(Entity.ViewGameObject);
+			PlayOn(entity.ViewGameObject);
 		}
-		foreach (var Target in Owner.UITargets)
+		foreach (var target in Owner.UITargets)
 		{
-			PlayOn(Target);
+			PlayOn(target);
 		}
 		Complete();
 	}

@@ -79,13 +79,13 @@ public class TutorialActionSetTarget : TutorialAction
 	protected override void Begin()
 	{
 		GetTargets(Owner.Targets, Type, Order, Data);
-		foreach (var Entity in Owner.Targets)
+		foreach (var entity in Owner.Targets)
 		{
-			Entity.ViewObjectCreate();
-			var j = Entity.GetData<ComponentMapObjectData>();
-			if (j != null)
+			entity.ViewObjectCreate();
+			var mapObjectData = entity.GetData<ComponentMapObjectData>();
+			if (mapObjectData != null)
 			{
-				j.mapObject.RequestColliders();
+				mapObjectData.mapObject.RequestColliders();
 			}
 		}
 		GameCamera.UpdateRestrictions();
@@ -118,51 +118,51 @@ public class TutorialActionSetTarget : TutorialAction
 
 	static void UpdateTargets()
 	{
-		foreach (TutorialActionSetTarget Action in Listeners.Values)
+		foreach (TutorialActionSetTarget listener in Listeners.Values)
 		{
-			GetTargets(Action.Owner.Targets, Action.Type, Action.Order, Action.Data);
+			GetTargets(listener.Owner.Targets, listener.Type, listener.Order, listener.Data);
 		}
 	}
 
-	public static void GetTargets(List<EntityBase> _list, SortType Type, params ushort[] Data)
+	public static void GetTargets(List<EntityBase> _list, SortType _type, params ushort[] _data)
 	{
 		_list.Clear();
 
 		// Each Data entry adds its matches in turn, so repeated or overlapping entries yield
 		// duplicate targets.
-		foreach (ushort j in Data)
+		foreach (ushort value in _data)
 		{
-			switch (Type)
+			switch (_type)
 			{
 			case SortType.ByID:
-				EntityBase e = Player.Current.Entities.GetEntityByID(j);
-				if (e != null)
+				EntityBase entity = Player.Current.Entities.GetEntityByID(value);
+				if (entity != null)
 				{
-					_list.Add(e);
+					_list.Add(entity);
 				}
 				break;
 			case SortType.ByEntity:
-				var r = Player.Current.Entities.GetEntities(EntityDatabase.instance[j]);
-				if (r != null)
+				var ofKind = Player.Current.Entities.GetEntities(EntityDatabase.instance[value]);
+				if (ofKind != null)
 				{
-					_list.AddRange(r);
+					_list.AddRange(ofKind);
 				}
 				break;
 			case SortType.ByCategory:
 				// Category values are cut to a byte first, so 258 becomes category 2.
-				var n = Player.Current.Entities.GetEntities((EntityCategory)((byte)j));
-				if (n != null)
+				var inCategory = Player.Current.Entities.GetEntities((EntityCategory)((byte)value));
+				if (inCategory != null)
 				{
-					_list.AddRange(n);
+					_list.AddRange(inCategory);
 				}
 				break;
 			}
 		}
 	}
 
-	public static void GetTargets(List<EntityBase> _list, SortType Type, OrderType _order, params ushort[] Data)
+	public static void GetTargets(List<EntityBase> _list, SortType _type, OrderType _order, params ushort[] _data)
 	{
-		GetTargets(_list, Type, Data);
+		GetTargets(_list, _type, _data);
 		SortTargets(_list, _order);
 	}
 
@@ -174,24 +174,24 @@ public class TutorialActionSetTarget : TutorialAction
 			return;
 
 			case OrderType.Random:
-			var list = new List<EntityBase>(_list);
+			var remaining = new List<EntityBase>(_list);
 			_list.Clear();
 			// Draws a random remaining element each pass, so every order is possible and nothing
 			// repeats.
-			while (list.Count > 0)
+			while (remaining.Count > 0)
 			{
-				var i = Random.Range(0, list.Count);
-				_list.Add(list[i]);
-				list.RemoveAt(i);
+				var i = Random.Range(0, remaining.Count);
+				_list.Add(remaining[i]);
+				remaining.RemoveAt(i);
 			}
 			break;
 
 			case OrderType.Reversed:
-			var list2 = new List<EntityBase>(_list);
+			var original = new List<EntityBase>(_list);
 			_list.Clear();
-			for (int i = list2.Count - 1; i >= 0; i--)
+			for (int i = original.Count - 1; i >= 0; i--)
 			{
-				_list.Add(list2[i]);
+				_list.Add(original[i]);
 			}
 			break;
 
@@ -211,8 +211,8 @@ public class TutorialActionSetTarget : TutorialAction
 	{
 		// Projects both view positions onto the camera's right axis; with right (1,0,0) and x
 		// values of 2 and 5, f is -3 and the first entity sorts earlier.
-		Vector3 Axis = GameCamera.instance.camera.transform.right;
-		float f = Vector3.Dot(Axis, _e1.ViewObjectPosition) - Vector3.Dot(Axis, _e2.ViewObjectPosition);
+		Vector3 axis = GameCamera.instance.camera.transform.right;
+		float f = Vector3.Dot(axis, _e1.ViewObjectPosition) - Vector3.Dot(axis, _e2.ViewObjectPosition);
 		return System.Math.Sign(f);
 	}
 

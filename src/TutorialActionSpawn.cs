@@ -66,18 +66,18 @@ public class TutorialActionSpawn : TutorialAction
 		switch (SpawnType)
 		{
 		case Option.Entity:
-			var List = Player.Current.Entities.GetEntities(Entity);
+			var existing = Player.Current.Entities.GetEntities(Entity);
 			// Creates Count minus the existing number: Count 3 with one existing gives i = 2 and
 			// 1, which is two new entities; none are created when enough exist already.
-			for (int i = Count - 1; i >= List.Count; i--) {
-				var E = EntityBase.Create(Entity, position);
-				if (SetTarget) Owner.Targets.Add(E);
-				E.ViewObjectCreate();
+			for (int i = Count - 1; i >= existing.Count; i--) {
+				var entity = EntityBase.Create(Entity, position);
+				if (SetTarget) Owner.Targets.Add(entity);
+				entity.ViewObjectCreate();
 			}
-			foreach (EntityBase j in List)
+			foreach (EntityBase existingEntity in existing)
 			{
-				j.ViewObjectCreate(position);
-				if (SetTarget) Owner.Targets.Add(j);
+				existingEntity.ViewObjectCreate(position);
+				if (SetTarget) Owner.Targets.Add(existingEntity);
 			}
 
 			break;

@@ -24,15 +24,15 @@ public class TutorialArrow : FloatingElement {
     }
 
     private void SetupTweener() {
-        var variable = transform.GetChild(0);
-        var tween = variable.gameObject.GetComponent<UnityEngine.UI.Image>();
-        tweener = variable.gameObject.AddComponent<FloatLinearTweener>();
+        var child = transform.GetChild(0);
+        var image = child.gameObject.GetComponent<UnityEngine.UI.Image>();
+        tweener = child.gameObject.AddComponent<FloatLinearTweener>();
         tweener.Set(0f, 0f, 1f, 3f, 3f,
             delegate(float value) {
                 value = tweenerCurve.Evaluate(value);
-                variable.localScale = Vector3.Lerp(fromScale, toScale, value);
-                variable.localPosition = Vector3.Lerp(fromPosition, toPosition, value);
-                tween.color = Color.Lerp(fromColor, toColor, value);
+                child.localScale = Vector3.Lerp(fromScale, toScale, value);
+                child.localPosition = Vector3.Lerp(fromPosition, toPosition, value);
+                image.color = Color.Lerp(fromColor, toColor, value);
             }, delegate(bool a) {
                 if (tweener.direction) {
                     tweener.PlayReverse();

@@ -184,8 +184,8 @@ public class TutorialPrefabBuyItem : TutorialPrefab {
 				
 				FloatingGUI.HandBegin(Root, transform, Easing.easeInOutBack);
 				
-				var getEntities = Player.Current.Entities.GetEntities(Entity.GetParent(Player.Current));
-				if (getEntities.Count <= 0) {
+				var entities = Player.Current.Entities.GetEntities(Entity.GetParent(Player.Current));
+				if (entities.Count <= 0) {
 					if (preferedPositionTrans != null) {
 						ShowPosition(true);
 						GameCamera.instance.Show(PreferedPosition);
@@ -195,8 +195,8 @@ public class TutorialPrefabBuyItem : TutorialPrefab {
 						FloatingGUI.HandAppend(Root, transform, null, new Vector3(3, -1f, 0f));
 					}
 				} else {
-					GameCamera.instance.Show(getEntities[0].ViewObjectWorldPosition);
-					FloatingGUI.HandAppend(Root, getEntities[0].ViewObjectTransform);
+					GameCamera.instance.Show(entities[0].ViewObjectWorldPosition);
+					FloatingGUI.HandAppend(Root, entities[0].ViewObjectTransform);
 				}
 				
 				GameCamera.Allow(this, GameCamera.Restrictions.None, null, transform.gameObject, transform.parent.gameObject);
@@ -212,12 +212,12 @@ public class TutorialPrefabBuyItem : TutorialPrefab {
 			if (Map.instance.CurrenltyDragged != null) {
 				FloatingGUI.HandBegin(Root, Map.instance.CurrenltyDragged.transform, Easing.easeInOutBack);
 				
-				var getEntities = Player.Current.Entities.GetEntities(Entity.GetParent(Player.Current));
-				if (getEntities.Count <= 0) {
+				var entities = Player.Current.Entities.GetEntities(Entity.GetParent(Player.Current));
+				if (entities.Count <= 0) {
 					if (preferedPositionTrans != null)
 						FloatingGUI.HandAppend(Root, preferedPositionTrans);
 				} else {
-					FloatingGUI.HandAppend(Root, getEntities[0].ViewObjectTransform);
+					FloatingGUI.HandAppend(Root, entities[0].ViewObjectTransform);
 				}
 			}
 			
@@ -284,27 +284,27 @@ public class TutorialPrefabBuyItem : TutorialPrefab {
 				return;
 			
 			GameObject go = Instantiate(Entity.prefab);
-			foreach (IEntityView _view in go.GetComponentsInChildren<IEntityView>())
-				_view.Init(null, Entity);
+			foreach (IEntityView view in go.GetComponentsInChildren<IEntityView>())
+				view.Init(null, Entity);
 			
 			Transform goTrans = go.transform;
 			goTrans.SetParent(preferedPositionTrans, false);
 			goTrans.localPosition = Vector3.zero;
 			
-			Animator goGGAnim = go.GetComponentInChildren<Animator>();
-			if (goGGAnim != null)
-				goGGAnim.enabled = false;
+			Animator animator = go.GetComponentInChildren<Animator>();
+			if (animator != null)
+				animator.enabled = false;
 			
-			ParticleSystem[] goPartc = go.GetComponentsInChildren<ParticleSystem>(true);
-			foreach (ParticleSystem _system in goPartc)
-				_system.enableEmission = false;
+			ParticleSystem[] particleSystems = go.GetComponentsInChildren<ParticleSystem>(true);
+			foreach (ParticleSystem system in particleSystems)
+				system.enableEmission = false;
 			
-			SpriteRenderer[] goSpr = go.GetComponentsInChildren<SpriteRenderer>(true);
-			foreach (SpriteRenderer _spr in goSpr)
+			SpriteRenderer[] spriteRenderers = go.GetComponentsInChildren<SpriteRenderer>(true);
+			foreach (SpriteRenderer spriteRenderer in spriteRenderers)
 			{
-				Color _v = _spr.color;
-				_v.a = 0.2f;
-				_spr.color = _v;
+				Color color = spriteRenderer.color;
+				color.a = 0.2f;
+				spriteRenderer.color = color;
 			}
 			
 		} else {

@@ -144,19 +144,19 @@ public abstract class TutorialPrefabJobAction : TutorialPrefab {
     }
     
     private bool CheckConditions() {
-        bool isOk = false;
+        bool anyPending = false;
         for (int i = jobs.Count - 1; i >= 0; i--) {
             if (CheckComplete(jobs[i]) == false) {
-                isOk = true;
+                anyPending = true;
                 break;
             }
         }
 
-        if (!isOk) {
+        if (!anyPending) {
             if (!DoNotCloseWindow)
                 Mimenia.SDK.GUI.GUIManager.Instance.CloseAllWindows(false);
             Complete();
         }
-        return !isOk;
+        return !anyPending;
     }
 }
