@@ -373,9 +373,9 @@ public class QuestLogicUseClicker : QuestLogic
         string hint = string.IsNullOrEmpty(ClickerHint.Tag) ? null : (string)ClickerHint;
         if (hint == null)
         {
-            Item[] itms = ToolsDropper.GetAllDropItems(ClickerTypes.Get(0));
-            if (itms != null && itms.Length > 0)
-                hint = GetItemHint(itms[0].Data);
+            Item[] drops = ToolsDropper.GetAllDropItems(ClickerTypes.Get(0));
+            if (drops != null && drops.Length > 0)
+                hint = GetItemHint(drops[0].Data);
         }
 
         return new QuestActions.Objective(this,

@@ -18,30 +18,30 @@ public class QuestLine : GUIItem
 	[SerializeField]
 	private Image okImage;
 
-	internal void Init(QuestActions.Objective obj)
+	internal void Init(QuestActions.Objective objective)
 	{
-		itemImage.sprite = obj.Icon;
+		itemImage.sprite = objective.Icon;
 		itemImage.color = itemImage.sprite == null ? new Color(0,0,0,0) : Color.white;
 
-		itemDescription.text = obj.Text;
+		itemDescription.text = objective.Text;
 
 		infoButton.onClick.RemoveAllListeners();
 
-		if(obj.IsComplete)
+		if(objective.IsComplete)
 		{
-			itemProgress.text = obj.MaxProgress + "/" + obj.MaxProgress;
+			itemProgress.text = objective.MaxProgress + "/" + objective.MaxProgress;
 
 			okImage.enabled = true;
 			infoButton.gameObject.SetActive(false);
 
 		}  else {
-			itemProgress.text = obj.Progress + "/" + obj.MaxProgress;
+			itemProgress.text = objective.Progress + "/" + objective.MaxProgress;
 
 			okImage.enabled = false;
 			infoButton.gameObject.SetActive(true);
 			infoButton.onClick.AddListener( () => {
 				GUIManager.Instance.CloseAllWindows(false);
-				obj.Show();
+				objective.Show();
 			});
 		}
 	}

@@ -66,8 +66,8 @@ public class QuestLogicCollect : QuestLogic
 
 	void OnClaim(QuestData _questData, List<Item> _items)
 	{
-		QuestActions qa = Root as QuestActions;
-		if (qa != null && _questData == qa.OwnerQuest)
+		QuestActions questActions = Root as QuestActions;
+		if (questActions != null && _questData == questActions.OwnerQuest)
 		{
 			Player.Current.Items.RemoveItem(Item.id, (int) Item.Count, null, "questUsed");
 			CBQuestManager.OnQuestClaimed -= OnClaim;
@@ -170,16 +170,16 @@ public class QuestLogicCollect : QuestLogic
 		}
 		else
 		{
-			foreach (Type qmType in ScriptInfo.Get(typeof(QuestManagerBasic)).Subtypes)
+			foreach (Type managerType in ScriptInfo.Get(typeof(QuestManagerBasic)).Subtypes)
 			{
-				QuestManagerBasic qm = Player.Current.GetComponent(qmType) as QuestManagerBasic;
-				if (qm == null)
+				QuestManagerBasic manager = Player.Current.GetComponent(managerType) as QuestManagerBasic;
+				if (manager == null)
 					continue;
 
-				QuestInfo qi = qm.FindQuest(Item.Data);
-				if (qi != null)
+				QuestInfo questInfo = manager.FindQuest(Item.Data);
+				if (questInfo != null)
 				{
-					EntityBase target = qm.GetTarget(qi);
+					EntityBase target = manager.GetTarget(questInfo);
 
 					if (target != null)
 					{

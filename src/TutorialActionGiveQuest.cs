@@ -23,18 +23,18 @@ public class TutorialActionGiveQuest: TutorialAction
 			return;
 		}
 
-		var all = new List<Item>(Player.Current.Items.GetItemTypesByCategory(ItemCategory.Resource));
+		var resources = new List<Item>(Player.Current.Items.GetItemTypesByCategory(ItemCategory.Resource));
 		var quests = new List<QuestInfo>(RequiredQuests);
-		var curr = 0;
+		var questCount = 0;
 		foreach (var activeQuest in manager.ActiveQuests)
 		{
-			if (activeQuest.complex == QuestComplexity.Premade) curr++;
+			if (activeQuest.complex == QuestComplexity.Premade) questCount++;
 		}
-		for (; curr < RequiredQuests; curr++)
+		for (; questCount < RequiredQuests; questCount++)
 		{
-			var item = all.GetRandom((Item)null);
+			var item = resources.GetRandom((Item)null);
 			if (item == null) break;
-			if ((item.Count--) <= 0) all.Remove(item);
+			if ((item.Count--) <= 0) resources.Remove(item);
 			var info = new QuestInfo
 				{
 					type = manager.GetQuestType(),
@@ -54,16 +54,16 @@ public class TutorialActionGiveQuest: TutorialAction
 
 		if (quests.Count > 0 && QuestType == typeof(QuestManagerCitizen))
 		{
-			var cits = Player.Current.Entities.GetEntities<EntityCitizen>();
-			for (var i = cits.Count - 1; i >= 0; i--)
+			var citizens = Player.Current.Entities.GetEntities<EntityCitizen>();
+			for (var i = citizens.Count - 1; i >= 0; i--)
 			{
-				if (cits[i].Quest != null && cits[i].Quest.complex == QuestComplexity.Premade)
+				if (citizens[i].Quest != null && citizens[i].Quest.complex == QuestComplexity.Premade)
 				{
-					cits.RemoveAt(i);
+					citizens.RemoveAt(i);
 				}
 			}
 
-			cits.Sort((EntityCitizen _l, EntityCitizen _r) =>
+			citizens.Sort((EntityCitizen _l, EntityCitizen _r) =>
 			{
 				if (_l.Quest == null && _r.Quest == null)
 					return 0;
@@ -76,13 +76,13 @@ public class TutorialActionGiveQuest: TutorialAction
 
 				return 0;
 			});
-			foreach (var cit in cits)
+			foreach (var citizen in citizens)
 			{
-				var q = quests.First(null);
-				if (q == null) break;
+				var quest = quests.First(null);
+				if (quest == null) break;
 				quests.RemoveAt(0);
-				manager.AddQuest(q);
-				cit.GiveQuest(q);
+				manager.AddQuest(quest);
+				citizen.GiveQuest(quest);
 			}
 		}
 		Complete();

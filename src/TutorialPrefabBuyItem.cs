@@ -238,18 +238,18 @@ public class TutorialPrefabBuyItem : TutorialPrefab {
 		UpdateStage();
 	}
 	
-	private void OnBought(EntityBuilder _entityBuilder, bool _b) {
-		OnBuilt(_entityBuilder, _b);
+	private void OnBought(EntityBuilder _entityBuilder, bool _success) {
+		OnBuilt(_entityBuilder, _success);
 	}
 	
-	private void OnBuilt(EntityBase _entityBase, bool _b) {
+	private void OnBuilt(EntityBase _entityBase, bool _success) {
 		if (_entityBase is EntityBuilder) {
 			if (((EntityBuilder)_entityBase).Entity != Entity)
 				return;
 		} else if (_entityBase.EntityData != Entity) {
 			return;
 		}
-		Finisher(_entityBase, _b);
+		Finisher(_entityBase, _success);
 	}
 	
 	private void Finisher(EntityBase _target, bool _success) {

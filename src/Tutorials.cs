@@ -70,11 +70,11 @@ public class Tutorials: PlayerStored
 	{
 		Active.Add( _tutorial );
 
-		var pc = Current.playCount.Request( _tutorial.SavegameKey ) + 1;
+		var count = Current.playCount.Request( _tutorial.SavegameKey ) + 1;
 
-		Current.playCount[_tutorial.SavegameKey] = pc;
+		Current.playCount[_tutorial.SavegameKey] = count;
 
-		OnBegin.Execute( _tutorial, pc );
+		OnBegin.Execute( _tutorial, count );
 	}
 
 	public static void	Stop( Mimenia.SDK.Tutorial.Tutorial _tutorial )
