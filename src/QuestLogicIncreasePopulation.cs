@@ -28,7 +28,7 @@ public class QuestLogicIncreasePopulation_Objective : Objective
 		StartPopulation = Mimenia.SDK.Player.Current.Population.Value;
 		// Example: value 100, limit 160, Koef 0.2 gives 100 + ceil(60 × 0.2) = 112. Because of the
 		// ceiling, any positive gap adds at least one resident.
-		TargetPopulation = StartPopulation + Mathf.CeilToInt((float)(Mimenia.SDK.Player.Current.Population.Limit - StartPopulation) * (Koef));
+		TargetPopulation = StartPopulation + Mathf.CeilToInt((Mimenia.SDK.Player.Current.Population.Limit - StartPopulation) * (Koef));
 	}
 
 	public override JsonObject Serialize()

@@ -288,9 +288,9 @@ public class TaskData : DatabaseEntry
 	{
 		return new[]
 		{
-			new Expression.Arg("l", (float) _item.Data.Level),
-			new Expression.Arg("L", (float) Mimenia.SDK.Player.Current.level),
-			new Expression.Arg("P", (float) _item.Data.BasicPrice),
+			new Expression.Arg("l", _item.Data.Level),
+			new Expression.Arg("L", Mimenia.SDK.Player.Current.level),
+			new Expression.Arg("P", _item.Data.BasicPrice),
 			new Expression.Arg("E", _item.Data.ExpOnUse),
 			new Expression.Arg("C", (float)(Int32)_item.Count)
 		};
@@ -300,11 +300,11 @@ public class TaskData : DatabaseEntry
 	{
 		return new[]
 		{
-			new Expression.Arg("l", (float) _item.Level),
-			new Expression.Arg("L", (float) Mimenia.SDK.Player.Current.level),
-			new Expression.Arg("P", (float) _item.BasicPrice),
+			new Expression.Arg("l", _item.Level),
+			new Expression.Arg("L", Mimenia.SDK.Player.Current.level),
+			new Expression.Arg("P", _item.BasicPrice),
 			new Expression.Arg("E", _item.ExpOnUse),
-			new Expression.Arg("C", (float)Mimenia.SDK.Player.Current.Items.ItemCount(_item.id))
+			new Expression.Arg("C", Mimenia.SDK.Player.Current.Items.ItemCount(_item.id))
 		};
 	}
 
@@ -351,8 +351,8 @@ public class TaskData : DatabaseEntry
 		var result = (Single)_weightFormula.Evaluate(_weightFormula.SavedArguments, _group.Arguments, new[]
 		{
 			new Expression.Arg("W", _group.Weight),
-			new Expression.Arg("l", (Single) _item.Level),
-			new Expression.Arg("C", (float)Mimenia.SDK.Player.Current.Items.ItemCount(_item.id))
+			new Expression.Arg("l", _item.Level),
+			new Expression.Arg("C", Mimenia.SDK.Player.Current.Items.ItemCount(_item.id))
 		});
 
 		cache[_item.id] = result;
@@ -368,12 +368,12 @@ public class TaskData : DatabaseEntry
 		var levelArg = new[]
 		{
 			rand,
-			new Expression.Arg("L", (float) Mimenia.SDK.Player.Current.level)
+			new Expression.Arg("L", Mimenia.SDK.Player.Current.level)
 		};
 		var priceFull = Calculate(settings.TaskPrice, levelArg);
 		var sizeFull = Calculate(settings.TaskSize, levelArg);
 		var positionsCountMax = Mathf.RoundToInt(Calculate(settings.TaskPositionsMax, levelArg));
-		var baseArgs = new Expression.Arg("PF", (float) (priceFull));
+		var baseArgs = new Expression.Arg("PF", priceFull);
 		var sizeCur = 0f;
 		var requestList = new List<TempItem>();
 		var cache = this.RequestList.ParseList(settings.TaskWeightFormula);
@@ -446,7 +446,7 @@ public class TaskData : DatabaseEntry
 		}
 
 		var rewardChance = Calculate(settings.ItemDropProbability, 
-			new Expression.Arg[]{rand, new Expression.Arg("L", (float)Mimenia.SDK.Player.Current.level),
+			new Expression.Arg[]{rand, new Expression.Arg("L", Mimenia.SDK.Player.Current.level),
 			new Expression.Arg("P", price),
 			baseArgs});
 
