@@ -32,7 +32,7 @@ public abstract class QuestLogic<TObj> : QuestLogic where TObj: Objective, new()
 		{
 			if (this.Objectives[index].Level <= _level)
 			{
-				return this.Objectives[index] as TObj;
+				return this.Objectives[index];
 			}
 		}
 		return null;
