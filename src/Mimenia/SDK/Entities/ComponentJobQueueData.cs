@@ -53,7 +53,7 @@ namespace Mimenia.SDK.Entities
     {
       EntityJob job = this.MakeJob(jobDuration, _itemID, _count);
       if (job == null)
-        return (EntityJob) null;
+        return null;
       Extensions.Execute<ComponentJobQueueData, EntityJob>(this.OnProduceEnqueue, this, job);
       Extensions.Execute<ComponentJobQueueData, EntityJob>(ComponentJobQueueData.OnGlobalProduceEnqueue, this, job);
       if (job == this.GetCurrentJob())
@@ -66,7 +66,7 @@ namespace Mimenia.SDK.Entities
 
     public EntityJob AddJob(ItemCraftData _receipe)
     {
-      return this.AddJob(_receipe.Time, _receipe.Item.id, (int) _receipe.Item.Count);
+      return this.AddJob(_receipe.Time, _receipe.Item.id, _receipe.Item.Count);
     }
 
     public EntityJob AddJob(ItemData _item)
@@ -74,15 +74,15 @@ namespace Mimenia.SDK.Entities
       ItemCraftData recipe = this.Settings.GetRecipe(_item);
       if (recipe != null)
         return this.AddJob(recipe);
-      Debug.LogError((object) ("Failed to add task: receipe for item \"" + ((UnityEngine.Object) _item != (UnityEngine.Object) null ? ((UnityEngine.Object) _item).name : "null") + "\" not found for entity " + ((UnityEngine.Object) this.Entity.EntityData).name));
-      return (EntityJob) null;
+      Debug.LogError("Failed to add task: receipe for item \"" + (_item != null ? _item.name : "null") + "\" not found for entity " + this.Entity.EntityData.name);
+      return null;
     }
 
     public EntityJob AddJob(int jobDuration)
     {
       EntityJob job = this.MakeJob(jobDuration);
       if (job == null)
-        return (EntityJob) null;
+        return null;
       if (job == this.GetCurrentJob())
       {
         Extensions.Execute<ComponentJobQueueData, EntityJob>(this.OnProduceBegin, this, job);
@@ -97,14 +97,14 @@ namespace Mimenia.SDK.Entities
         this.jobs = new Queue<EntityJob>();
       if ((int) this.queueSlots + 1 > this.jobs.Count)
       {
-        EntityJob _newJob = new EntityJob(jobID, _count, this.jobs.Count == 0 ? Clocks.time + (long) jobDuration : this.lastAddedJob.endingTime + (long) jobDuration);
+        EntityJob _newJob = new EntityJob(jobID, _count, this.jobs.Count == 0 ? Clocks.time + jobDuration : this.lastAddedJob.endingTime + jobDuration);
         this.jobs.Enqueue(_newJob);
         this.lastAddedJob = _newJob;
-        this.Entity.StateChange((iComponentData) this, EntityState.Busy);
+        this.Entity.StateChange(this, EntityState.Busy);
         return _newJob;
       }
-      Debug.LogFormat("Jobs queue for {0} is full!", (object) ((UnityEngine.Object) this.Owner).name);
-      return (EntityJob) null;
+      Debug.LogFormat("Jobs queue for {0} is full!", ((UnityEngine.Object) this.Owner).name);
+      return null;
     }
 
     public Queue<EntityJob> GetJobs()
@@ -121,7 +121,7 @@ namespace Mimenia.SDK.Entities
     {
       if (this.GotJob())
         return this.jobs.Peek();
-      return (EntityJob) null;
+      return null;
     }
 
     public bool GotJob()
@@ -165,14 +165,14 @@ namespace Mimenia.SDK.Entities
       if (!this.drop.Contains(_drop))
         return false;
       int count = _one ? 1 : _drop.Count;
-      bool flag = this.Entity.Controller.Player.Items.AddItem(_drop.ID, count, this.Entity.ViewObject != (UnityEngine.MonoBehaviour) null ? ((Component) this.Entity.ViewObject).gameObject : (GameObject) null, ProcessMethod.TryToAddUntilDone, DisplayType.Normal);
+      bool flag = this.Entity.Controller.Player.Items.AddItem(_drop.ID, count, this.Entity.ViewObject != null ? this.Entity.ViewObject.gameObject : null, ProcessMethod.TryToAddUntilDone, DisplayType.Normal);
       if (flag)
       {
         _drop.Count = Math.Max(0, _drop.Count - count);
         if (_drop.Count <= 0)
           this.drop.Remove(_drop);
-        if ((double) _drop.AsItem.ExpOnUse > 0.0)
-          this.Entity.Controller.Player.Items.AddItem(ItemDatabase.instance.expId, Mathf.Max(Mathf.RoundToInt(_drop.AsItem.ExpOnUse * (float) count), 1), this.Entity.ViewObject != (UnityEngine.MonoBehaviour) null ? ((Component) this.Entity.ViewObject).gameObject : (GameObject) null, ProcessMethod.Force, DisplayType.Normal);
+        if (_drop.AsItem.ExpOnUse > 0.0)
+          this.Entity.Controller.Player.Items.AddItem(ItemDatabase.instance.expId, Mathf.Max(Mathf.RoundToInt(_drop.AsItem.ExpOnUse * count), 1), this.Entity.ViewObject != null ? this.Entity.ViewObject.gameObject : null, ProcessMethod.Force, DisplayType.Normal);
         Extensions.Execute<ComponentJobQueueData>(this.OnDropUpdate, this);
         Extensions.Execute<ComponentJobQueueData>(ComponentJobQueueData.OnGlobalDropUpdate, this);
         Extensions.Execute<ComponentJobQueueData, EntityDrop>(this.OnDropClaimed, this, _drop);
@@ -210,13 +210,13 @@ namespace Mimenia.SDK.Entities
         EntityDrop entityDrop = this.drop[index];
         int amount = entityDrop.Count;
         if (_dropCountKoefs != null)
-          amount = Mathf.RoundToInt((float) amount * _dropCountKoefs.GetOrDefault<ItemData, float>(entityDrop.AsItem, 1f));
-        if ((double) CBQuestManager.currentFestivalMultiplier > 1.0)
+          amount = Mathf.RoundToInt(amount * _dropCountKoefs.GetOrDefault<ItemData, float>(entityDrop.AsItem, 1f));
+        if (CBQuestManager.currentFestivalMultiplier > 1.0)
           amount = (int) ((double) amount * (double) CBQuestManager.currentFestivalMultiplier);
-        if (!items.AddItem(entityDrop.ID, amount, this.Entity.ViewObject != (UnityEngine.MonoBehaviour) null ? ((Component) this.Entity.ViewObject).gameObject : (GameObject) null, ProcessMethod.TryToAddUntilDone, DisplayType.Normal))
+        if (!items.AddItem(entityDrop.ID, amount, this.Entity.ViewObject != null ? this.Entity.ViewObject.gameObject : null, ProcessMethod.TryToAddUntilDone, DisplayType.Normal))
           break;
-        if ((double) entityDrop.AsItem.ExpOnUse > 0.0)
-          this.Entity.Controller.Player.Items.AddItem(ItemDatabase.instance.expId, Mathf.Max(Mathf.RoundToInt(entityDrop.AsItem.ExpOnUse * (float) entityDrop.Count), 1), this.Entity.ViewObject != (UnityEngine.MonoBehaviour) null ? ((Component) this.Entity.ViewObject).gameObject : (GameObject) null, ProcessMethod.Force, DisplayType.Normal);
+        if (entityDrop.AsItem.ExpOnUse > 0.0)
+          this.Entity.Controller.Player.Items.AddItem(ItemDatabase.instance.expId, Mathf.Max(Mathf.RoundToInt(entityDrop.AsItem.ExpOnUse * entityDrop.Count), 1), this.Entity.ViewObject != null ? this.Entity.ViewObject.gameObject : null, ProcessMethod.Force, DisplayType.Normal);
         Extensions.Execute<ComponentJobQueueData, EntityDrop>(this.OnDropClaimed, this, entityDrop);
         Extensions.Execute<ComponentJobQueueData, EntityDrop>(ComponentJobQueueData.OnGlobalDropClaimed, this, entityDrop);
         flag1 = true;
@@ -290,7 +290,7 @@ namespace Mimenia.SDK.Entities
           }
         }
         else
-          Debug.Log((object) "Job done.");
+          Debug.Log("Job done.");
         this.jobs.Dequeue();
         Extensions.Execute<ComponentJobQueueData, EntityJob>(this.OnProduceFinish, this, job);
         Extensions.Execute<ComponentJobQueueData, EntityJob>(ComponentJobQueueData.OnGlobalProduceFinish, this, job);
@@ -305,8 +305,8 @@ namespace Mimenia.SDK.Entities
       }
       if (this.jobs.Count == 0)
       {
-        this.lastAddedJob = (EntityJob) null;
-        this.Entity.StateReset((iComponentData) this);
+        this.lastAddedJob = null;
+        this.Entity.StateReset(this);
       }
       else
         Extensions.Execute<ComponentJobQueueData, EntityJob>(this.OnProduceUpdate, this, job);
@@ -322,7 +322,7 @@ namespace Mimenia.SDK.Entities
 
     public override JsonObject Serialize()
     {
-      JsonObject _dict = (JsonObject) null;
+      JsonObject _dict = null;
       if (this.jobs != null && this.jobs.Count > 0)
       {
         _dict = new JsonObject();
@@ -330,9 +330,9 @@ namespace Mimenia.SDK.Entities
         using (Queue<EntityJob>.Enumerator enumerator = this.jobs.GetEnumerator())
         {
           while (enumerator.MoveNext())
-            _value.Add((object) enumerator.Current.Serialize());
+            _value.Add(enumerator.Current.Serialize());
         }
-        _dict.Add("jb", (object) _value);
+        _dict.Add("jb", _value);
       }
       if (this.drop != null && this.drop.Count > 0)
       {
@@ -342,9 +342,9 @@ namespace Mimenia.SDK.Entities
         using (List<EntityDrop>.Enumerator enumerator = this.drop.GetEnumerator())
         {
           while (enumerator.MoveNext())
-            _value.Add((object) enumerator.Current.Serialize());
+            _value.Add(enumerator.Current.Serialize());
         }
-        _dict.Add("dr", (object) _value);
+        _dict.Add("dr", _value);
       }
       if ((int) this.queueSlots > (int) this.Settings.queueSlotsBasic)
       {
@@ -357,9 +357,9 @@ namespace Mimenia.SDK.Entities
 
     public override void Deserialize(JsonObject _data)
     {
-      this.lastAddedJob = (EntityJob) null;
+      this.lastAddedJob = null;
       this.jobs = new Queue<EntityJob>();
-      JsonArray root1 = JSONHelper.Get<JsonArray>(_data, "jb", (JsonArray) null);
+      JsonArray root1 = JSONHelper.Get<JsonArray>(_data, "jb", null);
       if (root1 != null)
       {
         using (List<object>.Enumerator enumerator = root1.GetEnumerator())
@@ -372,7 +372,7 @@ namespace Mimenia.SDK.Entities
           }
         }
       }
-      JsonArray root2 = JSONHelper.Get<JsonArray>(_data, "dr", (JsonArray) null);
+      JsonArray root2 = JSONHelper.Get<JsonArray>(_data, "dr", null);
       if (root2 != null)
       {
         if (this.drop == null)
