@@ -97,11 +97,11 @@ namespace Mimenia.SDK.Entities
         this.jobs = new Queue<EntityJob>();
       if ((int) this.queueSlots + 1 > this.jobs.Count)
       {
-        EntityJob _newJob = new EntityJob(jobID, _count, this.jobs.Count == 0 ? Clocks.time + jobDuration : this.lastAddedJob.endingTime + jobDuration);
-        this.jobs.Enqueue(_newJob);
-        this.lastAddedJob = _newJob;
+        EntityJob newJob = new EntityJob(jobID, _count, this.jobs.Count == 0 ? Clocks.time + jobDuration : this.lastAddedJob.endingTime + jobDuration);
+        this.jobs.Enqueue(newJob);
+        this.lastAddedJob = newJob;
         this.Entity.StateChange(this, EntityState.Busy);
-        return _newJob;
+        return newJob;
       }
       Debug.LogFormat("Jobs queue for {0} is full!", ((UnityEngine.Object) this.Owner).name);
       return null;
@@ -165,8 +165,8 @@ namespace Mimenia.SDK.Entities
       if (!this.drop.Contains(_drop))
         return false;
       int count = _one ? 1 : _drop.Count;
-      bool flag = this.Entity.Controller.Player.Items.AddItem(_drop.ID, count, this.Entity.ViewObject != null ? this.Entity.ViewObject.gameObject : null, ProcessMethod.TryToAddUntilDone, DisplayType.Normal);
-      if (flag)
+      bool added = this.Entity.Controller.Player.Items.AddItem(_drop.ID, count, this.Entity.ViewObject != null ? this.Entity.ViewObject.gameObject : null, ProcessMethod.TryToAddUntilDone, DisplayType.Normal);
+      if (added)
       {
         _drop.Count = Math.Max(0, _drop.Count - count);
         if (_drop.Count <= 0)
@@ -183,27 +183,27 @@ namespace Mimenia.SDK.Entities
           Extensions.Execute<ComponentJobQueueData>(ComponentJobQueueData.OnGlobalDropsClaimed, this);
         }
       }
-      return flag;
+      return added;
     }
 
     public bool ClaimDropAll(bool _onlyAll = true, Dictionary<ItemData, float> _dropCountKoefs = null)
     {
       if (this.drop == null || this.drop.Count == 0)
         return false;
-      bool flag = true;
+      bool canAddAll = true;
       PlayerItems items = this.Entity.Controller.Player.Items;
       using (List<EntityDrop>.Enumerator enumerator = this.drop.GetEnumerator())
         while (enumerator.MoveNext())
         {
           if (!items.CanAddItem(enumerator.Current.ID, 1, ProcessMethod.Reject))
-            flag = false;
+            canAddAll = false;
         }
-      if (!flag && _onlyAll)
+      if (!canAddAll && _onlyAll)
       {
         UIExtendStorageInterface.Show();
         return false;
       }
-      bool flag1 = false;
+      bool claimedAny = false;
       int index = 0;
       while (index < this.drop.Count)
       {
@@ -219,11 +219,11 @@ namespace Mimenia.SDK.Entities
           this.Entity.Controller.Player.Items.AddItem(ItemDatabase.instance.expId, Mathf.Max(Mathf.RoundToInt(entityDrop.AsItem.ExpOnUse * entityDrop.Count), 1), this.Entity.ViewObject != null ? this.Entity.ViewObject.gameObject : null, ProcessMethod.Force, DisplayType.Normal);
         Extensions.Execute<ComponentJobQueueData, EntityDrop>(this.OnDropClaimed, this, entityDrop);
         Extensions.Execute<ComponentJobQueueData, EntityDrop>(ComponentJobQueueData.OnGlobalDropClaimed, this, entityDrop);
-        flag1 = true;
+        claimedAny = true;
         this.drop.RemoveAt(index--);
         ++index;
       }
-      if (flag1)
+      if (claimedAny)
       {
         Extensions.Execute<ComponentJobQueueData>(this.OnDropUpdate, this);
         Extensions.Execute<ComponentJobQueueData>(ComponentJobQueueData.OnGlobalDropUpdate, this);
@@ -242,11 +242,11 @@ namespace Mimenia.SDK.Entities
       EntityJob job = this.GetCurrentJob();
       if (job == null)
         return;
-      long num = job.endingTime - Clocks.time;
+      long timeLeft = job.endingTime - Clocks.time;
       using (Queue<EntityJob>.Enumerator enumerator = this.jobs.GetEnumerator())
       {
         while (enumerator.MoveNext())
-          enumerator.Current.endingTime -= num;
+          enumerator.Current.endingTime -= timeLeft;
       }
       job.endingTime = Clocks.time;
       this.UpdateSecond(0.0f);
@@ -326,25 +326,25 @@ namespace Mimenia.SDK.Entities
       if (this.jobs != null && this.jobs.Count > 0)
       {
         _dict = new JsonObject();
-        JsonArray _value = new JsonArray(this.jobs.Count);
+        JsonArray jobsJson = new JsonArray(this.jobs.Count);
         using (Queue<EntityJob>.Enumerator enumerator = this.jobs.GetEnumerator())
         {
           while (enumerator.MoveNext())
-            _value.Add(enumerator.Current.Serialize());
+            jobsJson.Add(enumerator.Current.Serialize());
         }
-        _dict.Add("jb", _value);
+        _dict.Add("jb", jobsJson);
       }
       if (this.drop != null && this.drop.Count > 0)
       {
         if (_dict == null)
           _dict = new JsonObject();
-        JsonArray _value = new JsonArray(this.drop.Count);
+        JsonArray dropJson = new JsonArray(this.drop.Count);
         using (List<EntityDrop>.Enumerator enumerator = this.drop.GetEnumerator())
         {
           while (enumerator.MoveNext())
-            _value.Add(enumerator.Current.Serialize());
+            dropJson.Add(enumerator.Current.Serialize());
         }
-        _dict.Add("dr", _value);
+        _dict.Add("dr", dropJson);
       }
       if ((int) this.queueSlots > (int) this.Settings.queueSlotsBasic)
       {
@@ -359,27 +359,27 @@ namespace Mimenia.SDK.Entities
     {
       this.lastAddedJob = null;
       this.jobs = new Queue<EntityJob>();
-      JsonArray root1 = JSONHelper.Get<JsonArray>(_data, "jb", null);
-      if (root1 != null)
+      JsonArray jobsJson = JSONHelper.Get<JsonArray>(_data, "jb", null);
+      if (jobsJson != null)
       {
-        using (List<object>.Enumerator enumerator = root1.GetEnumerator())
+        using (List<object>.Enumerator enumerator = jobsJson.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
-            EntityJob _newJob = new EntityJob((JsonObject) enumerator.Current);
-            this.lastAddedJob = _newJob;
-            this.jobs.Enqueue(_newJob);
+            EntityJob newJob = new EntityJob((JsonObject) enumerator.Current);
+            this.lastAddedJob = newJob;
+            this.jobs.Enqueue(newJob);
           }
         }
       }
-      JsonArray root2 = JSONHelper.Get<JsonArray>(_data, "dr", null);
-      if (root2 != null)
+      JsonArray dropJson = JSONHelper.Get<JsonArray>(_data, "dr", null);
+      if (dropJson != null)
       {
         if (this.drop == null)
           this.drop = new List<EntityDrop>();
         else
           this.drop.Clear();
-        using (List<object>.Enumerator enumerator = root2.GetEnumerator())
+        using (List<object>.Enumerator enumerator = dropJson.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
