@@ -42,9 +42,7 @@ namespace Mimenia.SDK.Fences
 
 			var values = Filter<FilterValuesGlobalData, FilterValuesLocalData>.GetLocals(entity);
 
-			var rate = (values.GetValue<short>("coins", 0)) / 100f;
-
-			return rate;
+			return (values.GetValue<short>("coins", 0)) / 100f;
 		}
 
 		private void Awake()
@@ -323,14 +321,14 @@ namespace Mimenia.SDK.Fences
 				return;
 
 			//get entrance node
-			var houseCenter = mapObject.MapSize;
-			var houseWidth = (int) Math.Round(houseCenter.x);
-			var houseHeight = (int) Math.Round(houseCenter.z);
+			var houseSize = mapObject.MapSize;
+			var houseWidth = (int) Math.Round(houseSize.x);
+			var houseHeight = (int) Math.Round(houseSize.z);
 
 			var mapObjectSettings = house.GetSettings<ComponentMapObjectSettings>();
 			var entrance = mapObjectSettings.EntrancePosition;
 
-			var entrableNode = gridGraph
+			var entranceNode = gridGraph
 				.GetNodesInArea(new Bounds(mapObject.transform.position + entrance, Vector3.one)).First();
 			
 			var fenceTiles = new List<FenceTile>();
@@ -480,45 +478,45 @@ namespace Mimenia.SDK.Fences
 			//build fence using nodes
 			for (var i = 0; i < fenceTiles.Count; i++)
 			{
-				var nodeMo = fenceTiles[i];
+				var fenceTile = fenceTiles[i];
 				var place = new Vector3();
 				var rotation = new Vector3();
 				var scale = new Vector3();
 
-				switch (nodeMo.Direction)
+				switch (fenceTile.Direction)
 				{
 					case Direction.UP:
 					{
-						if (shiftingDirections[nodeMo.Direction])
-							nodeMo.Node = gridGraph.nodes[((GridNode) nodeMo.Node).NodeInGridIndex + gridGraph.neighbourOffsets[2]];
-						place = (Vector3) nodeMo.Node.position + new Vector3(0, 0, -0.5f);
+						if (shiftingDirections[fenceTile.Direction])
+							fenceTile.Node = gridGraph.nodes[((GridNode) fenceTile.Node).NodeInGridIndex + gridGraph.neighbourOffsets[2]];
+						place = (Vector3) fenceTile.Node.position + new Vector3(0, 0, -0.5f);
 						rotation = new Vector3(0, 180, 0);
-						unitsCount[nodeMo.Direction]++;
+						unitsCount[fenceTile.Direction]++;
 					}
 						break;
 					case Direction.LEFT:
 					{
-						if (shiftingDirections[nodeMo.Direction])
-							nodeMo.Node = gridGraph.nodes[((GridNode) nodeMo.Node).NodeInGridIndex + gridGraph.neighbourOffsets[3]];
-						place = (Vector3) nodeMo.Node.position + new Vector3(0.5f, 0, 0);
+						if (shiftingDirections[fenceTile.Direction])
+							fenceTile.Node = gridGraph.nodes[((GridNode) fenceTile.Node).NodeInGridIndex + gridGraph.neighbourOffsets[3]];
+						place = (Vector3) fenceTile.Node.position + new Vector3(0.5f, 0, 0);
 						rotation = new Vector3(0, 90, 0);
-						unitsCount[nodeMo.Direction]++;
+						unitsCount[fenceTile.Direction]++;
 					}
 						break;
 					case Direction.DOWN:
 					{
-						if (shiftingDirections[nodeMo.Direction])
-							nodeMo.Node = gridGraph.nodes[((GridNode) nodeMo.Node).NodeInGridIndex + gridGraph.neighbourOffsets[0]];
-						place = (Vector3) nodeMo.Node.position + new Vector3(0, 0, 0.5f);
+						if (shiftingDirections[fenceTile.Direction])
+							fenceTile.Node = gridGraph.nodes[((GridNode) fenceTile.Node).NodeInGridIndex + gridGraph.neighbourOffsets[0]];
+						place = (Vector3) fenceTile.Node.position + new Vector3(0, 0, 0.5f);
 						rotation = new Vector3(0, 180, 0);
-						unitsCount[nodeMo.Direction]++;
+						unitsCount[fenceTile.Direction]++;
 					}
 						break;
 					case Direction.RIGHT:
 					{
-						if (shiftingDirections[nodeMo.Direction])
-							nodeMo.Node = gridGraph.nodes[((GridNode) nodeMo.Node).NodeInGridIndex + gridGraph.neighbourOffsets[1]];
-						place = (Vector3) nodeMo.Node.position + new Vector3(-0.5f, 0, 0);
+						if (shiftingDirections[fenceTile.Direction])
+							fenceTile.Node = gridGraph.nodes[((GridNode) fenceTile.Node).NodeInGridIndex + gridGraph.neighbourOffsets[1]];
+						place = (Vector3) fenceTile.Node.position + new Vector3(-0.5f, 0, 0);
 						rotation = new Vector3(0, 90, 0);
 						unitsCount[Direction.RIGHT]++;
 					}
@@ -530,12 +528,12 @@ namespace Mimenia.SDK.Fences
 				go.transform.localScale += scale;
 				go.transform.Rotate(rotation);
 				go.transform.SetParent(this.transform);
-				nodeMo.go = go;
+				fenceTile.go = go;
 
-				houseFence.FenceTiles.Add(nodeMo);
+				houseFence.FenceTiles.Add(fenceTile);
 				var fenceView = go.GetComponent<FenceView>();
 				//if we have a house by this way we leaving gate
-				if (nodeMo.Node.NodeIndex == entrableNode.NodeIndex || IsEntrace(nodeMo))
+				if (fenceTile.Node.NodeIndex == entranceNode.NodeIndex || IsEntrace(fenceTile))
 				{
 					if (!fenceView.SetDoor())
 					{
@@ -676,7 +674,7 @@ namespace Mimenia.SDK.Fences
 		private bool FenceAvailible(GraphNode node, ushort houseId)
 		{
 			if (node == null || (node.Tag != 0u &&
-			                     node.Tag != 3u) || //check for start nodes
+			                     node.Tag != Road.Path.PathTag) || //check for start nodes
 			    node.area == -1 || !AreaManager.GetUnlocked(node.area))
 			{
 				return false;
@@ -701,26 +699,26 @@ namespace Mimenia.SDK.Fences
 			{
 				case Direction.DOWN:
 					var tempNode = fence.Node.GetNeighboor(Direction.DOWN);
-					if (fence.Node.Tag == 3u &&
-						tempNode.Tag == 3u)
+					if (fence.Node.Tag == Road.Path.PathTag &&
+						tempNode.Tag == Road.Path.PathTag)
 						return true;
 					break;
 				case Direction.RIGHT:
 					tempNode = fence.Node.GetNeighboor(Direction.RIGHT);
-					if (fence.Node.Tag == 3u &&
-						tempNode.Tag == 3u)
+					if (fence.Node.Tag == Road.Path.PathTag &&
+						tempNode.Tag == Road.Path.PathTag)
 						return true;
 					break;
 				case Direction.UP:
 					tempNode = fence.Node.GetNeighboor(Direction.UP);
-					if (fence.Node.Tag == 3u &&
-						tempNode.Tag == 3u)
+					if (fence.Node.Tag == Road.Path.PathTag &&
+						tempNode.Tag == Road.Path.PathTag)
 						return true;
 					break;
 				case Direction.LEFT:
 					tempNode = fence.Node.GetNeighboor(Direction.LEFT);
-					if (fence.Node.Tag == 3u &&
-						tempNode.Tag == 3u)
+					if (fence.Node.Tag == Road.Path.PathTag &&
+						tempNode.Tag == Road.Path.PathTag)
 						return true;
 					break;
 			}
@@ -851,21 +849,20 @@ namespace Mimenia.SDK.Fences
 
 			    int fenceId = fence.FenceID;
 
-				var obj = new JsonObject
+				var fenceJson = new JsonObject
 				{
 				    {"eId", fenceId},
 					{"houseID", fence.HouseId}
 				};
 
-				fences.Add(obj);
+				fences.Add(fenceJson);
 				++i;
 			}
 
-			var result = new JsonObject
+			return new JsonObject
 			{
 				{"fence", fences}
 			};
-			return result;
 		}
 
 		private void Clear()
@@ -880,14 +877,14 @@ namespace Mimenia.SDK.Fences
 		{
 			Clear();
 			DeleteButton.gameObject.SetActive(false);
-			var array = JSONHelper.Get<JsonArray>(_data, "fence");
+			var savedFences = JSONHelper.Get<JsonArray>(_data, "fence");
 
-			if (array != null)
+			if (savedFences != null)
 			{
-				foreach (JsonObject obj in array)
+				foreach (JsonObject fenceJson in savedFences)
 				{
-                    var houseId = JSONHelper.Get<ushort>(obj, "houseID");
-                    var fenceEntityId = JSONHelper.Get<int>(obj, "eId");
+                    var houseId = JSONHelper.Get<ushort>(fenceJson, "houseID");
+                    var fenceEntityId = JSONHelper.Get<int>(fenceJson, "eId");
                    
 					var houseFence = new HouseFence
 					{
