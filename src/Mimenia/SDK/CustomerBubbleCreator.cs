@@ -58,9 +58,9 @@ namespace Mimenia.SDK
             {
                 return null;
             }
-            ItemData i = ItemDatabase.instance[_info.tasks.First().itemID];
-            IconBubble ib = Bubbles.BIcon(i.icon);
-            return Bubbles.ShowCustom(_bubbleNode, _name, new[] { ib });
+            ItemData item = ItemDatabase.instance[_info.tasks.First().itemID];
+            IconBubble icon = Bubbles.BIcon(item.icon);
+            return Bubbles.ShowCustom(_bubbleNode, _name, new[] { icon });
         }
     }
 }

@@ -47,9 +47,9 @@ namespace Mimenia.SDK {
 				return list;
 
 			foreach (Item it in list) {
-				Item it2 = instance.levels[level - 1].reward.Find (_r => _r.id == it.id);
-				if (it2 != null)
-					it.Count = it2.Count;
+				Item levelReward = instance.levels[level - 1].reward.Find (_r => _r.id == it.id);
+				if (levelReward != null)
+					it.Count = levelReward.Count;
 			}
 
 			return list;

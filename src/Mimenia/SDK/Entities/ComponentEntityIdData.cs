@@ -26,9 +26,9 @@ namespace Mimenia.SDK.Entities
 
 		public override JsonObject Serialize ()
 		{
-			var obj = base.Serialize() ?? new JsonObject();
-			obj.Add("id", Id);
-			return obj;
+			var json = base.Serialize() ?? new JsonObject();
+			json.Add("id", Id);
+			return json;
 		}
 
 		public override void Deserialize (JsonObject _data)

@@ -168,9 +168,9 @@ namespace Mimenia.SDK.Entities
 
         public virtual EntityData EntityData
         {
-            get { return _mEntityData; }
+            get { return entityData; }
         }
-        private EntityData _mEntityData;
+        private EntityData entityData;
         
         #region State
         public EntityState CurrentEntityState
@@ -252,7 +252,7 @@ namespace Mimenia.SDK.Entities
             }
 
             var entity = (EntityBase) ScriptableObject.CreateInstance(_data.GetBehaviour());
-            entity._mEntityData = _data;
+            entity.entityData = _data;
 
 
             entity.ID = _id.HasValue ? _id.Value : (ushort) 0;
@@ -462,12 +462,12 @@ namespace Mimenia.SDK.Entities
             {
                 foreach (var pair in components)
                 {
-                    iComponentData _component = this.componentData.Find(t => t.NameShort() == pair.Key);
-                    if (_component == null)
+                    iComponentData component = this.componentData.Find(t => t.NameShort() == pair.Key);
+                    if (component == null)
                     {
                         continue;
                     }
-                    _component.Deserialize((JsonObject) pair.Value);
+                    component.Deserialize((JsonObject) pair.Value);
                 }
             }
             CurrentEntityState = (EntityState)JSONHelper.Get(_data, "st", (byte) 0);

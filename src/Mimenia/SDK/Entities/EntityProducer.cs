@@ -171,12 +171,12 @@ namespace Mimenia.SDK.Entities
                     continue;
                 }
 
-                var prod = node.mapObject.data.Entity as EntityDecoration;
+                var decoration = node.mapObject.data.Entity as EntityDecoration;
 
-                if (prod == null) continue;
+                if (decoration == null) continue;
 
-                coin += prod.CoinBonus;
-                goods += prod.GoodsBonus;
+                coin += decoration.CoinBonus;
+                goods += decoration.GoodsBonus;
             }
 
             coin += HouseFenceBuilder.Instance.GetCoinBonus(map.mapObject.data.Entity.ID);

@@ -605,28 +605,28 @@ namespace Mimenia.SDK.Items
 
 		public override JsonObject Serialize()
 		{
-			var _tmp = new JsonObject();
+			var json = new JsonObject();
 
 			{
-				var i = new JsonArray();
+				var entries = new JsonArray();
 				foreach (Item item in items)
 				{
 					if (item != null && item.Count != 0)
-						i.Add(item.Serialize());
+						entries.Add(item.Serialize());
 				}
-				_tmp["i"] = i;
+				json["i"] = entries;
 
-				i = new JsonArray(shownItems.Length);
+				entries = new JsonArray(shownItems.Length);
 				for (int k = shownItems.Length - 1; k >= 0; k--)
 				{
-					if (shownItems[k]) i.Add(k);
+					if (shownItems[k]) entries.Add(k);
 				}
-				_tmp["s"] = i;
+				json["s"] = entries;
 
-				_tmp.Add("lv", storageLevel);
+				json.Add("lv", storageLevel);
 			}
 
-			return _tmp;
+			return json;
 		}
 	}
 }
