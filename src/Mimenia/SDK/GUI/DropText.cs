@@ -37,7 +37,7 @@ namespace Mimenia.SDK.GUI
 				dropText.gameObject.SetActive(true);
 				dropText.text = text;
 				anchorGameObject = go;
-				randomOffset = new Vector3(Random.Range(-20f, 20f), Random.Range(-20f, 20f), 0f);
+				randomOffset = new Vector3(Random.Range(-RANDOM_OFFSET, RANDOM_OFFSET), Random.Range(-RANDOM_OFFSET, RANDOM_OFFSET), 0f);
 				if (anchorGameObject.layer == 5)
 				{
 					base.transform.localPosition = randomOffset;
