@@ -80,9 +80,9 @@ namespace Mimenia.SDK.GUI
             dropText.Initialize(string.Format("+{0}", dropCount.ToString()), go);
         }
 
-        private IEnumerator DelayedDrop(int dropCount, GameObject go, Vector3 endPosition, Sprite sprite, IDropTarget targetSlider)
+        private IEnumerator DelayedDrop(int dropCount, GameObject go, Vector3 endPosition, Sprite sprite, IDropTarget dropTarget)
         {
-            Vector3 wordPosition = go.transform.position;
+            Vector3 worldPosition = go.transform.position;
             bool isUIObject = go.layer == 5;
 
             float dropProgress = 0;
@@ -102,12 +102,12 @@ namespace Mimenia.SDK.GUI
                 {
                     // Sources outside the UI are projected to screen space, so icons start where
                     // the object appears on screen.
-                    Vector3 startPosition = isUIObject ? wordPosition : Camera.main.WorldToScreenPoint(wordPosition);
+                    Vector3 startPosition = isUIObject ? worldPosition : Camera.main.WorldToScreenPoint(worldPosition);
 
                     DropResource dr = GetDropFromPool();
                     dr.image.sprite = sprite;
                     dr.image.SetNativeSize();
-                    StartCoroutine(DropAnimation(dr, startPosition, endPosition, targetSlider));
+                    StartCoroutine(DropAnimation(dr, startPosition, endPosition, dropTarget));
                 }
 
                 yield return new WaitForEndOfFrame();

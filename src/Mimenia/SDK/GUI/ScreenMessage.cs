@@ -36,14 +36,14 @@ namespace Mimenia.SDK.GUI
 
 		public void ShowMessage(string message)
 		{
-			var obj = Instantiate(messagePrefab);
-			onScreenMessagesQueue.Enqueue(obj);
+			var messageText = Instantiate(messagePrefab);
+			onScreenMessagesQueue.Enqueue(messageText);
 			
-			obj.transform.parent = messagesContainer;
-			obj.text = message;
-			obj.transform.localScale = Vector3.one;
+			messageText.transform.parent = messagesContainer;
+			messageText.text = message;
+			messageText.transform.localScale = Vector3.one;
 
-			StartCoroutine(DelayMessageFade(obj));
+			StartCoroutine(DelayMessageFade(messageText));
 			if(onScreenMessagesQueue.Count > MAX_MESSAGES)
 			{
 				var firstMsg = onScreenMessagesQueue.Dequeue();
