@@ -114,17 +114,17 @@ public class FileLoader : ISerializable<string>
 	private IEnumerator loader(LoadedFile pFile, Action<bool> loaded = null, float waitTime = 0f)
 	{
 		float loadingTime = 0f;
-		string text = pFile.url;
-		if (string.IsNullOrEmpty(text))
+		string url = pFile.url;
+		if (string.IsNullOrEmpty(url))
 		{
-			text = serverURL + pFile.fileName;
+			url = serverURL + pFile.fileName;
 		}
-		else if (!text.Contains("http"))
+		else if (!url.Contains("http"))
 		{
-			text = serverURL + text;
+			url = serverURL + url;
 		}
-		text = ((!text.Contains("?")) ? (text + "?rand=" + DateTime.Now.Ticks) : (text + "&rand=" + DateTime.Now.Ticks));
-		UnityEngine.WWW www = new UnityEngine.WWW(text);
+		url = ((!url.Contains("?")) ? (url + "?rand=" + DateTime.Now.Ticks) : (url + "&rand=" + DateTime.Now.Ticks));
+		UnityEngine.WWW www = new UnityEngine.WWW(url);
 		yield return www;
 		while (!www.isDone && loadingTime < ServerConfig.LOADING_TIMEOUT && string.IsNullOrEmpty(www.error))
 		{
@@ -159,16 +159,16 @@ public class FileLoader : ISerializable<string>
 
 	public void DelNonActual()
 	{
-		List<LoadedFile> list = new List<LoadedFile>();
+		List<LoadedFile> nonActual = new List<LoadedFile>();
 		foreach (LoadedFile file in files)
 		{
 			if (!file.fileActual)
 			{
 				file.Clear();
-				list.Add(file);
+				nonActual.Add(file);
 			}
 		}
-		foreach (LoadedFile item in list)
+		foreach (LoadedFile item in nonActual)
 		{
 			files.Remove(item);
 			changed = true;

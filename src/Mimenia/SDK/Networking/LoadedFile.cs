@@ -288,8 +288,8 @@ public class LoadedFile : ISerializable<JsonObject>
 		{
 			check = _data["c"].ToString();
 		}
-		FileParam[] array = (FileParam[])Enum.GetValues(typeof(FileParam));
-		foreach (FileParam fileParam in array)
+		FileParam[] fileParams = (FileParam[])Enum.GetValues(typeof(FileParam));
+		foreach (FileParam fileParam in fileParams)
 		{
 			string key = "p" + (byte)fileParam;
 			if (_data.ContainsKey(key))

@@ -50,7 +50,7 @@ public class ServerDataTransfer
 
 	public static WWWForm makeRequest(ServerModeName pMode, MessageArgs pParams)
 	{
-		string text = pMode.ToString();
+		string code = pMode.ToString();
 		if (!pParams.ContainsKey(StoreParamName.LEVEL))
 		{
 			pParams.Add(StoreParamName.LEVEL, Player.Current.level.ToString());
@@ -59,18 +59,18 @@ public class ServerDataTransfer
 		{
 			if (pParams.ContainsKey(value))
 			{
-				text += pParams[value];
+				code += pParams[value];
 			}
 		}
-		text = StringUtils.Md5Sum(text, Coroutiner.name + ServerConfig.Sole);
-		WWWForm wWWForm = new WWWForm();
+		code = StringUtils.Md5Sum(code, Coroutiner.name + ServerConfig.Sole);
+		WWWForm form = new WWWForm();
 		foreach (KeyValuePair<StoreParamName, string> pParam in pParams)
 		{
-			wWWForm.AddField(pParam.Key.ToString(), pParam.Value);
+			form.AddField(pParam.Key.ToString(), pParam.Value);
 		}
-		wWWForm.AddField("mode", pMode.ToString());
-		wWWForm.AddField("code", text);
-		return wWWForm;
+		form.AddField("mode", pMode.ToString());
+		form.AddField("code", code);
+		return form;
 	}
 
 	public static string getCachedString(string pUserID, string pKey)
@@ -105,11 +105,11 @@ public class ServerDataTransfer
 
 	public static bool getDataFromPref(string userId, string _key = "data")
 	{
-		zipLoader zipLoader = new zipLoader();
-		zipLoader.loadFromPref(userId, _key);
-		if (zipLoader.doneNorm)
+		zipLoader loader = new zipLoader();
+		loader.loadFromPref(userId, _key);
+		if (loader.doneNorm)
 		{
-			lastLoadedData = zipLoader.loaded;
+			lastLoadedData = loader.loaded;
 			lastUID = userId;
 			return true;
 		}
@@ -129,8 +129,8 @@ public class ServerDataTransfer
 
 	public static void SaveDataOnPref(string userID, Dictionary<string, string> profileData, string _key = "data")
 	{
-		zipLoader zipLoader = new zipLoader();
-		zipLoader.saveToPref(userID, profileData, _key);
+		zipLoader loader = new zipLoader();
+		loader.saveToPref(userID, profileData, _key);
 	}
 
 	public static IEnumerator Drop(string pUserId)
