@@ -26,8 +26,7 @@ public class ServerDataTransfer
 		{
 			if (_coroutiner == null)
 			{
-				GameObject gameObject = new GameObject();
-				_coroutiner = gameObject.AddComponent<Transfers>();
+				_coroutiner = new GameObject().AddComponent<Transfers>();
 				_coroutiner.name = "ServerDataTransfers";
 			}
 			return _coroutiner;
