@@ -98,7 +98,7 @@ namespace Mimenia.SDK.Quests
 				rewards.Add(rew);
 			}
 
-			bool pickAll = ((int)_settings.PickMode & 2) > 0;
+			bool pickAll = (_settings.PickMode & QuestKindPickMode.All) > 0;
 			foreach (var itemRew in quest.rewards)
 			{
 				var item = ItemDatabase.instance[itemRew.itemID];

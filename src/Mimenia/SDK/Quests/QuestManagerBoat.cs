@@ -154,10 +154,10 @@ namespace Mimenia.SDK.Quests
 
             //filling availabe slots without overfill
             while (extraBoxes > 0 && totalBoxes < 9) {
-				int r = UnityEngine.Random.Range(0, 3);
+				int r = UnityEngine.Random.Range(0, differentItems);
 
 				if (state[r] < 3) {
-					ActiveQuests[r * 3 + state[r]] = (ActiveQuests[r * 3]).Clone();
+					ActiveQuests[r * differentItems + state[r]] = (ActiveQuests[r * differentItems]).Clone();
 					state[r]++;
 					extraBoxes--;
 					totalBoxes++;
