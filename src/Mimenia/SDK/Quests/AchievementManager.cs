@@ -149,14 +149,14 @@ public class AchievementManager : PlayerStored
 				bubble.Set(achievementsIcons[level], () => GUIManager.Instance.OpenWindow<UIAchievementInterface>());
 				Bubbles.ShowCustom(achievementBuilding.BubbleNode, new Bubble[] {bubble});
 			}
-			if(!(bool)notificationTweener)
+			if(!notificationTweener)
 				SetupNotificationTweener();
 			notificationTweener.PlayForward();
 		}
 		else
 		{
 			Bubbles.Hide(achievementBuilding.Transform);
-			if ((bool)notificationTweener)
+			if (notificationTweener)
 				notificationTweener.PlayReverse();
 		}
 	}

@@ -157,7 +157,7 @@ namespace Mimenia.SDK.Quests
 			}
 
 			if (quest is PremadeQuest) {
-				completePremades.Add((int)((PremadeQuest)quest).ID);
+				completePremades.Add(quest.ID);
 			}
 
 			int index = ActiveQuests.IndexOf(quest);
@@ -187,7 +187,7 @@ namespace Mimenia.SDK.Quests
 			}
 
 			if (quest is PremadeQuest) {
-				completePremades.Add((int)((PremadeQuest)quest).ID);
+				completePremades.Add(quest.ID);
 			}
 
 			forceReject(quest);
@@ -214,7 +214,7 @@ namespace Mimenia.SDK.Quests
 
 			List<QuestTask> otherTasks = new List<QuestTask>();
 
-			byte count = (byte)Mathf.Min(UnityEngine.Random.Range((int)settings.minElements, settings.maxElements + 1), (int)Player.Current.level - appearLevel + 2);
+			byte count = (byte)Mathf.Min(UnityEngine.Random.Range(settings.minElements, settings.maxElements + 1), Player.Current.level - appearLevel + 2);
 
 			List<int> itemList = new List<int>();
 			itemList.AddRange(genData.taskItemIDs);

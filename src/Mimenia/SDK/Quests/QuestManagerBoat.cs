@@ -282,7 +282,7 @@ namespace Mimenia.SDK.Quests
 
 			List<QuestTask> otherTasks = new List<QuestTask>();
 
-			byte count = (byte)UnityEngine.Random.Range((int)settings.minElements, settings.maxElements + 1);
+			byte count = (byte)UnityEngine.Random.Range(settings.minElements, settings.maxElements + 1);
 
 			List<int> itemList = new List<int>();
 

@@ -43,7 +43,7 @@ namespace Mimenia.SDK.Tools
 				List<object> list = new List<object>();
 
 				System.Collections.IEnumerator enumerator = (obj as System.Collections.IEnumerable).GetEnumerator();
-				while (enumerator.MoveNext()) list.Add((object)enumerator.Current);
+				while (enumerator.MoveNext()) list.Add(enumerator.Current);
 
 				return list;
 			}
