@@ -297,8 +297,7 @@ namespace Mimenia.SDK.Quests
 
     public QuestInfo Clone()
     {
-      QuestInfo self = this.MemberwiseClone() as QuestInfo;
-      return self;
+      return this.MemberwiseClone() as QuestInfo;
     }
   }
 
