@@ -56,7 +56,7 @@ namespace Mimenia.SDK.BannerRouter {
             SetEvent(RouterEvent.NONE);
         }
 
-        void prepareFiled(string[] columns, string[] data) {
+        void prepareFile(string[] columns, string[] data) {
 
             string name = string.Empty, checksum = string.Empty, link = string.Empty,
                 art = string.Empty, perc = string.Empty;
@@ -153,7 +153,7 @@ namespace Mimenia.SDK.BannerRouter {
                     if (columns == null) {
                         columns = data;
                     } else {
-                        prepareFiled(columns, data);
+                        prepareFile(columns, data);
                     }                    
                 }
             files.DelNonActual();

@@ -134,10 +134,10 @@ public class AchievementManager : PlayerStored
 
 		for (int i = 0; i < achivements.Count; i++)
 		{
-			var ar = achivements[i];
-			if (ar.rewardDone) continue;
-			if (!ar.done) continue;
-			level = Mathf.Max(level, ar.level);
+			var achievement = achivements[i];
+			if (achievement.rewardDone) continue;
+			if (!achievement.done) continue;
+			level = Mathf.Max(level, achievement.level);
 		}
 
 		if (level > -1)

@@ -727,15 +727,15 @@ namespace Mimenia.SDK.Quests
       List<QuestTask> tasks = new List<QuestTask>();
       byte count = (byte)UnityEngine.Random.Range(cat.minElements, cat.maxElements + 1);
 
-      List<int> taskTypes = new List<int>(genData.taskItemIDs);
-      for (int i = 0; i < count && taskTypes.Count > 0; i++)
+      List<int> itemIDs = new List<int>(genData.taskItemIDs);
+      for (int i = 0; i < count && itemIDs.Count > 0; i++)
       {
-        int randID = UnityEngine.Random.Range(0, taskTypes.Count);
+        int randID = UnityEngine.Random.Range(0, itemIDs.Count);
         var questTask = new QuestTask
         {
-          itemID = taskTypes[randID]
+          itemID = itemIDs[randID]
         };
-        taskTypes.RemoveAt(randID);
+        itemIDs.RemoveAt(randID);
         questTask.type = cat.taskType;
         tasks.Add(questTask);
       }

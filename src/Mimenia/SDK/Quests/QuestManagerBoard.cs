@@ -48,7 +48,7 @@ namespace Mimenia.SDK.Quests
 
 		//eo SerializedObject
 
-		public int GetTastRegenTime {
+		public int GetTaskRegenTime {
 			get {
 				return taskRegenTime;
 			}
