@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
@@ -7,8 +8,6 @@ using Tapjoy = TapjoyUnity.Tapjoy;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.BannerRouter;
 using Mimenia.SDK.Entities;
-using Mimenia.SDK.GUI;
-using Mimenia.SDK.GUI.Window;
 using Mimenia.SDK.Tools;
 using Mimenia.SDK.Tutorial;
 
@@ -16,197 +15,204 @@ using Object = UnityEngine.Object;
 
 namespace Mimenia.SDK.Plugins
 {
-	public class PushNotifications : UnityEngine.MonoBehaviour
+	public class TapjoyMimenia : MonoBehaviour
 	{
-		public const string GameName = "Cartoon City";
-		public static PushNotifications instance = null;
-		public static int nextSec;
+		[NonSerialized]
+		public bool isConnected = false;
 
-		private uint keylessCounter = 0;
-		private int minNextTime = 4 * 60 * 60;
+		private TutorialStage lastStage;
+		private long lastTimeAdd;
 
-		private readonly Dictionary<string, TimeState> states = new Dictionary<string, TimeState>();
-
-		public class TimeState
-		{
-			public long TimeTillEvent;
-			public string Message;
-
-			public TimeState(string _message, long _timeTillEvent)
-			{
-				Message = _message;
-				TimeTillEvent = _timeTillEvent;
-			}
-		}
-
-		private void GenPushes()
-		{
-			states.Clear();
-
-			long now = Clocks.time;
-			List<EntityBase> entities = Player.Current.Entities.GetEntities();
-			foreach (EntityBase entity in entities)
-			{
-				ComponentJobQueueData jq = entity.GetData<ComponentJobQueueData>();
-				if (jq == null || !jq.GotJob()) continue;
-				EntityJob job = jq.GetCurrentJob();
-				if (entity is EntityBuilder)
-				{
-					NotificationPush("build", job.endingTime - now, "NOTIF_BUILD", entity.EntityData.name.CapitalLocalize());
-					continue;
-				}
-				EntityCategory category = entity.EntityData.Category;
-				NotificationPush(category.ToString(), job.endingTime - now, "NOTIF_" + category.ToString());
-			}
-
-			for (int i = 1; i < 14; i++)
-				NotificationPush(i * 24 * 60 * 60, "NOTIF_DAY" + i);
-
-			DateTime currDate = DateTime.Now;
-
-			foreach (Trader trader in Trader.Traders)
-			{
-				if (string.IsNullOrEmpty(trader.SaveKey)) continue;
-				if (trader.NextAvailable > currDate)
-					NotificationPush((long)(trader.NextAvailable - currDate).TotalSeconds, "TRADER_ARIVE_" + trader.SaveKey.ToUpper());
-				DateTime dt = new DateTime(currDate.Year, currDate.Month, currDate.Day, 5, 0, 0);
-				if (currDate.Hour > 5)
-					dt = dt.AddDays(1);
-				NotificationPush((long)(dt - currDate).TotalSeconds, "TRADER_UPDATE_" + trader.SaveKey.ToUpper());
-			}
-
-			var notifications = states.Values.ToList();
-			notifications.Sort(CompByTime);
-
-			states.Clear();
-			keylessCounter = 0;
-
-			int pId = 1;
-			TimeState dummyNotif = null;
-			long lastTime = 0;
-
-			foreach (TimeState current in notifications)
-			{
-				if (lastTime == 0 && dummyNotif != null)
-				{
-					if (current.TimeTillEvent - lastTime > minNextTime)
-					{
-						if (SetNotif(dummyNotif, pId))
-						{
-							pId++;
-							lastTime = dummyNotif.TimeTillEvent;
-						}
-					}
-				}
-				if (current.TimeTillEvent - lastTime > minNextTime)
-				{
-					if (SetNotif(current, pId))
-					{
-						pId++;
-						lastTime = current.TimeTillEvent;
-					}
-				}
-				else
-					dummyNotif = current;
-			}
-		}
-
-		private bool NotificationPush(string _key, long _timeTillEvent, string _messageTag, params string[] _tagValues)
-		{
-			TimeState state;
-			if (states.TryGetValue(_key, out state))
-			{
-				if (_timeTillEvent > state.TimeTillEvent)
-				{
-					state.TimeTillEvent = _timeTillEvent;
-					state.Message = Language.Get(_messageTag, _tagValues);
-					return true;
-				}
-			}
-			else
-			{
-				states.Add(_key, new TimeState(Language.Get(_messageTag, _tagValues), _timeTillEvent));
-				return true;
-			}
-			return false;
-		}
-
-		private void NotificationPush(long _timeTillEvent, string _messageTag, params string[] _tagValues)
-		{
-			states.Add((keylessCounter++).ToString(), new TimeState(Language.Get(_messageTag, _tagValues), _timeTillEvent));
-		}
-
-		private bool SetNotif(TimeState _notif, int _pId)
-		{
-			scheduleLocalNotification(_notif.Message, _notif.TimeTillEvent, _pId);
-			return true;
-		}
-
-		public static int CompByTime(TimeState x, TimeState y)
-		{
-			return Math.Sign(x.TimeTillEvent - y.TimeTillEvent);
-		}
-
-		private void Awake()
-		{
-			Player.OnSaved += _player => GenPushes();
-		}
-
-		void OnEnable()
-		{
-			clearLocalNotifications();
-		}
-
+		#region Методы MonoBehaviour
+		/// <summary>
+		/// Автоматическое ненавязчивое подключение при запуске
+		/// </summary>
 		void Start()
 		{
-			instance = this;
-			if (Application.platform != RuntimePlatform.Android) return;
-			clearLocalNotifications();
+			Tapjoy.OnConnectSuccess += HandleConnectSuccess;
+			Tapjoy.OnConnectFailure += HandleConnectFailure;
+
+			Tapjoy.OnViewWillOpen += HandleViewWillOpen;
+			Tapjoy.OnViewDidOpen += HandleViewDidOpen;
+			Tapjoy.OnViewWillClose += HandleViewWillClose;
+			Tapjoy.OnViewDidClose += HandleViewDidClose;
+
+			Tapjoy.OnGetCurrencyBalanceResponse += OnGetCurrencyBalanceResponseHandler;
+			Tapjoy.OnGetCurrencyBalanceResponseFailure += OnGetCurrencyBalanceResponseFailureHandler;
+			Tapjoy.OnEarnedCurrency += OnGetCurrencyEarnedHandler;
+
+			Tapjoy.Connect();
+
+			Player.OnAfterLoaded += OnGameLoaded;
+			Player.OnLevelUp += OnLevelUp;
+			TutorialStage.OnStageBegin += SendTutorialEvent;
 		}
 
-		public void clearLocalNotifications()
+		private void OnLevelUp(Player pPlayer)
 		{
-
+			Tapjoy.SetUserLevel(Player.Current.level);
+			Mimenia.SDK.BannerRouter.BannerRouter.SetEvent(RouterEvent.LevelUp, Player.Current.level.ToString());
 		}
 
-		public void scheduleLocalNotification(string message, long seconds, int ID)
+		private void OnGameLoaded(Player pPlayer, bool firstLoad)
 		{
-			if (Application.platform != RuntimePlatform.Android) return;
-			LocalNotification.SendNotification(ID, seconds, GameName, message, Color.white, true, true, true, string.Empty,
-				LocalNotification.NotificationExecuteMode.ExactAndAllowWhileIdle);
+			if (!firstLoad || !pPlayer.IsCurrent()) return;
+			Tapjoy.SetUserLevel(Player.Current.level);
 		}
-	}
 
-
-	/// <summary>
-	/// Отправлялка событий и покупок для статистики.
-	/// </summary>
-	public static class Statistics
-	{
-		public static void TrackPurchase(Mimenia.SDK.IAP.virtualGood pGood)
+		private void SendTutorialEvent(TutorialStage _tutorialStage)
 		{
-			float price;
-			float.TryParse(pGood.price, out price);
-			Tapjoy.TrackPurchase(pGood.tag, "USD", price, null);
-			Tapjoy.TrackEvent("Monetization", "Purchase", UIBank.statisticTag, pGood.tag, "Level", Player.Current.level);
+			if (lastStage == null)
+				StartCoroutine(TimeoutSendTutorial());
+			lastStage = _tutorialStage;
+		}
+
+		private IEnumerator TimeoutSendTutorial()
+		{
+			yield return new WaitForSeconds(0.1f);
+			if (lastStage != null)
+			{
+				var tut = lastStage.Root as Tutorial.Tutorial;
+				if (tut == null) { lastStage = null; yield break; }
+				string name = lastStage.name.Replace(' ', '_');
+				Statistics.TrackEvent("Tutorial", "Stage_" + tut.SavegameKey, string.Empty, 0);
+			}
+			lastStage = null;
 		}
 
 		/// <summary>
-		/// Отправляет событие в статистику.
+		/// Отписка от событий.
 		/// </summary>
-		/// <param name="pCategory">Категория события.</param>
-		/// <param name="pEvent">Тип события.</param>
-		/// <param name="pEntity">Тип сущности или специальная метка события.</param>
-		/// <param name="pAmount">Количество данных.</param>
-		public static void TrackEvent(string pCategory, string pEvent, string pEntity, int pAmount)
+		void OnDestroy()
 		{
-			if (string.IsNullOrEmpty(pEntity) && pEvent.Contains(":"))
-			{
-				string[] tmp = pEvent.Split(':');
-				pEvent = tmp[0].Trim();
-				pEntity = tmp[1].Trim();
-			}
-			Tapjoy.TrackEvent(pCategory, pEvent, pEntity, string.Empty, "Level", Player.Current.level, "Amount", pAmount);
+			Tapjoy.OnConnectSuccess -= HandleConnectSuccess;
+			Tapjoy.OnConnectFailure -= HandleConnectFailure;
+
+			Tapjoy.OnViewWillOpen -= HandleViewWillOpen;
+			Tapjoy.OnViewDidOpen -= HandleViewDidOpen;
+			Tapjoy.OnViewWillClose -= HandleViewWillClose;
+			Tapjoy.OnViewDidClose -= HandleViewDidClose;
+
+			Tapjoy.OnGetCurrencyBalanceResponse -= OnGetCurrencyBalanceResponseHandler;
+			Tapjoy.OnGetCurrencyBalanceResponseFailure -= OnGetCurrencyBalanceResponseFailureHandler;
+			Tapjoy.OnEarnedCurrency -= OnGetCurrencyEarnedHandler;
+
+			TutorialStage.OnStageBegin -= SendTutorialEvent;
 		}
+		#endregion
+
+		public static void ShowOffer()
+		{
+			Tapjoy.ShowOffers();
+		}
+
+		IEnumerator lateAsk()
+		{
+			yield return new WaitForSeconds(3f);
+			Tapjoy.GetCurrencyBalance();
+		}
+		void addItems(int balance)
+		{
+			if ((Clocks.time - lastTimeAdd) < 5)
+			{
+				StopAllCoroutines();
+				StartCoroutine(lateAsk());
+				return;
+			}
+			lastTimeAdd = Clocks.time;
+			Tapjoy.SpendCurrency(balance);
+
+			// Берем здание, имеющее интерфейс уведомления о полученных предметах
+			var bank = Player.Current.Entities.GetEntity("Farm_House");
+
+			Player.Current.Items.AddItem(
+				ItemDatabase.instance.bankCurrencyId,		// идентификатор предмета
+				balance,									// количество предмета
+				bank != null ? bank.ViewGameObject : null,	// родительский объект для уведомления, если находим такой, если он не нужен, то передаем null
+				ProcessMethod.MachineMoney,					// таблица получения/траты проверки можно подключить через аркгумент ProcessMethod
+				DisplayType.Normal							// тип отображения предмета (строка/скриншот иконки)
+			);
+
+		}
+		// эта функция должна реагировать на успешное получение старой и новой валюты прошлого. Сама принимает новую валюту.
+		private void OnGetCurrencyEarnedHandler(string currencyName, int balance)
+		{
+			if (balance <= 0) return;		// Если наших новых средств меньше нуля, то выходим.
+			addItems(balance);
+		}
+		/// <summary>
+		/// Подтягиваем баланс с ТапДжойда вместе с бонусами, например за просмотр видео
+		/// </summary>
+		/// <param name="currencyName"></param>
+		/// <param name="balance"></param>
+		private void OnGetCurrencyBalanceResponseHandler(string currencyName, int balance)
+		{
+			if (balance <= 0) return;		// Если наших новых средств меньше нуля, то выходим.
+			addItems(balance);
+
+
+		}
+
+		/// <summary>
+		/// Ошибка получения баланса
+		/// </summary>
+		/// <param name="errorMessage"></param>
+		void OnGetCurrencyBalanceResponseFailureHandler(string errorMessage)
+		{
+			StartCoroutine(lateConnect());
+		}
+
+		/// <summary>
+		/// Подключение к сервису Tapjoy закончилось успешно.
+		/// </summary>
+		public void HandleConnectSuccess()
+		{
+			Tapjoy.GetCurrencyBalance();
+			isConnected = true;
+		}
+
+		/// <summary>
+		/// Подключение к сервису Tapjoy потерпело неудачу.
+		/// </summary>
+		public void HandleConnectFailure()
+		{
+			StartCoroutine(lateConnect());
+		}
+
+		IEnumerator lateConnect()
+		{
+			yield return new WaitForSeconds(10f);
+			Tapjoy.Connect();
+		}
+
+		/// <summary>
+		/// Вьюха Tapjoy собирается показываться.
+		/// </summary>
+		public void HandleViewWillOpen(int viewType)
+		{
+		}
+
+		/// <summary>
+		/// Вьюха Tapjoy только что показалась.
+		/// </summary>
+		public void HandleViewDidOpen(int viewType)
+		{
+		}
+
+		/// <summary>
+		/// Вьюха Tapjoy собирается скрываться.
+		/// </summary>
+		public void HandleViewWillClose(int viewType)
+		{
+		}
+
+		/// <summary>
+		/// Вьюха Tapjoy только что скрылась.
+		/// </summary>
+		public void HandleViewDidClose(int viewType)
+		{
+			Tapjoy.GetCurrencyBalance();
+		}
+
 	}
 }

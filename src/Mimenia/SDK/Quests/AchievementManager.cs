@@ -134,10 +134,10 @@ public class AchievementManager : PlayerStored
 
 		for (int i = 0; i < achivements.Count; i++)
 		{
-			var ar = achivements[i];
-			if (ar.rewardDone) continue;
-			if (!ar.done) continue;
-			level = Mathf.Max(level, ar.level);
+			var achievement = achivements[i];
+			if (achievement.rewardDone) continue;
+			if (!achievement.done) continue;
+			level = Mathf.Max(level, achievement.level);
 		}
 
 		if (level > -1)
@@ -149,14 +149,14 @@ public class AchievementManager : PlayerStored
 				bubble.Set(achievementsIcons[level], () => GUIManager.Instance.OpenWindow<UIAchievementInterface>());
 				Bubbles.ShowCustom(achievementBuilding.BubbleNode, new Bubble[] {bubble});
 			}
-			if(!(bool)notificationTweener)
+			if(!notificationTweener)
 				SetupNotificationTweener();
 			notificationTweener.PlayForward();
 		}
 		else
 		{
 			Bubbles.Hide(achievementBuilding.Transform);
-			if ((bool)notificationTweener)
+			if (notificationTweener)
 				notificationTweener.PlayReverse();
 		}
 	}
