@@ -31,7 +31,7 @@ public class Players : MonoBehaviour {
 		LoadFriend (pFriend.id, pFriend.name);
 	}
 
-	private static void OnBeforeLoad (Player _player, bool _b) {
+	private static void OnBeforeLoad (Player _player, bool _isFirstLoad) {
 		Player.OnBeforeLoad -= OnBeforeLoad;
 		Unload ();
 	}
