@@ -15,20 +15,20 @@ public class RemoteLogger : MonoBehaviour
 	{
 		StringReader stringReader = new StringReader(instring);
 		StringWriter stringWriter = new StringWriter();
-		int num;
-		while ((num = stringReader.Read()) != -1)
+		int code;
+		while ((code = stringReader.Read()) != -1)
 		{
-			if ((num >= 48 && num <= 57) || (num >= 65 && num <= 90) || (num >= 97 && num <= 122))
+			if ((code >= 48 && code <= 57) || (code >= 65 && code <= 90) || (code >= 97 && code <= 122))
 			{
-				stringWriter.Write((char)num);
+				stringWriter.Write((char)code);
 			}
-			else if (num == 32)
+			else if (code == 32)
 			{
 				stringWriter.Write("+");
 			}
 			else
 			{
-				stringWriter.Write("%{0:x2}", num);
+				stringWriter.Write("%{0:x2}", code);
 			}
 		}
 		return stringWriter.ToString();
@@ -50,9 +50,9 @@ public class RemoteLogger : MonoBehaviour
 		{
 			if (UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable)
 			{
-				string text = UnityEngine.Application.platform + (BundleManager.isAmazon ? " Amazon" : " Google");
-				string text2 = url + "?l=" + UrlEncode(logString) + "&s=" + UrlEncode(stackTrace) + "&t=" + type + "&m=" + UrlEncode(UnityEngine.SystemInfo.deviceModel) + "&p=" + UrlEncode(text) + "&v=\"" + UrlEncode(CurrentBundle.version) + "\"";
-				UnityEngine.WWW www = new UnityEngine.WWW(text2);
+				string platformName = UnityEngine.Application.platform + (BundleManager.isAmazon ? " Amazon" : " Google");
+				string requestUrl = url + "?l=" + UrlEncode(logString) + "&s=" + UrlEncode(stackTrace) + "&t=" + type + "&m=" + UrlEncode(UnityEngine.SystemInfo.deviceModel) + "&p=" + UrlEncode(platformName) + "&v=\"" + UrlEncode(CurrentBundle.version) + "\"";
+				UnityEngine.WWW www = new UnityEngine.WWW(requestUrl);
 				StartCoroutine(WaitForRequest(www));
 			}
 		}
