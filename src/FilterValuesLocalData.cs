@@ -109,15 +109,15 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
       {
         FilterValuesGlobalData.ValueSetting current = enumerator.Current;
         ++index;
-        object objB = current.Default;
-        object _list = this.GetValue<object>(current.Name, objB);
-        if (_list != objB)
+        object defaultValue = current.Default;
+        object value = this.GetValue<object>(current.Name, defaultValue);
+        if (value != defaultValue)
         {
           IList list = this.GetList(current.Type);
           if (list != null)
           {
             this.refs[index] = new FilterValuesLocalData.Reference(current.Type, current.Name, list.Count);
-            list.Add(_list);
+            list.Add(value);
           }
         }
       }
