@@ -11,35 +11,35 @@ public abstract class Filter<TGlobal, TLocal> : FilterBase where TGlobal : Filte
   public static TLocal GetLocals(DatabaseEntry _data)
   {
     ComponentFilterSettings settings = _data.GetSettings<ComponentFilterSettings>();
-    if ((Object) settings == (Object) null)
-      return (TLocal) null;
+    if (settings == null)
+      return null;
     return settings.GetValue<TLocal>();
   }
 
   public static TGlobal GetGlobals(DatabaseEntry _data)
   {
     ComponentFilterSettings settings = _data.GetSettings<ComponentFilterSettings>();
-    if ((Object) settings == (Object) null)
-      return (TGlobal) null;
+    if (settings == null)
+      return null;
     return settings.GetGlobal<TGlobal>();
   }
 
   private TGlobal CreateGlobal()
   {
     if (typeof (TGlobal) == typeof (FilterGlobalData))
-      return (TGlobal) null;
+      return null;
     TGlobal instance = ScriptableObject.CreateInstance<TGlobal>();
     if ((Object) instance == (Object) null)
     {
-      Debug.LogError((object) "Unable to create global filter data");
-      return (TGlobal) null;
+      Debug.LogError("Unable to create global filter data");
+      return null;
     }
-    Debug.Log((object) "New global filter data");
+    Debug.Log("New global filter data");
     instance.name = "FGData_" + typeof (TGlobal).Name;
     instance.hideFlags = HideFlags.HideInHierarchy;
-    EditorTools.AddObjectToAsset((ScriptableObject) instance, (ScriptableObject) this);
+    EditorTools.AddObjectToAsset(instance, this);
     this.globals.Add(instance);
-    instance.Init((FilterBase) this);
+    instance.Init(this);
     return instance;
   }
 
@@ -48,36 +48,36 @@ public abstract class Filter<TGlobal, TLocal> : FilterBase where TGlobal : Filte
     TLocal instance = ScriptableObject.CreateInstance<TLocal>();
     if ((Object) instance == (Object) null)
     {
-      Debug.LogError((object) "Unable to create local filter data");
-      return (TLocal) null;
+      Debug.LogError("Unable to create local filter data");
+      return null;
     }
-    Debug.Log((object) "New local filter data");
+    Debug.Log("New local filter data");
     instance.name = "FLData_" + typeof (TLocal).Name;
     instance.hideFlags = HideFlags.HideInHierarchy;
-    EditorTools.AddObjectToAsset((ScriptableObject) instance, (ScriptableObject) this);
+    EditorTools.AddObjectToAsset(instance, this);
     this.locals.Add(instance);
-    instance.Init((FilterBase) this);
+    instance.Init(this);
     return instance;
   }
 
   private void DestroyGlobal(TGlobal _data)
   {
     this.globals.Remove(_data);
-    UnityEngine.Object.DestroyImmediate((UnityEngine.Object) _data, true);
-    Debug.Log((object) "Destroying global filter data");
+    UnityEngine.Object.DestroyImmediate(_data, true);
+    Debug.Log("Destroying global filter data");
   }
 
   private void DestroyLocal(TLocal _data)
   {
     this.locals.Remove(_data);
-    UnityEngine.Object.DestroyImmediate((UnityEngine.Object) _data, true);
-    Debug.Log((object) "Destroying local filter data");
+    UnityEngine.Object.DestroyImmediate(_data, true);
+    Debug.Log("Destroying local filter data");
   }
 
   public void Destroy()
   {
-    UnityEngine.Object.DestroyImmediate((UnityEngine.Object) this, true);
-    Debug.Log((object) "Destroying filter");
+    UnityEngine.Object.DestroyImmediate(this, true);
+    Debug.Log("Destroying filter");
   }
 
   private void OnDestroy()
@@ -90,7 +90,7 @@ public abstract class Filter<TGlobal, TLocal> : FilterBase where TGlobal : Filte
 
   public override void Destroy(ScriptableObject _object)
   {
-    if ((UnityEngine.Object) _object == (UnityEngine.Object) null)
+    if (_object == null)
       return;
     if (_object is TGlobal)
       this.DestroyGlobal((TGlobal) _object);
@@ -100,8 +100,8 @@ public abstract class Filter<TGlobal, TLocal> : FilterBase where TGlobal : Filte
     }
     else
     {
-      UnityEngine.Object.DestroyImmediate((UnityEngine.Object) _object, true);
-      Debug.LogError((object) "Trying to delete unknown filter data.");
+      UnityEngine.Object.DestroyImmediate(_object, true);
+      Debug.LogError("Trying to delete unknown filter data.");
     }
   }
 }

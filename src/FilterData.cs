@@ -17,6 +17,6 @@ public class FilterData : ScriptableObject
 
   public virtual void Destroy()
   {
-    this.Owner.Destroy((ScriptableObject) this);
+    this.Owner.Destroy(this);
   }
 }

@@ -15,10 +15,10 @@ public class FilterSerializedLocalData<TClass> : FilterLocalData where TClass : 
     {
       if (this.value == null)
       {
-        if (this.Globals == (FilterGlobalData) null)
-          return (object) null;
+        if (this.Globals == null)
+          return null;
         string fieldName = ((FilterSerializedGlobalData) this.Globals).FieldName;
-        this.value = (object) ObjectX.GetFieldValue<object>((object) this.Target, fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
+        this.value = ObjectX.GetFieldValue<object>(this.Target, fieldName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy);
       }
       return this.value;
     }

@@ -38,15 +38,15 @@ public class FilterValuesGlobalData : FilterGlobalData
         switch (this.Type)
         {
           case FilterValuesGlobalData.ValueType.Int:
-            return (object) 0;
+            return 0;
           case FilterValuesGlobalData.ValueType.String:
-            return (object) null;
+            return null;
           case FilterValuesGlobalData.ValueType.Bool:
-            return (object) false;
+            return false;
           case FilterValuesGlobalData.ValueType.Float:
-            return (object) 0.0f;
+            return 0.0f;
           default:
-            return (object) null;
+            return null;
         }
       }
     }
@@ -72,7 +72,7 @@ public class FilterValuesGlobalData : FilterGlobalData
           case FilterValuesGlobalData.ValueType.Object:
             return typeof (UnityEngine.Object);
           default:
-            return (Type) null;
+            return null;
         }
       }
     }

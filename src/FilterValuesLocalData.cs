@@ -34,7 +34,7 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
 
   public void SetValue<T>(string _key, T _value)
   {
-    this.ValuesDict.Replace<string, object>(_key, (object) _value);
+    this.ValuesDict.Replace<string, object>(_key, _value);
   }
 
   public List<object> GetValues()
@@ -69,25 +69,25 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
 
   private IList GetList(FilterValuesGlobalData.ValueType _type)
   {
-    IList list = (IList) null;
+    IList list = null;
     switch (_type)
     {
       case FilterValuesGlobalData.ValueType.Int:
-        list = (IList) this.ints;
+        list = this.ints;
         break;
       case FilterValuesGlobalData.ValueType.String:
-        list = (IList) this.strings;
+        list = this.strings;
         break;
       case FilterValuesGlobalData.ValueType.Item:
       case FilterValuesGlobalData.ValueType.Entity:
       case FilterValuesGlobalData.ValueType.Object:
-        list = (IList) this.objects;
+        list = this.objects;
         break;
       case FilterValuesGlobalData.ValueType.Bool:
-        list = (IList) this.bools;
+        list = this.bools;
         break;
       case FilterValuesGlobalData.ValueType.Float:
-        list = (IList) this.floats;
+        list = this.floats;
         break;
     }
     return list;
@@ -135,11 +135,11 @@ public class FilterValuesLocalData : FilterLocalData, ISerializationCallbackRece
       if (!string.IsNullOrEmpty(reference.Key))
       {
         IList list = this.GetList(reference.Type);
-        if (list != null && list.Count > (int) reference.Pos)
-          this.ValuesDict.Add(reference.Key, list[(int) reference.Pos]);
+        if (list != null && list.Count > reference.Pos)
+          this.ValuesDict.Add(reference.Key, list[reference.Pos]);
       }
     }
-    this.refs = (FilterValuesLocalData.Reference[]) null;
+    this.refs = null;
   }
 
   public void OnBeforeSerialize()
