@@ -10,7 +10,7 @@ using UnityEngine;
 public class Delegates
 {
 	/// <summary>
-	/// Shared queue of actions filled by Make and emptied by Test.
+	/// Shared queue of actions filled by Make and emptied by InvokeActs.
 	/// </summary>
 	private static event Action Acts;
 
@@ -18,7 +18,7 @@ public class Delegates
 	/// Takes the queued actions, clears the queue and then invokes them. Every queued action runs
 	/// once, on the first call from any generated handler.
 	/// </summary>
-	static void Test ()
+	static void InvokeActs ()
 	{
 		Action act = Acts;
 		Acts = null;
@@ -27,7 +27,7 @@ public class Delegates
 
 	/// <summary>
 	/// Queues _action and emits a static method with the event's parameter and return types. The
-	/// method ignores its arguments and only calls Test. The caller must attach the returned
+	/// method ignores its arguments and only calls InvokeActs. The caller must attach the returned
 	/// delegate to the event itself.
 	/// </summary>
 	public static Delegate Make (EventInfo _eventInfo, Action _action)
@@ -40,7 +40,7 @@ public class Delegates
 		                                , false);
 
 		var il = handler.GetILGenerator();
-		il.EmitCall(OpCodes.Call, new Action(Test).Method, null);
+		il.EmitCall(OpCodes.Call, new Action(InvokeActs).Method, null);
 		il.Emit(OpCodes.Ret);
 		var del = handler.CreateDelegate(delegateType);
 		return del;
