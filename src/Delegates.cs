@@ -42,8 +42,7 @@ public class Delegates
 		var il = handler.GetILGenerator();
 		il.EmitCall(OpCodes.Call, new Action(InvokeActs).Method, null);
 		il.Emit(OpCodes.Ret);
-		var del = handler.CreateDelegate(delegateType);
-		return del;
+		return handler.CreateDelegate(delegateType);
 	}
 
 	/// <summary>
