@@ -15,7 +15,7 @@ public class ItemDatabase : Database
     public int maxComponents;
     public string[] Tags = new string[1];
     public List<CategorySettings> categorySettings = new List<CategorySettings>();
-    private List<ItemData> nullResult = new List<ItemData>(0);
+    private List<ItemData> emptyResult = new List<ItemData>(0);
 
     private readonly Dictionary<int, List<ItemData>> tag2Items = new Dictionary<int, List<ItemData>>();
 
@@ -92,7 +92,7 @@ public class ItemDatabase : Database
     public List<ItemData> GetByTag(int _tagMask)
     {
         if (_tagMask <= 0)
-            return nullResult;
+            return emptyResult;
 
         List<ItemData> result;
         if (tag2Items.TryGetValue(_tagMask, out result))
@@ -114,7 +114,7 @@ public class ItemDatabase : Database
     public List<ItemData> GetByTag(string _tag)
     {
         if (_tag == null)
-            return nullResult;
+            return emptyResult;
 
         int bit = 1 << instance.Tags.IndexOf(_tag);
         return GetByTag(bit);
