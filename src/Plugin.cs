@@ -16,12 +16,12 @@ public class Plugin : MonoBehaviour
 
     void Awake()
     {
-        var platformIndex = (int)platforms;
+        var platformMask = (int)platforms;
 
 #if UNITY_ANDROID
-        bool platformFit = (platformIndex & (1 << 0)) > 0;
+        bool platformFit = (platformMask & (1 << 0)) > 0;
 #elif UNITY_IOS
-        bool platformFit = (platformIndex & (1 << 1)) > 0;
+        bool platformFit = (platformMask & (1 << 1)) > 0;
 #else
         bool platformFit = false;
 #endif
