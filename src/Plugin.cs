@@ -19,9 +19,9 @@ public class Plugin : MonoBehaviour
         var platformMask = (int)platforms;
 
 #if UNITY_ANDROID
-        bool platformFit = (platformMask & (1 << 0)) > 0;
+        bool platformFit = (platformMask & (int)PlatformTypes.Android) > 0;
 #elif UNITY_IOS
-        bool platformFit = (platformMask & (1 << 1)) > 0;
+        bool platformFit = (platformMask & (int)PlatformTypes.iOS) > 0;
 #else
         bool platformFit = false;
 #endif
