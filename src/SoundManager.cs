@@ -81,14 +81,14 @@ public class SoundManager : MonoBehaviour
 		if (!Player.Current.Loaded || nextAnimalSound > Clocks.time || soundsOnIdle.Length == 0)
 			return;
 		
-		var sid = soundsOnIdle[Random.Range(0, soundsOnIdle.Length)];
-		var ents = Player.Current.Entities.GetEntities(sid.id);
+		var idleSound = soundsOnIdle[Random.Range(0, soundsOnIdle.Length)];
+		var ents = Player.Current.Entities.GetEntities(idleSound.id);
 		
 		// After a sound plays, the next try waits 7; a type the player owns none of retries after
 		// 1. With Clocks.time at 100, the next attempt is at 107 or 101.
 		if (ents.Count > 0)
 		{
-			AudioController.Play(sid.soundID);
+			AudioController.Play(idleSound.soundID);
 			nextAnimalSound = Clocks.time + 7;
 		}
 		else nextAnimalSound = Clocks.time + 1;
@@ -110,15 +110,15 @@ public class SoundManager : MonoBehaviour
 		// together.
 		if (count > 0)
 		{
-			foreach (var cit in soundsOnGet)
-				if (cit.id == id)
-					AudioController.Play(cit.soundID);
+			foreach (var itemSound in soundsOnGet)
+				if (itemSound.id == id)
+					AudioController.Play(itemSound.soundID);
 		}
 		else if (count < 0)
 		{
-			foreach (var cit in soundsOnSpend)
-				if (cit.id == id)
-					AudioController.Play(cit.soundID);
+			foreach (var itemSound in soundsOnSpend)
+				if (itemSound.id == id)
+					AudioController.Play(itemSound.soundID);
 		}
 	}
 	
