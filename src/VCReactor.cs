@@ -1,7 +1,7 @@
 using UnityEngine;
 
-public abstract class VCReactor<TPack> : MonoBehaviour where TPack : VCPackBase {
-	public TPack[] Packs = new TPack[0];
+public abstract class VCReactor : MonoBehaviour {
+	public GameVersion TargetVersion = GameVersion.Current;
 
 	#region Events
 
@@ -14,19 +14,12 @@ public abstract class VCReactor<TPack> : MonoBehaviour where TPack : VCPackBase 
 	}
 
 	private void CallVersionChanged (Mimenia.SDK.Player _player, GameVersion _gameVersion) {
-		OnVersionChanged ();
-
-		foreach (var _pack in Packs) {
-			if (Mimenia.SDK.Player.VersionCurrent >= _pack.UpdateTo &&
-			    _player.VersionLoaded < _pack.UpdateTo) {
-				ApplyPack (_player, _pack);
-			}
+		if (_gameVersion < TargetVersion && GameVersion.Current >= TargetVersion) {
+			OnVersionChanged (_player);
 		}
 	}
 
-	protected virtual void OnVersionChanged () { }
-
-	protected virtual void ApplyPack (Mimenia.SDK.Player _player, TPack _pack) { }
+	protected virtual void OnVersionChanged (Mimenia.SDK.Player _player) { }
 
 	#endregion
 }
