@@ -21,7 +21,7 @@ public class DBComponentManager : ScriptableObject
             Component = CreateInstance(_componentType);
 
             Component.hideFlags = HideFlags.HideInHierarchy;
-            var comp = (iComponent)(object)Component;
+            var comp = (iComponent)Component;
             Component.name = comp.NameShort();
 
             Component.SetDirtySafe();
@@ -44,7 +44,7 @@ public class DBComponentManager : ScriptableObject
 
         public void Destroy()
         {
-            Debug.Log("Component " + ((iComponent)(object)Component).NameFull() + " destroyed.");
+            Debug.Log("Component " + ((iComponent)Component).NameFull() + " destroyed.");
             UnityEngine.Object.DestroyImmediate(Component, true);
 
         }

@@ -59,7 +59,7 @@ public class EntityPet : EntityRepairable
 
 				if (isRepaired) return false;
 
-				var level = Mathf.Max((int)curArea.Level, RepairInfo.Level);
+				var level = Mathf.Max(curArea.Level, RepairInfo.Level);
 				if (!curArea.Unlocked)
 				{
 					if (curArea.ZoneBorder.enabled)

@@ -154,7 +154,7 @@ public class EntityRepairable : EntityBase, TentGenerator.ITent
 
 				if (isRepaired) return false;
 
-				var level = Mathf.Max((int) curArea.Level, RepairInfo.Level);
+				var level = Mathf.Max(curArea.Level, RepairInfo.Level);
                 if (!curArea.Unlocked)
                 {
                     if (curArea.ZoneBorder.enabled)

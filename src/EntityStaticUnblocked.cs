@@ -17,7 +17,7 @@ public class EntityStaticUnblocked : EntityStatic
             {
                 if ((Player.level < area.Level && !area.Unlocked) || !_b)
                 {
-                    SoaringText.instance.Init((int)area.Level, 1f);
+                    SoaringText.instance.Init(area.Level, 1f);
                     return true;
                 }
 

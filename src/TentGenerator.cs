@@ -198,7 +198,7 @@ public class TentGenerator : MonoBehaviour
 
 		for (int i = rays.Length - 1; i >= 0; i--)
 		{
-			var inst = (GameObject.Instantiate(ShinePart.gameObject) as GameObject).GetComponent<SpriteRenderer>();
+			var inst = GameObject.Instantiate(ShinePart.gameObject).GetComponent<SpriteRenderer>();
 			inst.transform.SetParent(transform, false);
 			inst.transform.localPosition = Vector3.zero;
 			Billboard.ApplyBillboardRotation(inst.transform, GameCamera.instance.camera, false, false);
@@ -384,7 +384,7 @@ public class TentGenerator : MonoBehaviour
 	}
 	Transform MakeInsides()
 	{
-		var insiders = (GameObject.Instantiate(ShadowBox) as GameObject).transform;
+		var insiders = GameObject.Instantiate(ShadowBox).transform;
 		insiders.SetParent(Trans, false);
 		insiders.localPosition = size * 0.5F;
 		insiders.localScale = size - new Vector3(0.1F, 0.25F, 0.1F);

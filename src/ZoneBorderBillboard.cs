@@ -9,7 +9,7 @@ public class ZoneBorderBillboard : ZoneBorderElement
 	public override float Init(Side _side)
 	{
 		Variant val = Variants.GetRandom(null);
-		bool flag = val.RandomizeSide ? Choose(true, false) : (int)((byte)_side) % 2 != 0;
+		bool flag = val.RandomizeSide ? Choose(true, false) : (int)_side % 2 != 0;
 		this.Trans.localScale = Vector3.one;
 		this.Trans.Translate(Vector3.one.RandomXZ(-0.2f, 0.2f));
 		this.Renderer.sprite = val.Sprite;
