@@ -290,11 +290,9 @@ public class EntitiesController : PlayerStored
     /// </summary>
     public List<EntityBase> GetEntities(EntityCategory _category, int _tagMask)
     {
-        List<EntityBase> found = entities.FindAll(_e => _e.EntityData.Category == _category
+        return entities.FindAll(_e => _e.EntityData.Category == _category
             && _e.GetData<ComponentJobQueueData>().Settings.RecipeList.Find(t => (t.Item.Data.TagMask & _tagMask) > 0) != null
         );
-
-        return found;
     }
 
     public List<EntityBase> GetEntities(DatabaseEntry _shopItem)
@@ -387,7 +385,7 @@ public class EntitiesController : PlayerStored
         // Before the show loop begins, non-default entities and category-0 defaults go to the
         // front, so they appear before other defaults. Once the loop is running, inserting at
         // index 0 would shift items under the running index, so new entities are appended.
-        if (noInsert || _entity.IsDefault && (byte) _entity.EntityData.Category != 0)
+        if (noInsert || _entity.IsDefault && _entity.EntityData.Category != EntityCategory.None)
         {
             entitiesToShow.Add(_entity);
         }

@@ -31,8 +31,7 @@ public class EntityCollectableAnimations : MonoBehaviour
 		{
 			return null;
 		}
-		ItemAnimation[] animations = Animations;
-		foreach (ItemAnimation itemAnimation in animations)
+		foreach (ItemAnimation itemAnimation in Animations)
 		{
 			if (itemAnimation.Data == _entityCollectable.ItemRequired && itemAnimation.Prefab != null)
 			{
