@@ -13,8 +13,8 @@ public class Area : MonoBehaviour {
 
 	public static readonly Dictionary<ushort, Area> entity2area = new Dictionary<ushort, Area> (200);
 
-	public static Area GetDefaultArea (ushort _istanceId) {
-		return entity2area.GetOrDefault (_istanceId);
+	public static Area GetDefaultArea (ushort _entityId) {
+		return entity2area.GetOrDefault (_entityId);
 	}
 
 	public enum AreaMode {
@@ -89,8 +89,8 @@ public class Area : MonoBehaviour {
 	#region Methods
 
 	private void Awake () {
-		foreach (var _entity2area in OwnedEntities) {
-			entity2area.Replace (_entity2area, this);
+		foreach (var _entityId in OwnedEntities) {
+			entity2area.Replace (_entityId, this);
 		}
 	}
 

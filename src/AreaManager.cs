@@ -86,9 +86,9 @@ public class AreaManager : MonoBehaviour {
 	private Area selectedArea = null;
 
 	public void Activate (int areaIndex) {
-		bool b = (selectedArea == this[areaIndex]);
+		bool _alreadySelected = (selectedArea == this[areaIndex]);
 
-		if (b) {
+		if (_alreadySelected) {
 			if (OnActivate != null) OnActivate ();
 
 			return;
@@ -123,9 +123,9 @@ public class AreaManager : MonoBehaviour {
 		Transform _t = _instance != null ? _instance.transform : null;
 
 		if (_t != null) {
-			Transform tt = _t.parent;
+			Transform _parent = _t.parent;
 
-			if (tt != null && tt.gameObject != selectedArea.gameObject) {
+			if (_parent != null && _parent.gameObject != selectedArea.gameObject) {
 				Deselect ();
 			}
 		}
@@ -136,11 +136,11 @@ public class AreaManager : MonoBehaviour {
 
 	public static Area FindArea(Vector3 _position)
 	{
-		foreach (var VARIABLE in instance.Areas) {
-			bool b = VARIABLE.IsInside(_position);
+		foreach (var _area in instance.Areas) {
+			bool _inside = _area.IsInside(_position);
 
-			if (b) {
-				return VARIABLE;
+			if (_inside) {
+				return _area;
 			}
 		}
 

@@ -8,13 +8,13 @@ public class ZoneBorderBillboard : ZoneBorderElement
 
 	public override float Init(Side _side)
 	{
-		Variant val = Variants.GetRandom(null);
-		bool flag = val.RandomizeSide ? Choose(true, false) : (int)_side % 2 != 0;
+		Variant variant = Variants.GetRandom(null);
+		bool flip = variant.RandomizeSide ? Choose(true, false) : (int)_side % 2 != 0;
 		this.Trans.localScale = Vector3.one;
 		this.Trans.Translate(Vector3.one.RandomXZ(-0.2f, 0.2f));
-		this.Renderer.sprite = val.Sprite;
-		Billboard.ApplyBillboardRotation(this.transform, Camera.main, flag, false);
-		return UnityEngine.Random.Range(val.SizeMin, val.SizeMax);
+		this.Renderer.sprite = variant.Sprite;
+		Billboard.ApplyBillboardRotation(this.transform, Camera.main, flip, false);
+		return UnityEngine.Random.Range(variant.SizeMin, variant.SizeMax);
 	}
 
 	[Serializable]

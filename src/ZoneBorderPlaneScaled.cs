@@ -10,7 +10,7 @@ public class ZoneBorderPlaneScaled : ZoneBorderPlane
 	{
 		RectTransform rectTransform = (RectTransform)base.transform;
 		rectTransform.position = _min;
-		Vector3 vector = _max - _min;
-		rectTransform.sizeDelta = new Vector2(vector.x, vector.z);
+		Vector3 size = _max - _min;
+		rectTransform.sizeDelta = new Vector2(size.x, size.z);
 	}
 }
