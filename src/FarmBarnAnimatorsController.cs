@@ -43,18 +43,18 @@ public class FarmBarnAnimatorsController : MonoBehaviour
             return;
         }
 
-        View.Entity.OnThisEntityVisibility += EntityOnOnThisEntityVisibility;
+        View.Entity.OnThisEntityVisibility += OnEntityVisibility;
     }
 
-    void EntityOnOnThisEntityVisibility(EntityView entityView, bool create)
+    void OnEntityVisibility(EntityView entityView, bool create)
     {
         if (create)
         {
-            Event();
+            Init();
         }
     }
 
-    void Event()
+    void Init()
     {
         if (Farm == null)
         {
@@ -130,11 +130,11 @@ public class FarmBarnAnimatorsController : MonoBehaviour
 
     bool CheckPos(Vector3 a, Vector3 b, float distance = 1.5f)
     {
-        var seal = distance - 1;
-        if (seal > 0)
+        var innerDistance = distance - 1;
+        if (innerDistance > 0)
         {
             var dist = Vector3.Distance(a, b);
-            return dist <= distance && dist > seal;
+            return dist <= distance && dist > innerDistance;
         }
 
         return Vector3.Distance(a, b) <= distance;
@@ -149,9 +149,9 @@ public class FarmBarnAnimatorsController : MonoBehaviour
     {
         if (currentAnim != null)
         {
-            var cacheMaxSeal = 1;
+            var subState = 1;
             currentAnim.inProcess = true;
-            currentAnim.TryStartAnimation(state, cacheMaxSeal);
+            currentAnim.TryStartAnimation(state, subState);
             yield return new WaitForSeconds(0.4f);
             foreach (var anims in Neighbors(currentAnim))
             {
@@ -159,7 +159,7 @@ public class FarmBarnAnimatorsController : MonoBehaviour
                 {
                     if (anim == currentAnim) continue;
                     anim.inProcess = true;
-                    anim.TryStartAnimation(state, cacheMaxSeal);
+                    anim.TryStartAnimation(state, subState);
                 }
                 yield return new WaitForSeconds(0.4f);
             }
@@ -168,18 +168,18 @@ public class FarmBarnAnimatorsController : MonoBehaviour
 
     public List<List<FarmBarnAnimator>> Neighbors(FarmBarnAnimator currentAnim)
     {
-        var pos = new List<List<FarmBarnAnimator>>();
+        var rings = new List<List<FarmBarnAnimator>>();
 
         var distance1 = Vector3.Distance(currentAnim.myPosition, animators[0].myPosition);
         var distance2 = Vector3.Distance(currentAnim.myPosition, animators[animators.Length - 1].myPosition);
-        float seal = 1;
+        float radius = 1;
         var distance = distance1 > distance2
             ? distance1
             : distance2;
 
-        while (seal <= distance + 2.5f)
+        while (radius <= distance + 2.5f)
         {
-            var arrow = new List<FarmBarnAnimator>();
+            var ring = new List<FarmBarnAnimator>();
             foreach (var a in animators)
             {
 
@@ -188,24 +188,24 @@ public class FarmBarnAnimatorsController : MonoBehaviour
                     continue;
                 }
 
-                if (CheckPos(currentAnim.myPosition, a.myPosition, seal))
+                if (CheckPos(currentAnim.myPosition, a.myPosition, radius))
                 {
-                    arrow.Add(a);
+                    ring.Add(a);
                 }
             }
-            seal++;
-            pos.Add(arrow);
+            radius++;
+            rings.Add(ring);
         }
 
-        return pos;
+        return rings;
     }
 
     IEnumerator StartAnimation(FarmBarmAnimState state)
     {
-        foreach (var anims in animators)
+        foreach (var animator in animators)
         {
             inProcess = true;
-            if (!anims.TryStartAnimation(state, 1))
+            if (!animator.TryStartAnimation(state, 1))
             {
                 yield return null;
                 continue;
@@ -256,11 +256,11 @@ public class FarmBarnAnimatorsController : MonoBehaviour
         {
             return;
         }
-        var animInfo = 3 - (int)(3f * (jobData.GetCurrentJob().endingTime - Clocks.time - 1) / jobData.Settings.RecipeList[0].Time);
+        var growStage = 3 - (int)(3f * (jobData.GetCurrentJob().endingTime - Clocks.time - 1) / jobData.Settings.RecipeList[0].Time);
 
         foreach (var anim in animators)
         {
-            anim.TryStartAnimation(animInfo);
+            anim.TryStartAnimation(growStage);
         }
     }
 
@@ -275,11 +275,11 @@ public class FarmBarnAnimatorsController : MonoBehaviour
         while (Input.GetMouseButton(0))
         {
             var currentPos = GameCamera.instance.ScreenPointToNavCoord(Input.mousePosition);
-            foreach (var anims in animators)
+            foreach (var animator in animators)
             {
-                if (CheckPos(anims.myPosition, currentPos, 0.5f))
+                if (CheckPos(animator.myPosition, currentPos, 0.5f))
                 {
-                    anims.MouseEnter(state == FarmBarmAnimState.grow);
+                    animator.MouseEnter(state == FarmBarmAnimState.grow);
                 }
             }
             yield return null;
@@ -328,24 +328,24 @@ public class FarmBarnAnimatorsController : MonoBehaviour
         {
             return Farm.YardSize.RandomXZ(-0.4f,0.4f);
         }
-        var deep = 0;
+        var attempts = 0;
         var newPos = Vector3.zero;
-        while (deep++ < 5)
+        while (attempts++ < 5)
         {
             var posBound = path.GetRandom().Point;
             newPos = posBound.GetRandomPoint(useScale: true,localScale: View.gameObject.transform);
-            var seal = false;
+            var tooClose = false;
             foreach ( var a in animators )
             {
                 if ( _except == a )
                     continue; 
                 if ((a.transform.localPosition - newPos).sqrMagnitude < 0.8f )
                 {
-                    seal = true;
+                    tooClose = true;
                     break;
                 }
             }
-            if (!seal)
+            if (!tooClose)
             {
                 break;
             }

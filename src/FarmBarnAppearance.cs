@@ -58,23 +58,23 @@ public class FarmBarnAppearance : MonoBehaviour
 
 	protected void CheckAnimDirection(Vector3 targetPosition, Vector3 startPosition)
 	{
-		Vector3 normalized = (targetPosition - startPosition).normalized;
-		float num = Vector3.Dot(rightVector3, normalized);
-		float num2 = Vector3.Dot(forwardVector3, normalized);
-		if (Mathf.Abs(num2) > 0.01f)
+		Vector3 direction = (targetPosition - startPosition).normalized;
+		float alongRight = Vector3.Dot(rightVector3, direction);
+		float alongForward = Vector3.Dot(forwardVector3, direction);
+		if (Mathf.Abs(alongForward) > 0.01f)
 		{
-			if (Mathf.Abs(num2) > Mathf.Abs(num))
+			if (Mathf.Abs(alongForward) > Mathf.Abs(alongRight))
 			{
-				Reverted = num2 < 0f;
+				Reverted = alongForward < 0f;
 			}
 			else
 			{
-				Reverted = num < 0f;
+				Reverted = alongRight < 0f;
 			}
 		}
-		else if (Mathf.Abs(num) > 0.001f)
+		else if (Mathf.Abs(alongRight) > 0.001f)
 		{
-			Reverted = num < 0f;
+			Reverted = alongRight < 0f;
 		}
 	}
 
