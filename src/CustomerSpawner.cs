@@ -76,14 +76,14 @@ public class CustomerSpawner : MonoBehaviour
 
         foreach(var item in Pathes)
         {
-            BoxCollider Start = item.CustomQuestPoint != null && !item.CustomQuestPoint.IsEmtpy()
+            BoxCollider start = item.CustomQuestPoint != null && !item.CustomQuestPoint.IsEmtpy()
                 ? item.CustomQuestPoint.GetFirst()
                 : PlayerBase.GetFirst();
-            BoxCollider End = item.Path.GetFirst();
-            if (Start != null && End != null)
+            BoxCollider end = item.Path.GetFirst();
+            if (start != null && end != null)
             {
                 Gizmos.color = Color.green;
-                Gizmos.DrawLine(Start.GetPoint(), End.GetPoint());
+                Gizmos.DrawLine(start.GetPoint(), end.GetPoint());
             }
 
             item.Path.DrawGizmos();

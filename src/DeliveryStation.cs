@@ -84,10 +84,10 @@ public class DeliveryStation : MonoBehaviour
 
     public void Init()
     {
-        bool trashOpened = Player.Current.Quests.DeliveryRepaired;
-        animator.CrossFade(trashOpened ? "off" : "sloman", 0);
+        bool repaired = Player.Current.Quests.DeliveryRepaired;
+        animator.CrossFade(repaired ? "off" : "sloman", 0);
 
-        if (trashOpened)
+        if (repaired)
         {
             if (Player.Active.IsCurrent())
                 InitCar();
@@ -123,9 +123,9 @@ public class DeliveryStation : MonoBehaviour
 
         GameCamera.OnClick += CarClick_OnClick;
 
-        var garageAppearance = car.GetComponent<TownUnit>();
-        garageAppearance.appearance.Reverted = true;
-        garageAppearance.appearance.PlayAppearance();
+        var carUnit = car.GetComponent<TownUnit>();
+        carUnit.appearance.Reverted = true;
+        carUnit.appearance.PlayAppearance();
 
         if (Player.Current.Quests.ActiveCarQuest != null)
         {
@@ -357,7 +357,7 @@ public class DeliveryStation : MonoBehaviour
             return;
         }
         StopAllCoroutines();
-        StartCoroutine(PlayCarBacEmptyAnimation());
+        StartCoroutine(PlayCarBackEmptyAnimation());
         this.car.OnStop -= OnGetBackEmpty;
     }
 
@@ -380,7 +380,7 @@ public class DeliveryStation : MonoBehaviour
         return Vector3.Distance(car.transform.position, position) < 1f;
     }
 
-    IEnumerator PlayCarBacEmptyAnimation()
+    IEnumerator PlayCarBackEmptyAnimation()
     {
         ChangeAutoState("on_vp");
         yield return new WaitForSeconds(1);

@@ -152,11 +152,11 @@ public class EntityBuilder : EntityBase, TentGenerator.ITent {
             if (ViewObject == null) {
                 return;
             }
-            TentGenerator _cloth = ViewObject.GetComponent<TentGenerator>();
-            if (_cloth == null) {
+            TentGenerator _tent = ViewObject.GetComponent<TentGenerator>();
+            if (_tent == null) {
                 return;
             }
-            _cloth.RibbonVisible = value;
+            _tent.RibbonVisible = value;
         }
     }
 
@@ -320,18 +320,18 @@ public class EntityBuilder : EntityBase, TentGenerator.ITent {
             || Entity.Category == EntityCategory.House
             || Entity.Category == EntityCategory.Administration) {
             if (ViewObject != null) {
-                MapObject _mo = ViewObject.Entity.GetData<ComponentMapObjectData>().mapObject;
-                Map.ApplyNavArea(_mo.BoundingBoxCeiled, _mo, false, false);
+                MapObject _mapObject = ViewObject.Entity.GetData<ComponentMapObjectData>().mapObject;
+                Map.ApplyNavArea(_mapObject.BoundingBoxCeiled, _mapObject, false, false);
                 var _settings = Entity.GetSettings<ComponentMapObjectSettings>();
 
-                Vector3 _path = ViewObjectPosition;
+                Vector3 _entrance = ViewObjectPosition;
                 if (_settings.SpecifyEntrance) {
-                    _path += (_settings.PreEntrancePosition != Vector3.zero)
+                    _entrance += (_settings.PreEntrancePosition != Vector3.zero)
                         ? _settings.PreEntrancePosition
                         : _settings.EntrancePosition;
                 }
                 
-                Map.instance.StartCoroutine(Mimenia.SDK.Road.Path.Instance.BuildPathForHouse(_mo.Nodes, _path));
+                Map.instance.StartCoroutine(Mimenia.SDK.Road.Path.Instance.BuildPathForHouse(_mapObject.Nodes, _entrance));
             }
         }
 

@@ -74,14 +74,14 @@ public class EntityPet : EntityRepairable
 					return true;
 				}
 
-				var comp = ViewObject.GetComponent<IPet>();
+				var pet = ViewObject.GetComponent<IPet>();
 				if (Player.level < level)
 				{
 					SoaringText.instance.Init(level);
 				}
 				else
 				{
-					WindowBase.Open<UITamePets>().Init(comp.Image, comp.Name,
+					WindowBase.Open<UITamePets>().Init(pet.Image, pet.Name,
 						RepairInfo.Components, () => TryRepair(true), null);
 				}
 

@@ -196,10 +196,10 @@ public class EntityRepairable : EntityBase, TentGenerator.ITent
 			return;
 		}
 
-		var comp = ViewObject.GetComponent<EntityModeSwitcher>();
-		if (comp != null)
+		var switcher = ViewObject.GetComponent<EntityModeSwitcher>();
+		if (switcher != null)
 		{
-			comp.Mode = isRepaired ? 1 : 0;
+			switcher.Mode = isRepaired ? 1 : 0;
 		}
 	}
 	

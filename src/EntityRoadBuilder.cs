@@ -38,11 +38,11 @@ public class EntityRoadBuilder : EntityBase
 			}
 		}
 
-		var obj = (EntityData)toCreate;
+		var roadBuilderData = (EntityData)toCreate;
 
 		Vector3 navCoord = GameCamera.instance.ScreenPointToNavCoord();
-		navCoord = Map.SnapToNavGrid (navCoord, obj.GetSettings<ComponentMapObjectSettings>().Size.Ceil());
-		var roadBuilder = (EntityRoadBuilder)Create(obj, navCoord);
+		navCoord = Map.SnapToNavGrid (navCoord, roadBuilderData.GetSettings<ComponentMapObjectSettings>().Size.Ceil());
+		var roadBuilder = (EntityRoadBuilder)Create(roadBuilderData, navCoord);
 
 		roadBuilder.ApplyEntity(_entity);
 

@@ -112,9 +112,9 @@ public class Festival : MonoBehaviour
         Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<FestivalFireworks>().Open();
     }
 
-    private void Entity_OnThisEntityVisibility(EntityView arg1, bool arg2)
+    private void Entity_OnThisEntityVisibility(EntityView view, bool visible)
     {
-        if (arg2)
+        if (visible)
         {
             Init();
         }
@@ -123,13 +123,13 @@ public class Festival : MonoBehaviour
     private void Awake()
     {
         CBQuestManager.OnFestivalRepaired += CBQuestManager_OnFestivalRepaired;
-        var entProp = transform.GetComponent<EntityView>();
-        if (!entProp)
+        var entityView = transform.GetComponent<EntityView>();
+        if (!entityView)
         {
             gameObject.SetActive(false);
             return;
         }
-        _festivalEntityBase = entProp.Entity;
+        _festivalEntityBase = entityView.Entity;
         _festivalEntityBase.OnThisEntityVisibility += Entity_OnThisEntityVisibility;
     }
 

@@ -37,10 +37,10 @@ public static class HouseBubbleCreator
             EntityProducer producer = building as EntityProducer;
             if (producer != null && producer.IsIdle())
             {
-                var receipts = producer.jobs.Settings.RecipeList;
-                if (receipts.Count > 0)
+                var recipes = producer.jobs.Settings.RecipeList;
+                if (recipes.Count > 0)
                 {
-                    var recipe = receipts[0];
+                    var recipe = recipes[0];
                     var item = recipe.Components[0];
 
                     Bubbles.ShowCustom(building.BubbleNode, "reciept", new[] { Bubbles.BItem((int)item.Count, item.Data.icon) });

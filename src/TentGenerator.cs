@@ -76,10 +76,10 @@ public class TentGenerator : MonoBehaviour
 
 	void OnEnable()
 	{
-		var ev = GetComponent<EntityView>();
-		if (ev == null) return;
+		var view = GetComponent<EntityView>();
+		if (view == null) return;
 
-		owner = ev.Entity as ITent;
+		owner = view.Entity as ITent;
 		if (owner == null) return;
 
 		owner.OnConfirm += OnConfirm;
@@ -233,12 +233,12 @@ public class TentGenerator : MonoBehaviour
 		foreach (var part in Parts)
 		{
 			part.SetParent(null);
-			var os = part.gameObject.AddComponent<ObjectParticle>();
-			os.Life = UnityEngine.Random.Range(1.3F, 2);
-			os.AngleSpeed = Vector3.one.RandomXYZ(-270, 270);
+			var particle = part.gameObject.AddComponent<ObjectParticle>();
+			particle.Life = UnityEngine.Random.Range(1.3F, 2);
+			particle.AngleSpeed = Vector3.one.RandomXYZ(-270, 270);
 			var dir = part.position - Trans.position;
-			os.Speed = 4 * dir + Vector3.up * 9;
-			os.Gravity = Vector3.down * 10;
+			particle.Speed = 4 * dir + Vector3.up * 9;
+			particle.Gravity = Vector3.down * 10;
 		}
 		GameCamera.SetCameraShake(3000, true, 0.1f);
 		transform.SetParent(null);
@@ -270,8 +270,8 @@ public class TentGenerator : MonoBehaviour
 		Shine.transform.SetParent(null, false);
 		if (Trans != null)
 			DestroyImmediate(Trans.gameObject);
-		var tmp = new GameObject("holder");
-		Trans = tmp.transform;
+		var holder = new GameObject("holder");
+		Trans = holder.transform;
 
 		Parts = new List<Transform>();
 		Insides = MakeInsides();
@@ -314,15 +314,15 @@ public class TentGenerator : MonoBehaviour
 		Shine.transform.SetParent(Trans, false);
 
 		Trans.localPosition = transform.position + new Vector3(-size.x * 0.5F, 0, -size.z * 0.5F);
-		var bb = new GameObject("BBoard");
-		bb.AddComponent<Billboard>();
-		bb.transform.SetParent(transform, false);
-		bb.transform.localPosition = Vector3.zero;
-		Trans.SetParent(bb.transform, true);
-		bb.transform.localScale = new Vector3(1, 1, 0.35f);
+		var billboard = new GameObject("BBoard");
+		billboard.AddComponent<Billboard>();
+		billboard.transform.SetParent(transform, false);
+		billboard.transform.localPosition = Vector3.zero;
+		Trans.SetParent(billboard.transform, true);
+		billboard.transform.localScale = new Vector3(1, 1, 0.35f);
 		
 		Trans3D = Trans;
-		Trans = bb.transform;
+		Trans = billboard.transform;
 
 		RibbonVisible = false;
 	}

@@ -121,9 +121,9 @@ public class TownUnit : Unit
 
 	public override void Move(BezierPath _path)
 	{
-		var tmp = MoveAroundWithNavigator;
+		var withNavigator = MoveAroundWithNavigator;
 		base.Move(_path);
-		MoveAroundWithNavigator = tmp;
+		MoveAroundWithNavigator = withNavigator;
 	}
 
 	public override void MoveAround(UnitPath _pathData, BoxCollider _firstPoint = null)

@@ -35,10 +35,10 @@ public class YardUnit : Unit
             }
             else
             {
-                var boxCollider = AutomaticWalkTarget.GetComponent<MapObject>();
-                var bc = boxCollider == null
+                var mapObject = AutomaticWalkTarget.GetComponent<MapObject>();
+                var bc = mapObject == null
                     ? AutomaticWalkTarget.GetComponent<BoxCollider>()
-                    : boxCollider.Collider;
+                    : mapObject.Collider;
                 if (bc == null) return;
                 MoveAroundGlobal(bc.GetPoint(), bc.size.xz());
             }
