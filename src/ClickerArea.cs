@@ -51,10 +51,10 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
             }
         }
         
-        int c = objects.Count;
-        if (c >= MaxCount) return;
+        int count = objects.Count;
+        if (count >= MaxCount) return;
         
-        if (_onlyOne || MaxCount - c == 1)
+        if (_onlyOne || MaxCount - count == 1)
         {
             this.Activate(info.GetRandom());
             return;
@@ -77,8 +77,8 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
     
     private void Activate(ParsedInfo _info)
     {
-        int cnt = _info.Group.Group.AvailableCount;
-        if(cnt <= 0 || objects.Count >= MaxCount) return;
+        int available = _info.Group.Group.AvailableCount;
+        if(available <= 0 || objects.Count >= MaxCount) return;
         
         ClickerObject obj = PoolManager.Pools["clickers"].Spawn(_info.Info.Object is ClickerObject ? _info.Info.Object.name : Owner.DefaultObject.name).GetComponent<ClickerObject>();
         
@@ -95,9 +95,9 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
             
             if(iterCount <= 0) break;
             
-            foreach (ClickerObject exists in objects)
+            foreach (ClickerObject existing in objects)
             {
-                if ((exists.transform.position - tr.position).sqrMagnitude > 1) continue;
+                if ((existing.transform.position - tr.position).sqrMagnitude > 1) continue;
                 
                 needIter = true;
                 --iterCount;

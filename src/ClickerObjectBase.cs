@@ -67,13 +67,13 @@ public class ClickerObjectBase : MonoBehaviour
 	protected void PlayPuff()
 	{
 		var pool = PoolManager.Pools["particles"];
-		var itm = pool.Spawn("Puff");
+		var puff = pool.Spawn("Puff");
 		
-		itm.transform.position = transform.position;
-		var particles = itm.GetComponentsInChildren<ParticleSystem>(true);
+		puff.transform.position = transform.position;
+		var particles = puff.GetComponentsInChildren<ParticleSystem>(true);
 		foreach (var particle in particles)
 			particle.Play();
-		pool.Despawn(itm, 4);
+		pool.Despawn(puff, 4);
 	}
 
 	protected virtual void Reset()

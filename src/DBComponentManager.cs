@@ -62,14 +62,14 @@ public class DBComponentManager : ScriptableObject
     /// <returns>Created asset</returns>
     public static DBComponentManager Create(Database _db)
     {
-        DBComponentManager mng = CreateInstance<DBComponentManager>();
+        DBComponentManager manager = CreateInstance<DBComponentManager>();
 
-        mng.name = "components";
-        mng.hideFlags = HideFlags.HideInHierarchy;
+        manager.name = "components";
+        manager.hideFlags = HideFlags.HideInHierarchy;
 
-        EditorTools.AddObjectToAsset(mng, _db);
+        EditorTools.AddObjectToAsset(manager, _db);
 
-        return mng;
+        return manager;
     }
 
     /// <summary>
@@ -148,12 +148,12 @@ public class DBComponentManager : ScriptableObject
 
     public List<iComponent> GetComponents()
     {
-        List<iComponent> outp = new List<iComponent>();
+        List<iComponent> result = new List<iComponent>();
 
         foreach (ComponentLink comp in _components)
-            outp.Add(comp.Component as iComponent);
+            result.Add(comp.Component as iComponent);
 
-        return outp;
+        return result;
     }
 
     /// <summary>

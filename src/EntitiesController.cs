@@ -487,7 +487,7 @@ public class EntitiesController : PlayerStored
 
         _json["max"] = maxId;
 
-        var tmp = new List<ushort>();
+        var temporaryIds = new List<ushort>();
         var entitiesArr = new JsonArray(entities.Count);
         foreach (var entityBase in entities)
         {
@@ -495,7 +495,7 @@ public class EntitiesController : PlayerStored
             // written as free IDs.
             if (entityBase.IsTemporary)
             {
-                tmp.Add(EntityID.GetID(entityBase.ID));
+                temporaryIds.Add(EntityID.GetID(entityBase.ID));
                 continue;
             }
             entityBase.BeforeSerialize();
@@ -532,7 +532,7 @@ public class EntitiesController : PlayerStored
         freeIDs.ForEach(id => entitiesArr.Add(id));
         // Free IDs are written first, then the IDs of temporary entities, so a reload hands those
         // IDs out again.
-        tmp.ForEach(id => entitiesArr.Add(id));
+        temporaryIds.ForEach(id => entitiesArr.Add(id));
 
         _json["fid"] = entitiesArr;
 
@@ -593,14 +593,14 @@ public class EntitiesController : PlayerStored
         var stList = _data.Get<JsonArray>("stlist");
         if (stList != null)
         {
-            foreach (var eData in stList)
+            foreach (var storedId in stList)
             {
                 // A stored ID with no database entry, or a missing one read as -1, is dropped
                 // silently.
-                var eDt = EntityDatabase.instance[eData.Cast(-1)];
-                if (eDt != null)
+                var storedData = EntityDatabase.instance[storedId.Cast(-1)];
+                if (storedData != null)
                 {
-                    entitiesInStorage.Add(eDt);
+                    entitiesInStorage.Add(storedData);
                 }
             }
         }
@@ -727,8 +727,8 @@ public class EntitiesController : PlayerStored
         {
             if (removed.Contains(ownID)) continue;
 
-            var va = GetDefaults(ownID);
-            EntityBase.Create(va.Entity, va.Position, ownID, this);
+            var owned = GetDefaults(ownID);
+            EntityBase.Create(owned.Entity, owned.Position, ownID, this);
         }
     }
 

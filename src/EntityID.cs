@@ -32,9 +32,9 @@ public struct EntityID
     static PackedLayoutPosition_USHORT _IsDefault = new PackedLayoutPosition_USHORT(1, 0);
     static PackedLayoutPosition_USHORT _ID = new PackedLayoutPosition_USHORT(15, 1);
 
-    public static ushort SetID(ushort _value, ushort _type)
+    public static ushort SetID(ushort _value, ushort _id)
     {
-        return _ID.Set(_value, _type);
+        return _ID.Set(_value, _id);
     }
 
     public static ushort SetDefault(ushort _value, bool _isDefault)

@@ -64,10 +64,10 @@ public class FestivalTimer : MonoBehaviour
 
     private void SetProgress(int time)
     {
-        var array = Clocks.SecToArray(time);
-        for (int i = 0; i < array.Length; i++)
+        var values = Clocks.SecToArray(time);
+        for (int i = 0; i < values.Length; i++)
         {
-            digit[i].text = array[i].ToString();
+            digit[i].text = values[i].ToString();
         }
     }
 }

@@ -475,20 +475,20 @@ public class MapObject : MonoBehaviour
         tweener = gameObject.AddComponent<FloatLinearTweener>();
         if (transform.childCount > 0)
         {
-            var srs = gameObject.GetComponentsInChildren<SpriteRenderer>(true);
+            var sprites = gameObject.GetComponentsInChildren<SpriteRenderer>(true);
             Transform t = transform.GetChild(0);
-            Vector3 op = t.localPosition;
-            Vector3 tp = op + Vector3.up;
+            Vector3 startPos = t.localPosition;
+            Vector3 raisedPos = startPos + Vector3.up;
             tweener.Set(1f, 1f, 0.6f, 2.5f, 2.5f, value => {
-                if (srs.First(null) == null) return;
+                if (sprites.First(null) == null) return;
 
-                for (int i = 0; i < srs.Length; i++)
+                for (int i = 0; i < sprites.Length; i++)
                 {
-                    var col = srs[i].color;
+                    var col = sprites[i].color;
                     col.a = value;
-                    srs[i].color = col;
+                    sprites[i].color = col;
                 }
-                t.localPosition = Vector3.Lerp(tp, op, value*value);
+                t.localPosition = Vector3.Lerp(raisedPos, startPos, value*value);
             }, a => {
                 if (!tweener.direction)
                 {

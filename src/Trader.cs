@@ -121,12 +121,12 @@ public class Trader : MonoBehaviour
     /// </summary>
     public int GetWaitTime(IList<Mimenia.SDK.Items.Item> _items)
     {
-        var r = new Mimenia.SDK.Items.Item[_items.Count];
+        var prices = new Mimenia.SDK.Items.Item[_items.Count];
 
         for (int i = _items.Count - 1; i >= 0; i--)
-            r[i] = GetSellPrice(_items[i]);
+            prices[i] = GetSellPrice(_items[i]);
 
-        return GetWaitTimeForReward(r);
+        return GetWaitTimeForReward(prices);
     }
 
     int GetWaitTimeForReward()
@@ -140,14 +140,14 @@ public class Trader : MonoBehaviour
     /// </summary>
     int GetWaitTimeForReward(IList<Mimenia.SDK.Items.Item> _rewards)
     {
-        int i = 0;
+        int total = 0;
 
         foreach (var item in _rewards)
-            i += item.Data.BasicPrice * (int) item.Count;
+            total += item.Data.BasicPrice * (int) item.Count;
 
-        var r = (int) WaitTime.Evaluate(new Expression.Arg("p", i), new Expression.Arg("l", Player.Current.level));
+        var wait = (int) WaitTime.Evaluate(new Expression.Arg("p", total), new Expression.Arg("l", Player.Current.level));
 
-        return Mathf.Max(1, r);
+        return Mathf.Max(1, wait);
     }
 
     public bool IsPendingReward
@@ -344,9 +344,9 @@ public class Trader : MonoBehaviour
 
         foreach (var item in _items)
         {
-            var p = GetSellPrice(item);
+            var price = GetSellPrice(item);
             Player.Current.Items.RemoveItem(item, gameObject, "trader");
-            Reward.Add(p);
+            Reward.Add(price);
         }
 
         SendVehicle();
@@ -398,10 +398,10 @@ public class Trader : MonoBehaviour
     /// </summary>
     public void GenerateItems()
     {
-        bool b = Items.Count == 0;
+        bool wasEmpty = Items.Count == 0;
         Items.Clear();
 
-        if (b)
+        if (wasEmpty)
         {
             foreach (var _item in FirstGenerationItems)
                 AddItem(new ItemFlagged(_item));
@@ -410,26 +410,26 @@ public class Trader : MonoBehaviour
         if (Random.value <= 0.5f)
             AddItem(new ItemFlagged((ItemData) ItemDatabase.instance.getByCategory(ItemCategory.Resource).GetRandom<DatabaseEntry>(), 1));
 
-        var r = new List<Item>(ItemDatabase.instance.entries.Count);
+        var candidates = new List<Item>(ItemDatabase.instance.entries.Count);
 
 
         foreach (ItemData item in ItemDatabase.instance.entries)
         {
-            int c = GetSellCount(item);
-            if (c > 0)
-                r.Add(new Item(item, c));
+            int count = GetSellCount(item);
+            if (count > 0)
+                candidates.Add(new Item(item, count));
         }
 
         while (Items.Count < SellItems)
         {
-            var c = r.GetRandom<Item>();
+            var pick = candidates.GetRandom<Item>();
 
-            if (c == null)
+            if (pick == null)
                 break;
 
-            r.Remove(c);
+            candidates.Remove(pick);
 
-            if (!AddItem(new ItemFlagged(c)))
+            if (!AddItem(new ItemFlagged(pick)))
                 break;
         }
     }
@@ -458,10 +458,10 @@ public class Trader : MonoBehaviour
         if (!_player.IsCurrent() || _player.level < Level)
             return null;
 
-        var r = new JsonObject();
+        var json = new JsonObject();
 
         if (NextAvailable > DateTime.Now)
-            r["t"] = NextAvailable.ToBinary();
+            json["t"] = NextAvailable.ToBinary();
 
         if (_player.IsDateChangedNow)
             GenerateItems();
@@ -473,7 +473,7 @@ public class Trader : MonoBehaviour
             foreach (var i in items)
                 arr.Add(i.Serialize());
 
-            r["g"] = arr;
+            json["g"] = arr;
         }
 
         if (Reward.Count > 0)
@@ -483,10 +483,10 @@ public class Trader : MonoBehaviour
             foreach (var i in Reward)
                 rew.Add(i.Serialize());
 
-            r["r"] = rew;
+            json["r"] = rew;
         }
 
-        return r;
+        return json;
     }
 
     /// <summary>
