@@ -80,9 +80,9 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
         int available = _info.Group.Group.AvailableCount;
         if(available <= 0 || objects.Count >= MaxCount) return;
         
-        ClickerObject obj = PoolManager.Pools["clickers"].Spawn(_info.Info.Object is ClickerObject ? _info.Info.Object.name : Owner.DefaultObject.name).GetComponent<ClickerObject>();
+        ClickerObject clicker = PoolManager.Pools["clickers"].Spawn(_info.Info.Object is ClickerObject ? _info.Info.Object.name : Owner.DefaultObject.name).GetComponent<ClickerObject>();
         
-        Transform tr = obj.transform;
+        Transform tr = clicker.transform;
         BoxCollider boundBox = _info.Group.GetCollider();
         
         tr.SetParent(transform);
@@ -105,10 +105,10 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
             }
         } while (needIter);
         
-        obj.Init(_info.Group.Group, _info.Info, this, boundBox);
+        clicker.Init(_info.Group.Group, _info.Info, this, boundBox);
         
         _info.Group.Group.Usages++;
-        objects.Add(obj);
+        objects.Add(clicker);
     }
 
     public void Deactivate(ClickerObject _obj)

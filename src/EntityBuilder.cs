@@ -63,28 +63,28 @@ public class EntityBuilder : EntityBase, TentGenerator.ITent {
 
         Vector3 position = GameCamera.instance.ScreenPointToNavCoord();
         position = Map.SnapToNavGrid(position, _entity.GetSettings<ComponentMapObjectSettings>().Size.Ceil());
-        EntityBuilder obj = (EntityBuilder) Create(DatabaseEntry, position);
-        obj.ApplyEntity(_entity);
+        EntityBuilder builder = (EntityBuilder) Create(DatabaseEntry, position);
+        builder.ApplyEntity(_entity);
 
-        if (obj.Pack == null)
+        if (builder.Pack == null)
         {
-            Debug.LogError("Object " + obj.EntityData.name + " does not have a shop pack, yet was created!");
+            Debug.LogError("Object " + builder.EntityData.name + " does not have a shop pack, yet was created!");
         }
 
-        EntityView view = obj.ViewObjectCreate(_entity);        
+        EntityView view = builder.ViewObjectCreate(_entity);        
         view.GetComponentInChildren<MapObject>()
             .StartDrag(
-                () => { obj.BuildTimerStart((obj.Pack != null) ? obj.Pack.time : 0, false, takeMoney); },
-                obj.PayDecline
+                () => { builder.BuildTimerStart((builder.Pack != null) ? builder.Pack.time : 0, false, takeMoney); },
+                builder.PayDecline
         );
 
-        if (obj.OnPlaced != null) {
-            obj.OnPlaced();
+        if (builder.OnPlaced != null) {
+            builder.OnPlaced();
         }
         if (OnGlobalPlaced != null) {
-            OnGlobalPlaced(obj);
+            OnGlobalPlaced(builder);
         }
-        return obj;
+        return builder;
     }
 
     /// <summary>
@@ -115,18 +115,18 @@ public class EntityBuilder : EntityBase, TentGenerator.ITent {
             _position = Map.SnapToNavGrid(_position, _entity.GetSettings<ComponentMapObjectSettings>().Size.Ceil());
         }
 
-        EntityBuilder obj = (EntityBuilder) Create(DatabaseEntry, _position);
-        obj.ApplyEntity(_entity);
-        obj.IsSet = true;
-        if (obj.Pack == null)
+        EntityBuilder builder = (EntityBuilder) Create(DatabaseEntry, _position);
+        builder.ApplyEntity(_entity);
+        builder.IsSet = true;
+        if (builder.Pack == null)
         {
             Debug.LogWarning("Building entity that does not have a Shop Pack!");
-            obj.Pack = new EntityBuildData { time = 1, itemType = ItemDatabase.instance.basicCurrency, price = 1 };
+            builder.Pack = new EntityBuildData { time = 1, itemType = ItemDatabase.instance.basicCurrency, price = 1 };
         }
-        obj.ViewObjectCreate(_entity);
-        obj.jobs.AddJob(0);
-        obj.jobs.DoCurrentJob();
-        return obj;
+        builder.ViewObjectCreate(_entity);
+        builder.jobs.AddJob(0);
+        builder.jobs.DoCurrentJob();
+        return builder;
     }
     #endregion
 
@@ -420,11 +420,11 @@ public class EntityBuilder : EntityBase, TentGenerator.ITent {
         }
 
         // create
-        EntityBase obj = EntityBase.Create(entity, ViewObjectPosition, null, Controller);
+        EntityBase built = EntityBase.Create(entity, ViewObjectPosition, null, Controller);
         if (JSONData != null) {
-            obj.Deserialize(JSONData);
+            built.Deserialize(JSONData);
         }
-        obj.ViewObjectCreate();
+        built.ViewObjectCreate();
         // add exp
         if (Pack != null && Pack.expOnBuild > 0 && addExp) {
             Mimenia.SDK.Player.Current.Items.AddItem(ItemDatabase.instance.expId, Pack.expOnBuild, ViewGameObject, ProcessMethod.INSERT, DisplayType.Normal);
@@ -437,7 +437,7 @@ public class EntityBuilder : EntityBase, TentGenerator.ITent {
         }
 
         if (OnGlobalBuilt != null) {
-            OnGlobalBuilt(obj, true);
+            OnGlobalBuilt(built, true);
         }
     }
 

@@ -223,11 +223,11 @@ public class MapObject : MonoBehaviour
 
         while (ActivationQueue.Count > 0)
         {
-            var obj = ActivationQueue[0];
+            var mapObject = ActivationQueue[0];
 
-            if (obj != null)
+            if (mapObject != null)
             {
-                obj.InitColliders();
+                mapObject.InitColliders();
                 if (counter++ >= 3)
                 {
                     counter = 0;
