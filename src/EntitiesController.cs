@@ -290,11 +290,9 @@ public class EntitiesController : PlayerStored
     /// </summary>
     public List<EntityBase> GetEntities(EntityCategory _category, int _tagMask)
     {
-        List<EntityBase> found = entities.FindAll(_e => _e.EntityData.Category == _category
+        return entities.FindAll(_e => _e.EntityData.Category == _category
             && _e.GetData<ComponentJobQueueData>().Settings.RecipeList.Find(t => (t.Item.Data.TagMask & _tagMask) > 0) != null
         );
-
-        return found;
     }
 
     public List<EntityBase> GetEntities(DatabaseEntry _shopItem)
@@ -387,7 +385,7 @@ public class EntitiesController : PlayerStored
         // Before the show loop begins, non-default entities and category-0 defaults go to the
         // front, so they appear before other defaults. Once the loop is running, inserting at
         // index 0 would shift items under the running index, so new entities are appended.
-        if (noInsert || _entity.IsDefault && (byte) _entity.EntityData.Category != 0)
+        if (noInsert || _entity.IsDefault && _entity.EntityData.Category != EntityCategory.None)
         {
             entitiesToShow.Add(_entity);
         }
@@ -489,7 +487,7 @@ public class EntitiesController : PlayerStored
 
         _json["max"] = maxId;
 
-        var tmp = new List<ushort>();
+        var temporaryIds = new List<ushort>();
         var entitiesArr = new JsonArray(entities.Count);
         foreach (var entityBase in entities)
         {
@@ -497,7 +495,7 @@ public class EntitiesController : PlayerStored
             // written as free IDs.
             if (entityBase.IsTemporary)
             {
-                tmp.Add(EntityID.GetID(entityBase.ID));
+                temporaryIds.Add(EntityID.GetID(entityBase.ID));
                 continue;
             }
             entityBase.BeforeSerialize();
@@ -534,7 +532,7 @@ public class EntitiesController : PlayerStored
         freeIDs.ForEach(id => entitiesArr.Add(id));
         // Free IDs are written first, then the IDs of temporary entities, so a reload hands those
         // IDs out again.
-        tmp.ForEach(id => entitiesArr.Add(id));
+        temporaryIds.ForEach(id => entitiesArr.Add(id));
 
         _json["fid"] = entitiesArr;
 
@@ -595,14 +593,14 @@ public class EntitiesController : PlayerStored
         var stList = _data.Get<JsonArray>("stlist");
         if (stList != null)
         {
-            foreach (var eData in stList)
+            foreach (var storedId in stList)
             {
                 // A stored ID with no database entry, or a missing one read as -1, is dropped
                 // silently.
-                var eDt = EntityDatabase.instance[eData.Cast(-1)];
-                if (eDt != null)
+                var storedData = EntityDatabase.instance[storedId.Cast(-1)];
+                if (storedData != null)
                 {
-                    entitiesInStorage.Add(eDt);
+                    entitiesInStorage.Add(storedData);
                 }
             }
         }
@@ -729,8 +727,8 @@ public class EntitiesController : PlayerStored
         {
             if (removed.Contains(ownID)) continue;
 
-            var va = GetDefaults(ownID);
-            EntityBase.Create(va.Entity, va.Position, ownID, this);
+            var owned = GetDefaults(ownID);
+            EntityBase.Create(owned.Entity, owned.Position, ownID, this);
         }
     }
 

@@ -59,7 +59,7 @@ public class EntityPet : EntityRepairable
 
 				if (isRepaired) return false;
 
-				var level = Mathf.Max((int)curArea.Level, RepairInfo.Level);
+				var level = Mathf.Max(curArea.Level, RepairInfo.Level);
 				if (!curArea.Unlocked)
 				{
 					if (curArea.ZoneBorder.enabled)
@@ -74,14 +74,14 @@ public class EntityPet : EntityRepairable
 					return true;
 				}
 
-				var comp = ViewObject.GetComponent<IPet>();
+				var pet = ViewObject.GetComponent<IPet>();
 				if (Player.level < level)
 				{
 					SoaringText.instance.Init(level);
 				}
 				else
 				{
-					WindowBase.Open<UITamePets>().Init(comp.Image, comp.Name,
+					WindowBase.Open<UITamePets>().Init(pet.Image, pet.Name,
 						RepairInfo.Components, () => TryRepair(true), null);
 				}
 

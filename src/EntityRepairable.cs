@@ -154,7 +154,7 @@ public class EntityRepairable : EntityBase, TentGenerator.ITent
 
 				if (isRepaired) return false;
 
-				var level = Mathf.Max((int) curArea.Level, RepairInfo.Level);
+				var level = Mathf.Max(curArea.Level, RepairInfo.Level);
                 if (!curArea.Unlocked)
                 {
                     if (curArea.ZoneBorder.enabled)
@@ -196,10 +196,10 @@ public class EntityRepairable : EntityBase, TentGenerator.ITent
 			return;
 		}
 
-		var comp = ViewObject.GetComponent<EntityModeSwitcher>();
-		if (comp != null)
+		var switcher = ViewObject.GetComponent<EntityModeSwitcher>();
+		if (switcher != null)
 		{
-			comp.Mode = isRepaired ? 1 : 0;
+			switcher.Mode = isRepaired ? 1 : 0;
 		}
 	}
 	
