@@ -15,7 +15,7 @@ public class UIActiveQuest : MonoBehaviour
     {
         instance = this;
         Player.OnAfterLoaded += Player_OnAfterLoaded;
-        Player.OnActiveChanged += PlayerOnOnAfterLoaded;
+        Player.OnActiveChanged += PlayerOnOnActiveChanged;
         GUIManager.OnWindowOpened += GUIManager_OnWindowOpened;
         GUIManager.OnWindowClosed += GUIManager_OnWindowClosed;
         
@@ -37,7 +37,7 @@ public class UIActiveQuest : MonoBehaviour
         questGuiList.gameObject.SetActive(false);
     }
 
-    private void PlayerOnOnAfterLoaded(Player player)
+    private void PlayerOnOnActiveChanged(Player player)
     {
         if (player.IsCurrent())
             GUIManager_OnWindowClosed();
@@ -45,11 +45,11 @@ public class UIActiveQuest : MonoBehaviour
             GUIManager_OnWindowOpened();
     }
 
-    private void Player_OnAfterLoaded(Player arg1, bool arg2)
+    private void Player_OnAfterLoaded(Player player, bool arg2)
     {
-        if (arg1.IsCurrent())
+        if (player.IsCurrent())
         {
-            _newtList.Clear();
+            _newQuests.Clear();
             Reset();
         }
         else
@@ -68,19 +68,19 @@ public class UIActiveQuest : MonoBehaviour
         Reset();
     }
 
-    List<QuestData> _newtList=new List<QuestData>();
+    List<QuestData> _newQuests=new List<QuestData>();
     
-    private void CBQuestManager_OnQuestPending(QuestData obj)
+    private void CBQuestManager_OnQuestPending(QuestData quest)
     {
-        _newtList.AddOnce(obj);
-        Reset(obj.Order);
+        _newQuests.AddOnce(quest);
+        Reset(quest.Order);
     }
 
     private void CbQuestManagerOnOnQuestBegin(QuestActionsOrder questActionsOrder)
     {
         if (Time.timeSinceLevelLoad < 5f)
             return;
-        _newtList.AddOnce(questActionsOrder.OwnerQuest);
+        _newQuests.AddOnce(questActionsOrder.OwnerQuest);
         Reset();
     }
 
@@ -90,10 +90,10 @@ public class UIActiveQuest : MonoBehaviour
     {
         questGuiList.Clear(0);
         List<QuestActionsOrder> orders=new List<QuestActionsOrder>();
-        var lists = Player.Current.Quests.AllQuests;
-        foreach (var list in lists)
+        var questLists = Player.Current.Quests.AllQuests;
+        foreach (var questList in questLists)
         {
-            orders.AddRange(list.GetCurrents());
+            orders.AddRange(questList.GetCurrents());
         }
         int i = 0;
         foreach (var item in orders)
@@ -103,14 +103,14 @@ public class UIActiveQuest : MonoBehaviour
                 continue;
             }
             var isNew = false;
-            if (_newtList != null)
-                isNew = _newtList.Contains(item.OwnerQuest);
+            if (_newQuests != null)
+                isNew = _newQuests.Contains(item.OwnerQuest);
             ((UiActiveQuestButton)questGuiList.getElement(i++, true)).Init(item, isNew);
         }
     }
 
-    public void RemoveFromNew(QuestData order)
+    public void RemoveFromNew(QuestData quest)
     {
-        _newtList.Remove(order);
+        _newQuests.Remove(quest);
     }
 }

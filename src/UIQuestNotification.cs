@@ -24,7 +24,7 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         CBQuestManager.OnQuestPending += CBQuestManager_OnQuestPending;
         GUIManager.OnWindowOpened += GUIManager_OnWindowOpened;
         GUIManager.OnWindowClosed += GUIManager_OnWindowClosed;
-        Player.OnActiveChanged += PlayerOnOnAfterLoaded;
+        Player.OnActiveChanged += PlayerOnOnActiveChanged;
     }
 
     void OnDestroy()
@@ -32,10 +32,10 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         CBQuestManager.OnQuestPending -= CBQuestManager_OnQuestPending;
         GUIManager.OnWindowOpened -= GUIManager_OnWindowOpened;
         GUIManager.OnWindowClosed -= GUIManager_OnWindowClosed;
-        Player.OnActiveChanged -= PlayerOnOnAfterLoaded;
+        Player.OnActiveChanged -= PlayerOnOnActiveChanged;
     }
 
-    private void PlayerOnOnAfterLoaded(Player player)
+    private void PlayerOnOnActiveChanged(Player player)
     {
         if (player.IsCurrent())
             GUIManager_OnWindowClosed();
@@ -55,11 +55,11 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         panel.gameObject.SetActive(false);
     }
 
-    private void CBQuestManager_OnQuestPending(QuestData obj)
+    private void CBQuestManager_OnQuestPending(QuestData pendingQuest)
     {
-        if (obj == null)
+        if (pendingQuest == null)
             return;
-        quest = obj;
+        quest = pendingQuest;
         var prefab = CharacterPrefabs.Instance.GetPrefab(quest.GiverImage);
         if (prefab == null)
             ShowParrot();

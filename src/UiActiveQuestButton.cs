@@ -82,12 +82,12 @@ public class UiActiveQuestButton : GUIItem
     private bool IsComplete()
     {
         var acts = _questActionsOrder.Acts;
-        foreach (var item in acts)
+        foreach (var act in acts)
         {
-            var objs = item.GetObjectives();
-            foreach (var act in objs)
+            var objectives = act.GetObjectives();
+            foreach (var objective in objectives)
             {
-                if(!act.IsComplete)
+                if(!objective.IsComplete)
                     return false;
             }
         }
@@ -95,9 +95,9 @@ public class UiActiveQuestButton : GUIItem
         return true;
     }
 
-    private void CBQuestManager_OnQuestUpdateProgress(QuestActions arg1, QuestLogic arg2)
+    private void CBQuestManager_OnQuestUpdateProgress(QuestActions questActions, QuestLogic arg2)
     {
-        if(_questActionsOrder.Active != arg1)
+        if(_questActionsOrder.Active != questActions)
             return;
         if (IsComplete())
             ShowDone();
