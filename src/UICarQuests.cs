@@ -54,21 +54,21 @@ public class UICarQuests : WindowBase
 
 	public override void OnOpen()
 	{
-		CarQuestItem unreadyQuestItem = null;
+		CarQuestItem readyQuestItem = null;
 		for(int i = 0; i < DeliveryStation.Instance.CarQuests.Count; i++)
 		{
 			var questItem = (CarQuestItem)CarQuestItems.getElement(i);
 			questItem.Refresh(DeliveryStation.Instance.CarQuests[i], i + 1);
 
-		    if ( unreadyQuestItem == null && !questItem.IsDeleted() && questItem.QuestInfo != null && questItem.QuestInfo.IsReady())
+		    if ( readyQuestItem == null && !questItem.IsDeleted() && questItem.QuestInfo != null && questItem.QuestInfo.IsReady())
 		    {
-		        unreadyQuestItem = questItem;
+		        readyQuestItem = questItem;
 		    }
 		}
 
-	    if (unreadyQuestItem != null)
+	    if (readyQuestItem != null)
 	    {
-	        Select(unreadyQuestItem);
+	        Select(readyQuestItem);
 	    }
 	    else
 	    {
