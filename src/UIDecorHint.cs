@@ -37,19 +37,19 @@ public class UIDecorHint : WindowBase {
 
     private void Init(EntityBase _entity)
     {
-        EntityDecoration lookItem = (EntityDecoration)_entity;
+        EntityDecoration decoration = (EntityDecoration)_entity;
 
         float bonusValue;
         Icons bonusImage;
 
-        if (lookItem.CoinBonus > 0)
+        if (decoration.CoinBonus > 0)
         {
-            bonusValue = lookItem.CoinBonus;
+            bonusValue = decoration.CoinBonus;
             bonusImage = Icons.coinIcon;
         }
         else
         {
-            bonusValue = lookItem.GoodsBonus;
+            bonusValue = decoration.GoodsBonus;
             bonusImage = Icons.goodsIcon;
         }
 
@@ -70,14 +70,14 @@ public class UIDecorHint : WindowBase {
 
     public void SetPosition()
     {
-        var position = _myCanvas.transform as RectTransform;
+        var canvasRect = _myCanvas.transform as RectTransform;
 
         Vector2 localPoint;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(position, Input.mousePosition,_myCanvas.worldCamera,out localPoint);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvasRect, Input.mousePosition,_myCanvas.worldCamera,out localPoint);
         localPoint = _myCanvas.transform.TransformPoint(localPoint);
 
-        var boundsX = hintBG.GetComponent<RectTransform>().rect.width;
-        if (Input.mousePosition.x < boundsX + 40f)
+        var hintWidth = hintBG.GetComponent<RectTransform>().rect.width;
+        if (Input.mousePosition.x < hintWidth + 40f)
         {
             hintTransform.pivot = new Vector2(-0.25f, 0.5f);
         }

@@ -42,21 +42,21 @@ public class UIItemHInt : UIDecorHint, IPointerClickHandler
     {
         GUIManager.Instance.CloseAllWindows(false);
         Close(false);
-        var entitys = item.GetProducers(Extensions.ProducerType.Everything);
-        if (entitys.Count > 0)
+        var producers = item.GetProducers(Extensions.ProducerType.Everything);
+        if (producers.Count > 0)
         {
-            var gos = new List<GameObject>();
-            foreach (var entity in entitys)
+            var producerObjects = new List<GameObject>();
+            foreach (var producer in producers)
             {
-                if(entity.Type == Extensions.ProducerType.SpawnZone)
+                if(producer.Type == Extensions.ProducerType.SpawnZone)
                     continue;
-                gos.Add(entity.Object);
+                producerObjects.Add(producer.Object);
             }
         
-            if (gos.Count > 0)
+            if (producerObjects.Count > 0)
             {
-                var nen = GameCamera.instance.FindNearest(gos);
-                GameCamera.instance.ShowObject(nen.transform);
+                var nearest = GameCamera.instance.FindNearest(producerObjects);
+                GameCamera.instance.ShowObject(nearest.transform);
             }
         }
         else
