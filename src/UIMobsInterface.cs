@@ -213,10 +213,10 @@ public class UIMobsInterface : WindowBase
         }
     }
 
-    public void ShowMob(GameObject entityCustomer)
+    public void ShowMob(GameObject mobPrefab)
     {
         mobParent.SetActive(true);
-        ShowMobsPrefab(entityCustomer);
+        ShowMobsPrefab(mobPrefab);
     }
 
     private void ShowItem()
@@ -310,22 +310,22 @@ public class UIMobsInterface : WindowBase
     {
         foreach (var task in tasks)
         {
-            DragItemPrefab ti = taskItems.Attach().GetComponent<DragItemPrefab>();
+            DragItemPrefab taskItem = taskItems.Attach().GetComponent<DragItemPrefab>();
             switch (task.Kind)
             {
                 case QuestTask.QuestType.Produce:
                     break;
                 case QuestTask.QuestType.Procure:
-                    ti.Init((Item)task, _entityCustomer.EntityData.prefab);
+                    taskItem.Init((Item)task, _entityCustomer.EntityData.prefab);
                     break;
                 case QuestTask.QuestType.CompleteXP:
-                    ti.Init(task.itemID, task.itemCount.ToString());
+                    taskItem.Init(task.itemID, task.itemCount.ToString());
                     break;
                 case QuestTask.QuestType.CompleteCoins:
-                    ti.Init(task.itemID, task.itemCount.ToString());
+                    taskItem.Init(task.itemID, task.itemCount.ToString());
                     break;
                 case QuestTask.QuestType.CompleteUniversal:
-                    ti.Init(task.itemID, task.itemCount.ToString());
+                    taskItem.Init(task.itemID, task.itemCount.ToString());
                     break;
             }
         }
@@ -363,8 +363,8 @@ public class UIMobsInterface : WindowBase
         {
             if (reward.visibility != QuestRewardVisibility.Hidden)
             {
-                var ti = rewardItems.getElement(counter).GetComponent<ItemPrefab>();
-                ti.Init(reward.itemID, reward.itemCount.ToString());
+                var rewardItem = rewardItems.getElement(counter).GetComponent<ItemPrefab>();
+                rewardItem.Init(reward.itemID, reward.itemCount.ToString());
                 counter++;
             }
         }

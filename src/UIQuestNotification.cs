@@ -67,7 +67,7 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
             ShowMob(prefab);
     }
 
-    public void ShowMob(GameObject entityCustomer)
+    public void ShowMob(GameObject mobPrefab)
     {
         panel.gameObject.SetActive(true);
         panel.enabled = true;
@@ -76,28 +76,28 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         parrotParent.SetActive(false);
         mobParent.SetActive(true);
         
-        ShowMobsPrefab(entityCustomer);
+        ShowMobsPrefab(mobPrefab);
     }
 
     private List<GameObject> allMobs = new List<GameObject>();
 
     private void HideMobsPrefabs()
     {       
-        foreach (var item in allMobs)
+        foreach (var mob in allMobs)
         {
-            item.SetActive(false);
+            mob.SetActive(false);
         }
     }
     
     private void ShowMobsPrefab(GameObject prefab)
     {
         HideMobsPrefabs();
-        foreach (var item in allMobs)
+        foreach (var mob in allMobs)
         {
-            if (prefab.name.Contains(item.name) || item.name.Contains(prefab.name))
+            if (prefab.name.Contains(mob.name) || mob.name.Contains(prefab.name))
             {
-                item.gameObject.SetActive(true);
-                StartClickerAnim(item);
+                mob.gameObject.SetActive(true);
+                StartClickerAnim(mob);
                 return;
             }
         }
@@ -107,50 +107,50 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
 
     private void SetMobsPrefab(GameObject prefab)
     {
-        var temp = Instantiate(prefab);
+        var mob = Instantiate(prefab);
         
-        temp.name = temp.name.Replace("(Clone)",string.Empty);
+        mob.name = mob.name.Replace("(Clone)",string.Empty);
         
-        allMobs.Add(temp);
+        allMobs.Add(mob);
         
-        var mobAppearance = temp.GetComponent<UnitAppearance>();
+        var mobAppearance = mob.GetComponent<UnitAppearance>();
         if (mobAppearance != null)
             mobAppearance.enabled = false;
 
-        var billboard = temp.GetComponent<Billboard>();
+        var billboard = mob.GetComponent<Billboard>();
         if (billboard != null)
             billboard.enabled = false;
 
-        var yardUnit = temp.GetComponent<YardUnit>();
+        var yardUnit = mob.GetComponent<YardUnit>();
         if (yardUnit != null)
             yardUnit.enabled = false;
 
-        var boxCollider = temp.GetComponent<BoxCollider>();
+        var boxCollider = mob.GetComponent<BoxCollider>();
         if (boxCollider != null)
             boxCollider.enabled = false;
 
-        var clicker = temp.GetComponent<ClickerObject>();
+        var clicker = mob.GetComponent<ClickerObject>();
         if (clicker != null)
             clicker.enabled = false;
-        temp.gameObject.layer = 5;
-        temp.transform.SetParent(mobParent.transform);
+        mob.gameObject.layer = 5;
+        mob.transform.SetParent(mobParent.transform);
 
-       var tempTransf = temp.GetComponentsInChildren<Transform>(true);
-        temp.layer = 5;
-        foreach (var item in tempTransf)
+       var children = mob.GetComponentsInChildren<Transform>(true);
+        mob.layer = 5;
+        foreach (var child in children)
         {
-        item.gameObject.layer = 5;        
+        child.gameObject.layer = 5;        
         }
         
-        temp.SetActive(false);
-        temp.transform.SetParent(mobParent.transform);
-        temp.transform.localPosition = Vector3.zero;
-        temp.transform.localScale = Vector3.one * 100f;
-        temp.transform.rotation = new Quaternion(0, 0, 0, 0);
+        mob.SetActive(false);
+        mob.transform.SetParent(mobParent.transform);
+        mob.transform.localPosition = Vector3.zero;
+        mob.transform.localScale = Vector3.one * 100f;
+        mob.transform.rotation = new Quaternion(0, 0, 0, 0);
 
-        temp.SetActive(true);
-        allMobs.Add(temp);
-        StartClickerAnim(temp);
+        mob.SetActive(true);
+        allMobs.Add(mob);
+        StartClickerAnim(mob);
         
     }
 

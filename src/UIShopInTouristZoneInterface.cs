@@ -138,9 +138,9 @@ public class UIShopInTouristZoneInterface : WindowBase
 
     void HideMobsPrefabs()
     {
-        foreach (GameObject m in allMobs)
+        foreach (GameObject mob in allMobs)
         {
-            m.transform.parent.gameObject.SetActive(false);
+            mob.transform.parent.gameObject.SetActive(false);
         }
     }
 
@@ -148,15 +148,15 @@ public class UIShopInTouristZoneInterface : WindowBase
     {
         HideMobsPrefabs();
 
-        foreach (GameObject m in allMobs)
+        foreach (GameObject mob in allMobs)
         {
             // Cached copies are matched by substring: the prefab name must contain the name of the
             // Animator child.
-            if (prefab.name.Contains(m.name))
+            if (prefab.name.Contains(mob.name))
             {
                 // Есть такой уже
-                m.transform.parent.gameObject.SetActive(true);
-                StartAnim(m.GetComponent<Animator>());
+                mob.transform.parent.gameObject.SetActive(true);
+                StartAnim(mob.GetComponent<Animator>());
                 return;
             }
         }
@@ -167,29 +167,29 @@ public class UIShopInTouristZoneInterface : WindowBase
 
     void SetMobsPrefab(GameObject prefab)
     {
-        GameObject temp = Instantiate(prefab) as GameObject;
-        temp.GetComponent<Billboard>().enabled = false;
-        temp.GetComponent<UnitAppearance>().enabled = false;
+        GameObject mobCopy = Instantiate(prefab) as GameObject;
+        mobCopy.GetComponent<Billboard>().enabled = false;
+        mobCopy.GetComponent<UnitAppearance>().enabled = false;
 
-        SpriteRenderer[] tempRndr = temp.GetComponentsInChildren<SpriteRenderer>();
-        foreach (SpriteRenderer s in tempRndr)
+        SpriteRenderer[] spriteRenderers = mobCopy.GetComponentsInChildren<SpriteRenderer>();
+        foreach (SpriteRenderer spriteRenderer in spriteRenderers)
         {
             // Moves the sprites onto Unity's built-in UI layer (5).
-            s.gameObject.layer = 5;
+            spriteRenderer.gameObject.layer = 5;
         }
 
-        GameObject te = temp.GetComponentInChildren<Animator>().gameObject;
-        allMobs.Add(te);
+        GameObject animatorObject = mobCopy.GetComponentInChildren<Animator>().gameObject;
+        allMobs.Add(animatorObject);
 
-        temp.transform.SetParent(myPrefab.transform);
+        mobCopy.transform.SetParent(myPrefab.transform);
 
-        temp.transform.localPosition = Vector3.zero;
+        mobCopy.transform.localPosition = Vector3.zero;
         // Cancels the Animator child's own scale. For example, a child x-scale of 0.5 gives the
         // copy a scale of 2.
-        temp.transform.localScale = Vector3.one * (1f / te.transform.localScale.x);
-        temp.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+        mobCopy.transform.localScale = Vector3.one * (1f / animatorObject.transform.localScale.x);
+        mobCopy.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
 
-        StartAnim(te.GetComponent<Animator>());
+        StartAnim(animatorObject.GetComponent<Animator>());
     }
 
     void StartAnim(Animator anim)

@@ -171,13 +171,13 @@ public class UITutorialInterface : WindowBase
         return inst.gameObject.activeSelf;
     }
 
-    public void ShowMob(GameObject entityCustomer)
+    public void ShowMob(GameObject mobPrefab)
     {
-        if (entityCustomer == null)
-            entityCustomer = defaultMob;
+        if (mobPrefab == null)
+            mobPrefab = defaultMob;
 
         StopAllCoroutines();
-        ShowMobsPrefab(entityCustomer);
+        ShowMobsPrefab(mobPrefab);
     }
 
     private void HideMobsPrefabs()
@@ -216,10 +216,10 @@ public class UITutorialInterface : WindowBase
         if (appearance != null)
             appearance.enabled = false;
 
-        Billboard billoard = mob.GetComponent<Billboard>();
+        Billboard billboard = mob.GetComponent<Billboard>();
 
-        if (billoard != null)
-            billoard.enabled = false;
+        if (billboard != null)
+            billboard.enabled = false;
 
         YardUnit yardUnit = mob.GetComponent<YardUnit>();
 
@@ -244,9 +244,9 @@ public class UITutorialInterface : WindowBase
 
         mob.layer = 5;
 
-        foreach (Transform ch in children)
+        foreach (Transform child in children)
         {
-            ch.gameObject.layer = 5;
+            child.gameObject.layer = 5;
         }
 
         mob.SetActive(false);
