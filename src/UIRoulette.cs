@@ -17,7 +17,7 @@ public class UIRoulette : WindowBase
 	public Transform roll;
 	[SerializeField]
 	private RectTransform detector;
-	private HingeJoint2D joy;
+	private HingeJoint2D hinge;
     [SerializeField]
     private Button closeButton;
     [SerializeField]
@@ -30,11 +30,11 @@ public class UIRoulette : WindowBase
 	{
 		if (pointImages == null)
 		{
-			float d =  (pointImage.rectTransform.anchoredPosition).magnitude;
+			float radius =  (pointImage.rectTransform.anchoredPosition).magnitude;
 			pointImages = new Image[24];
 			Image added = null;
-			int c = 0;
-			// d, the template's distance from the centre, is the radius. i runs from 32 down to 0
+			int pointIndex = 0;
+			// radius is the template's distance from the centre. i runs from 32 down to 0
 			// skipping multiples of 4, which leaves 24 values to match the array, and each light
 			// sits at i sixteenths of a turn; the template itself is used for the first light.
 			for (int i = 32; i >= 0; i--)
@@ -50,41 +50,41 @@ public class UIRoulette : WindowBase
 
 				added.transform.parent = roll;
 				added.transform.localScale = Vector3.one;
-				added.rectTransform.anchoredPosition = new Vector2(Mathf.Sin(2 * Mathf.PI / 16f * i) * d, 
-				                                               	   Mathf.Cos(2 * Mathf.PI / 16f * i) * d);
-				pointImages[c++] = added;
+				added.rectTransform.anchoredPosition = new Vector2(Mathf.Sin(2 * Mathf.PI / 16f * i) * radius, 
+				                                               	   Mathf.Cos(2 * Mathf.PI / 16f * i) * radius);
+				pointImages[pointIndex++] = added;
 			}
 		}
 	}
 
-	float f;
-	int strt = 0;
+	float colorTimer;
+	int colorShift = 0;
 	void Update()
 	{
-		f -= Time.deltaTime;
-		if (f < 0)
+		colorTimer -= Time.deltaTime;
+		if (colorTimer < 0)
 		{
-			f = 0.25f;
+			colorTimer = 0.25f;
 		}
 		else
 			return;
 
-		strt++;
-		// Every 0.25 s, strt steps through 0 to 3 and wraps, and light i takes colors[(strt+i)%4].
-		// For example, with strt at 1, light 2 shows colors[3], so colors needs at least four
+		colorShift++;
+		// Every 0.25 s, colorShift steps through 0 to 3 and wraps, and light i takes colors[(colorShift+i)%4].
+		// For example, with colorShift at 1, light 2 shows colors[3], so colors needs at least four
 		// entries.
-		if (strt > 3)
-			strt = 0;
+		if (colorShift > 3)
+			colorShift = 0;
 
 		for (int i = 0; i < pointImages.Length; i++)
 		{
-			pointImages[i].color = colors[(strt+i) % 4];
+			pointImages[i].color = colors[(colorShift+i) % 4];
 		}
 	}
 
 	void Awake()
 	{
-		joy = roll.GetComponent<HingeJoint2D> ();
+		hinge = roll.GetComponent<HingeJoint2D> ();
 		ReGenPoints();
 	}
 	
@@ -94,7 +94,7 @@ public class UIRoulette : WindowBase
         closeButton.onClick.AddListener(() => Close());
         rollButton.onClick.AddListener(doRoll);
         rollButton2.onClick.AddListener(doRoll);
-		joy.useMotor = false;
+		hinge.useMotor = false;
 		rolling = false;
 	}
 
@@ -120,11 +120,11 @@ public class UIRoulette : WindowBase
 	IEnumerator roller()
 	{
 		rolling = true;
-		joy.useMotor = true;
+		hinge.useMotor = true;
 		
 		yield return new WaitForSeconds(1);
 
-		joy.useMotor = false;
+		hinge.useMotor = false;
 	}
 
     public static void Show()
