@@ -25,11 +25,11 @@ public class UISaleBuilding : UIMoveBuildingsInStorage
 
     public override void Init(EntityBase entity)
     {
-        bool isRoad = entity.EntityData.Category == EntityCategory.Factory ||
+        bool hasPath = entity.EntityData.Category == EntityCategory.Factory ||
             entity.EntityData.Category == EntityCategory.Farm ||
             entity.EntityData.Category == EntityCategory.House;
 
-        if (isRoad)
+        if (hasPath)
         {
             Mimenia.SDK.Road.Path.Instance.CancelChanges();
         }
