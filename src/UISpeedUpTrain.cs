@@ -50,27 +50,27 @@ public class UISpeedUpTrain : WindowBase
 
         titleText.text = Language.Get(title_locale);
         descriptionText.text = Language.Get(description_locale);
-        var array = Player.Current.Quests.TrainBonus;
+        var trainBonus = Player.Current.Quests.TrainBonus;
 
-        rewardImage.enabled = array.Count > 0;
-        rewardText.enabled = array.Count > 0;
-        if (array.Count > 0)
+        rewardImage.enabled = trainBonus.Count > 0;
+        rewardText.enabled = trainBonus.Count > 0;
+        if (trainBonus.Count > 0)
         {
             rewardImage.sprite = Player.Current.Items.Coins.Data.icon;
-            int summ = 0;
+            int coinsSum = 0;
 
-            foreach (var arrays in array)
+            foreach (var bonusItems in trainBonus)
             {
-                if (arrays != null)
-                    foreach (var item in arrays)
+                if (bonusItems != null)
+                    foreach (var item in bonusItems)
                 {
                     if (item.id == Player.Current.Items.Coins.id)
                     {
-                        summ += (int)item.Count;
+                        coinsSum += (int)item.Count;
                     }
                 }
             }
-            rewardText.text =  string.Format(Language.Get(reward_locale), summ);
+            rewardText.text =  string.Format(Language.Get(reward_locale), coinsSum);
         }
 
         StopAllCoroutines();
