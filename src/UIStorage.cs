@@ -40,45 +40,45 @@ public class UIStorage : WindowBase
       foreach (var cat in Categories)
 	  {
         var subcats = new List<StorageSubCategory>();
-		var allEntetys = new List<EntityData>();
+		var storedEntities = new List<EntityData>();
         foreach (Mimenia.SDK.Entities.EntityCategory entCat in cat.EntityCategory)
         {
-          allEntetys.AddRange(Player.Current.Entities.GetEntitiesInStorage(entCat));
+          storedEntities.AddRange(Player.Current.Entities.GetEntitiesInStorage(entCat));
         }
 
         var subCatEnt = new StorageSubCategory();
-        if (allEntetys.Count > 0)
+        if (storedEntities.Count > 0)
         {
-          EntityData data = allEntetys[0];
+          EntityData data = storedEntities[0];
           subCatEnt.icon = data.icon;
           subCatEnt.items = null;
 		  var listId = new List<int>();
-		  for (var i = allEntetys.Count -1; i >=0 ; i--)
-		    listId.AddOnce(allEntetys[i].id);
+		  for (var i = storedEntities.Count -1; i >=0 ; i--)
+		    listId.AddOnce(storedEntities[i].id);
           subCatEnt.entetys = listId.ToArray();
           subcats.Add(subCatEnt);
         }
       
-        var items = new List<Item>();
+        var categoryItems = new List<Item>();
       
         foreach (ItemCategory itemCat in cat.ItemCategory)
         {
-          List<Item> item = Player.Current.Items.GetItemTypesByCategory(itemCat);
-          if (item != null)
+          List<Item> itemTypes = Player.Current.Items.GetItemTypesByCategory(itemCat);
+          if (itemTypes != null)
           {
-            items.AddRange(item);
+            categoryItems.AddRange(itemTypes);
           }
         }
       
         var subCatItems = new StorageSubCategory();
-        if (items.Count > 0)
+        if (categoryItems.Count > 0)
         {
-          ItemData data = items[0].Data;
+          ItemData data = categoryItems[0].Data;
           subCatItems.icon = data.icon;
-		  subCatItems.items = new int[items.Count];
+		  subCatItems.items = new int[categoryItems.Count];
           subCatItems.entetys = null;
-		  for (var i = items.Count-1; i >= 0 ; i--)
-		    subCatItems.items[i] = items[i].id;
+		  for (var i = categoryItems.Count-1; i >= 0 ; i--)
+		    subCatItems.items[i] = categoryItems[i].id;
 	      subcats.Add(subCatItems);
         }
       
@@ -115,19 +115,19 @@ public class UIStorage : WindowBase
       {
 	    if (currentSubCat.items != null)
 	    {
-		  var array_item = currentSubCat.items;
+		  var itemIds = currentSubCat.items;
 		  
-		  if (array_item != null)
+		  if (itemIds != null)
 		  {
-	        for (int i = 0; i < array_item.Length; i++) {
-		      var itemCnt = Player.Current.Items.ItemCount(array_item[i]);
+	        for (int i = 0; i < itemIds.Length; i++) {
+		      var itemCnt = Player.Current.Items.ItemCount(itemIds[i]);
 	          if (itemCnt > 0)
 	          {
-		        ShopItem si = items.getElement(i, true) as ShopItem;
-	            si.Init(array_item[i], itemCnt);
-	            si.ItemActive = (i <5);
-	          	si.name = "Storage: " + i;
-		  		allItems.AddOnce(si);
+		        ShopItem shopItem = items.getElement(i, true) as ShopItem;
+	            shopItem.Init(itemIds[i], itemCnt);
+	            shopItem.ItemActive = (i <5);
+	          	shopItem.name = "Storage: " + i;
+		  		allItems.AddOnce(shopItem);
 	          }
 		  	  yield return null;
 		  	}
@@ -142,11 +142,11 @@ public class UIStorage : WindowBase
 	      {
 	        for (var i=0; i < listId.Count; i++)
 	        {
-	          ShopItem si = items.getElement(i, true) as ShopItem;
-	          si.Init(listId[i]);
-	          si.ItemActive = (i <5);
-	          si.name = "Storage: " + i;
-	          allItems.AddOnce(si);
+	          ShopItem shopItem = items.getElement(i, true) as ShopItem;
+	          shopItem.Init(listId[i]);
+	          shopItem.ItemActive = (i <5);
+	          shopItem.name = "Storage: " + i;
+	          allItems.AddOnce(shopItem);
 			  yield return null;
 	        }
 	      }
@@ -157,15 +157,15 @@ public class UIStorage : WindowBase
 
     void FillTabs(int pTabNo = 0)
     {
-    	var lenCat = Categories.Length;
-		var cnt    = 0;
+    	var categoriesLeft = Categories.Length;
+		var tabIndex = 0;
 		int tabIcon;
         if (loadTabs)
         {
-          for (; cnt < Categories.Length; cnt++)
+          for (; tabIndex < Categories.Length; tabIndex++)
           {
-		     var tab = tabs.getElement(cnt, true, true).GetComponent<TabItem>();
-		  	 tab.Reset(cnt == pTabNo);
+		     var tab = tabs.getElement(tabIndex, true, true).GetComponent<TabItem>();
+		  	 tab.Reset(tabIndex == pTabNo);
 
 		  }
 		  return;
@@ -173,23 +173,23 @@ public class UIStorage : WindowBase
 		else
 		foreach (var cat in Categories)
 		{
-		  if (cnt < 2)
+		  if (tabIndex < 2)
 		  {
-		  	tabIcon = cnt;
+		  	tabIcon = tabIndex;
 		  }
 		  else
-		  if (lenCat <= 2)
+		  if (categoriesLeft <= 2)
 		  {
-		  	tabIcon = 5 - lenCat;
+		  	tabIcon = 5 - categoriesLeft;
 		  }
 		  else
 		  {
 		  	tabIcon = 2;
 		  }
 
-		  TabItem tab = tabs.getElement(cnt, true, true).GetComponent<TabItem>();
-		  tab.Init(cat.icon, cat.name, tabImages[tabIcon], cnt == pTabNo, cnt, OnTabClick);
-		  cnt++; lenCat--;
+		  TabItem tab = tabs.getElement(tabIndex, true, true).GetComponent<TabItem>();
+		  tab.Init(cat.icon, cat.name, tabImages[tabIcon], tabIndex == pTabNo, tabIndex, OnTabClick);
+		  tabIndex++; categoriesLeft--;
 		  loadTabs = true;
 		}
     }
