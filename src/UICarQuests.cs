@@ -156,7 +156,7 @@ public class UICarQuests : WindowBase
 	IEnumerator MoveFrame()
 	{
 		float step = AnimationTime;
-		var coef = 15;
+		var stepsBeforeWait = 15;
 		
 		while (Math.Abs(Frame.transform.position.y - SelectedQuest.transform.position.y) > step)
 		{
@@ -173,10 +173,10 @@ public class UICarQuests : WindowBase
 				                                   Frame.transform.position.z);
 			}
 
-			coef--;
-			if (coef == 0)
+			stepsBeforeWait--;
+			if (stepsBeforeWait == 0)
 			{
-				coef = 15;
+				stepsBeforeWait = 15;
 				yield return new WaitForSeconds(AnimationTime);
 			}
 		}

@@ -60,13 +60,13 @@ public class UIGarbageInterface : UIFeedBase
         var counter = -1;
         var positions = _reciept.Count > 1 ? GetPosition(ItemCount.Two) : GetPosition(ItemCount.One);
 
-        foreach (var itemCr in _reciept)
+        foreach (var recipe in _reciept)
         {
             var dragItem = RecieptItems.getElement(++counter, true, true).GetComponent<DragItemPrefab>();
 
             var icon = GetSawingIcon(target);
-            var itemIcon = itemCr.Components.Count > 0 ? itemCr.Components[0].Data.icon : itemCr.Item.Data.icon;
-            var id = itemCr.Components.Count > 0 ? itemCr.Components[0].id : itemCr.Item.id;
+            var itemIcon = recipe.Components.Count > 0 ? recipe.Components[0].Data.icon : recipe.Item.Data.icon;
+            var id = recipe.Components.Count > 0 ? recipe.Components[0].id : recipe.Item.id;
 
             dragItem.InitGarbage(icon ?? itemIcon, target.EntityData.Category, Player.Current.Items.ItemCount(id), true, id);
 

@@ -78,22 +78,22 @@ public class UILevelUpInterface : WindowBase
             j++;
         }
 
-        foreach (ItemData rec in newReceipes)
+        foreach (ItemData recipe in newReceipes)
         {
-            if (rec.Category == ItemCategory.Currency)
+            if (recipe.Category == ItemCategory.Currency)
                 continue;
             else
             {
                 NewItemsPrefab itemPrefab = newItemPanel.getElement(j, true, true).GetComponent<NewItemsPrefab>();
-                itemPrefab.InitItem(rec.id);
+                itemPrefab.InitItem(recipe.id);
                 j++;
             }
         }
 
-        foreach (EntityDatabase.NewsReport.EntityCapacity cap in increasedCapacity)
+        foreach (EntityDatabase.NewsReport.EntityCapacity capacity in increasedCapacity)
         {
             NewItemsPrefab itemPrefab = newItemPanel.getElement(j, true, true).GetComponent<NewItemsPrefab>();
-            itemPrefab.Init(cap.Entity.id, cap.Count);
+            itemPrefab.Init(capacity.Entity.id, capacity.Count);
             j++;
         }
         levelText.text = _currentLevel.ToString();

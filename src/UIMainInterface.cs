@@ -259,9 +259,9 @@ public class UIMainInterface : MonoBehaviour
         );
     }
 
-    void SetPopulation(int i)
+    void SetPopulation(int lost)
     {
-        if (i == 0)
+        if (lost == 0)
             return;
         tweenColor.StartTween(ItemPrefab.BadColor);
     }

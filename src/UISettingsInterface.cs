@@ -54,16 +54,16 @@ public class UISettingsInterface : WindowBase
 
         facebookButton.onClick.AddListener(() =>
         {
-            var st = facebookButton.GetComponent<SpriteToggle>();
+            var facebookToggle = facebookButton.GetComponent<SpriteToggle>();
             if (SocialManager.facebookLoggedIn)
             {
                 SocialManager.FacebookLogout();
-                st.Active = false;
+                facebookToggle.Active = false;
             }
             else
             {
                 SocialManager.FacebookLogin(() => {
-                    st.Active = true;
+                    facebookToggle.Active = true;
                 });
             }
             Close();
@@ -214,8 +214,8 @@ public class UISettingsInterface : WindowBase
 
     public override void OnOpen()
     {
-        var st = facebookButton.GetComponent<SpriteToggle>();
-        st.Active = SocialManager.facebookLoggedIn;
+        var facebookToggle = facebookButton.GetComponent<SpriteToggle>();
+        facebookToggle.Active = SocialManager.facebookLoggedIn;
 
         forumButton.onClick.AddListener(Forums);
         helpButton.onClick.AddListener(Help);
