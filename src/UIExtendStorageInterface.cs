@@ -112,7 +112,7 @@ public class UIExtendStorageInterface : WindowBase
 			var buyItemPrefab = items.getElement(j, true) as BuyItemPrefab;
 			// Each entry's callback reruns LoadItems with open set, which opens the window again
 			// and refreshes it.
-			buyItemPrefab.Init(item as global::Mimenia.SDK.Items.Item, () => LoadItems(true));
+			buyItemPrefab.Init(item, () => LoadItems(true));
 
 			j++;
 		}

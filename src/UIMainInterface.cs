@@ -127,8 +127,6 @@ public class UIMainInterface : MonoBehaviour
 
     public IEnumerator ResetObject(bool setStartPos = false)
     {
-        bool resetChilds = setStartPos;
-
         yield return null;
 
         if (setStartPos)

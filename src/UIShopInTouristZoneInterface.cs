@@ -130,7 +130,7 @@ public class UIShopInTouristZoneInterface : WindowBase
 
         foreach (var task in tasks)
         {
-            var item = taskItems.getElement().GetComponentInChildren<DragItemPrefab>().Init((Item)task, (needs) => { this.needs = needs; Debug.Log(needs.Count); });
+            taskItems.getElement().GetComponentInChildren<DragItemPrefab>().Init((Item)task, (needs) => { this.needs = needs; Debug.Log(needs.Count); });
         }
 
         yield return null;
@@ -167,7 +167,7 @@ public class UIShopInTouristZoneInterface : WindowBase
 
     void SetMobsPrefab(GameObject prefab)
     {
-        GameObject mobCopy = Instantiate(prefab) as GameObject;
+        GameObject mobCopy = Instantiate(prefab);
         mobCopy.GetComponent<Billboard>().enabled = false;
         mobCopy.GetComponent<UnitAppearance>().enabled = false;
 

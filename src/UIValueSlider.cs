@@ -41,7 +41,7 @@ public class UIValueSlider : MonoBehaviour
 	{
 		this.maxValue = maxValue;
 		cCount = newCount;
-		slider.value = (float)cCount / (float)maxValue;
+		slider.value = (float)cCount / maxValue;
 		countText.text =  cCount + "/" + maxValue;
 	}
 
@@ -72,7 +72,7 @@ public class UIValueSlider : MonoBehaviour
 			progress += UPDATE_DELTA_TIME / duration;
 			cCount = (int)Mathf.Lerp (startValue, endValue, progress);
 			cCount = cCount < 0 ? 0 : cCount;
-			slider.value = (float)cCount / (float)maxValue;
+			slider.value = (float)cCount / maxValue;
 			countText.text =  cCount + "/" + maxValue;
 			yield return new WaitForSeconds(UPDATE_DELTA_TIME);
 		}
