@@ -153,15 +153,15 @@ public class UIDailyBonus : WindowBase {
         get {
             // Gives the world x of the previous button; RightBorder below does the same for the
             // next button.
-            UIDailyBonus i = Instance ?? (Instance = GUIManager.Instance.GetWindow<UIDailyBonus>());
-            return i.prevButton.gameObject.transform.position.x;
+            UIDailyBonus window = Instance ?? (Instance = GUIManager.Instance.GetWindow<UIDailyBonus>());
+            return window.prevButton.gameObject.transform.position.x;
         }
     }
 
     public static float RightBorder {
         get {
-            UIDailyBonus i = Instance ?? (Instance = GUIManager.Instance.GetWindow<UIDailyBonus>());
-            return i.nextButton.gameObject.transform.position.x;
+            UIDailyBonus window = Instance ?? (Instance = GUIManager.Instance.GetWindow<UIDailyBonus>());
+            return window.nextButton.gameObject.transform.position.x;
         }
     }
 

@@ -39,10 +39,10 @@ public class UIFriendsInterface : WindowBase {
                 SocialManager.AppRequest();
             else SocialManager.FacebookLogin(null);
         });
-        List<SocialManager.SocialData> data = SocialManager.friends;
+        List<SocialManager.SocialData> friends = SocialManager.friends;
         var count = 0;
         // Cells are taken in order by index, one per friend.
-        foreach (SocialManager.SocialData socialData in data) {
+        foreach (SocialManager.SocialData socialData in friends) {
             var friendIcon = (FriendsIcon)friendsList.getElement(count++, true);
             friendIcon.Init(socialData);
         }
