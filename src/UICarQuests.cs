@@ -54,21 +54,21 @@ public class UICarQuests : WindowBase
 
 	public override void OnOpen()
 	{
-		CarQuestItem unreadyQuestItem = null;
+		CarQuestItem readyQuestItem = null;
 		for(int i = 0; i < DeliveryStation.Instance.CarQuests.Count; i++)
 		{
 			var questItem = (CarQuestItem)CarQuestItems.getElement(i);
 			questItem.Refresh(DeliveryStation.Instance.CarQuests[i], i + 1);
 
-		    if ( unreadyQuestItem == null && !questItem.IsDeleted() && questItem.QuestInfo != null && questItem.QuestInfo.IsReady())
+		    if ( readyQuestItem == null && !questItem.IsDeleted() && questItem.QuestInfo != null && questItem.QuestInfo.IsReady())
 		    {
-		        unreadyQuestItem = questItem;
+		        readyQuestItem = questItem;
 		    }
 		}
 
-	    if (unreadyQuestItem != null)
+	    if (readyQuestItem != null)
 	    {
-	        Select(unreadyQuestItem);
+	        Select(readyQuestItem);
 	    }
 	    else
 	    {
@@ -156,7 +156,7 @@ public class UICarQuests : WindowBase
 	IEnumerator MoveFrame()
 	{
 		float step = AnimationTime;
-		var coef = 15;
+		var stepsBeforeWait = 15;
 		
 		while (Math.Abs(Frame.transform.position.y - SelectedQuest.transform.position.y) > step)
 		{
@@ -173,10 +173,10 @@ public class UICarQuests : WindowBase
 				                                   Frame.transform.position.z);
 			}
 
-			coef--;
-			if (coef == 0)
+			stepsBeforeWait--;
+			if (stepsBeforeWait == 0)
 			{
-				coef = 15;
+				stepsBeforeWait = 15;
 				yield return new WaitForSeconds(AnimationTime);
 			}
 		}

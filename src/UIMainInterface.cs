@@ -127,8 +127,6 @@ public class UIMainInterface : MonoBehaviour
 
     public IEnumerator ResetObject(bool setStartPos = false)
     {
-        bool resetChilds = setStartPos;
-
         yield return null;
 
         if (setStartPos)
@@ -259,9 +257,9 @@ public class UIMainInterface : MonoBehaviour
         );
     }
 
-    void SetPopulation(int i)
+    void SetPopulation(int lost)
     {
-        if (i == 0)
+        if (lost == 0)
             return;
         tweenColor.StartTween(ItemPrefab.BadColor);
     }
