@@ -4,9 +4,9 @@ using UnityEngine;
 
 public class DropContainer : MonoBehaviour {
     public static DropContainer Instance;
-    private RectTransform r;
-    private Camera c;
-    private float time;
+    private RectTransform rect;
+    private Camera uiCamera;
+    private float activeChangedTime;
     private System.Action<Player, bool> onAfterLoaded, onBeforeLoad;
 
     private void OnItemUpdate(int id, int count, GameObject _object, DisplayType _type, bool _isFirst) {
@@ -35,29 +35,29 @@ public class DropContainer : MonoBehaviour {
     }
 
     private void Drop(int id, int count, GameObject _object = null) {
-        Vector3 vector3;
+        Vector3 position;
         if (_object != null) {
-            vector3 = RectTransformUtility.WorldToScreenPoint(c, _object.transform.position);
+            position = RectTransformUtility.WorldToScreenPoint(uiCamera, _object.transform.position);
         } else {
-            vector3 = Input.mousePosition;
+            position = Input.mousePosition;
         }
 
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(r, vector3, c, out vector3);
-        var count2 = Player.Current.Items.ItemCount(id);
-        vector3.x += id == Player.Current.Items.Coins.id ? -1 : id == Player.Current.Items.Experience.id ? 1 : 0;
-        HUD.instance.SetupResourceParticles(id, vector3, count, count2);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, position, uiCamera, out position);
+        var currentCount = Player.Current.Items.ItemCount(id);
+        position.x += id == Player.Current.Items.Coins.id ? -1 : id == Player.Current.Items.Experience.id ? 1 : 0;
+        HUD.instance.SetupResourceParticles(id, position, count, currentCount);
     }
 
     public void Use(int id, int count, GameObject _object) {
-        Vector3 vector;
+        Vector3 position;
         if (_object != null) {
-            vector = RectTransformUtility.WorldToScreenPoint(c, _object.transform.position);
+            position = RectTransformUtility.WorldToScreenPoint(uiCamera, _object.transform.position);
         } else {
-            vector = Input.mousePosition;
+            position = Input.mousePosition;
         }
 
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(r, vector, c, out vector);
-        HUD.instance.SetupResourceParticles(id, vector, -count);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, position, uiCamera, out position);
+        HUD.instance.SetupResourceParticles(id, position, -count);
     }
 
     public void Awake() {
@@ -69,8 +69,8 @@ public class DropContainer : MonoBehaviour {
             Population.OnLimitUP -= PopulationOnOnLimitUp;
             Population.OnValuesDown -= PopulationOnOnValuesDown;
         };
-        r = GetComponent<RectTransform>();
-        c = transform.parent.GetComponentInChildren<Camera>();
+        rect = GetComponent<RectTransform>();
+        uiCamera = transform.parent.GetComponentInChildren<Camera>();
         Player.Current.Items.ItemUpdatedEventEnd += OnItemUpdate;
         Player.OnActiveChanged += PlayerOnOnActiveChanged;
         Instance = this;
@@ -87,11 +87,11 @@ public class DropContainer : MonoBehaviour {
     }
 
     private void PlayerOnOnActiveChanged(Player player) {
-        time = Time.time;
+        activeChangedTime = Time.time;
     }
 
-    private bool Check() {
-        return Time.time - time < 2f;
+    private bool ActiveChangedRecently() {
+        return Time.time - activeChangedTime < 2f;
     }
 
     private void Init() {
@@ -101,29 +101,29 @@ public class DropContainer : MonoBehaviour {
     }
 
     private void PopulationOnOnValuesDown(int i) {
-        if (!Player.Active.IsCurrent() || Check()) {
+        if (!Player.Active.IsCurrent() || ActiveChangedRecently()) {
             return;
         }
 
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(r, Input.mousePosition, c, out var vector);
-        HUD.instance.SetupResourceParticles(vector, i);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, Input.mousePosition, uiCamera, out var position);
+        HUD.instance.SetupResourceParticles(position, i);
     }
 
     private void PopulationOnOnLimitUp(int i) {
-        if (!Player.Active.IsCurrent() || Check()) {
+        if (!Player.Active.IsCurrent() || ActiveChangedRecently()) {
             return;
         }
 
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(r, Input.mousePosition, c, out var vector);
-        HUD.instance.SetupPeopleResourceParticles(vector);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, Input.mousePosition, uiCamera, out var position);
+        HUD.instance.SetupPeopleResourceParticles(position);
     }
 
     private void Population_OnValuesUP(int count) {
-        if (!Player.Active.IsCurrent() || Check()) {
+        if (!Player.Active.IsCurrent() || ActiveChangedRecently()) {
             return;
         }
 
-        RectTransformUtility.ScreenPointToWorldPointInRectangle(r, Input.mousePosition, c, out var vector);
-        HUD.instance.SetupPeopleResourceParticles(vector, count);
+        RectTransformUtility.ScreenPointToWorldPointInRectangle(rect, Input.mousePosition, uiCamera, out var position);
+        HUD.instance.SetupPeopleResourceParticles(position, count);
     }
 }
