@@ -24,8 +24,8 @@ public class FloatingElement : SpawnableUI
 			if (this.Space == UISpace.CanvasSpace)
 			{
 				RectTransform rectTransform = this.Target as RectTransform;
-				Vector3 b = rectTransform.sizeDelta;
-				this.Offset = Vector3.Scale(b, -rectTransform.pivot + Vector2.one * 0.5f) + Vector3.Scale(this.Offset, b) * 0.5f;
+				Vector3 size = rectTransform.sizeDelta;
+				this.Offset = Vector3.Scale(size, -rectTransform.pivot + Vector2.one * 0.5f) + Vector3.Scale(this.Offset, size) * 0.5f;
 			}
 		}
 
@@ -102,7 +102,7 @@ public class FloatingElement : SpawnableUI
 		}
 		set
 		{
-			this.currentTarget = Mathf.Clamp(value, 0f, (float)(this.Targets.Count - 1));
+			this.currentTarget = Mathf.Clamp(value, 0f, this.Targets.Count - 1);
 		}
 	}
 
@@ -110,13 +110,13 @@ public class FloatingElement : SpawnableUI
 	{
 		if (_space == UISpace.CanvasSpace)
 		{
-			Vector2 vector = RectTransformUtility.WorldToScreenPoint(HUD.Camera, _position);
-			RectTransformUtility.ScreenPointToLocalPointInRectangle(_uiTarget, vector, HUD.Camera, out vector);
-			return vector + (Vector2)_offset;
+			Vector2 canvasPoint = RectTransformUtility.WorldToScreenPoint(HUD.Camera, _position);
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(_uiTarget, canvasPoint, HUD.Camera, out canvasPoint);
+			return canvasPoint + (Vector2)_offset;
 		}
-		Vector2 vector2 = RectTransformUtility.WorldToScreenPoint(Camera.main, _position + _offset);
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(_uiTarget, vector2, HUD.Camera, out vector2);
-		return vector2;
+		Vector2 point = RectTransformUtility.WorldToScreenPoint(Camera.main, _position + _offset);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(_uiTarget, point, HUD.Camera, out point);
+		return point;
 	}
 
 	protected virtual void Awake()
@@ -200,18 +200,18 @@ public class FloatingElement : SpawnableUI
 		Vector2 anchoredPosition;
 		if (this.Targets.Count > 1)
 		{
-			int num = Mathf.FloorToInt(this.CurrentTarget);
-			TargetElement target = this.GetTarget(num);
-			TargetElement target2 = this.GetTarget(num + 1);
-			float num2 = this.CurrentTarget - (float)num;
-			anchoredPosition = target.Ease(target.GetPosition(this.canvasRectT), target2.GetPosition(this.canvasRectT), num2);
-			this.OnUpdate(target, target2, num2);
+			int index = Mathf.FloorToInt(this.CurrentTarget);
+			TargetElement left = this.GetTarget(index);
+			TargetElement right = this.GetTarget(index + 1);
+			float mix = this.CurrentTarget - index;
+			anchoredPosition = left.Ease(left.GetPosition(this.canvasRectT), right.GetPosition(this.canvasRectT), mix);
+			this.OnUpdate(left, right, mix);
 		}
 		else
 		{
-			TargetElement target3 = this.GetTarget(0);
-			anchoredPosition = target3.GetPosition(this.canvasRectT);
-			this.OnUpdate(target3, target3, 0f);
+			TargetElement target = this.GetTarget(0);
+			anchoredPosition = target.GetPosition(this.canvasRectT);
+			this.OnUpdate(target, target, 0f);
 		}
 		this.rectTransform.anchoredPosition = anchoredPosition;
 	}
