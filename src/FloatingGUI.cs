@@ -48,8 +48,8 @@ public class FloatingGUI : MonoBehaviour {
 
         _elem.IsActive = true;
 
-        foreach (Anchor anchor2 in Shown.Values) {
-            anchor2.Refresh();
+        foreach (Anchor anchor in Shown.Values) {
+            anchor.Refresh();
         }
 
         active = _elem;
@@ -112,11 +112,11 @@ public class FloatingGUI : MonoBehaviour {
             return;
         }
 
-        TutorialArrow component = PoolManager.Pools["gui"].Spawn("TutorialArrow").GetComponent<TutorialArrow>();
-        component.Show();
-        component.Set(_target, _offset, null);
-        component.transform.Rotate(0f, 0f, _rotation);
-        Show(_owner, _target, component);
+        TutorialArrow arrow = PoolManager.Pools["gui"].Spawn("TutorialArrow").GetComponent<TutorialArrow>();
+        arrow.Show();
+        arrow.Set(_target, _offset, null);
+        arrow.transform.Rotate(0f, 0f, _rotation);
+        Show(_owner, _target, arrow);
     }
 
     private static FloatingElement Get(object _owner) {
@@ -213,11 +213,11 @@ public class FloatingGUI : MonoBehaviour {
                 return;
             }
 
-            var flag = true;
+            var isFirstShown = true;
             for (var i = 0; i < Items.Count; i++) {
                 if (Items[i].IsActive && Items[i].IsVisible) {
-                    Items[i].gameObject.SetActive(flag);
-                    flag = false;
+                    Items[i].gameObject.SetActive(isFirstShown);
+                    isFirstShown = false;
                 } else {
                     Items[i].gameObject.SetActive(false);
                 }
