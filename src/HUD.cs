@@ -88,7 +88,7 @@ public class HUD : MonoBehaviour {
         var attractedParticles =
             SpawnResourceParticle(position, ShopWindow.GetPriceSprite(SpritesEnum.People));
 
-        var num = attractedParticles.Set(targetIndicator.target, default(Vector3), addedAmount,
+        var particleAmount = attractedParticles.Set(targetIndicator.target, default(Vector3), addedAmount,
             delegate {
                 targetIndicator.Pulse();
                 targetIndicator.ValueTweenProgress();
@@ -96,7 +96,7 @@ public class HUD : MonoBehaviour {
                 targetIndicator.FinalPulse();
                 targetIndicator.ValueTweenProgress();
             });
-        targetIndicator.SetTargetValue(Player.Current.Population.Value, num);
+        targetIndicator.SetTargetValue(Player.Current.Population.Value, particleAmount);
         return attractedParticles.transform;
     }
 
@@ -126,8 +126,8 @@ public class HUD : MonoBehaviour {
         }
 
         var attractedParticles = SpawnResourceParticle(position, itemData.icon);
-        var num = 80f / (80f + particleCount);
-        var amnt = Mathf.CeilToInt(addedAmount * num);
+        var particleMultiplier = 80f / (80f + particleCount);
+        var countedParticles = Mathf.CeilToInt(addedAmount * particleMultiplier);
         attractedParticles.Set(targetIndicator.target, default(Vector3), addedAmount, delegate {
             targetIndicator.Pulse();
             targetIndicator.SetTargetValue(currentAmount, 1);
@@ -136,10 +136,10 @@ public class HUD : MonoBehaviour {
             targetIndicator.FinalPulse();
             targetIndicator.SetTargetValue(currentAmount, 1);
             targetIndicator.ValueTweenProgress();
-            particleCount -= amnt;
+            particleCount -= countedParticles;
             OnAnimationEnd?.Invoke(id);
-        }, null, 1f, num, id == Player.Current.Items.Experience.id);
-        particleCount += amnt;
+        }, null, 1f, particleMultiplier, id == Player.Current.Items.Experience.id);
+        particleCount += countedParticles;
         return attractedParticles.transform;
     }
 
@@ -153,10 +153,10 @@ public class HUD : MonoBehaviour {
             var targetIndicator = GetIndicator(id);
             var attractedParticles = SpawnResourceParticle(targetIndicator.target.position, itemData.icon);
 
-            var num = attractedParticles.Set(null, position, removedAmount, null, null, delegate {
+            var particleAmount = attractedParticles.Set(null, position, removedAmount, null, null, delegate {
                 targetIndicator.ValueTweenProgress();
             });
-            targetIndicator.SetTargetValue((int) Player.Current.Items.Coins.Count, num);
+            targetIndicator.SetTargetValue((int) Player.Current.Items.Coins.Count, particleAmount);
             return attractedParticles.transform;
         }
 
