@@ -33,16 +33,16 @@ public class ItemDropInterface : WindowBase, IPointerClickHandler, IEventSystemH
 		}
 		if (isNew)
 		{
-			bool flag = false;
+			bool isQueued = false;
 			foreach (Item current in this.queue)
 			{
 				if (current.id == id)
 				{
-					flag = true;
+					isQueued = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!isQueued)
 			{
 				this.queue.Add(new Item(id, count));
 			}
