@@ -79,8 +79,8 @@ public class EnhancedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
 	private void OnPress(bool isPressed, PointerEventData eventData)
 	{
-		bool flag = eventData.hovered.Find((GameObject g) => g.Equals(base.gameObject)) != null;
-		TweenScale.Begin(base.gameObject, this.duration, (!isPressed) ? ((!flag) ? this.mScale : Vector3.Scale(this.mScale, this.hover)) : Vector3.Scale(this.mScale, this.pressed)).method = UITweener.Method.EaseInOut;
+		bool isHovered = eventData.hovered.Find((GameObject g) => g.Equals(base.gameObject)) != null;
+		TweenScale.Begin(base.gameObject, this.duration, (!isPressed) ? ((!isHovered) ? this.mScale : Vector3.Scale(this.mScale, this.hover)) : Vector3.Scale(this.mScale, this.pressed)).method = UITweener.Method.EaseInOut;
 		if (this.image && this.image.color == Color.white)
 		{
 			GUIManager.ToggleSpriteMode(this.images, GUIManager.SpriteMode.Additive);
@@ -92,7 +92,7 @@ public class EnhancedButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 		}
 		if (this.image)
 		{
-			TweenColor.Begin(base.gameObject, this.duration, isPressed ? this.pressedColor : ((!flag) ? Color.black : this.hoverColor));
+			TweenColor.Begin(base.gameObject, this.duration, isPressed ? this.pressedColor : ((!isHovered) ? Color.black : this.hoverColor));
 		}
 		if (!this.colorTweener)
 		{
