@@ -38,8 +38,8 @@ public class CityBillboard : MonoBehaviour
 
 	public void SetCityName(string name)
 	{
-		string text = name.Replace(" ", string.Empty);
-		if (text.Length < 1)
+		string withoutSpaces = name.Replace(" ", string.Empty);
+		if (withoutSpaces.Length < 1)
 		{
 			return;
 		}
@@ -50,22 +50,22 @@ public class CityBillboard : MonoBehaviour
 
 	private static string SplitString(string[] split, int max)
 	{
-		string text = string.Empty;
-		int num = 0;
-		foreach (string text2 in split)
+		string result = string.Empty;
+		int lineLength = 0;
+		foreach (string word in split)
 		{
-			if (num + text2.Length <= max)
+			if (lineLength + word.Length <= max)
 			{
-				text = text + text2 + " ";
-				num += text2.Length + 1;
+				result = result + word + " ";
+				lineLength += word.Length + 1;
 			}
 			else
 			{
-				num = text2.Length + 1;
-				text = text + "\r\n" + text2 + " ";
+				lineLength = word.Length + 1;
+				result = result + "\r\n" + word + " ";
 			}
 		}
-		return text;
+		return result;
 	}
 
 	private void SetNameForBillboard(string input)
@@ -73,22 +73,22 @@ public class CityBillboard : MonoBehaviour
 		if (input.Length > 7 && input.Contains(" "))
 		{
 			this.text.characterSize = this.DefaultCharacterSize;
-			string[] array = input.Split(new char[]
+			string[] words = input.Split(new char[]
 			{
 				' '
 			});
-			this.text.text = ((array.Length != 2) ? CityBillboard.SplitString(array, 8) : input.Replace(" ", "\r\n"));
+			this.text.text = ((words.Length != 2) ? CityBillboard.SplitString(words, 8) : input.Replace(" ", "\r\n"));
 		}
 		else
 		{
-			float? num = new float?(0.9f / (float)input.Length);
-			this.text.characterSize = ((num.Value >= this.MaxCharacterSize) ? this.MaxCharacterSize : 0.9f / (float)input.Length);
+			float? fittedSize = new float?(0.9f / input.Length);
+			this.text.characterSize = ((fittedSize.Value >= this.MaxCharacterSize) ? this.MaxCharacterSize : 0.9f / input.Length);
 			this.text.text = input;
 		}
 		OnNameLoad.Execute(this.CityName);
 	}
 
-	private JsonObject Serialize(Player arg1)
+	private JsonObject Serialize(Player _player)
 	{
 		return new JsonObject
 		{
@@ -99,10 +99,10 @@ public class CityBillboard : MonoBehaviour
 		};
 	}
 
-	private void Deserialize(Player arg1, JsonObject _jsonObject)
+	private void Deserialize(Player _player, JsonObject _jsonObject)
 	{
 		// The name is the home city's: a visited player's data leaves it as it is.
-		if (arg1.IsCurrent())
+		if (_player.IsCurrent())
 			_cityName = JSONHelper.Get<string>(_jsonObject, "cityname", string.Empty);
 	}
 
