@@ -34,40 +34,40 @@ public class zipLoader
     {
 
         Stream mem_stream = new MemoryStream();
-        BinaryWriter w = new BinaryWriter(mem_stream);
-        w.Write(pData);
-        w.Flush();
+        BinaryWriter writer = new BinaryWriter(mem_stream);
+        writer.Write(pData);
+        writer.Flush();
 
         mem_stream.Position = 0; //Set stream position to 0 so when passed to the ZipInputStream it 
         mem_stream.Seek(0, SeekOrigin.Begin);
 
-        ZipInputStream s = new ZipInputStream(mem_stream);
+        ZipInputStream zipInput = new ZipInputStream(mem_stream);
 
         // ПАРОЛЬ  *** ///
-        s.Password = bp + FBID + ";";
+        zipInput.Password = bp + FBID + ";";
 
-        ZipEntry f = s.GetNextEntry();
+        ZipEntry entry = zipInput.GetNextEntry();
 
-        byte[] array = new byte[4096];
-        while (f != null)
+        byte[] buffer = new byte[4096];
+        while (entry != null)
         {
-            string name = f.FileName;
+            string name = entry.FileName;
 
             Stream sout = new MemoryStream();
 
-            StreamUtils.Copy(s, sout, array);
+            StreamUtils.Copy(zipInput, sout, buffer);
 
             sout.Position = 0; //Set stream position to 0
             sout.Seek(0, SeekOrigin.Begin);
 
-            byte[] B = new byte[sout.Length];
-            sout.Read(B, 0, (int)sout.Length);
-            string sr = Encoding.UTF8.GetString(B);
+            byte[] bytes = new byte[sout.Length];
+            sout.Read(bytes, 0, (int)sout.Length);
+            string content = Encoding.UTF8.GetString(bytes);
 
-            loaded[name.Replace(".txt", string.Empty)] = sr;
+            loaded[name.Replace(".txt", string.Empty)] = content;
 
             sout.Dispose();
-            f = s.GetNextEntry();
+            entry = zipInput.GetNextEntry();
         }
 
         mem_stream.Dispose();
@@ -104,15 +104,12 @@ public class zipLoader
         working = true;
         loaded.Clear();
         
-        var baseURL = pUrl;
-        
-        var serverMode = (byte)ServerModeName.LOAD;
         MessageArgs args = new MessageArgs();
         args.Add(StoreParamName.USER_ID, FBID);
         
-        WWWForm form = ServerDataTransfer.makeRequest((ServerModeName)serverMode, args);
+        WWWForm form = ServerDataTransfer.makeRequest(ServerModeName.LOAD, args);
 
-        WWW www = new WWW(baseURL, form);
+        WWW www = new WWW(pUrl, form);
         yield return www;
 
         while (!www.isDone && loadingTime < LOADING_TIMEOUT)
@@ -154,21 +151,21 @@ public class zipLoader
     #region zip
     public byte[] getZip(string fbID, Dictionary<string, string> pData)
     {
-        Stream s = new MemoryStream();
+        Stream output = new MemoryStream();
 
-        ZipOutputStream zos = new ZipOutputStream(s);
+        ZipOutputStream zos = new ZipOutputStream(output);
 
         zos.CompressionLevel = CompressionLevel.BestSpeed;
         zos.EnableZip64 = Zip64Option.Never;
 
         zos.Password = bp + fbID + ";";
 
-        foreach (var a in pData)
+        foreach (var file in pData)
         {
-            zos.PutNextEntry(a.Key);
+            zos.PutNextEntry(file.Key);
 
             Stream stream = new MemoryStream();
-            byte[] bdata = Encoding.UTF8.GetBytes(a.Value ?? string.Empty);
+            byte[] bdata = Encoding.UTF8.GetBytes(file.Value ?? string.Empty);
             stream.Write(bdata, 0, bdata.Length);//Untransformed content
 
             stream.Position = 0; //Set stream position to 0
@@ -186,13 +183,13 @@ public class zipLoader
         StreamUtils.Copy(end, zos, new byte[4096]);
         end.Close();
 
-        s.Position = 0;
-        BinaryReader b = new BinaryReader(s);
+        output.Position = 0;
+        BinaryReader reader = new BinaryReader(output);
         // to byte[]
-        byte[] dat = b.ReadBytes((int)s.Length);
+        byte[] dat = reader.ReadBytes((int)output.Length);
         zos.Close();
 
-        s.Close();
+        output.Close();
 
         return dat;
     }
