@@ -70,7 +70,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
             _active = value; image.material = (value ? null : Materials.Get(MaterialType.Grayscale));
         }
     }
-    void SetDiscriptionInfoList()
+    void SetDescriptionInfoList()
     {
         ClearAll();
 
@@ -96,26 +96,26 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
 
             if (jobQueue.RecipeList != null && jobQueue.RecipeList.Count > 0)
             {
-                var reciept = jobQueue.RecipeList[0];
+                var recipe = jobQueue.RecipeList[0];
                 int i = -1;
                 ShopItemDescriptionPrefab descriptionPrefab;
-                int needItemCount = (reciept.Components != null && reciept.Components.Count > 0) ? reciept.Components[reciept.Components.Count - 1].Count : -1;
+                int needItemCount = (recipe.Components != null && recipe.Components.Count > 0) ? recipe.Components[recipe.Components.Count - 1].Count : -1;
                 if (needItemCount > 0)
                 {
                     descriptionPrefab = descriptionItems.getElement(++i, true) as ShopItemDescriptionPrefab;
-                    descriptionPrefab.Init(reciept.Components[reciept.Components.Count - 1].Data.icon, needItemCount, false);
+                    descriptionPrefab.Init(recipe.Components[recipe.Components.Count - 1].Data.icon, needItemCount, false);
                 }
-                int needTime = reciept.Time;
+                int needTime = recipe.Time;
                 if (needTime > 0)
                 {
                     descriptionPrefab = descriptionItems.getElement(++i, true) as ShopItemDescriptionPrefab;
                     descriptionPrefab.Init(Clocks.SecToTime(needTime));
                 }
-                int resultItemCount = reciept.Item.Count;
+                int resultItemCount = recipe.Item.Count;
                 if (resultItemCount > 0)
                 {
                     descriptionPrefab = descriptionItems.getElement(++i, true) as ShopItemDescriptionPrefab;
-                    descriptionPrefab.Init(reciept.Item.Data.icon, resultItemCount, true);
+                    descriptionPrefab.Init(recipe.Item.Data.icon, resultItemCount, true);
                 }
                 Population.PopulationInfo popInfo = Population.GetPopulationInfo(entity);
                 int resultPeopleCount = popInfo.Limit;
@@ -129,7 +129,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
             }
         }
     }
-    void SetDescriptionList(ItemCraftData reciept = null)
+    void SetDescriptionList(ItemCraftData recipe = null)
     {
         int i = -1;
         ShopItemDescriptionPrefab descriptionPrefab;
@@ -141,7 +141,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
             descriptionPrefab.Init(pplCount, false);
         }
 
-        if (reciept == null)
+        if (recipe == null)
             return;
 
         int needPeople = FilterValues.GetValue<int>(entity, "population", 0);
@@ -151,11 +151,11 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
             descriptionPrefab.Init(ShopWindow.GetPriceSprite(SpritesEnum.People), needPeople, true);
         }
 
-        int resultItemCount = reciept.Item.Count;
+        int resultItemCount = recipe.Item.Count;
         if (resultItemCount > 0)
         {
             descriptionPrefab = descriptionItems.getElement(++i, true) as ShopItemDescriptionPrefab;
-            descriptionPrefab.Init(reciept.Item.Data.icon, resultItemCount, true);
+            descriptionPrefab.Init(recipe.Item.Data.icon, resultItemCount, true);
         }
     }
     void DefaultDescription()
@@ -191,8 +191,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
             descriptionText.enabled = false;
             if (jobQueue.RecipeList != null && jobQueue.RecipeList.Count > 0)
             {
-                var reciept = (jobQueue.RecipeList == null) ? null : jobQueue.RecipeList[0];
-                SetDescriptionList(reciept);
+                var recipe = (jobQueue.RecipeList == null) ? null : jobQueue.RecipeList[0];
+                SetDescriptionList(recipe);
             }
             else
             {
@@ -223,7 +223,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IDragHandler, IEndDragHan
     }
     void ShowInfo(Action _back)
     {
-        SetDiscriptionInfoList();
+        SetDescriptionInfoList();
         bgImage.sprite = infoFrame;
         infoButton.onClick.RemoveAllListeners();
         infoButton.onClick.AddListener(() => _back());
