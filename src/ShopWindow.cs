@@ -122,15 +122,13 @@ public class ShopWindow : WindowBase
 					if (_entity.id != subcat.entetys[k])
 						continue;
 
-					var path = new ShopItemPath {
+					return new ShopItemPath {
 						Category = cat,
 						CategoryIndex = (byte) j,
 						Subcategory = subcat,
 						SubcategoryIndex = (byte) i,
 						Item = _entity
 					};
-
-					return path;
 				}
 			}
 		}
@@ -142,7 +140,7 @@ public class ShopWindow : WindowBase
 	/// each subcategory from one database category, so that entity stands for the whole
 	/// subcategory. Returns null when nothing matches.
 	/// </summary>
-	public ShopItemPath GetItemPath(EntityCategory _entity)
+	public ShopItemPath GetItemPath(EntityCategory _category)
 	{
 		for (var j = Categories.Length - 1; j >= 0; j--)
 		{
@@ -151,16 +149,14 @@ public class ShopWindow : WindowBase
 			{
 				var subcat = cat.SubCategories[i];
 
-				if (EntityDatabase.instance[subcat.entetys[0]].Category != _entity) continue;
+				if (EntityDatabase.instance[subcat.entetys[0]].Category != _category) continue;
 
-				var path = new ShopItemPath {
+				return new ShopItemPath {
 					Category = cat,
 					CategoryIndex = (byte) j,
 					Subcategory = subcat,
 					SubcategoryIndex = (byte) i
 				};
-
-				return path;
 			}
 		}
 		return null;
@@ -285,12 +281,12 @@ public class ShopWindow : WindowBase
 		{
 			var ent = EntityDatabase.instance[listId[i]];
 
-			var si = items.getElement(i, true) as ShopItem;
+			var shopItem = items.getElement(i, true) as ShopItem;
 			// Only the first five entries start active; OnClose later deactivates all of them.
-			si.ItemActive = i < 5;
-			si.name = "Shop: " + ent.name;
-			si.Init(ent);
-			allItems.AddOnce(si);
+			shopItem.ItemActive = i < 5;
+			shopItem.name = "Shop: " + ent.name;
+			shopItem.Init(ent);
+			allItems.AddOnce(shopItem);
 
 			i++;
 			// Filling one entry per frame spreads the setup cost of a long category over several
@@ -314,13 +310,13 @@ public class ShopWindow : WindowBase
 
 		if(allTabsLoad)
 		{
-			foreach (var sc in Categories)
+			foreach (var category in Categories)
 			{
-				var newItemCnt = Current.NewsInList(ItemsInShopCategoryList(sc));
+				var newItemCnt = Current.NewsInList(ItemsInShopCategoryList(category));
 				countOfNew += newItemCnt;
 
-				var ti = tabs.getElement(catNo, false, true).GetComponent<TabItem>();
-				ti.Reset(catNo == pTabNo, newItemCnt);
+				var tab = tabs.getElement(catNo, false, true).GetComponent<TabItem>();
+				tab.Reset(catNo == pTabNo, newItemCnt);
 
 				catNo++;
 
@@ -329,20 +325,20 @@ public class ShopWindow : WindowBase
 		}
 		else
 		{
-			foreach (var sc in Categories)
+			foreach (var category in Categories)
 			{
 				// catCnt counts the categories not yet handled, including this one. With five
 				// categories the backgrounds are 0, 1, 2, 3, 4: the first two tabs get their own
 				// sprites, a tab two from the end gets 3, the last gets 4, and any others get 2.
-				int sNo;
-				if (catNo < 2) sNo = catNo; // если 1-го или 2-го типа
-				else if (catCnt <= 2) sNo = 5 - catCnt; // если 4-го типа (Разделитель) всегда не последняя (т.к. 5)
-				else sNo = 2; // если типа "кнопочка", но не первый и не второй
+				int backgroundNo;
+				if (catNo < 2) backgroundNo = catNo; // если 1-го или 2-го типа
+				else if (catCnt <= 2) backgroundNo = 5 - catCnt; // если 4-го типа (Разделитель) всегда не последняя (т.к. 5)
+				else backgroundNo = 2; // если типа "кнопочка", но не первый и не второй
 
-				var ti = tabs.getElement(catNo, true, true).GetComponent<TabItem>();
-				var newItemCnt = Current.NewsInList(ItemsInShopCategoryList(sc));
+				var tab = tabs.getElement(catNo, true, true).GetComponent<TabItem>();
+				var newItemCnt = Current.NewsInList(ItemsInShopCategoryList(category));
 				countOfNew += newItemCnt;
-				ti.Init(sc.icon, newItemCnt, tabImages[sNo], (catNo == pTabNo), catNo, OnTabClick);
+				tab.Init(category.icon, newItemCnt, tabImages[backgroundNo], (catNo == pTabNo), catNo, OnTabClick);
 
 				catNo++;
 				catCnt--;
@@ -405,16 +401,16 @@ public class ShopWindow : WindowBase
 			var index = returnList.IndexOf(target) - 1;
 			if (index > 0 && returnList.Count > index && returnList.Count > 4)
 			{
-				var ret1 = returnList.GetRange(0, index);
+				var head = returnList.GetRange(0, index);
 				returnList.RemoveRange(0, index);
-				var ret2 = returnList.GetRange(0, returnList.Count);
+				var tail = returnList.GetRange(0, returnList.Count);
 				returnList.RemoveRange(0, returnList.Count);
-				var ret3 = new List<int>(returnList);
+				var rest = new List<int>(returnList);
 				returnList.Clear();
 
-				returnList.AddRange(ret2);
-				returnList.AddRange(ret1);
-				returnList.AddRange(ret3);
+				returnList.AddRange(tail);
+				returnList.AddRange(head);
+				returnList.AddRange(rest);
 			}
 		}
 
@@ -456,11 +452,11 @@ public class ShopWindow : WindowBase
 
 	private List<int> ItemsInShopCategoryList(ShopCategory shopCategory)
 	{
-		var nws = new List<int>();
+		var ids = new List<int>();
 		foreach (var subCat in shopCategory.SubCategories)
 			foreach (var entId in subCat.entetys)
-				nws.Add(entId);
-		return nws;
+				ids.Add(entId);
+		return ids;
 	}
 
 	/// <summary>
@@ -469,14 +465,14 @@ public class ShopWindow : WindowBase
 	/// </summary>
 	public int GetCountOfNew()
 	{
-		var tNew = 0;
+		var totalNew = 0;
 		foreach (var category in Categories)
 		{
-			var tList = ItemsInShopCategoryList(category);
-			var countOfNew = Current.NewsInList(tList);
-			tNew += countOfNew;
+			var ids = ItemsInShopCategoryList(category);
+			var countOfNew = Current.NewsInList(ids);
+			totalNew += countOfNew;
 		}
-		return tNew;
+		return totalNew;
 	}
 
 	private void SetNewCountText()
@@ -628,7 +624,7 @@ public class ShopWindow : WindowBase
 	{
 		scroller.inertia = true;
 
-		foreach (var test in allItems) test.HideBage();
+		foreach (var item in allItems) item.HideBage();
 	}
 
 	/// <summary>
