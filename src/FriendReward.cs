@@ -119,7 +119,7 @@ public class FriendReward : PlayerStored
 		if(info != null)
 			return;
 
-		existing = (UnityEngine.Object.Instantiate(Prefab.gameObject) as UnityEngine.GameObject).GetComponent<ClickerObject>();
+		existing = UnityEngine.Object.Instantiate(Prefab.gameObject).GetComponent<ClickerObject>();
 
 		Area area = AreaManager.instance.AreasUnlocked.GetRandom();
 		// A usable node has no map object, no safety zones and tag 0. If no node qualifies, a
@@ -145,7 +145,7 @@ public class FriendReward : PlayerStored
 		};
 	}
 
-	void OnLoad(Player _player, bool _b)
+	void OnLoad(Player _player, bool _first)
 	{
 		if(!Player.IsCurrent())
 		{
@@ -195,9 +195,9 @@ public class FriendReward : PlayerStored
 
 		if(array != null)
 		{
-			foreach(JsonObject obj in array)
+			foreach(JsonObject entry in array)
 			{
-				collectInfo.Add(new RewardInfo(obj));
+				collectInfo.Add(new RewardInfo(entry));
 			}
 		}
 	}
