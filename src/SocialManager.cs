@@ -497,14 +497,14 @@ public class SocialManager : PlayerStored
 		if(data == null)
 			return;
 		
-		var fC = 0;
+		var friendCount = 0;
 
 		foreach (JsonObject item in data)
 		{
 			if(item == null)
 				continue;
 			
-			fC++;
+			friendCount++;
 			// friend parse
 			string id;
 			if (item.ContainsKey("id"))
@@ -521,15 +521,15 @@ public class SocialManager : PlayerStored
 
 			// An id already in the list is parsed again in place, so repeated ids within one array
 			// or across loads keep a single entry and the later data wins.
-			var fr = friends.Find(sd => (sd.id == id));
-			if (fr == null)
+			var friend = friends.Find(sd => (sd.id == id));
+			if (friend == null)
 			{
-				fr = new SocialData();
-				fr.Parse(item);
-				friends.Add(fr);
+				friend = new SocialData();
+				friend.Parse(item);
+				friends.Add(friend);
 				continue;
 			}
-			fr.Parse(item);
+			friend.Parse(item);
 		}
 	}
 
@@ -567,7 +567,7 @@ public class SocialManager : PlayerStored
 		}
 	}
 	
-	private static IEnumerator DownloadPicture(string url, SocialData sd)
+	private static IEnumerator DownloadPicture(string url, SocialData socialData)
 	{
 		// The short waits before and after the request delay both the start of the download and
 		// the caller's resume.
@@ -580,7 +580,7 @@ public class SocialManager : PlayerStored
 		{
 			try
 			{
-				var path = string.Format("{0}/{1}.png", basePath, sd.id);
+				var path = string.Format("{0}/{1}.png", basePath, socialData.id);
 
 				// The cache folder is created on the first write.
 				if (!Directory.Exists(basePath))
@@ -589,7 +589,7 @@ public class SocialManager : PlayerStored
 				Texture2D newTextureFromWeb = www.texture;
 				File.WriteAllBytes(path, newTextureFromWeb.EncodeToPNG());
 				
-				sd.photo = path;
+				socialData.photo = path;
 				
 			}
 			catch (Exception e)
