@@ -156,7 +156,7 @@ public class ItemTableController : MonoBehaviour
 	{
 		for (int i = icons.Length - 1; i >= 0; i--)
 		{
-			icons[i].Set((Sprite)null, true);
+			icons[i].Set(null, true);
 		}
 		Destroy(this);
 	}
@@ -238,22 +238,22 @@ public class ItemTableController : MonoBehaviour
     private void UpdateGrowth(ComponentJobQueueData _data, EntityJob _job)
     {
         if (icons.Length == 0) return;
-        int z = GrowthFrames.Length - Mathf.FloorToInt(GrowthFrames.Length * ((float)(_job.Timer - 1) / (float)_job.Length)) - 1;
+        int frame = GrowthFrames.Length - Mathf.FloorToInt(GrowthFrames.Length * ((float)(_job.Timer - 1) / (float)_job.Length)) - 1;
 		for (int i = icons.Length - 1; i >= 0; i--)
 		{
 			if (icons[i].Drop == _job)
 			{
-				icons[i].Set(GrowthFrames[z], false);
+				icons[i].Set(GrowthFrames[frame], false);
 			}
 		}
     }
 
 	private void UpdateIcons<T>(List<T> drops, System.Action<TableItem, T> _applyIcon) where T : EntityProduction
     {
-		Dictionary<EntityProduction, TableElement> _icons = new Dictionary<EntityProduction, TableElement>();
+		Dictionary<EntityProduction, TableElement> elements = new Dictionary<EntityProduction, TableElement>();
 
 		foreach (T drop in drops)
-			_icons.Add(drop, new TableElement(drop));
+			elements.Add(drop, new TableElement(drop));
 	
 		foreach (TableItem icon in icons)
 		{
@@ -263,7 +263,7 @@ public class ItemTableController : MonoBehaviour
 				icon.Reset();
 				continue;
 			}
-			TableElement element = (_icons.ContainsKey(iconDrop) ? _icons[iconDrop] : new TableElement(iconDrop));
+			TableElement element = (elements.ContainsKey(iconDrop) ? elements[iconDrop] : new TableElement(iconDrop));
 			if (element.Count <= 0)
 			{
 				icon.Reset();
@@ -284,7 +284,7 @@ public class ItemTableController : MonoBehaviour
 			if (_current == null)
 			while (_currentIndex < drops.Count)
 			{
-				_current = _icons[drops[_currentIndex++]];
+				_current = elements[drops[_currentIndex++]];
 				if (_current.Count <= 0) 
 				{
 					_current = null;
