@@ -46,15 +46,15 @@ public class GUIList : MonoBehaviour {
     ///     Adding new gameobject
     /// </summary>
     private GUIItem AddItemObject(bool gameObjActive = true) {
-        var transform1 = Object.Instantiate(prefab);
-        transform1.SetParent(transform);
-        transform1.localScale = Vector3.one;
-        transform1.localPosition = Vector3.zero;
-        var component = transform1.gameObject.GetComponent<GUIItem>();
-        component.index = entries.Count;
-        component.gameObject.SetActive(gameObjActive);
-        entries.Add(component);
-        return component;
+        var itemTransform = Object.Instantiate(prefab);
+        itemTransform.SetParent(transform);
+        itemTransform.localScale = Vector3.one;
+        itemTransform.localPosition = Vector3.zero;
+        var guiItem = itemTransform.gameObject.GetComponent<GUIItem>();
+        guiItem.index = entries.Count;
+        guiItem.gameObject.SetActive(gameObjActive);
+        entries.Add(guiItem);
+        return guiItem;
     }
 
     public GUIItem GetItem() {
@@ -69,9 +69,9 @@ public class GUIList : MonoBehaviour {
     }
 
     public GUIItem getHiddenElement(int pNo, bool gameObjActive = true) {
-        var g = entries[pNo];
-        g.gameObject.SetActive(gameObjActive);
-        return g;
+        var item = entries[pNo];
+        item.gameObject.SetActive(gameObjActive);
+        return item;
     }
 
     public GUIItem getElement(int pNo, bool gameObjActive = true) {
