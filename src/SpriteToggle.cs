@@ -10,18 +10,18 @@ public class SpriteToggle : MonoBehaviour
     [SerializeField]
     private Image image;
 
-    private bool _isCheced = true;
+    private bool _isActive = true;
 
     public bool Active
     {
         get
         {
-            return _isCheced;
+            return _isActive;
         }
 
         set
         {
-            _isCheced = value;
+            _isActive = value;
             image.sprite = value ? activeSprite : passiveSprite;
         }
     }
