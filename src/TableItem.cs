@@ -86,15 +86,15 @@ public class TableItem : MonoBehaviour
 	private void OnEnable()
 	{
 		if (Application.isPlaying)
-            GameCamera.OnClickEntity += Entity;
+            GameCamera.OnClickEntity += ClickTarget;
 	}
 	private void OnDisable()
 	{
         if (Application.isPlaying && GameCamera.instance != null)
-            GameCamera.OnClickEntity -= Entity;
+            GameCamera.OnClickEntity -= ClickTarget;
 	}
 
-    private Transform Entity(Transform _target, bool _isLongPress)
+    private Transform ClickTarget(Transform _target, bool _isLongPress)
 	{
 		if (!_isLongPress) return _target;
 
