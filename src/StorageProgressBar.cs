@@ -31,7 +31,7 @@ public class StorageProgressBar : MonoBehaviour {
 	}
 
 	public void calcProgress(int current, int capacity) {
-		progress = Mathf.Clamp(0.0f, (float) current / (float) capacity, 1.0f);
+		progress = Mathf.Clamp(0.0f, (float) current / capacity, 1.0f);
 		count.text = current + "/" + capacity;
 	}
 }
